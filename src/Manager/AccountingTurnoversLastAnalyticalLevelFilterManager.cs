@@ -272,8 +272,6 @@ namespace Sage.PL.FK.Api.ViewLayer.Manager
             {
                 // Initial loaded grid without filters
                 Tuple<DateTime, DateTime> financialPeriod = _periodRepository.ReadPeriodsBordersForYear(yearId);
-                // periodFrom is added twice on this branch.
-                pars.Add(new Tuple<string, object>("periodFrom", financialPeriod.Item1));
                 pars.Add(new Tuple<string, object>("periodFrom", financialPeriod.Item1));
                 pars.Add(new Tuple<string, object>("periodTo", financialPeriod.Item2));
                 pars.Add(new Tuple<string, object>("buffer", 0));

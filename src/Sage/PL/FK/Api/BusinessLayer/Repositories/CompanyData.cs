@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.Interfaces.Models;
+
+namespace Sage.PL.FK.Api.BusinessLayer.Repositories
+{
+    /// <summary>
+    /// Dane firmy czytane przez repozytoria FK: lata obrachunkowe, waluty, bieżący rok i data księgowania
+    /// </summary>
+    public class CompanyData
+    {
+        /// <summary>
+        /// Identyfikator bieżącego roku obrachunkowego; 0 oznacza rok, w którym leży data księgowania
+        /// </summary>
+        public short CurrentYearId { get; set; }
+
+        /// <summary>
+        /// Data księgowania; brak oznacza datę dzisiejszą
+        /// </summary>
+        public DateTime? PostingDate { get; set; }
+
+        public List<FinancialYear> FinancialYears { get; set; } = new List<FinancialYear>();
+
+        /// <summary>
+        /// Waluty obce (Id większe od 0)
+        /// </summary>
+        public List<Currency> Currencies { get; set; } = new List<Currency>();
+
+        /// <summary>
+        /// Odczyt danych firmy z pliku JSON
+        /// </summary>
+        /// <param name="path">Ścieżka pliku</param>
+        public static CompanyData Load(string path)
+        {
+            return JsonConvert.DeserializeObject<CompanyData>(File.ReadAllText(path));
+        }
+    }
+}

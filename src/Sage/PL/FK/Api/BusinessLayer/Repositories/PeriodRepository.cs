@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Sage.PL.FK.Api.Interfaces.Models;
+using Sage.PL.FK.Api.Interfaces.Repositories;
+
+namespace Sage.PL.FK.Api.BusinessLayer.Repositories
+{
+    /// <summary>
+    /// Lata obrachunkowe z danych firmy
+    /// </summary>
+    public class PeriodRepository : IPeriodRepository
+    {
+        private readonly CompanyData companyData;
+
+        public PeriodRepository(CompanyData companyData)
+        {
+            this.companyData = companyData;
+        }
+
+        public List<FinancialYear> ReadAllFinancialYears()
+        {
+            return this.companyData.FinancialYears.ToList();
+        }
+
+        public FinancialYear ReadFinancialYear(short yearId)
+        {
+            return this.companyData.FinancialYears.FirstOrDefault(y => y.Id == yearId);
+        }
+
+        public FinancialYear ReadFinancialYearByDate(DateTime date)
+        {
+            return this.companyData.FinancialYears.FirstOrDefault(y => y.BeginDate <= date.Date && date.Date <= y.EndDate);
+        }
+
+        public Tuple<DateTime, DateTime> ReadPeriodsBordersForYear(short yearId)
+        {
+            var year = this.ReadFinancialYear(yearId);
+            return year == null ? null : new Tuple<DateTime, DateTime>(year.BeginDate, year.EndDate);
+        }
+    }
+}

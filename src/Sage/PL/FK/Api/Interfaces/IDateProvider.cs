@@ -1,0 +1,20 @@
+using System;
+
+namespace Sage.PL.FK.Api.Interfaces
+{
+    /// <summary>
+    /// Dostawca bieżących dat programu: roku obrachunkowego i daty księgowania
+    /// </summary>
+    public interface IDateProvider
+    {
+        /// <summary>
+        /// Identyfikator bieżącego roku obrachunkowego
+        /// </summary>
+        short GetCurrentYearId();
+
+        /// <summary>
+        /// Bieżąca data księgowania
+        /// </summary>
+        DateTime GetCurrentPostingDate();
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+using Sage.PL.FK.Api.Interfaces.Models;
+
+namespace Sage.PL.FK.Api.Interfaces.Repositories
+{
+    /// <summary>
+    /// Repozytorium lat i okresów obrachunkowych
+    /// </summary>
+    public interface IPeriodRepository
+    {
+        List<FinancialYear> ReadAllFinancialYears();
+
+        /// <summary>
+        /// Rok obrachunkowy o identyfikatorze, <c>null</c> gdy nie istnieje
+        /// </summary>
+        FinancialYear ReadFinancialYear(short yearId);
+
+        /// <summary>
+        /// Rok obrachunkowy, w którym leży data, <c>null</c> gdy żaden
+        /// </summary>
+        FinancialYear ReadFinancialYearByDate(DateTime date);
+
+        /// <summary>
+        /// Pierwszy i ostatni dzień roku obrachunkowego
+        /// </summary>
+        Tuple<DateTime, DateTime> ReadPeriodsBordersForYear(short yearId);
+    }
+}

@@ -1,0 +1,105 @@
+// Small working replacement of Prism's container abstraction (Prism.Ioc, Prism.Modularity); the
+// container hands on to Unity.
+using System;
+using Unity;
+using Unity.Lifetime;
+
+namespace Prism.Ioc
+{
+    /// <summary>
+    /// Registers types in the container.
+    /// </summary>
+    public interface IContainerRegistry
+    {
+        IContainerRegistry RegisterInstance(Type type, object instance);
+
+        IContainerRegistry RegisterSingleton(Type from, Type to);
+
+        IContainerRegistry Register(Type from, Type to);
+
+        bool IsRegistered(Type type);
+    }
+
+    /// <summary>
+    /// Resolves types from the container.
+    /// </summary>
+    public interface IContainerProvider
+    {
+        object Resolve(Type type);
+    }
+
+    /// <summary>
+    /// The generic forms of the registry's and provider's calls.
+    /// </summary>
+    public static class ContainerExtensions
+    {
+        public static IContainerRegistry RegisterInstance<T>(this IContainerRegistry registry, T instance) => registry.RegisterInstance(typeof(T), instance);
+
+        public static IContainerRegistry RegisterSingleton<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom => registry.RegisterSingleton(typeof(TFrom), typeof(TTo));
+
+        public static IContainerRegistry Register<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom => registry.Register(typeof(TFrom), typeof(TTo));
+
+        public static T Resolve<T>(this IContainerProvider provider) => (T)provider.Resolve(typeof(T));
+    }
+}
+
+namespace Prism.Unity
+{
+    using Prism.Ioc;
+
+    /// <summary>
+    /// Prism's registry and provider over a Unity container.
+    /// </summary>
+    public class UnityContainerExtension : IContainerRegistry, IContainerProvider
+    {
+        public UnityContainerExtension() : this(new UnityContainer())
+        {
+        }
+
+        public UnityContainerExtension(IUnityContainer container)
+        {
+            this.Instance = container;
+            container.RegisterInstance<IContainerProvider>(this);
+            container.RegisterInstance<IContainerRegistry>(this);
+        }
+
+        public IUnityContainer Instance { get; }
+
+        public IContainerRegistry RegisterInstance(Type type, object instance)
+        {
+            this.Instance.RegisterInstance(type, instance);
+            return this;
+        }
+
+        public IContainerRegistry RegisterSingleton(Type from, Type to)
+        {
+            this.Instance.RegisterType(from, to, new ContainerControlledLifetimeManager());
+            return this;
+        }
+
+        public IContainerRegistry Register(Type from, Type to)
+        {
+            this.Instance.RegisterType(from, to);
+            return this;
+        }
+
+        public bool IsRegistered(Type type) => this.Instance.IsRegistered(type);
+
+        public object Resolve(Type type) => this.Instance.Resolve(type);
+    }
+}
+
+namespace Prism.Modularity
+{
+    using Prism.Ioc;
+
+    /// <summary>
+    /// A module the host loads: it registers its types, then is initialized.
+    /// </summary>
+    public interface IModule
+    {
+        void RegisterTypes(IContainerRegistry containerRegistry);
+
+        void OnInitialized(IContainerProvider containerProvider);
+    }
+}

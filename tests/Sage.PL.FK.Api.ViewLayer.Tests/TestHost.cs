@@ -1,0 +1,51 @@
+using System;
+using System.Collections.Generic;
+using Prism.Ioc;
+using Prism.Unity;
+using Sage.PL.Common.Interfaces;
+using Sage.PL.Common.Metadata.API.Services;
+using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.BusinessLayer.Repositories;
+using Sage.PL.FK.Api.Interfaces.Models;
+using Sage.PL.Users.Interfaces;
+using Sage.PL.Users.Interfaces.Services;
+
+namespace Sage.PL.FK.Api.ViewLayer.Tests
+{
+    /// <summary>
+    /// Does the host's part: registers its services, loads the module and hands in the test's company data.
+    /// </summary>
+    internal static class TestHost
+    {
+        public static IContainerProvider Start(CompanyData data = null, LoginService login = null)
+        {
+            var container = new UnityContainerExtension();
+            container.RegisterInstance<ILoginService>(login ?? new LoginService { CurrentUser = new User { Id = 7 } });
+            container.RegisterInstance<ICommonLayoutSettingsService>(new CommonLayoutSettingsService());
+            container.RegisterInstance<IMetadataDTOFactory>(new MetadataDTOFactory());
+            var module = new ViewLayerModule();
+            module.RegisterTypes(container);
+            container.RegisterInstance(data ?? Data());
+            module.OnInitialized(container);
+            return container;
+        }
+
+        /// <summary>
+        /// Years 2024 (Id 1) and 2025 (Id 2); the current year is 2025, the posting date 2025-05-20.
+        /// </summary>
+        public static CompanyData Data(DateTime? postingDate = null, short currentYearId = 2)
+        {
+            return new CompanyData
+            {
+                CurrentYearId = currentYearId,
+                PostingDate = postingDate ?? new DateTime(2025, 5, 20),
+                FinancialYears = new List<FinancialYear>
+                {
+                    new FinancialYear { Id = 1, Name = "2024", BeginDate = new DateTime(2024, 1, 1), EndDate = new DateTime(2024, 12, 31) },
+                    new FinancialYear { Id = 2, Name = "2025", BeginDate = new DateTime(2025, 1, 1), EndDate = new DateTime(2025, 12, 31) }
+                },
+                Currencies = new List<Currency> { new Currency { Id = 1, Shortcut = "EUR" }, new Currency { Id = 2, Shortcut = "USD" } }
+            };
+        }
+    }
+}
