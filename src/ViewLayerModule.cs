@@ -1,14 +1,20 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Prism.Ioc;
 using Prism.Modularity;
+using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.BusinessLayer.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
 using Sage.PL.FK.Api.BusinessLayer.Services;
 using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.Interfaces.Repositories;
+using Sage.PL.FK.Api.Interfaces.Services;
+using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.Manager;
+using Sage.PL.FK.Api.ViewLayer.Metadata.Services;
+using Sage.PL.FK.Api.ViewLayer.Services;
 
 namespace Sage.PL.FK.Api.ViewLayer
 {
@@ -33,10 +39,16 @@ namespace Sage.PL.FK.Api.ViewLayer
             containerRegistry.RegisterSingleton<ICurrencyRepository, CurrencyRepository>();
             containerRegistry.RegisterSingleton<IDateProvider, DateProvider>();
             containerRegistry.RegisterSingleton<IQuarterOfTheYearService, QuarterOfTheYearService>();
+            containerRegistry.RegisterSingleton<IAccountsPlanRepository, AccountsPlanRepository>();
+            containerRegistry.RegisterSingleton<IAccountsMaskValidationService, AccountsMaskValidationService>();
             containerRegistry.RegisterSingleton<IAccountingRecordsCardIndexSettingsRepository, AccountingRecordsCardIndexSettingsRepository>();
+            containerRegistry.RegisterSingleton<IAccountingRecordsCardIndexRepository, AccountingRecordsCardIndexRepository>();
+            containerRegistry.RegisterSingleton<IAccountingRecordsRepository, AccountingRecordsRepository>();
+            containerRegistry.RegisterSingleton<IAccountingRecordsRepositoryNote, AccountingRecordsRepository>();
             containerRegistry.RegisterSingleton<IAccountingTurnoversCardIndexRepository, AccountingTurnoversCardIndexRepository>();
             containerRegistry.RegisterSingleton<IAccountingTurnoversPerMonthCardIndexSettingsRepository, AccountingTurnoversPerMonthCardIndexSettingsRepository>();
             containerRegistry.RegisterSingleton<IAccountingTurnoversLastAnalyticalLevelCardIndexSettingsRepository, AccountingTurnoversLastAnalyticalLevelCardIndexSettingsRepository>();
+            containerRegistry.RegisterSingleton<IAccountingTurnoversLastAnalyticalLevelCardIndexRepository, AccountingTurnoversLastAnalyticalLevelCardIndexRepository>();
             containerRegistry.Register<IAccountingTurnoverFunctionParameters, AccountingTurnoverFunctionParameters>();
             containerRegistry.Register<IAccountingTurnoversPerMonthFunctionParameters, AccountingTurnoversPerMonthFunctionParameters>();
             containerRegistry.Register<IAccountingTurnoversLastAnalyticalLevelFunctionParameters, AccountingTurnoversLastAnalyticalLevelFunctionParameters>();
@@ -47,10 +59,38 @@ namespace Sage.PL.FK.Api.ViewLayer
             containerRegistry.RegisterSingleton<IAccountingTurnoversLastAnalyticalLevelCardIndexFilterManager, AccountingTurnoversLastAnalyticalLevelFilterManager>();
             containerRegistry.RegisterSingleton<IAccountingTurnoversPerMonthCardIndexFilterManager, AccountingTurnoversPerMonthCardIndexFilterManager>();
             containerRegistry.RegisterSingleton<IDeclarationsCardIndexFilterManager, DeclarationsCardIndexFilterManager>();
+
+            // Usługi okien
+            containerRegistry.RegisterSingleton<IFkNavigator, FkNavigator>();
+            containerRegistry.RegisterSingleton<IAccountingRecordsViewUIService, AccountingRecordsViewUIService>();
+            containerRegistry.RegisterSingleton<IAccountingTurnoversViewUIService, AccountingTurnoversViewUIService>();
+            containerRegistry.RegisterSingleton<IAccountingTurnoversPerMonthViewUIService, AccountingTurnoversPerMonthViewUIService>();
+            containerRegistry.RegisterSingleton<IAccountingTurnoversLastAnalyticalLevelViewUIService, AccountingTurnoversLastAnalyticalLevelViewUIService>();
+            containerRegistry.RegisterSingleton<IAccountsMarkersViewUIService, AccountsMarkersViewUIService>();
+            containerRegistry.RegisterSingleton<IExportParamsDialogUIService, ExportParamsDialogsUIService>();
+
+            // Formularze parametrów: host wyszukuje usługę operacji po ścieżce danych formularza
+            RegisterForms<IDataOperationsService, AccountingRecordParametersDataOperationsUIService>(containerRegistry, AccountingRecordParametersDataOperationsUIService.DataXPaths);
+            RegisterForms<IDataOperationsService, AccountingTurnoverParametersDataOperationsUIService>(containerRegistry, AccountingTurnoverParametersDataOperationsUIService.DataXPaths);
+            RegisterForms<IDataOperationsService, AccountingTurnoverPerMonthParametersDataOperationsUIService>(containerRegistry, AccountingTurnoverPerMonthParametersDataOperationsUIService.DataXPaths);
+            RegisterForms<IDataOperationsService, AccountingTurnoversLastAnalyticalLevelParametersDataOperationsUIService>(containerRegistry, AccountingTurnoversLastAnalyticalLevelParametersDataOperationsUIService.DataXPaths);
+            RegisterForms<IDataOperationsService, AccountsMarkersParametersDataOperationsUIService>(containerRegistry, AccountsMarkersParametersDataOperationsUIService.DataXPaths);
+            RegisterForms<IDataOperationsService, AccountsMarkersRPDParametersDataOperationsUIService>(containerRegistry, AccountsMarkersRPDParametersDataOperationsUIService.DataXPaths);
+            RegisterForms<IDataOperationsService, AccountNoteDataOperationsUIService>(containerRegistry, AccountNoteDataOperationsUIService.DataXPaths);
+            RegisterForms<IDataOperationsService, DeclarationDataOperationsUIService>(containerRegistry, DeclarationDataOperationsUIService.DataXPaths);
+            RegisterForms<IUIMetadataService, DeclarationParametersUIMetadataService>(containerRegistry, DeclarationParametersUIMetadataService.DataXPaths);
         }
 
         public void OnInitialized(IContainerProvider containerProvider)
         {
+        }
+
+        private static void RegisterForms<TService, TImplementation>(IContainerRegistry containerRegistry, IEnumerable<string> dataXPaths) where TImplementation : TService
+        {
+            foreach (string dataXPath in dataXPaths)
+            {
+                containerRegistry.Register<TService, TImplementation>(dataXPath);
+            }
         }
     }
 }

@@ -1,12 +1,18 @@
 using System;
 using System.Collections.Generic;
+using Prism.Events;
 using Prism.Ioc;
 using Prism.Unity;
+using Sage.PL.App.Interfaces;
+using Sage.PL.Common.Application;
 using Sage.PL.Common.Interfaces;
+using Sage.PL.Common.Metadata.API.DTO;
+using Sage.PL.Common.Metadata.API.Repositories;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
 using Sage.PL.FK.Api.Interfaces.Models;
+using Sage.PL.Subjects.Interfaces.Contractors.Repositories;
 using Sage.PL.Users.Interfaces;
 using Sage.PL.Users.Interfaces.Services;
 
@@ -23,6 +29,15 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests
             container.RegisterInstance<ILoginService>(login ?? new LoginService { CurrentUser = new User { Id = 7 } });
             container.RegisterInstance<ICommonLayoutSettingsService>(new CommonLayoutSettingsService());
             container.RegisterInstance<IMetadataDTOFactory>(new MetadataDTOFactory());
+            container.RegisterInstance<IEventAggregator>(new EventAggregator());
+            container.RegisterInstance<IShowMessage>(new ShowMessage());
+            container.RegisterInstance<ITelemetryService>(new TelemetryService());
+            container.RegisterInstance<IServiceFactory>(new ServiceFactory());
+            container.RegisterInstance<IPopupUIService>(new PopupUIService());
+            container.RegisterInstance<IShellNavigator>(new ShellNavigator());
+            container.RegisterInstance<IContractorsRepository>(new ContractorsRepository());
+            container.RegisterInstance<IDataToValuesService>(new DataToValuesService());
+            container.RegisterInstance<IMemoryElementsRepository>(new MemoryElementsRepository());
             var module = new ViewLayerModule();
             module.RegisterTypes(container);
             container.RegisterInstance(data ?? Data());
@@ -44,8 +59,32 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests
                     new FinancialYear { Id = 1, Name = "2024", BeginDate = new DateTime(2024, 1, 1), EndDate = new DateTime(2024, 12, 31) },
                     new FinancialYear { Id = 2, Name = "2025", BeginDate = new DateTime(2025, 1, 1), EndDate = new DateTime(2025, 12, 31) }
                 },
-                Currencies = new List<Currency> { new Currency { Id = 1, Shortcut = "EUR" }, new Currency { Id = 2, Shortcut = "USD" } }
+                Currencies = new List<Currency> { new Currency { Id = 1, Shortcut = "EUR" }, new Currency { Id = 2, Shortcut = "USD" } },
+                AccountsPlan = new Dictionary<short, List<string>>
+                {
+                    { 1, new List<string> { "201", "999" } },
+                    { 2, new List<string> { "201", "201-1", "201-2", "202", "401", "401-1-1" } }
+                }
             };
+        }
+
+        /// <summary>
+        /// Runs an operation of the form service the host finds by the form's data path.
+        /// </summary>
+        public static OperationResult Execute(this IContainerProvider container, string form, string operation, string data, Dictionary<string, object> parameters = null, string dataXPath = null)
+        {
+            var service = container.Resolve<IDataOperationsService>("/" + form);
+            return service.ExecuteOperation(new ExecuteOperationArgs { OperationName = operation, DataXPath = dataXPath ?? "/" + form, Data = data, OperationParams = parameters });
+        }
+
+        /// <summary>
+        /// The payloads of an event published from now on.
+        /// </summary>
+        public static List<T> Published<T>(this IContainerProvider container)
+        {
+            var payloads = new List<T>();
+            container.Resolve<IEventAggregator>().GetEvent<PubSubEvent<T>>().Subscribe(payloads.Add);
+            return payloads;
         }
     }
 }

@@ -17,6 +17,8 @@ namespace Prism.Ioc
 
         IContainerRegistry Register(Type from, Type to);
 
+        IContainerRegistry Register(Type from, Type to, string name);
+
         bool IsRegistered(Type type);
     }
 
@@ -26,6 +28,8 @@ namespace Prism.Ioc
     public interface IContainerProvider
     {
         object Resolve(Type type);
+
+        object Resolve(Type type, string name);
     }
 
     /// <summary>
@@ -39,7 +43,11 @@ namespace Prism.Ioc
 
         public static IContainerRegistry Register<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom => registry.Register(typeof(TFrom), typeof(TTo));
 
+        public static IContainerRegistry Register<TFrom, TTo>(this IContainerRegistry registry, string name) where TTo : TFrom => registry.Register(typeof(TFrom), typeof(TTo), name);
+
         public static T Resolve<T>(this IContainerProvider provider) => (T)provider.Resolve(typeof(T));
+
+        public static T Resolve<T>(this IContainerProvider provider, string name) => (T)provider.Resolve(typeof(T), name);
     }
 }
 
@@ -83,9 +91,17 @@ namespace Prism.Unity
             return this;
         }
 
+        public IContainerRegistry Register(Type from, Type to, string name)
+        {
+            this.Instance.RegisterType(from, to, name);
+            return this;
+        }
+
         public bool IsRegistered(Type type) => this.Instance.IsRegistered(type);
 
         public object Resolve(Type type) => this.Instance.Resolve(type);
+
+        public object Resolve(Type type, string name) => this.Instance.Resolve(type, name);
     }
 }
 

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Xml.Linq;
 
 namespace Sage.PL.Common.Metadata.API.Services
 {
@@ -36,7 +37,20 @@ namespace Sage.PL.Common.Metadata.API.Services
     /// </summary>
     public interface IComplexTypeWrapper
     {
+        /// <summary>
+        /// The fields made so far, by the names of their elements.
+        /// </summary>
         IDictionary<string, ITypeWrapper> Fields { get; }
+
+        /// <summary>
+        /// The XML element the DTO was made from.
+        /// </summary>
+        XElement Element { get; set; }
+
+        /// <summary>
+        /// The DTO's XML data: its element with the fields' current values.
+        /// </summary>
+        string Xml { get; }
     }
 }
 
@@ -128,6 +142,22 @@ namespace Sage.PL.Common.Metadata.ApplicationLayer.Server.Tools
     {
         public IDictionary<string, ITypeWrapper> Fields { get; } = new Dictionary<string, ITypeWrapper>();
 
+        public XElement Element { get; set; }
+
+        public string Xml
+        {
+            get
+            {
+                var element = new XElement(this.Element ?? new XElement(this.GetType().Name));
+                foreach (var pair in this.Fields)
+                {
+                    element.SetElementValue(pair.Key, pair.Value.Text);
+                }
+
+                return element.ToString();
+            }
+        }
+
         protected TWrapper GetProp<TWrapper>(string name, Func<TWrapper> create) where TWrapper : ITypeWrapper
         {
             if (!this.Fields.TryGetValue(name, out ITypeWrapper field))
@@ -138,5 +168,15 @@ namespace Sage.PL.Common.Metadata.ApplicationLayer.Server.Tools
 
             return (TWrapper)field;
         }
+    }
+}
+
+namespace Sage.PL.Common.Metadata.API.Services
+{
+    /// <summary>
+    /// Base of the flat row forms of a metadata DTO.
+    /// </summary>
+    public abstract class LightDataRow
+    {
     }
 }

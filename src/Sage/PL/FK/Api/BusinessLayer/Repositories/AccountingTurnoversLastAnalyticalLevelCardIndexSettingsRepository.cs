@@ -14,5 +14,10 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         {
             return this.settings;
         }
+
+        public void UpdateAccountingTurnoversLastAnalyticalLevelParametersViewSettings(AccountingTurnoversLastAnalyticalLevelParametersViewSettings settings)
+        {
+            this.settings = settings;
+        }
     }
 }

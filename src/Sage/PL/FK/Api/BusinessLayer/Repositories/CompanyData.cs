@@ -30,6 +30,19 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         public List<Currency> Currencies { get; set; } = new List<Currency>();
 
         /// <summary>
+        /// Plan kont: numery kont (np. "201-1-15") wg identyfikatora roku obrachunkowego
+        /// </summary>
+        public Dictionary<short, List<string>> AccountsPlan { get; set; } = new Dictionary<short, List<string>>();
+
+        /// <summary>
+        /// Numery kont planu kont roku; pusta lista gdy rok nie ma planu kont
+        /// </summary>
+        public List<string> ReadAccounts(int yearId)
+        {
+            return this.AccountsPlan.TryGetValue((short)yearId, out List<string> accounts) ? accounts : new List<string>();
+        }
+
+        /// <summary>
         /// Odczyt danych firmy z pliku JSON
         /// </summary>
         /// <param name="path">Ścieżka pliku</param>

@@ -11,5 +11,7 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         /// Zapamiętane ustawienia widoku parametrów obrotów, <c>null</c> gdy nie zapisano żadnych
         /// </summary>
         AccountingTurnoverParametersViewSettings ReadAccountingTurnoverParametersViewSettings();
+
+        void UpdateAccountingTurnoverParametersViewSettings(AccountingTurnoverParametersViewSettings settings);
     }
 }

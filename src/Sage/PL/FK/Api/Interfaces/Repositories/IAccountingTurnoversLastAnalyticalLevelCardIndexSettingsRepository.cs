@@ -11,5 +11,7 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         /// Ustawienia, <c>null</c> gdy nie zapisano żadnych
         /// </summary>
         AccountingTurnoversLastAnalyticalLevelParametersViewSettings ReadAccountingTurnoversLastAnalyticalLevelParametersViewSettings();
+
+        void UpdateAccountingTurnoversLastAnalyticalLevelParametersViewSettings(AccountingTurnoversLastAnalyticalLevelParametersViewSettings settings);
     }
 }

@@ -1,0 +1,17 @@
+using Sage.PL.Common.Metadata.API.DTO;
+
+namespace Sage.PL.FK.Api.ViewLayer.Interfaces.Services
+{
+    /// <summary>
+    /// Okna parametrów obrotów konta w miesiącach
+    /// </summary>
+    public interface IAccountingTurnoversPerMonthViewUIService
+    {
+        /// <summary>
+        /// Wybór kont z planu kont do pola Konto okna parametrów
+        /// </summary>
+        /// <param name="operationArgs">Operacja okna parametrów</param>
+        /// <param name="useLinkAction">Action&lt;OperationResult&gt;, któremu przekazywane są wybrane konta</param>
+        void ChooseAccountsFromPlan(ExecuteOperationArgs operationArgs, object useLinkAction);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Sage.PL.FK.Api.Interfaces.Events
+{
+    /// <summary>
+    /// Zamknięto okno parametrów
+    /// </summary>
+    public class PopupClosedEvent
+    {
+    }
+}
