@@ -35,32 +35,4 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
             }
         }
     }
-
-    public class AccountingRecordsViewUIService : AccountsPlanChooserUIService, IAccountingRecordsViewUIService
-    {
-        public AccountingRecordsViewUIService(IFkNavigator fkNavigator) : base(fkNavigator, "AccountingRecordParameters")
-        {
-        }
-    }
-
-    public class AccountingTurnoversViewUIService : AccountsPlanChooserUIService, IAccountingTurnoversViewUIService
-    {
-        public AccountingTurnoversViewUIService(IFkNavigator fkNavigator) : base(fkNavigator, "AccountingTurnoverParameters")
-        {
-        }
-    }
-
-    public class AccountingTurnoversPerMonthViewUIService : AccountsPlanChooserUIService, IAccountingTurnoversPerMonthViewUIService
-    {
-        public AccountingTurnoversPerMonthViewUIService(IFkNavigator fkNavigator) : base(fkNavigator, "AccountingTurnoverPerMonthParameters")
-        {
-        }
-    }
-
-    public class AccountingTurnoversLastAnalyticalLevelViewUIService : AccountsPlanChooserUIService, IAccountingTurnoversLastAnalyticalLevelViewUIService
-    {
-        public AccountingTurnoversLastAnalyticalLevelViewUIService(IFkNavigator fkNavigator) : base(fkNavigator, "AccountingTurnoversLastAnalyticalLevelParameters")
-        {
-        }
-    }
 }
