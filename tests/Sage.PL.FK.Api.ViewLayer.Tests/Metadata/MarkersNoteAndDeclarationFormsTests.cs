@@ -67,6 +67,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Metadata
 
         [Theory]
         [InlineData("CIT_D_Declaration", "AddItemToList", "PartCTab", "/CIT_D_Declaration/PartC")]
+        [InlineData("CIT_D_Declaration", "AddItemToList", "PartDTab", "/CIT_D_Declaration/PartD")]
         [InlineData("CIT_D_Declaration_2024", "RemoveItemsFromList", "PartETab", "/CIT_D_Declaration_2024/PartE")]
         public void ListItemsMoveTheFocusToTheTabsPart(string form, string operation, string tab, string part)
         {
