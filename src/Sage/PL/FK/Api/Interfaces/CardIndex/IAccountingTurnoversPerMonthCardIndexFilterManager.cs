@@ -8,25 +8,9 @@ namespace Sage.PL.FK.Api.Interfaces.CardIndex
     /// <summary>
     /// Menadżer parametrów (XML) okien obrotów konta w miesiącach
     /// </summary>
-    public interface IAccountingTurnoversPerMonthCardIndexFilterManager
+    public interface IAccountingTurnoversPerMonthCardIndexFilterManager : ICardIndexFilterManager
     {
         XDocument CreateParametersFromTurnoversFor(IUniqueElement uid, XDocument turnoversParams, string account);
-
-        void CreateParametersFor(IUniqueElement uid);
-
-        bool ContainsParametersFor(IUniqueElement uid);
-
-        string GetParametersFor(IUniqueElement uid);
-
-        void RemoveParametersFor(IUniqueElement uid);
-
-        void SetParametersFor(IUniqueElement uid, string parameters);
-
-        void AddExternalParameterTo(IUniqueElement uid, string key, string value);
-
-        IUniqueElement Inject(string parameters);
-
-        string CreateFilterStringFor(IUniqueElement uid);
 
         object[] GetSqlFunctionParameters(IUniqueElement uid);
 
