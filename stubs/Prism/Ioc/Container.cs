@@ -18,8 +18,6 @@ namespace Prism.Ioc
         IContainerRegistry Register(Type from, Type to);
 
         IContainerRegistry Register(Type from, Type to, string name);
-
-        bool IsRegistered(Type type);
     }
 
     /// <summary>
@@ -96,8 +94,6 @@ namespace Prism.Unity
             this.Instance.RegisterType(from, to, name);
             return this;
         }
-
-        public bool IsRegistered(Type type) => this.Instance.IsRegistered(type);
 
         public object Resolve(Type type) => this.Instance.Resolve(type);
 

@@ -8,8 +8,6 @@ namespace Sage.PL.Users.Interfaces
     public class User
     {
         public int Id { get; set; }
-
-        public string Name { get; set; }
     }
 }
 

@@ -158,8 +158,6 @@ namespace Sage.PL.Common.Metadata.API.DTO
 
     public class ExecuteUIOperationArgs
     {
-        public string DataXPath { get; set; }
-
         public string UIMetadata { get; set; }
     }
 
