@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using Prism.Ioc;
 using Prism.Modularity;
+using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Metadata.API.Services;
+using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
 using Sage.PL.FK.Api.BusinessLayer.Services;
@@ -14,7 +16,10 @@ using Sage.PL.FK.Api.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.Manager;
 using Sage.PL.FK.Api.ViewLayer.Metadata.Services;
+using Sage.PL.FK.Api.ViewLayer.Plugins;
 using Sage.PL.FK.Api.ViewLayer.Services;
+using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
+using Sage.PL.FK.Api.ViewLayer.Views;
 
 namespace Sage.PL.FK.Api.ViewLayer
 {
@@ -68,6 +73,22 @@ namespace Sage.PL.FK.Api.ViewLayer
             containerRegistry.RegisterSingleton<IAccountingTurnoversLastAnalyticalLevelViewUIService, AccountingTurnoversLastAnalyticalLevelViewUIService>();
             containerRegistry.RegisterSingleton<IAccountsMarkersViewUIService, AccountsMarkersViewUIService>();
             containerRegistry.RegisterSingleton<IExportParamsDialogUIService, ExportParamsDialogsUIService>();
+            containerRegistry.RegisterSingleton<IAccountingRecordsCardIndexBottomPluginService, AccountingRecordsCardIndexBottomPluginService>();
+            containerRegistry.RegisterSingleton<IDeclarationsCardIndexFilterTextService, DeclarationsCardIndexFilterTextService>();
+            containerRegistry.RegisterSingleton<IDeclarationsFilterDialogUIService, DeclarationsFilterDialogUIService>();
+
+            // Panele kartotek: host wyszukuje je wg typu wiersza kartoteki i nazwy
+            containerRegistry.Register<ICardIndexPlugin<AccountingRecordsCardIndexDTO>, AccountingRecordsCardIndexTopPluginViewModel>(nameof(AccountingRecordsCardIndexTopPluginViewModel));
+            containerRegistry.Register<ICardIndexPlugin<AccountingRecordsCardIndexDTO>, AccountingRecordsCardIndexBottomPluginViewModel>(nameof(AccountingRecordsCardIndexBottomPluginViewModel));
+            containerRegistry.Register<ICardIndexPlugin<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>, AccountingTurnoversLastAnalyticalLevelCardIndexTopPluginViewModel>(nameof(AccountingTurnoversLastAnalyticalLevelCardIndexTopPluginViewModel));
+            containerRegistry.Register<ICardIndexPlugin<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>, AccountingTurnoversLastAnalyticalLevelCardIndexBottomPluginViewModel>(nameof(AccountingTurnoversLastAnalyticalLevelCardIndexBottomPluginViewModel));
+
+            // Widoki (WPF): nazwane wg klasy, tworzone dopiero przy otwarciu przez hosta
+            RegisterView(containerRegistry, nameof(AccountingRecordsCardIndexView), c => c.Resolve<AccountingRecordsCardIndexView>());
+            RegisterView(containerRegistry, nameof(AccountingRecordsCardIndexTopPluginView), c => c.Resolve<AccountingRecordsCardIndexTopPluginView>());
+            RegisterView(containerRegistry, nameof(AccountingRecordsCardIndexBottomPluginView), c => c.Resolve<AccountingRecordsCardIndexBottomPluginView>());
+            RegisterView(containerRegistry, nameof(AccountingTurnoversLastAnalyticalLevelCardIndexView), c => c.Resolve<AccountingTurnoversLastAnalyticalLevelCardIndexView>());
+            RegisterView(containerRegistry, nameof(AccountingTurnoversLastAnalyticalLevelBottomPluginView), c => c.Resolve<AccountingTurnoversLastAnalyticalLevelBottomPluginView>());
 
             // Formularze parametrów: host wyszukuje usługę operacji po ścieżce danych formularza
             RegisterForms<IDataOperationsService, AccountingRecordParametersDataOperationsUIService>(containerRegistry, AccountingRecordParametersDataOperationsUIService.DataXPaths);
@@ -83,6 +104,14 @@ namespace Sage.PL.FK.Api.ViewLayer
 
         public void OnInitialized(IContainerProvider containerProvider)
         {
+        }
+
+        /// <summary>
+        /// Widok rejestrowany jako <c>object</c> pod nazwą; fabryka (a w niej typ WPF) uruchamia się dopiero przy otwarciu widoku
+        /// </summary>
+        private static void RegisterView(IContainerRegistry containerRegistry, string name, Func<IContainerProvider, object> factory)
+        {
+            containerRegistry.Register(typeof(object), name, factory);
         }
 
         private static void RegisterForms<TService, TImplementation>(IContainerRegistry containerRegistry, IEnumerable<string> dataXPaths) where TImplementation : TService

@@ -16,7 +16,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
     public class AccountingRecordsCardIndexViewModel : CardIndexViewModel, IUniqueElement
     {
         private string currentFilter;
-        private IUniqueElement uniqueSource;
+        private IUniqueElement uniqueSource => Source as IUniqueElement;
         public string UniqueId
         {
             get => uniqueSource.UniqueId;

@@ -14,7 +14,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         /// Holds the last applied filter string, exposed through CurrentFilter.
         /// </summary>
         string currentFilter;
-        IUniqueElement _uniqueSource;
+        IUniqueElement _uniqueSource => Source as IUniqueElement;
         #endregion Fields
 
         public string UniqueId

@@ -122,9 +122,9 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                 new ResourceDictionary { Source = new Uri("pack://application:,,,/Sage.PL.Common.Controls;component/DataTemplates/SideBarsDataTemplates.xaml") },
                 showMessageService,
                 userSettingsService: null,
-                lastViewedItemsRepository: null,
+                cardLastViewedRepository: null,
                 searchColumnFilter: searchColumnFilter,
-                clipboardCopier: null);
+                cardIndexClipboardCopier: null);
 
 
             // Exports write the default numeric value instead of empty cells and include only the

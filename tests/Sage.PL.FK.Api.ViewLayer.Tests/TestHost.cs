@@ -4,6 +4,8 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Unity;
 using Sage.PL.App.Interfaces;
+using Sage.PL.App.Interfaces.BasUpdate;
+using Sage.PL.App.Interfaces.Services;
 using Sage.PL.Common.Application;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Metadata.API.DTO;
@@ -38,6 +40,9 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests
             container.RegisterInstance<IContractorsRepository>(new ContractorsRepository());
             container.RegisterInstance<IDataToValuesService>(new DataToValuesService());
             container.RegisterInstance<IMemoryElementsRepository>(new MemoryElementsRepository());
+            var updates = new BasUpdateSubscription();
+            container.RegisterInstance<IBasUpdateSubscription>(updates);
+            container.RegisterInstance(updates);
             var module = new ViewLayerModule();
             module.RegisterTypes(container);
             container.RegisterInstance(data ?? Data());
@@ -64,8 +69,56 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests
                 {
                     { 1, new List<string> { "201", "999" } },
                     { 2, new List<string> { "201", "201-1", "201-2", "202", "401", "401-1-1" } }
+                },
+                AccountingRecords = new List<AccountingRecordsCardIndexDTO>
+                {
+                    Record(1, "201-1", "2025-01-15", 100m, 0m),
+                    Record(2, "201-1", "2025-02-10", 0m, 30m),
+                    Record(3, "201-2", "2025-02-20", 50m, 0m, "EUR", 12m),
+                    Record(4, "201-2", "2025-03-05", 20m, 0m, "EUR", 5m),
+                    Record(5, "201-2", "2025-03-25", 0m, 8m, "USD", 2m, buffer: true),
+                    Record(6, "401-1-1", "2025-04-02", 70m, 0m)
+                },
+                OpeningBalances = new List<OpeningBalance>
+                {
+                    new OpeningBalance { YearId = 2, Account = "201-1", DebitAmount = 10m },
+                    new OpeningBalance { YearId = 2, Account = "201-2", CreditAmount = 4m }
                 }
             };
+        }
+
+        private static AccountingRecordsCardIndexDTO Record(int id, string account, string date, decimal debit, decimal credit, string currency = "zł", decimal currencyAmount = 0m, bool buffer = false)
+        {
+            return new AccountingRecordsCardIndexDTO
+            {
+                Id = id, YearId = 2, Account = account, PeriodDate = DateTime.Parse(date), DebitAmount = debit, CreditAmount = credit, Currency = currency,
+                CurrencyDebitAmount = debit > 0 ? currencyAmount : 0m, CurrencyCreditAmount = credit > 0 ? currencyAmount : 0m, Buffer = buffer
+            };
+        }
+
+        /// <summary>
+        /// Hands the view model (or plug-in) the card index's signal manager, as the host's card index does.
+        /// </summary>
+        public static T Attach<T>(this IContainerProvider container, T viewModel) where T : Sage.PL.Common.Wpf.ViewModel.ViewModelBase
+        {
+            viewModel.SignalManager = new EventPubSubManager(container.Resolve<IEventAggregator>());
+            return viewModel;
+        }
+
+        /// <summary>
+        /// Waits until a value computed on a background task arrives.
+        /// </summary>
+        public static T Eventually<T>(Func<T> read, Func<T, bool> done)
+        {
+            var until = DateTime.Now.AddSeconds(10);
+            T value = read();
+            while (!done(value) && DateTime.Now < until)
+            {
+                System.Threading.Thread.Sleep(20);
+                value = read();
+            }
+
+            return value;
         }
 
         /// <summary>

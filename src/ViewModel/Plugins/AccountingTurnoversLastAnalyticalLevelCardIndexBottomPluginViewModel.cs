@@ -21,7 +21,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
     /// </summary>
     public class AccountingTurnoversLastAnalyticalLevelCardIndexBottomPluginViewModel : ViewModelBase, ICardIndexPlugin<Api.BusinessLayer.Entities.AccountingTurnoversLastAnalyticalLevelCardIndexDTO>, ICardIndexPlugin, IUniqueElement
     {
-        private Interfaces.Repositories.IAccountingTurnoversLastAnalyticalLevelCardIndexRepository accountingTurnoversLastAnalyticalLevelCardIndexRepository;
+        private Api.Interfaces.Repositories.IAccountingTurnoversLastAnalyticalLevelCardIndexRepository accountingTurnoversLastAnalyticalLevelCardIndexRepository;
         private string activeFilter;
 
         #region enable-disable refreshing
@@ -73,7 +73,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
         #endregion
 
         public AccountingTurnoversLastAnalyticalLevelCardIndexBottomPluginViewModel(
-            Interfaces.Repositories.IAccountingTurnoversLastAnalyticalLevelCardIndexRepository accountingTurnoversLastAnalyticalLevelCardIndexRepository)
+            Api.Interfaces.Repositories.IAccountingTurnoversLastAnalyticalLevelCardIndexRepository accountingTurnoversLastAnalyticalLevelCardIndexRepository)
         {
             this.accountingTurnoversLastAnalyticalLevelCardIndexRepository = accountingTurnoversLastAnalyticalLevelCardIndexRepository;
         }
@@ -534,7 +534,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
                 Task.Run(() =>
                 {
                     List<Api.BusinessLayer.Entities.AccountingTurnoversLastAnalyticalLevelCardIndexDTO> selectedList = this.accountingTurnoversLastAnalyticalLevelCardIndexRepository.ReadTurnoversLastAnalyticalLevelSummaryFor(
-                        new Interfaces.Repositories.AccountingTurnoversLastAnalyticalLevelCardIndexRequest()
+                        new Api.Interfaces.Repositories.AccountingTurnoversLastAnalyticalLevelCardIndexRequest()
                         {
                             Subquery = subquery,
                             RequestOwner = this

@@ -18,6 +18,11 @@ namespace Prism.Ioc
         IContainerRegistry Register(Type from, Type to);
 
         IContainerRegistry Register(Type from, Type to, string name);
+
+        /// <summary>
+        /// Registers the type under the name; the factory makes each instance.
+        /// </summary>
+        IContainerRegistry Register(Type type, string name, Func<IContainerProvider, object> factoryMethod);
     }
 
     /// <summary>
@@ -92,6 +97,12 @@ namespace Prism.Unity
         public IContainerRegistry Register(Type from, Type to, string name)
         {
             this.Instance.RegisterType(from, to, name);
+            return this;
+        }
+
+        public IContainerRegistry Register(Type type, string name, Func<IContainerProvider, object> factoryMethod)
+        {
+            this.Instance.RegisterFactory(type, name, c => factoryMethod(this));
             return this;
         }
 

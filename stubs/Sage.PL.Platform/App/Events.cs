@@ -1,20 +1,49 @@
-// Stand-in for the host platform's window events (Sage.PL.App.Interfaces.Events) and window enums.
+// Stand-in for the host platform's window and card index events (Sage.PL.App.Interfaces.Events)
+// and window enums.
+using System.Collections.Generic;
+
 namespace Sage.PL.App.Interfaces.Events
 {
     /// <summary>
     /// A filter was applied to the window with the unique id.
     /// </summary>
-    public class UniqueFilterAppliedEvent<T>
+    public class UniqueFilterAppliedEvent<T> : IUniqueElement
     {
         public UniqueFilterAppliedEvent(IUniqueElement uniqueElement, string filter)
         {
             this.UniqueId = uniqueElement?.UniqueId;
-            this.Filter = filter;
+            this.FilterString = filter;
         }
 
-        public string UniqueId { get; }
+        public string UniqueId { get; set; }
 
-        public string Filter { get; }
+        public string FilterString { get; }
+    }
+
+    /// <summary>
+    /// A filter was applied to the card index of <typeparamref name="T"/>.
+    /// </summary>
+    public class FilterAppliedEvent<T>
+    {
+        public FilterAppliedEvent(string filterString)
+        {
+            this.FilterString = filterString;
+        }
+
+        public string FilterString { get; }
+    }
+
+    /// <summary>
+    /// The column totals of the card index of <typeparamref name="T"/> changed.
+    /// </summary>
+    public class ColumnTotalSummaryChangedEvent<T>
+    {
+        public ColumnTotalSummaryChangedEvent(Dictionary<string, decimal> columnsSummary)
+        {
+            this.ColumnsSummary = columnsSummary;
+        }
+
+        public Dictionary<string, decimal> ColumnsSummary { get; }
     }
 
     /// <summary>
@@ -47,5 +76,18 @@ namespace Sage.PL.App.Interfaces.Enums
     {
         Window,
         ValidationWindow
+    }
+
+    /// <summary>
+    /// What is selected in a card index grid.
+    /// </summary>
+    public enum SelectionStatus
+    {
+        NoSelection,
+        RowSelected,
+        RowsSelected,
+        AllSelected,
+        ExceptSelected,
+        None = NoSelection
     }
 }

@@ -73,8 +73,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Metadata
             var manager = this.host.Resolve<IAccountingRecordsCardIndexFilterManager>();
             Assert.Equal(XDocument.Parse(Records()).ToString(), XDocument.Parse(manager.GetParametersFor(new UniqueElement("W1"))).ToString());
             Assert.Equal("W1", filters.Single().UniqueId);
-            Assert.StartsWith("YearId = 2 AND ", filters.Single().Filter);
-            Assert.Contains(" AND Source <> 'B'", filters.Single().Filter);
+            Assert.StartsWith("YearId = 2 AND ", filters.Single().FilterString);
+            Assert.Contains(" AND Source <> 'B'", filters.Single().FilterString);
             var settings = this.host.Resolve<IAccountingRecordsCardIndexSettingsRepository>().ReadAccountingRecordParametersViewSettings();
             Assert.False(settings.IncludeBufferRecords);
             Assert.True(settings.IncludeFinancialResult);

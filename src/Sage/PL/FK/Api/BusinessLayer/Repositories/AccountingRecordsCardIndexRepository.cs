@@ -1,5 +1,11 @@
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Linq;
 using System.Xml.Linq;
+using Sage.PL.App.Interfaces;
+using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 
 namespace Sage.PL.FK.Api.BusinessLayer.Repositories
@@ -9,12 +15,21 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
     /// </summary>
     public class AccountingRecordsCardIndexRepository : IAccountingRecordsCardIndexRepository
     {
+        private readonly CompanyData companyData;
+        private readonly IAccountingRecordsCardIndexFilterManager filterManager;
+
         private readonly ConcurrentDictionary<string, XDocument> parameters = new ConcurrentDictionary<string, XDocument>();
 
         /// <summary>
         /// Czy dla okna przygotowano składniki BO (<c>true</c>) czy zapisy BO (<c>false</c>)
         /// </summary>
         private readonly ConcurrentDictionary<string, bool> componentsBO = new ConcurrentDictionary<string, bool>();
+
+        public AccountingRecordsCardIndexRepository(CompanyData companyData, IAccountingRecordsCardIndexFilterManager filterManager)
+        {
+            this.companyData = companyData;
+            this.filterManager = filterManager;
+        }
 
         public bool UpdateAccountingRecordParametersSettings(XDocument parameters)
         {
@@ -34,6 +49,34 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
 
             bool.TryParse(parameters.Root.Element("ShowComponentsBO")?.Value, out bool showComponentsBO);
             this.componentsBO[uid] = showComponentsBO;
+        }
+
+        public void DeleteFromAccountingRecordsBOORComponentsBO(string uniqueId)
+        {
+            this.componentsBO.TryRemove(uniqueId, out _);
+            this.parameters.TryRemove(uniqueId, out _);
+        }
+
+        public IEnumerable<SqlParameter> GetSqlFunctionDbParameters(IUniqueElement uniqueElement)
+        {
+            return this.filterManager.GetQueryParametersFor(uniqueElement).Select(p => new SqlParameter("@" + p.Item1, p.Item2)).ToList();
+        }
+
+        public List<AccountingRecordsCardIndexDTO> ReadAccountingRecordsSummaryFor(AccountingRecordsCardIndexRepositoryRequest request)
+        {
+            var ids = CardIndexSubquery.ReadIds(request.Subquery);
+            return this.companyData.AccountingRecords
+                .Where(r => ids.Contains(r.Id))
+                .GroupBy(r => r.Currency)
+                .Select(g => new AccountingRecordsCardIndexDTO
+                {
+                    Currency = g.Key,
+                    DebitAmount = g.Sum(r => r.DebitAmount),
+                    CreditAmount = g.Sum(r => r.CreditAmount),
+                    CurrencyDebitAmount = g.Sum(r => r.CurrencyDebitAmount),
+                    CurrencyCreditAmount = g.Sum(r => r.CurrencyCreditAmount)
+                })
+                .ToList();
         }
     }
 }

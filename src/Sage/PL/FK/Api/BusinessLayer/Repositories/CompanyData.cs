@@ -8,7 +8,7 @@ using Sage.PL.FK.Api.Interfaces.Models;
 namespace Sage.PL.FK.Api.BusinessLayer.Repositories
 {
     /// <summary>
-    /// Dane firmy czytane przez repozytoria FK: lata obrachunkowe, waluty, bieżący rok i data księgowania
+    /// Dane firmy czytane przez repozytoria FK: lata obrachunkowe, waluty, bieżący rok, data księgowania, plan kont, zapisy i bilanse otwarcia
     /// </summary>
     public class CompanyData
     {
@@ -33,6 +33,16 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         /// Plan kont: numery kont (np. "201-1-15") wg identyfikatora roku obrachunkowego
         /// </summary>
         public Dictionary<short, List<string>> AccountsPlan { get; set; } = new Dictionary<short, List<string>>();
+
+        /// <summary>
+        /// Zapisy na kontach
+        /// </summary>
+        public List<AccountingRecordsCardIndexDTO> AccountingRecords { get; set; } = new List<AccountingRecordsCardIndexDTO>();
+
+        /// <summary>
+        /// Bilanse otwarcia kont
+        /// </summary>
+        public List<OpeningBalance> OpeningBalances { get; set; } = new List<OpeningBalance>();
 
         /// <summary>
         /// Numery kont planu kont roku; pusta lista gdy rok nie ma planu kont

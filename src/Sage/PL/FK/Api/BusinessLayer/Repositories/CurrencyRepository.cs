@@ -12,6 +12,16 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
     {
         private readonly CompanyData companyData;
 
+        /// <summary>
+        /// Pozycje "Wszystkie" (Id -2), "obce" (Id -1) i złote (Id 0), te same przy każdym odczycie
+        /// </summary>
+        private readonly List<Currency> allAndPln = new List<Currency>
+        {
+            new Currency { Id = -2, Shortcut = "Wszystkie" },
+            new Currency { Id = -1, Shortcut = "\"obce\"" },
+            new Currency { Id = 0, Shortcut = "zł" }
+        };
+
         public CurrencyRepository(CompanyData companyData)
         {
             this.companyData = companyData;
@@ -19,12 +29,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
 
         public List<Currency> ReadAllWithAllAndPln()
         {
-            var currencies = new List<Currency>
-            {
-                new Currency { Id = -2, Shortcut = "Wszystkie" },
-                new Currency { Id = -1, Shortcut = "\"obce\"" },
-                new Currency { Id = 0, Shortcut = "PLN" }
-            };
+            var currencies = this.allAndPln.ToList();
             currencies.AddRange(this.companyData.Currencies.Where(c => c.Id > 0).OrderBy(c => c.Shortcut));
             return currencies;
         }

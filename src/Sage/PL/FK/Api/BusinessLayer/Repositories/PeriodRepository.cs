@@ -18,7 +18,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             this.companyData = companyData;
         }
 
-        public List<FinancialYear> ReadAllFinancialYears()
+        public IEnumerable<FinancialYear> ReadAllFinancialYears()
         {
             return this.companyData.FinancialYears.ToList();
         }
@@ -31,6 +31,20 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         public FinancialYear ReadFinancialYearByDate(DateTime date)
         {
             return this.companyData.FinancialYears.FirstOrDefault(y => y.BeginDate <= date.Date && date.Date <= y.EndDate);
+        }
+
+        public IEnumerable<DateTime> ReadFinancialPeriods(short yearId)
+        {
+            var year = this.ReadFinancialYear(yearId);
+            if (year == null)
+            {
+                yield break;
+            }
+
+            for (var period = new DateTime(year.BeginDate.Year, year.BeginDate.Month, 1); period <= year.EndDate; period = period.AddMonths(1))
+            {
+                yield return period;
+            }
         }
 
         public Tuple<DateTime, DateTime> ReadPeriodsBordersForYear(short yearId)

@@ -1,4 +1,8 @@
+using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.Xml.Linq;
+using Sage.PL.App.Interfaces;
+using Sage.PL.FK.Api.BusinessLayer.Entities;
 
 namespace Sage.PL.FK.Api.Interfaces.Repositories
 {
@@ -16,5 +20,20 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         /// Przygotowanie dla okna (wg Uid) zapisów BO albo składników BO, zależnie od parametru ShowComponentsBO
         /// </summary>
         void FillAccountingRecordsBOORComponentsBO(XDocument parameters);
+
+        /// <summary>
+        /// Usunięcie przygotowanych dla okna zapisów BO (składników BO) i jego parametrów
+        /// </summary>
+        void DeleteFromAccountingRecordsBOORComponentsBO(string uniqueId);
+
+        /// <summary>
+        /// Parametry funkcji zapisów okna: @showOffsetAccounts, @showRecordFeatures, @uniqueId, @sessionId
+        /// </summary>
+        IEnumerable<SqlParameter> GetSqlFunctionDbParameters(IUniqueElement uniqueElement);
+
+        /// <summary>
+        /// Sumy zapisów wskazanych podzapytaniem, po jednym wierszu na walutę
+        /// </summary>
+        List<AccountingRecordsCardIndexDTO> ReadAccountingRecordsSummaryFor(AccountingRecordsCardIndexRepositoryRequest request);
     }
 }

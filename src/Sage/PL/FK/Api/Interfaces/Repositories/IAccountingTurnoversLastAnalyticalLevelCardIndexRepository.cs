@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Xml.Linq;
+using Sage.PL.FK.Api.BusinessLayer.Entities;
 
 namespace Sage.PL.FK.Api.Interfaces.Repositories
 {
@@ -11,5 +13,10 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         /// Zapis parametrów okna (wg Uid); <c>false</c> gdy nie zapisano
         /// </summary>
         bool UpdateAccountingTurnoversLastAnalyticalLevelParametersSettings(XDocument parameters);
+
+        /// <summary>
+        /// Obroty kont wskazanych podzapytaniem, wg parametrów okna zgłaszającego (RequestOwner jako IUniqueElement)
+        /// </summary>
+        List<AccountingTurnoversLastAnalyticalLevelCardIndexDTO> ReadTurnoversLastAnalyticalLevelSummaryFor(AccountingTurnoversLastAnalyticalLevelCardIndexRequest request);
     }
 }

@@ -9,7 +9,7 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
     public interface ICurrencyRepository
     {
         /// <summary>
-        /// Waluty poprzedzone pozycjami "Wszystkie" (Id -2), "obce" (Id -1) i walutą PLN (Id 0)
+        /// Waluty poprzedzone pozycjami "Wszystkie" (Id -2), "obce" (Id -1) i złotymi "zł" (Id 0)
         /// </summary>
         List<Currency> ReadAllWithAllAndPln();
     }

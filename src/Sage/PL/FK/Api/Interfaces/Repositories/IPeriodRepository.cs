@@ -9,7 +9,15 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
     /// </summary>
     public interface IPeriodRepository
     {
-        List<FinancialYear> ReadAllFinancialYears();
+        /// <summary>
+        /// Lata obrachunkowe (lista) od najstarszego
+        /// </summary>
+        IEnumerable<FinancialYear> ReadAllFinancialYears();
+
+        /// <summary>
+        /// Pierwsze dni miesięcy (okresów) roku obrachunkowego; brak gdy rok nie istnieje
+        /// </summary>
+        IEnumerable<DateTime> ReadFinancialPeriods(short yearId);
 
         /// <summary>
         /// Rok obrachunkowy o identyfikatorze, <c>null</c> gdy nie istnieje

@@ -1,0 +1,225 @@
+// Plain stand-in for the DevExpress WPF grid (DevExpress.Xpf.Grid): the rows it is given, its
+// columns, sorting, column filters and total summaries behave as such; drawing does nothing.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using DevExpress.Data;
+using DevExpress.Data.Filtering;
+using DevExpress.Utils;
+using DevExpress.Xpf.Editors;
+using DevExpress.Xpf.Editors.Settings;
+
+namespace DevExpress.Xpf.Grid
+{
+    public enum GridViewNavigationStyle
+    {
+        Row,
+        Cell,
+        None
+    }
+
+    public enum ShowSearchPanelMode
+    {
+        Default,
+        HotKey,
+        Always,
+        Never
+    }
+
+    public class GridColumn
+    {
+        private int sortIndex = -1;
+
+        internal GridControl Owner { get; set; }
+
+        public string FieldName { get; set; }
+
+        public BaseEditSettings EditSettings { get; set; }
+
+        public ColumnSortOrder SortOrder { get; set; }
+
+        /// <summary>
+        /// The column's place among the sorted columns; -1 when it is not sorted.
+        /// </summary>
+        public int SortIndex
+        {
+            get => this.sortIndex;
+            set
+            {
+                this.sortIndex = value;
+                this.Owner?.MoveSort(this);
+                if (value >= 0 && this.SortOrder == ColumnSortOrder.None)
+                {
+                    this.SortOrder = ColumnSortOrder.Ascending;
+                }
+            }
+        }
+    }
+
+    public class GridColumnCollection : ObservableCollection<GridColumn>
+    {
+        public GridColumn this[string fieldName] => this.GetColumnByFieldName(fieldName);
+
+        public GridColumn GetColumnByFieldName(string fieldName) => this.FirstOrDefault(c => c.FieldName == fieldName);
+    }
+
+    public class GridSortInfo
+    {
+        public string FieldName { get; set; }
+    }
+
+    public class GridSummaryItem
+    {
+        public string FieldName { get; set; }
+
+        public SummaryItemType SummaryType { get; set; }
+    }
+
+    public class GridSummaryItemCollection : ObservableCollection<GridSummaryItem>
+    {
+        public void Add(SummaryItemType summaryType, string fieldName)
+            => this.Add(new GridSummaryItem { SummaryType = summaryType, FieldName = fieldName });
+
+        public void BeginUpdate()
+        {
+        }
+
+        public void EndUpdate()
+        {
+        }
+    }
+
+    public class FilterPopupEventArgs : RoutedEventArgs
+    {
+        public FilterPopupEventArgs(PopupBaseEdit popupBaseEdit)
+        {
+            this.PopupBaseEdit = popupBaseEdit;
+        }
+
+        public PopupBaseEdit PopupBaseEdit { get; }
+    }
+
+    public delegate void FilterPopupEventHandler(object sender, FilterPopupEventArgs e);
+
+    /// <summary>
+    /// The view of a grid: its options and the focused row.
+    /// </summary>
+    public class TableView
+    {
+        internal GridControl Owner { get; set; }
+
+        public DefaultBoolean AllowFilterEditor { get; set; }
+
+        public int FilterRowDelay { get; set; }
+
+        public bool ImmediateUpdateRowPosition { get; set; }
+
+        public GridViewNavigationStyle NavigationStyle { get; set; }
+
+        public bool IsTotalSummaryMenuEnabled { get; set; }
+
+        public ShowSearchPanelMode ShowSearchPanelMode { get; set; }
+
+        public int FocusedRowHandle { get; set; }
+
+        public event FilterPopupEventHandler ShowFilterPopup;
+
+        public void MoveNextRow() => this.FocusedRowHandle = Math.Min(this.FocusedRowHandle + 1, this.Owner.VisibleRowCount - 1);
+
+        public void RaiseShowFilterPopup(PopupBaseEdit edit) => this.ShowFilterPopup?.Invoke(this, new FilterPopupEventArgs(edit));
+    }
+
+    /// <summary>
+    /// A data control with rows and column filters.
+    /// </summary>
+    public class DataControlBase : Control
+    {
+        private readonly Dictionary<string, string> columnFilters = new Dictionary<string, string>();
+
+        public IEnumerable ItemsSource { get; set; }
+
+        /// <summary>
+        /// The column filters joined into one criterion.
+        /// </summary>
+        public string FilterString
+        {
+            get => this.columnFilters.Values.Select(CriteriaOperator.Parse).Aggregate((CriteriaOperator)null, (all, next) => all & next)?.ToString() ?? string.Empty;
+        }
+
+        public event RoutedEventHandler FilterChanged;
+
+        public void SetColumnFilter(string fieldName, string criteria)
+        {
+            this.columnFilters[fieldName] = criteria;
+            this.FilterChanged?.Invoke(this, new RoutedEventArgs());
+        }
+
+        public CriteriaOperator GetColumnFilterCriteria(string fieldName)
+            => this.columnFilters.TryGetValue(fieldName, out string criteria) ? CriteriaOperator.Parse(criteria) : null;
+
+        public void ClearColumnFilter(string fieldName)
+        {
+            if (this.columnFilters.Remove(fieldName))
+            {
+                this.FilterChanged?.Invoke(this, new RoutedEventArgs());
+            }
+        }
+    }
+
+    /// <summary>
+    /// A grid: columns, sorting and totals over the rows it is given.
+    /// </summary>
+    public class GridControl : DataControlBase
+    {
+        private readonly List<GridColumn> sorted = new List<GridColumn>();
+
+        public GridControl()
+        {
+            this.Columns.CollectionChanged += (s, e) => this.Columns.ToList().ForEach(c => c.Owner = this);
+            this.View = new TableView { Owner = this };
+        }
+
+        public GridColumnCollection Columns { get; } = new GridColumnCollection();
+
+        public TableView View { get; }
+
+        public GridSummaryItemCollection TotalSummary { get; } = new GridSummaryItemCollection();
+
+        public IList<GridSortInfo> SortInfo => this.sorted.Select(c => new GridSortInfo { FieldName = c.FieldName }).ToList();
+
+        public int VisibleRowCount => this.ItemsSource?.Cast<object>().Count() ?? 0;
+
+        public int TotalRowsCount => this.VisibleRowCount;
+
+        public event RoutedEventHandler StartSorting;
+
+        /// <summary>
+        /// The sum of the item's column over the rows; <c>null</c> when the item sums nothing.
+        /// </summary>
+        public object GetTotalSummaryValue(GridSummaryItem item)
+        {
+            if (item.SummaryType != SummaryItemType.Sum)
+            {
+                return item.SummaryType == SummaryItemType.Count ? (object)this.VisibleRowCount : null;
+            }
+
+            return (this.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>())
+                .Sum(row => Convert.ToDecimal(row.GetType().GetProperty(item.FieldName)?.GetValue(row) ?? 0m));
+        }
+
+        public void RaiseStartSorting() => this.StartSorting?.Invoke(this, new RoutedEventArgs());
+
+        internal void MoveSort(GridColumn column)
+        {
+            this.sorted.Remove(column);
+            if (column.SortIndex >= 0)
+            {
+                this.sorted.Insert(Math.Min(column.SortIndex, this.sorted.Count), column);
+            }
+        }
+    }
+}

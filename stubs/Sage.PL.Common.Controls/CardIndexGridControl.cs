@@ -1,0 +1,136 @@
+// Plain stand-in for the host's card index grid (Sage.PL.Common.Controls): the DevExpress grid
+// stand-in over a card index source, with a selection of rows by their ids.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Input;
+using DevExpress.Xpf.Grid;
+using Sage.PL.App.Interfaces.Enums;
+using Sage.PL.Common.Interfaces.CardIndex;
+
+namespace Sage.PL.Common.Controls
+{
+    public class BaseGridControl : GridControl, ICardIndexGrid
+    {
+        public ICardIndexQueryableSource QueryableSource { get; set; }
+
+        /// <summary>
+        /// The selected rows.
+        /// </summary>
+        public List<object> SelectedItems { get; } = new List<object>();
+
+        public int SelectedRowsCount => this.SelectedItems.Count;
+
+        public SelectionStatus SelectionStatus => this.SelectedRowsCount == 0 ? SelectionStatus.NoSelection
+            : this.SelectedRowsCount == 1 ? SelectionStatus.RowSelected
+            : this.SelectedRowsCount == this.VisibleRowCount ? SelectionStatus.AllSelected : SelectionStatus.RowsSelected;
+
+        public event EventHandler RowSelectionChanged;
+
+        public string PrepareSqlSubqueryWithParameters(bool selection, string keyColumnAlias, string inputParameters)
+        {
+            IEnumerable<object> rows = selection ? this.SelectedItems : this.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>();
+            string ids = string.Join(",", rows.Select(row => row.GetType().GetProperty(keyColumnAlias)?.GetValue(row)));
+            return $"SELECT {keyColumnAlias} FROM CardIndexSource({inputParameters}) WHERE {keyColumnAlias} IN ({ids})";
+        }
+
+        public void SetFocus() => this.Focus();
+
+        public void RaiseRowSelectionChanged() => this.RowSelectionChanged?.Invoke(this, EventArgs.Empty);
+    }
+
+    public class CardIndexGridControl : BaseGridControl
+    {
+        public CardIndexGridControl()
+        {
+            this.SelectionStrategy = new CardIndexSelectionStrategy(this);
+        }
+
+        public CardIndexSelectionStrategy SelectionStrategy { get; }
+
+        /// <summary>
+        /// Raised after the rows of the source were loaded.
+        /// </summary>
+        public event Action AfterCollectionLoaded;
+
+        public void LoadCollection(IEnumerable<object> rows)
+        {
+            this.ItemsSource = rows.ToList();
+            this.AfterCollectionLoaded?.Invoke();
+        }
+    }
+
+    /// <summary>
+    /// Selects rows of a card index grid.
+    /// </summary>
+    public class CardIndexSelectionStrategy
+    {
+        private readonly BaseGridControl grid;
+        private List<object> kept = new List<object>();
+
+        public CardIndexSelectionStrategy(BaseGridControl grid)
+        {
+            this.grid = grid;
+        }
+
+        /// <summary>
+        /// Toggles the row with the handle (its index among the rows) in the selection.
+        /// </summary>
+        public void SelectRow(int rowHandle)
+        {
+            object row = this.grid.ItemsSource?.Cast<object>().ElementAtOrDefault(rowHandle);
+            if (row != null && !this.grid.SelectedItems.Remove(row))
+            {
+                this.grid.SelectedItems.Add(row);
+            }
+
+            this.kept = this.grid.SelectedItems.ToList();
+            this.grid.RaiseRowSelectionChanged();
+        }
+
+        /// <summary>
+        /// Selects again the kept rows that the grid still shows.
+        /// </summary>
+        public void RestoreSelectedItems()
+        {
+            var rows = this.grid.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            this.grid.SelectedItems.Clear();
+            this.grid.SelectedItems.AddRange(this.kept.Where(rows.Contains));
+        }
+    }
+
+    public class CardIndexSelectionHelper
+    {
+        private readonly CardIndexGridControl grid;
+
+        public CardIndexSelectionHelper(CardIndexGridControl grid)
+        {
+            this.grid = grid;
+        }
+
+        public CardIndexSelectionStrategy SelectionStrategy => this.grid.SelectionStrategy;
+
+        public void SelectAll()
+        {
+            this.grid.SelectedItems.Clear();
+            this.grid.SelectedItems.AddRange(this.grid.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>());
+            this.grid.RaiseRowSelectionChanged();
+        }
+
+        public void ReverseSelection()
+        {
+            var reversed = (this.grid.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>()).Except(this.grid.SelectedItems).ToList();
+            this.grid.SelectedItems.Clear();
+            this.grid.SelectedItems.AddRange(reversed);
+            this.grid.RaiseRowSelectionChanged();
+        }
+    }
+
+    /// <summary>
+    /// The host window's commands.
+    /// </summary>
+    public static class CommonHostControl
+    {
+        public static readonly RoutedCommand HideInfoMessageCommand = new RoutedCommand();
+    }
+}

@@ -1,0 +1,80 @@
+// Plain stand-in for the host's card index view and control (Sage.PL.Common.Controls.Views): they
+// keep what they are handed; the control's grid reads the rows of the view model's source.
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using Sage.PL.App.Interfaces;
+using Sage.PL.App.Interfaces.Lists;
+using Sage.PL.Common.Application.ViewModels;
+using Sage.PL.Common.Application.ViewModels.CardIndex;
+using Sage.PL.Common.Controls.Helpers;
+using Sage.PL.Common.Interfaces;
+using Sage.PL.Common.Interfaces.CardIndex;
+using Sage.PL.Common.Interfaces.UserSettings;
+
+namespace Sage.PL.Common.Controls.Views
+{
+    /// <summary>
+    /// A card index window.
+    /// </summary>
+    public class CardIndexView : UserControl
+    {
+        private CardIndexControl cardIndexControl;
+
+        public CardIndexView(CardIndexViewModel viewModel)
+        {
+            this.DataContext = viewModel;
+        }
+
+        public ICardIndexGrid CardIndexGrid => this.cardIndexControl?.Grid;
+
+        protected void Initialize(CardIndexControl control, IShowMessage showMessageService)
+        {
+            this.cardIndexControl = control;
+        }
+
+        /// <summary>
+        /// Called by the host before the window closes.
+        /// </summary>
+        public virtual void ClosingFrame()
+        {
+        }
+    }
+
+    /// <summary>
+    /// The card index inside a window: its grid over the view model's source.
+    /// </summary>
+    public class CardIndexControl : UserControl
+    {
+        public CardIndexControl()
+        {
+            this.Content = this.Grid;
+        }
+
+        public string UniqueId { get; set; } = Guid.NewGuid().ToString();
+
+        public CardIndexGridControl Grid { get; } = new CardIndexGridControl();
+
+        public CardIndexClipboardCopier ClipboardCopier { get; private set; }
+
+        public bool UseExportDefaultNumericValueInsteadOfNull { get; set; }
+
+        public bool ExportSelectedRowsOnly { get; set; }
+
+        public void Initialize(CardIndexViewModel viewModel, LayoutManagerViewModel layoutManagerViewModel, ISettingsService settingsService,
+            ICardIndexIdentifiersRepository identifiersRepository, ICommonLayoutSettingsService layoutSettingsService, IShellNavigator shellNavigator,
+            ResourceDictionary dataTemplates, IShowMessage messageService, IUserSettingsService userSettingsService = null,
+            ICardLastViewedRepository cardLastViewedRepository = null, ISearchColumnFilter searchColumnFilter = null,
+            CardIndexClipboardCopier cardIndexClipboardCopier = null)
+        {
+            this.Resources.MergedDictionaries.Add(dataTemplates);
+            this.Grid.QueryableSource = viewModel.Source;
+            if (viewModel.Source is CardIndexQueryableSource source)
+            {
+                source.Reloaded += (sender, e) => this.Grid.LoadCollection(source.Rows.Cast<object>());
+            }
+            this.ClipboardCopier = cardIndexClipboardCopier;
+        }
+    }
+}

@@ -1,0 +1,83 @@
+// Stand-in for the host platform's services that a card index view takes (Sage.PL.App.Interfaces,
+// Sage.PL.Common.Interfaces): settings, identifiers, instance numbers and update notifications.
+using System;
+using System.Collections.Generic;
+
+namespace Sage.PL.App.Interfaces
+{
+    /// <summary>
+    /// Numbers the open instances of a window.
+    /// </summary>
+    public interface IInstancesRegistry
+    {
+        int Increment();
+
+        void Decrement(int instanceNumber);
+    }
+
+    /// <summary>
+    /// A frame that the host asks before it closes.
+    /// </summary>
+    public interface IClosingFrame
+    {
+        void ClosingFrame();
+    }
+}
+
+namespace Sage.PL.App.Interfaces.Lists
+{
+    public interface ICardIndexIdentifiersRepository
+    {
+    }
+
+    public interface ICardLastViewedRepository
+    {
+    }
+}
+
+namespace Sage.PL.Common.Interfaces
+{
+    public interface ISettingsService
+    {
+    }
+}
+
+namespace Sage.PL.Common.Interfaces.UserSettings
+{
+    public interface IUserSettingsService
+    {
+    }
+}
+
+namespace Sage.PL.App.Interfaces.BasUpdate
+{
+    /// <summary>
+    /// Data of the host's notification that the data under a tag changed.
+    /// </summary>
+    public class BasUpdateInfoEx
+    {
+        public BasUpdateInfoEx(string tag)
+        {
+            this.Tag = tag;
+        }
+
+        public string Tag { get; }
+    }
+
+    public interface IBasUpdateSubscription
+    {
+        void Subscribe(Action<BasUpdateInfoEx> action, string tag);
+    }
+
+    /// <summary>
+    /// Calls back the subscribers of a tag when the host notifies it.
+    /// </summary>
+    public class BasUpdateSubscription : IBasUpdateSubscription
+    {
+        private readonly List<(Action<BasUpdateInfoEx> Action, string Tag)> subscriptions = new List<(Action<BasUpdateInfoEx>, string)>();
+
+        public void Subscribe(Action<BasUpdateInfoEx> action, string tag) => this.subscriptions.Add((action, tag));
+
+        public void Notify(string tag) => this.subscriptions.FindAll(s => s.Tag == tag).ForEach(s => s.Action(new BasUpdateInfoEx(tag)));
+    }
+}

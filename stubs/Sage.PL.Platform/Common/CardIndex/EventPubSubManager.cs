@@ -1,0 +1,35 @@
+// Stand-in for the host platform's signal manager (Sage.PL.App.Interfaces.Services): it subscribes
+// and publishes through the events of the host's IEventAggregator, so every scope reaches the
+// same subscribers as a form that publishes on the aggregator.
+using System;
+using Prism.Events;
+
+namespace Sage.PL.App.Interfaces.Services
+{
+    public enum EventPubSubScope
+    {
+        Global,
+        Process,
+        Local
+    }
+
+    public class EventPubSubManager
+    {
+        private readonly IEventAggregator eventAggregator;
+
+        public EventPubSubManager(IEventAggregator eventAggregator)
+        {
+            this.eventAggregator = eventAggregator;
+        }
+
+        public SubscriptionToken Subscribe<T>(Action<T> action, EventPubSubScope scope = EventPubSubScope.Global)
+            => this.Subscribe(action, null, scope);
+
+        public SubscriptionToken Subscribe<T>(Action<T> action, Predicate<T> filter, EventPubSubScope scope = EventPubSubScope.Global,
+            ThreadOption threadOption = ThreadOption.PublisherThread, bool keepSubscriberReferenceAlive = false)
+            => this.eventAggregator.GetEvent<PubSubEvent<T>>().Subscribe(action, threadOption, keepSubscriberReferenceAlive, filter);
+
+        public void Publish<T>(T payload, EventPubSubScope scope = EventPubSubScope.Global)
+            => this.eventAggregator.GetEvent<PubSubEvent<T>>().Publish(payload);
+    }
+}

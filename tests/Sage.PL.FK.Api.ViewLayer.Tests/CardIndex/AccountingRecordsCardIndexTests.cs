@@ -1,0 +1,156 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using Prism.Events;
+using Prism.Ioc;
+using Sage.PL.App.Interfaces;
+using Sage.PL.App.Interfaces.BasUpdate;
+using Sage.PL.App.Interfaces.Enums;
+using Sage.PL.Common.Controls.Helpers;
+using Sage.PL.Common.Interfaces.CardIndex;
+using Sage.PL.Common.Metadata.API.Services;
+using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.Interfaces.CardIndex;
+using Sage.PL.FK.Api.Interfaces.Repositories;
+using Sage.PL.FK.Api.ViewLayer.Helpers;
+using Sage.PL.FK.Api.ViewLayer.ViewModel;
+using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
+using Xunit;
+
+namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
+{
+    /// <summary>
+    /// The accounting records card index, its top and bottom plug-ins and its clipboard copy.
+    /// </summary>
+    public class AccountingRecordsCardIndexTests
+    {
+        private readonly IContainerProvider host = TestHost.Start();
+
+        private static string Parameters(string uid, string account = "201") =>
+            $"<AccountingRecordParameters><Uid>{uid}</Uid><Account>{account}</Account><Date>Datą okresu</Date><PeriodFrom>2025-01-01</PeriodFrom><PeriodTo>2025-03-31</PeriodTo>" +
+            "<AmountFrom>0</AmountFrom><AmountTo>0</AmountTo><Buffer>true</Buffer><AddAmountsAccountedForFinancialResultAccount>false</AddAmountsAccountedForFinancialResultAccount>" +
+            "<ShowComponentsBO>false</ShowComponentsBO><ShowOffsetAccounts>true</ShowOffsetAccounts><ShowRecordFeatures>false</ShowRecordFeatures></AccountingRecordParameters>";
+
+        private T Plugin<T>() => (T)this.host.Resolve<ICardIndexPlugin<AccountingRecordsCardIndexDTO>>(typeof(T).Name);
+
+        [Fact]
+        public void TheCardIndexReloadsWithTheFilterOfItsOwnWindowOnly()
+        {
+            var viewModel = this.host.Attach(this.host.Resolve<AccountingRecordsCardIndexViewModel>());
+            viewModel.UniqueId = "W1";
+            var source = (CardIndexQueryableSource)viewModel.Source;
+            int reloads = 0;
+            source.Reloaded += (s, e) => reloads++;
+
+            this.host.Execute("AccountingRecordParameters", "Update", Parameters("W2"));
+            Assert.Equal(0, reloads);
+
+            this.host.Execute("AccountingRecordParameters", "Update", Parameters("W1"));
+            Assert.Equal(1, reloads);
+            Assert.StartsWith("YearId = 2 AND ", viewModel.CurrentFilter);
+            Assert.Equal(viewModel.CurrentFilter, source.FilterString);
+
+            // While a column filter popup is open, other filter changes are dropped; the window's filter still applies.
+            viewModel.IsFilterChanging = true;
+            viewModel.OnFilterStringChanged("[Account] = '201-1'");
+            Assert.Equal(1, reloads);
+            this.host.Execute("AccountingRecordParameters", "Update", Parameters("W1", "201-1"));
+            Assert.Equal(2, reloads);
+        }
+
+        [Fact]
+        public void TheTopPluginShowsTheWindowsParametersAndOpensTheirForm()
+        {
+            var plugin = this.host.Attach(this.Plugin<AccountingRecordsCardIndexTopPluginViewModel>());
+            plugin.UniqueId = "W1";
+            Assert.Equal(string.Empty, plugin.ActualAccountText);
+
+            plugin.OpenParametersDialogCommand.Execute(null);
+
+            var popup = (PopupUIService)this.host.Resolve<IPopupUIService>();
+            Assert.Equal("W1", XDocument.Parse(popup.LastArgs.InitialData).Root.Element("Uid").Value);
+            Assert.Same(popup.LastArgs.DataOperationsService.GetType(), this.host.Resolve<IDataOperationsService>("/AccountingRecordParameters").GetType());
+
+            string account = string.Join(";", Enumerable.Repeat("201-1", 10));
+            this.host.Execute("AccountingRecordParameters", "Update", Parameters("W1", account));
+            Assert.Equal(account.Substring(0, 40) + "[...]", plugin.ActualAccountText);
+            Assert.Equal("od 01-01-2025 do 31-03-2025 z buforem ", plugin.ActualPeriodValue);
+            Assert.Equal(("nie", "tak", "nie"), (plugin.ComponentsBOValue, plugin.OffsetAccountsValue, plugin.RecordFeaturesValue));
+            Assert.Equal("Wszystkie", plugin.AccountingRecordsCurrency.Shortcut);
+        }
+
+        [Fact]
+        public void TheBottomPluginSumsAllRowsAndTheSelectedRowsPerCurrency()
+        {
+            var plugin = this.host.Attach(this.Plugin<AccountingRecordsCardIndexBottomPluginViewModel>());
+            plugin.IgnoreRefreshing = false;
+            var grid = new SelectedRows { Ids = { 1, 2 } };
+            plugin.SelectionViewModel = grid;
+
+            this.host.Resolve<IEventAggregator>().GetEvent<PubSubEvent<UniqueColumnTotalSummaryChangedEvent<AccountingRecordsCardIndexDTO>>>().Publish(
+                new UniqueColumnTotalSummaryChangedEvent<AccountingRecordsCardIndexDTO>("W1", new Dictionary<string, decimal>
+                {
+                    { "DebitAmount", 170m }, { "CreditAmount", 38m }, { "CurrencyDebitAmount", 0m }, { "CurrencyCreditAmount", 0m }, { "TotalRowsCount", 5m }
+                }));
+            Assert.Equal((170m.ToString("N"), 38m.ToString("N"), 5), (plugin.SumAllDebitAmount, plugin.SumAllCreditAmount, plugin.AllCount));
+            Assert.Equal(132m.ToString("N"), TestHost.Eventually(() => plugin.BalanceAllDebitAmount, v => v != "Wczytywanie..."));
+            Assert.Equal("0,00", plugin.BalanceAllCreditAmount);
+
+            // Two złoty records: their sums and the debit balance; one currency, so the currency amounts add up.
+            grid.Raise(SelectionStatus.RowsSelected);
+            Assert.Equal(70m.ToString("N"), TestHost.Eventually(() => plugin.BalanceSelectedDebit, v => v != "Wczytywanie..."));
+            Assert.Equal((100m.ToString("N"), 30m.ToString("N")), (plugin.SumSelectedDebitAmount, plugin.SumSelectedCreditAmount));
+
+            // Records in two currencies: the currency amounts cannot be added and show zero.
+            grid.Ids.Clear();
+            grid.Ids.AddRange(new[] { 3, 4, 5 });
+            this.host.Resolve<BasUpdateSubscription>().Notify("zapisy");
+            Assert.Equal(62m.ToString("N"), TestHost.Eventually(() => plugin.BalanceSelectedDebit, v => v != 70m.ToString("N") && v != "Wczytywanie..."));
+            Assert.Equal("0,00", plugin.SumSelectedCurrencyDebitAmount);
+
+            grid.Raise(SelectionStatus.RowSelected);
+            Assert.Equal(("0,00", "0,00"), (plugin.SumSelectedDebitAmount, plugin.BalanceSelectedDebit));
+        }
+
+        [Fact]
+        public void TheClipboardCopiesTheRowsOfTheWindowsQuery()
+        {
+            this.host.Execute("AccountingRecordParameters", "Update", Parameters("W1"));
+            var source = new CardIndexQueryableSource { Rows = this.host.Resolve<BusinessLayer.Repositories.CompanyData>().AccountingRecords.Take(2).ToList() };
+            var copier = new AccountingRecordsClipboardCopier(new UniqueElement("W1"), source, this.host.Resolve<IAccountingRecordsCardIndexRepository>(), 100);
+
+            string text = copier.GetText(new RawDataUseParameters { Columns = new[] { "Account", "Currency" }, ColumnsToSort = new[] { "Id" }, ColumnsSortedDescending = new[] { "Id" } });
+
+            Assert.Equal("Account\tCurrency\r\n201-1\tzł\r\n201-1\tzł\r\n".Replace("\r\n", System.Environment.NewLine), text);
+            var parameters = source.Parameters.ToDictionary(p => p.ParameterName, p => p.Value);
+            Assert.Equal(("W1", 1, 0), (parameters["@uniqueId"], parameters["@showOffsetAccounts"], parameters["@showRecordFeatures"]));
+        }
+
+        /// <summary>
+        /// The host's grid: a selection of rows by their ids.
+        /// </summary>
+        private class SelectedRows : ICardIndexGrid
+        {
+            public List<int> Ids { get; } = new List<int>();
+
+            public SelectionStatus SelectionStatus { get; private set; }
+
+            public int SelectedRowsCount => this.Ids.Count;
+
+            public event System.EventHandler RowSelectionChanged;
+
+            public void Raise(SelectionStatus status)
+            {
+                this.SelectionStatus = status;
+                this.RowSelectionChanged?.Invoke(this, System.EventArgs.Empty);
+            }
+
+            public string PrepareSqlSubqueryWithParameters(bool selection, string keyColumnAlias, string inputParameters)
+                => $"SELECT {keyColumnAlias} FROM Records({inputParameters}) WHERE {keyColumnAlias} IN ({string.Join(",", this.Ids)})";
+
+            public void SetFocus()
+            {
+            }
+        }
+    }
+}

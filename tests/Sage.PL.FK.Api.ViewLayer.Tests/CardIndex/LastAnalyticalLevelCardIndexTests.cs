@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using Prism.Events;
+using Prism.Ioc;
+using Sage.PL.App.Interfaces;
+using Sage.PL.App.Interfaces.Enums;
+using Sage.PL.Common.Interfaces.CardIndex;
+using Sage.PL.Common.Metadata.API.Services;
+using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.Interfaces.Repositories;
+using Sage.PL.FK.Api.ViewLayer.ViewModel;
+using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
+using Xunit;
+
+namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
+{
+    /// <summary>
+    /// The turnovers on the last analytical level card index and its plug-ins.
+    /// </summary>
+    public class LastAnalyticalLevelCardIndexTests
+    {
+        private const string Form = "AccountingTurnoversLastAnalyticalLevelParameters";
+
+        private readonly IContainerProvider host = TestHost.Start();
+
+        private static string Parameters(string uid, string account = "201", string buffer = "false", string includeBO = "true") =>
+            $"<{Form}><Uid>{uid}</Uid><Account>{account}</Account><Kind>Aktywne</Kind><PeriodFrom>2025-02</PeriodFrom><PeriodTo>2025-03</PeriodTo>" +
+            $"<Buffer>{buffer}</Buffer><IncludeBO>{includeBO}</IncludeBO><OffBalanceAccounts>false</OffBalanceAccounts><YearEndTransfer>false</YearEndTransfer></{Form}>";
+
+        private T Plugin<T>() => (T)this.host.Resolve<ICardIndexPlugin<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>>(typeof(T).Name);
+
+        [Fact]
+        public void TheCardIndexReloadsWithTheFilterOfItsOwnWindow()
+        {
+            var viewModel = this.host.Attach(this.host.Resolve<AccountingTurnoversLastAnalyticalLevelCardIndexViewModel>());
+            viewModel.UniqueId = "L1";
+
+            this.host.Execute(Form, "Update", Parameters("L2"));
+            Assert.Null(viewModel.CurrentFilter);
+
+            this.host.Execute(Form, "Update", Parameters("L1"));
+            Assert.StartsWith("YearId = 2 AND ", viewModel.CurrentFilter);
+            Assert.Equal(viewModel.CurrentFilter, ((CardIndexQueryableSource)viewModel.Source).FilterString);
+        }
+
+        [Fact]
+        public void TheTopPluginShowsTheWindowsParametersAndOpensTheirForm()
+        {
+            var plugin = this.host.Attach(this.Plugin<AccountingTurnoversLastAnalyticalLevelCardIndexTopPluginViewModel>());
+            plugin.UniqueId = "L1";
+
+            plugin.OpenParametersDialogCommand.Execute(null);
+
+            var popup = (PopupUIService)this.host.Resolve<IPopupUIService>();
+            Assert.Equal("L1", XDocument.Parse(popup.LastArgs.InitialData).Root.Element("Uid").Value);
+            Assert.Equal("Aktywne", XDocument.Parse(popup.LastArgs.InitialData).Root.Element("Kind").Value);
+            Assert.Equal("-----", plugin.ActualAccountText);
+            Assert.Equal(("nie", "nie"), (plugin.ActualIncludeOffBalanceAccounts, plugin.ActualIncludeBOInTurnoversValue));
+            Assert.Equal($"od {new DateTime(2025, 5, 1):Y} do {new DateTime(2025, 5, 1):Y} z buforem z kwotami wyksięgowanymi na konto \"Wynik Finansowy\"", plugin.ActualPeriodValue);
+        }
+
+        [Fact]
+        public void TheBottomPluginSumsAllRowsAndReadsTheSelectedAccountsTurnovers()
+        {
+            var plugin = this.host.Attach(this.Plugin<AccountingTurnoversLastAnalyticalLevelCardIndexBottomPluginViewModel>());
+            plugin.UniqueId = "L1";
+            this.host.Execute(Form, "Update", Parameters("L1"));
+
+            this.host.Resolve<IEventAggregator>().GetEvent<PubSubEvent<UniqueColumnTotalSummaryChangedEvent<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>>>().Publish(
+                new UniqueColumnTotalSummaryChangedEvent<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>("L1", new Dictionary<string, decimal>
+                {
+                    { "DebitAmount", 70m }, { "CreditAmount", 30m }, { "TotalRowsCount", 2m }
+                }));
+            Assert.Equal((70m.ToString("N"), 30m.ToString("N"), 2), (plugin.SumAllDebitAmount, plugin.SumAllCreditAmount, plugin.AllCount));
+
+            // Rows 1 and 2 are 201-1 and 201-2; turnovers of February and March, balances from the year's start with BO,
+            // the buffered record left out.
+            var repository = this.host.Resolve<IAccountingTurnoversLastAnalyticalLevelCardIndexRepository>();
+            var rows = repository.ReadTurnoversLastAnalyticalLevelSummaryFor(new AccountingTurnoversLastAnalyticalLevelCardIndexRequest { Subquery = "SELECT Id FROM f(@uniqueId) WHERE Id IN (1,2)", RequestOwner = plugin });
+            Assert.Equal(new[] { "201-1", "201-2" }, rows.Select(r => r.Account));
+            Assert.Equal((10m, 0m, 0m, 30m, 110m, 30m, 80m, 0m), Values(rows[0]));
+            Assert.Equal((0m, 4m, 70m, 0m, 70m, 4m, 66m, 0m), Values(rows[1]));
+
+            var grid = new SelectedAccounts();
+            plugin.SelectionViewModel = grid;
+            grid.Raise(SelectionStatus.RowsSelected);
+            Assert.Equal(146m.ToString("N"), TestHost.Eventually(() => plugin.BalanceSelectedDebitAmount, v => v != "Wczytywanie..."));
+            Assert.Equal((70m.ToString("N"), 30m.ToString("N")), (plugin.SumSelectedDebitAmount, plugin.SumSelectedCreditAmount));
+
+            grid.Raise(SelectionStatus.ExceptSelected);
+            Assert.Equal("0,00", plugin.SumSelectedDebitAmount);
+        }
+
+        [Fact]
+        public void ThePeriodsAreTheMonthsOfTheYear()
+        {
+            var periods = this.host.Resolve<IPeriodRepository>().ReadFinancialPeriods(2).ToList();
+
+            Assert.Equal(12, periods.Count);
+            Assert.Equal((new DateTime(2025, 1, 1), new DateTime(2025, 12, 1)), (periods.First(), periods.Last()));
+            Assert.Empty(this.host.Resolve<IPeriodRepository>().ReadFinancialPeriods(9));
+        }
+
+        private static (decimal, decimal, decimal, decimal, decimal, decimal, decimal, decimal) Values(AccountingTurnoversLastAnalyticalLevelCardIndexDTO row) =>
+            (row.BODebitAmount, row.BOCreditAmount, row.DebitAmount, row.CreditAmount, row.AccumulatedDebit, row.AccumulatedCredit, row.BalanceDebit, row.BalanceCredit);
+
+        /// <summary>
+        /// The host's grid with the rows 1 and 2 selected.
+        /// </summary>
+        private class SelectedAccounts : ICardIndexGrid
+        {
+            public SelectionStatus SelectionStatus { get; private set; }
+
+            public int SelectedRowsCount => 2;
+
+            public event EventHandler RowSelectionChanged;
+
+            public void Raise(SelectionStatus status)
+            {
+                this.SelectionStatus = status;
+                this.RowSelectionChanged?.Invoke(this, EventArgs.Empty);
+            }
+
+            public string PrepareSqlSubqueryWithParameters(bool selection, string keyColumnAlias, string inputParameters)
+                => $"SELECT {keyColumnAlias} FROM Turnovers({inputParameters}) WHERE {keyColumnAlias} IN (1,2)";
+
+            public void SetFocus()
+            {
+            }
+        }
+    }
+}
