@@ -60,11 +60,25 @@ namespace DevExpress.Xpf.Grid
         }
     }
 
+    /// <summary>
+    /// The grid's columns; the card index host shows a column for each field the code names, so a
+    /// column is added when it is first asked for.
+    /// </summary>
     public class GridColumnCollection : ObservableCollection<GridColumn>
     {
         public GridColumn this[string fieldName] => this.GetColumnByFieldName(fieldName);
 
-        public GridColumn GetColumnByFieldName(string fieldName) => this.FirstOrDefault(c => c.FieldName == fieldName);
+        public GridColumn GetColumnByFieldName(string fieldName)
+        {
+            GridColumn column = this.FirstOrDefault(c => c.FieldName == fieldName);
+            if (column == null)
+            {
+                column = new GridColumn { FieldName = fieldName };
+                this.Add(column);
+            }
+
+            return column;
+        }
     }
 
     public class GridSortInfo
