@@ -14,6 +14,7 @@ using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
+using Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels;
 using Sage.PL.FK.Api.ViewLayer.Manager;
 using Sage.PL.FK.Api.ViewLayer.Metadata.Services;
 using Sage.PL.FK.Api.ViewLayer.Plugins;
@@ -54,6 +55,7 @@ namespace Sage.PL.FK.Api.ViewLayer
             containerRegistry.RegisterSingleton<IAccountingTurnoversPerMonthCardIndexSettingsRepository, AccountingTurnoversPerMonthCardIndexSettingsRepository>();
             containerRegistry.RegisterSingleton<IAccountingTurnoversLastAnalyticalLevelCardIndexSettingsRepository, AccountingTurnoversLastAnalyticalLevelCardIndexSettingsRepository>();
             containerRegistry.RegisterSingleton<IAccountingTurnoversLastAnalyticalLevelCardIndexRepository, AccountingTurnoversLastAnalyticalLevelCardIndexRepository>();
+            containerRegistry.RegisterSingleton<IAccountingTurnoversPerMonthCardIndexRepository, AccountingTurnoversPerMonthCardIndexRepository>();
             containerRegistry.Register<IAccountingTurnoverFunctionParameters, AccountingTurnoverFunctionParameters>();
             containerRegistry.Register<IAccountingTurnoversPerMonthFunctionParameters, AccountingTurnoversPerMonthFunctionParameters>();
             containerRegistry.Register<IAccountingTurnoversLastAnalyticalLevelFunctionParameters, AccountingTurnoversLastAnalyticalLevelFunctionParameters>();
@@ -80,6 +82,8 @@ namespace Sage.PL.FK.Api.ViewLayer
             // Panele kartotek: host wyszukuje je wg typu wiersza kartoteki i nazwy
             containerRegistry.Register<ICardIndexPlugin<AccountingRecordsCardIndexDTO>, AccountingRecordsCardIndexTopPluginViewModel>(nameof(AccountingRecordsCardIndexTopPluginViewModel));
             containerRegistry.Register<ICardIndexPlugin<AccountingRecordsCardIndexDTO>, AccountingRecordsCardIndexBottomPluginViewModel>(nameof(AccountingRecordsCardIndexBottomPluginViewModel));
+            containerRegistry.Register<ICardIndexPlugin<AccountingTurnoversTreeRow>, AccountingTurnoversCardIndexTopPluginViewModel>(nameof(AccountingTurnoversCardIndexTopPluginViewModel));
+            containerRegistry.Register<ICardIndexPlugin<AccountingTurnoversPerMonthCardIndexDTO>, AccountingTurnoversPerMonthCardIndexTopPluginViewModel>(nameof(AccountingTurnoversPerMonthCardIndexTopPluginViewModel));
             containerRegistry.Register<ICardIndexPlugin<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>, AccountingTurnoversLastAnalyticalLevelCardIndexTopPluginViewModel>(nameof(AccountingTurnoversLastAnalyticalLevelCardIndexTopPluginViewModel));
             containerRegistry.Register<ICardIndexPlugin<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>, AccountingTurnoversLastAnalyticalLevelCardIndexBottomPluginViewModel>(nameof(AccountingTurnoversLastAnalyticalLevelCardIndexBottomPluginViewModel));
 
@@ -87,6 +91,10 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterView(containerRegistry, nameof(AccountingRecordsCardIndexView), c => c.Resolve<AccountingRecordsCardIndexView>());
             RegisterView(containerRegistry, nameof(AccountingRecordsCardIndexTopPluginView), c => c.Resolve<AccountingRecordsCardIndexTopPluginView>());
             RegisterView(containerRegistry, nameof(AccountingRecordsCardIndexBottomPluginView), c => c.Resolve<AccountingRecordsCardIndexBottomPluginView>());
+            RegisterView(containerRegistry, nameof(AccountingTurnoversCardIndexView), c => c.Resolve<AccountingTurnoversCardIndexView>());
+            RegisterView(containerRegistry, nameof(AccountingTurnoversCardIndexTopPluginView), c => c.Resolve<AccountingTurnoversCardIndexTopPluginView>());
+            RegisterView(containerRegistry, nameof(AccountingTurnoversPerMonthCardIndexView), c => c.Resolve<AccountingTurnoversPerMonthCardIndexView>());
+            RegisterView(containerRegistry, nameof(AccountingTurnoversPerMonthCardIndexTopPluginView), c => c.Resolve<AccountingTurnoversPerMonthCardIndexTopPluginView>());
             RegisterView(containerRegistry, nameof(AccountingTurnoversLastAnalyticalLevelCardIndexView), c => c.Resolve<AccountingTurnoversLastAnalyticalLevelCardIndexView>());
             RegisterView(containerRegistry, nameof(AccountingTurnoversLastAnalyticalLevelBottomPluginView), c => c.Resolve<AccountingTurnoversLastAnalyticalLevelBottomPluginView>());
 

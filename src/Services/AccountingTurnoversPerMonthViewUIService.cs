@@ -1,3 +1,7 @@
+using Prism.Ioc;
+using Sage.PL.App.Interfaces;
+using Sage.PL.Common.Metadata.API.Services;
+using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
 
 namespace Sage.PL.FK.Api.ViewLayer.Services
@@ -7,8 +11,19 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
     /// </summary>
     public class AccountingTurnoversPerMonthViewUIService : AccountsPlanChooserUIService, IAccountingTurnoversPerMonthViewUIService
     {
-        public AccountingTurnoversPerMonthViewUIService(IFkNavigator fkNavigator) : base(fkNavigator, "AccountingTurnoverPerMonthParameters")
+        private readonly IAccountingTurnoversPerMonthCardIndexFilterManager filterManager;
+        private readonly IPopupUIService popupUIService;
+        private readonly IContainerProvider container;
+
+        public AccountingTurnoversPerMonthViewUIService(IFkNavigator fkNavigator, IAccountingTurnoversPerMonthCardIndexFilterManager filterManager, IPopupUIService popupUIService, IContainerProvider container)
+            : base(fkNavigator, "AccountingTurnoverPerMonthParameters")
         {
+            this.filterManager = filterManager;
+            this.popupUIService = popupUIService;
+            this.container = container;
         }
+
+        public void ShowAccountingTurnoversParameters(IUniqueElement uniqueElement)
+            => this.ShowParameters(uniqueElement, this.filterManager, this.popupUIService, this.container, "Parametry obrotów miesięcznych");
     }
 }

@@ -16,7 +16,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
     public class AccountingTurnoversCardIndexViewModel : CardIndexViewModel, IUniqueElement
     {
         private string currentFilter;
-        private IUniqueElement uniqueSource;
+        private IUniqueElement uniqueSource => Source as IUniqueElement;
         public string UniqueId
         {
             // Reads through uniqueSource, which must be set before UniqueId is read or written.
@@ -30,9 +30,9 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             base.SubscribeSignals();
             // The predicate drops filter events meant for other card indexes listening on the same
             // global scope.
-            this.SignalManager.Subscribe<UniqueFilterAppliedEvent<BusinessLayer.Entities.AccountingTurnoversCardIndexDTO>>(OnFilterApplied, arg => arg.UniqueId == UniqueId, EventPubSubScope.Global, ThreadOption.PublisherThread, false);
+            this.SignalManager.Subscribe<UniqueFilterAppliedEvent<Interfaces.ViewModels.AccountingTurnoversTreeRow>>(OnFilterApplied, arg => arg.UniqueId == UniqueId, EventPubSubScope.Global, ThreadOption.PublisherThread, false);
         }
-        private void OnFilterApplied(UniqueFilterAppliedEvent<BusinessLayer.Entities.AccountingTurnoversCardIndexDTO> obj)
+        private void OnFilterApplied(UniqueFilterAppliedEvent<Interfaces.ViewModels.AccountingTurnoversTreeRow> obj)
         {
             // Kept so CurrentFilter can return the last applied filter; null until a filter
             // arrives.

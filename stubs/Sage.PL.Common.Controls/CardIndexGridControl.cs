@@ -5,14 +5,17 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using DevExpress.Xpf.Grid;
+using Sage.PL.App.Interfaces;
 using Sage.PL.App.Interfaces.Enums;
 using Sage.PL.Common.Interfaces.CardIndex;
 
 namespace Sage.PL.Common.Controls
 {
-    public class BaseGridControl : GridControl, ICardIndexGrid
+    public class BaseGridControl : GridControl, ICardIndexGrid, IUniqueElement
     {
         public ICardIndexQueryableSource QueryableSource { get; set; }
+
+        public string UniqueId { get; set; }
 
         /// <summary>
         /// The selected rows.

@@ -1,3 +1,4 @@
+using Sage.PL.App.Interfaces;
 using Sage.PL.Common.Metadata.API.DTO;
 
 namespace Sage.PL.FK.Api.ViewLayer.Interfaces.Services
@@ -13,5 +14,10 @@ namespace Sage.PL.FK.Api.ViewLayer.Interfaces.Services
         /// <param name="operationArgs">Operacja okna parametrów</param>
         /// <param name="useLinkAction">Action&lt;OperationResult&gt;, któremu przekazywane są wybrane konta</param>
         void ChooseAccountsFromPlan(ExecuteOperationArgs operationArgs, object useLinkAction);
+
+        /// <summary>
+        /// Okno parametrów dla okna kartoteki; okno bez parametrów dostaje parametry domyślne
+        /// </summary>
+        void ShowAccountingTurnoversParameters(IUniqueElement uniqueElement);
     }
 }

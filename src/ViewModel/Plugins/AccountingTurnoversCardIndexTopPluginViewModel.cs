@@ -24,7 +24,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
 {
     public class AccountingTurnoversCardIndexTopPluginViewModel :
         ViewModelBase,
-        ICardIndexPlugin<AccountingTurnoversTreeRow>
+        ICardIndexPlugin<AccountingTurnoversTreeRow>, IUniqueElement
     {
         #region Services
 

@@ -87,6 +87,7 @@ namespace DevExpress.Xpf.Editors.Settings
     /// </summary>
     public class BaseEditSettings : DependencyObject
     {
+        public string DisplayFormat { get; set; }
     }
 
     public class TextEditSettings : BaseEditSettings

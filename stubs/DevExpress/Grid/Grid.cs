@@ -22,6 +22,13 @@ namespace DevExpress.Xpf.Grid
         None
     }
 
+    public enum MultiSelectMode
+    {
+        None,
+        Row,
+        Cell
+    }
+
     public enum ShowSearchPanelMode
     {
         Default,
@@ -90,13 +97,19 @@ namespace DevExpress.Xpf.Grid
     {
         public string FieldName { get; set; }
 
+        public string DisplayFormat { get; set; }
+
         public SummaryItemType SummaryType { get; set; }
     }
 
     public class GridSummaryItemCollection : ObservableCollection<GridSummaryItem>
     {
-        public void Add(SummaryItemType summaryType, string fieldName)
-            => this.Add(new GridSummaryItem { SummaryType = summaryType, FieldName = fieldName });
+        public GridSummaryItem Add(SummaryItemType summaryType, string fieldName)
+        {
+            var item = new GridSummaryItem { SummaryType = summaryType, FieldName = fieldName };
+            this.Add(item);
+            return item;
+        }
 
         public void BeginUpdate()
         {
@@ -135,6 +148,8 @@ namespace DevExpress.Xpf.Grid
         public GridViewNavigationStyle NavigationStyle { get; set; }
 
         public bool IsTotalSummaryMenuEnabled { get; set; }
+
+        public bool ShowTotalSummary { get; set; }
 
         public ShowSearchPanelMode ShowSearchPanelMode { get; set; }
 
@@ -200,6 +215,8 @@ namespace DevExpress.Xpf.Grid
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
 
         public TableView View { get; }
+
+        public MultiSelectMode SelectionMode { get; set; }
 
         public GridSummaryItemCollection TotalSummary { get; } = new GridSummaryItemCollection();
 

@@ -62,6 +62,12 @@ namespace Sage.PL.Common.Controls.Views
 
         public bool ExportSelectedRowsOnly { get; set; }
 
+        public bool AreThere7LayoutsColumns { get; set; }
+
+        public bool IsMoveRowEnabled { get; set; }
+
+        public bool ShowGridGroupPanelLikeInGridControl { get; set; }
+
         public void Initialize(CardIndexViewModel viewModel, LayoutManagerViewModel layoutManagerViewModel, ISettingsService settingsService,
             ICardIndexIdentifiersRepository identifiersRepository, ICommonLayoutSettingsService layoutSettingsService, IShellNavigator shellNavigator,
             ResourceDictionary dataTemplates, IShowMessage messageService, IUserSettingsService userSettingsService = null,

@@ -16,6 +16,13 @@ namespace Sage.PL.App.Interfaces
     }
 
     /// <summary>
+    /// The host application's data.
+    /// </summary>
+    public interface IApplicationInfo
+    {
+    }
+
+    /// <summary>
     /// A frame that the host asks before it closes.
     /// </summary>
     public interface IClosingFrame
@@ -26,10 +33,6 @@ namespace Sage.PL.App.Interfaces
 
 namespace Sage.PL.App.Interfaces.Lists
 {
-    public interface ICardIndexIdentifiersRepository
-    {
-    }
-
     public interface ICardLastViewedRepository
     {
     }
@@ -38,6 +41,17 @@ namespace Sage.PL.App.Interfaces.Lists
 namespace Sage.PL.Common.Interfaces
 {
     public interface ISettingsService
+    {
+    }
+
+    public interface ICardIndexIdentifiersRepository
+    {
+    }
+
+    /// <summary>
+    /// Filter of a grid column by its search text.
+    /// </summary>
+    public interface ISearchColumnFilter
     {
     }
 }

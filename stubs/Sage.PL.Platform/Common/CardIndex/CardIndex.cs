@@ -17,7 +17,9 @@ namespace Sage.PL.Common.Interfaces.CardIndex
     {
         Top,
         Bottom,
-        BottomRight
+        BottomRight,
+        Left,
+        SideBar
     }
 
     /// <summary>
@@ -50,6 +52,13 @@ namespace Sage.PL.Common.Interfaces.CardIndex
     /// A side bar of the card index of <typeparamref name="T"/>.
     /// </summary>
     public interface ICardIndexPlugin<T> : ICardIndexPlugin
+    {
+    }
+
+    /// <summary>
+    /// The card index features the host switches on.
+    /// </summary>
+    public interface ICardIndexFeaturesSwitch
     {
     }
 
@@ -162,13 +171,6 @@ namespace Sage.PL.Common.Interfaces.CardIndex
 
         public string FilterString { get; }
     }
-
-    /// <summary>
-    /// Filter of a grid column by its search text.
-    /// </summary>
-    public interface ISearchColumnFilter
-    {
-    }
 }
 
 namespace Sage.PL.Common.Application.ViewModels.CardIndex
@@ -198,12 +200,31 @@ namespace Sage.PL.Common.Application.ViewModels.CardIndex
 
 namespace Sage.PL.Common.Application.ViewModels
 {
+    using System.Collections.Generic;
+    using Prism.Events;
+    using Sage.PL.App.Interfaces;
+    using Sage.PL.Common.Interfaces;
+    using Sage.PL.Common.Interfaces.CardIndex;
+    using Sage.PL.Common.Interfaces.UserSettings;
+
     /// <summary>
-    /// The layout manager bar of a card index.
+    /// The layout manager bar of a card index: it keeps the grid layouts it is given by name.
     /// </summary>
     public class LayoutManagerViewModel
     {
+        public LayoutManagerViewModel(ICommonLayoutSettingsService layoutSettingsService, IShowMessage showMessageService, IShellNavigator shellNavigator,
+            IEventAggregator eventAggregator, ICardIndexFeaturesSwitch featuresSwitch, IUserSettingsService userSettingsService, IApplicationInfo applicationInfo)
+        {
+        }
+
         public bool IsFilterToggleSwitchVisible { get; set; }
+
+        public Dictionary<string, string> GridLayouts { get; } = new Dictionary<string, string>();
+
+        public virtual void AddGridLayout(string gridLayoutName, string gridLayout)
+        {
+            this.GridLayouts[gridLayoutName] = gridLayout;
+        }
     }
 }
 

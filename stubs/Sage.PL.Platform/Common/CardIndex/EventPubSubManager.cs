@@ -10,7 +10,8 @@ namespace Sage.PL.App.Interfaces.Services
     {
         Global,
         Process,
-        Local
+        Local,
+        OnlyThisInstance
     }
 
     public class EventPubSubManager

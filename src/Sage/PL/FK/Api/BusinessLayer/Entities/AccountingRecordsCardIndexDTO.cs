@@ -32,19 +32,19 @@ namespace Sage.PL.FK.Api.BusinessLayer.Entities
         public string Account { get; set; }
 
         /// <summary>
-        /// Segmenty konta do sortowania (Sort0 - segment syntetyczny)
+        /// Numery segmentów konta do sortowania (Sort0 - segment syntetyczny, 0 - brak segmentu)
         /// </summary>
-        public string Sort0 { get; set; }
+        public int Sort0 { get; set; }
 
-        public string Sort1 { get; set; }
+        public int Sort1 { get; set; }
 
-        public string Sort2 { get; set; }
+        public int Sort2 { get; set; }
 
-        public string Sort3 { get; set; }
+        public int Sort3 { get; set; }
 
-        public string Sort4 { get; set; }
+        public int Sort4 { get; set; }
 
-        public string Sort5 { get; set; }
+        public int Sort5 { get; set; }
 
         public int DocumentNumber { get; set; }
 

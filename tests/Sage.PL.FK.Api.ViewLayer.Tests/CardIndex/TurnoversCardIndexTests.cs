@@ -1,0 +1,88 @@
+using System.Linq;
+using System.Xml.Linq;
+using Prism.Ioc;
+using Sage.PL.App.Interfaces.Events;
+using Sage.PL.Common.Interfaces.CardIndex;
+using Sage.PL.Common.Metadata.API.Services;
+using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.Interfaces.CardIndex;
+using Sage.PL.FK.Api.ViewLayer.Helpers;
+using Sage.PL.FK.Api.ViewLayer.Interfaces.Enums;
+using Sage.PL.FK.Api.ViewLayer.Interfaces.Events;
+using Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels;
+using Sage.PL.FK.Api.ViewLayer.ViewModel;
+using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
+using Xunit;
+
+namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
+{
+    /// <summary>
+    /// The turnovers and turnovers per month card indexes and the turnovers top plug-in.
+    /// </summary>
+    public class TurnoversCardIndexTests
+    {
+        private readonly IContainerProvider host = TestHost.Start();
+
+        private static string Parameters(string form, string uid, string account = "201") =>
+            $"<{form}><Uid>{uid}</Uid><Account>{account}</Account><Kind>Aktywne</Kind><PeriodFrom>2025-01</PeriodFrom><PeriodTo>2025-03</PeriodTo>" +
+            $"<Buffer>false</Buffer><IncludeBO>true</IncludeBO><OffBalanceAccounts>false</OffBalanceAccounts><YearEndTransfer>false</YearEndTransfer></{form}>";
+
+        [Fact]
+        public void TheTurnoversAndPerMonthCardIndexesReloadWithTheirWindowsFilter()
+        {
+            var turnovers = this.host.Attach(this.host.Resolve<AccountingTurnoversCardIndexViewModel>());
+            turnovers.UniqueId = "T1";
+            var perMonth = this.host.Attach(this.host.Resolve<AccountingTurnoversPerMonthCardIndexViewModel>());
+            perMonth.UniqueId = "M1";
+
+            this.host.Execute("AccountingTurnoverParameters", "Update", Parameters("AccountingTurnoverParameters", "T2"));
+            Assert.Null(turnovers.CurrentFilter);
+
+            this.host.Execute("AccountingTurnoverParameters", "Update", Parameters("AccountingTurnoverParameters", "T1"));
+            Assert.NotNull(turnovers.CurrentFilter);
+            Assert.Equal(turnovers.CurrentFilter, ((CardIndexQueryableSource)turnovers.Source).FilterString);
+
+            this.host.Execute("AccountingTurnoverPerMonthParameters", "Update", Parameters("AccountingTurnoverPerMonthParameters", "M1"));
+            Assert.NotNull(perMonth.CurrentFilter);
+            Assert.Equal(perMonth.CurrentFilter, ((CardIndexQueryableSource)perMonth.Source).FilterString);
+        }
+
+        [Fact]
+        public void TheTopPluginShowsTheParametersAndRepublishesTheFilterForACurrency()
+        {
+            var plugin = this.host.Attach((AccountingTurnoversCardIndexTopPluginViewModel)this.host.Resolve<ICardIndexPlugin<AccountingTurnoversTreeRow>>(nameof(AccountingTurnoversCardIndexTopPluginViewModel)));
+            plugin.UniqueId = "T1";
+            Assert.False(plugin.AreParametersSet);
+
+            plugin.OpenParametersDialogCommand.Execute(null);
+            var popup = (PopupUIService)this.host.Resolve<IPopupUIService>();
+            Assert.Equal("T1", XDocument.Parse(popup.LastArgs.InitialData).Root.Element("Uid").Value);
+            Assert.True(plugin.AreParametersSet);
+
+            this.host.Execute("AccountingTurnoverParameters", "Update", Parameters("AccountingTurnoverParameters", "T1", "201;202"));
+            Assert.Equal(("Aktywne", "201;202", "tak", "nie"), (plugin.AccountKind, plugin.ActualAccountText, plugin.ActualIncludeBOInTurnoversValue, plugin.ActualIncludeOffBalanceAccounts));
+
+            var modes = this.host.Published<BalancesDisplayModeChangedEvent>();
+            plugin.SelectedBalanceDisplayMode = BalanceDisplayMode.OneSided;
+            Assert.Equal(("T1", BalanceDisplayMode.OneSided), (modes.Single().UniqueId, modes.Single().DisplayMode));
+
+            var filters = this.host.Published<UniqueFilterAppliedEvent<AccountingTurnoversTreeRow>>();
+            plugin.AccountingTurnoversCurrency = plugin.AllCurrencies.Single(c => c.Shortcut == "EUR");
+            var manager = this.host.Resolve<IAccountingTurnoversCardIndexFilterManager>();
+            Assert.Equal("EUR", XDocument.Parse(manager.GetParametersFor(plugin)).Root.Element("EXTCurrency").Value);
+            Assert.StartsWith("YearId = 2 AND ", filters.Single().FilterString);
+            Assert.Equal("T1", filters.Single().UniqueId);
+        }
+
+        [Fact]
+        public void ANodeIsAnAncestorWhenItsFilledSegmentsMatch()
+        {
+            var node = new AccountingTurnoversTreeRow { Sort0 = 201, Sort1 = 1, Sort2 = 3 };
+
+            Assert.True(node.IsMyAncestor(new AccountingTurnoversTreeRow { Sort0 = 201, Sort1 = 1 }));
+            Assert.True(node.IsMyAncestor(new AccountingTurnoversTreeRow { Sort0 = 201 }));
+            Assert.False(node.IsMyAncestor(new AccountingTurnoversTreeRow { Sort0 = 201, Sort1 = 2 }));
+            Assert.False(node.IsMyAncestor(new AccountingTurnoversTreeRow { Sort0 = 202 }));
+        }
+    }
+}
