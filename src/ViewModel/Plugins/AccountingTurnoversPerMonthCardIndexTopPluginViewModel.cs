@@ -291,7 +291,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
             // Publishes a filter event with an empty id, which the subscription filter only lets
             // through while uidSensivity is empty.
             this.eventAggregator.GetEvent<PubSubEvent<UniqueFilterAppliedEvent<BusinessLayer.Entities.AccountingTurnoversPerMonthCardIndexDTO>>>()
-                .Publish(new UniqueFilterAppliedEvent<BusinessLayer.Entities.AccountingTurnoversPerMonthCardIndexDTO>(this, string.Empty));
+                .Publish(new UniqueFilterAppliedEvent<BusinessLayer.Entities.AccountingTurnoversPerMonthCardIndexDTO>(this, accountingTurnoversPerMonthCardIndexFilterManager.CreateFilterStringFor(this)));
         }
         
         private void SetCurrencyFilter()

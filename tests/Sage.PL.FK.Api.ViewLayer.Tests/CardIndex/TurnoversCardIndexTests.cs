@@ -75,6 +75,52 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
         }
 
         [Fact]
+        public void ThePerMonthTopPluginKeepsTheWindowsFilterForACurrency()
+        {
+            var plugin = this.host.Attach((AccountingTurnoversPerMonthCardIndexTopPluginViewModel)this.host.Resolve<ICardIndexPlugin<AccountingTurnoversPerMonthCardIndexDTO>>(nameof(AccountingTurnoversPerMonthCardIndexTopPluginViewModel)));
+            plugin.UniqueId = "M1";
+            plugin.OpenParametersDialogCommand.Execute(null);
+            Assert.Equal("M1", XDocument.Parse(((PopupUIService)this.host.Resolve<IPopupUIService>()).LastArgs.InitialData).Root.Element("Uid").Value);
+
+            this.host.Execute("AccountingTurnoverPerMonthParameters", "Update", Parameters("AccountingTurnoverPerMonthParameters", "M1", "201-1"));
+            Assert.Equal(("201-1", "tak"), (plugin.ActualAccountText, plugin.ActualIncludeBOInTurnoversValue));
+
+            var filters = this.host.Published<UniqueFilterAppliedEvent<AccountingTurnoversPerMonthCardIndexDTO>>();
+            plugin.AccountingTurnoversCurrency = plugin.AllCurrencies.Single(c => c.Shortcut == "USD");
+            var manager = this.host.Resolve<IAccountingTurnoversPerMonthCardIndexFilterManager>();
+            Assert.Equal("USD", XDocument.Parse(manager.GetParametersFor(plugin)).Root.Element("EXTCurrency").Value);
+            Assert.StartsWith("YearId = 2 AND ", filters.Single().FilterString);
+        }
+
+        [Fact]
+        public void ThePerMonthClipboardCopiesTheRowsOfTheWindowsQuery()
+        {
+            this.host.Execute("AccountingTurnoverPerMonthParameters", "Update", Parameters("AccountingTurnoverPerMonthParameters", "M1"));
+            var source = new CardIndexQueryableSource { Rows = new[] { new { Account = "201-1", DebitAmount = 5m } } };
+            var copier = new AccountingTurnoversPerMonthClipBoardCopier(new Sage.PL.App.Interfaces.UniqueElement("M1"), source,
+                this.host.Resolve<Sage.PL.FK.Api.Interfaces.Repositories.IAccountingTurnoversPerMonthCardIndexRepository>(), 100);
+
+            string text = copier.GetText(new Sage.PL.Common.Controls.Helpers.RawDataUseParameters { Columns = new[] { "Account", "DebitAmount" } });
+
+            Assert.Equal("Account\tDebitAmount" + System.Environment.NewLine + "201-1\t5" + System.Environment.NewLine, text);
+            var expected = this.host.Resolve<IAccountingTurnoversPerMonthCardIndexFilterManager>().GetQueryParametersFor(new Sage.PL.App.Interfaces.UniqueElement("M1"));
+            Assert.Equal(expected.Select(p => "@" + p.Item1 + "=" + p.Item2), source.Parameters.Select(p => p.ParameterName + "=" + p.Value));
+        }
+
+        [Fact]
+        public void TheTreeLayoutManagerStoresTheLayoutWithTheRowIndent()
+        {
+            var manager = new TreeViewLayoutManagerViewModel(null, null, null, null, null, null, null) { UseRowIndent = true };
+            const string layout = "<XtraSerializer><property name=\"View\"><property name=\"UseRowIndent\">False</property></property></XtraSerializer>";
+
+            manager.AddGridLayout("Drzewo", layout);
+            manager.AddGridLayout("Inne", "<XtraSerializer><property name=\"View\" /></XtraSerializer>");
+
+            Assert.Equal("True", XDocument.Parse(manager.GridLayouts["Drzewo"]).Descendants("property").Single(p => (string)p.Attribute("name") == "UseRowIndent").Value);
+            Assert.Single(XDocument.Parse(manager.GridLayouts["Inne"]).Descendants("property"), p => (string)p.Attribute("name") == "UseRowIndent");
+        }
+
+        [Fact]
         public void ANodeIsAnAncestorWhenItsFilledSegmentsMatch()
         {
             var node = new AccountingTurnoversTreeRow { Sort0 = 201, Sort1 = 1, Sort2 = 3 };
