@@ -11,19 +11,11 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
     /// </summary>
     public class AccountingRecordsViewUIService : AccountsPlanChooserUIService, IAccountingRecordsViewUIService
     {
-        private readonly IAccountingRecordsCardIndexFilterManager filterManager;
-        private readonly IPopupUIService popupUIService;
-        private readonly IContainerProvider container;
-
         public AccountingRecordsViewUIService(IFkNavigator fkNavigator, IAccountingRecordsCardIndexFilterManager filterManager, IPopupUIService popupUIService, IContainerProvider container)
-            : base(fkNavigator, "AccountingRecordParameters")
+            : base(fkNavigator, "AccountingRecordParameters", "Parametry zapisów na kontach", filterManager, popupUIService, container)
         {
-            this.filterManager = filterManager;
-            this.popupUIService = popupUIService;
-            this.container = container;
         }
 
-        public void ShowAccountingRecordsParameters(IUniqueElement uniqueElement)
-            => this.ShowParameters(uniqueElement, this.filterManager, this.popupUIService, this.container, "Parametry zapisów na kontach");
+        public void ShowAccountingRecordsParameters(IUniqueElement uniqueElement) => this.ShowParameters(uniqueElement);
     }
 }

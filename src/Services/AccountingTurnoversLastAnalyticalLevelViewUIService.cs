@@ -11,19 +11,11 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
     /// </summary>
     public class AccountingTurnoversLastAnalyticalLevelViewUIService : AccountsPlanChooserUIService, IAccountingTurnoversLastAnalyticalLevelViewUIService
     {
-        private readonly IAccountingTurnoversLastAnalyticalLevelCardIndexFilterManager filterManager;
-        private readonly IPopupUIService popupUIService;
-        private readonly IContainerProvider container;
-
         public AccountingTurnoversLastAnalyticalLevelViewUIService(IFkNavigator fkNavigator, IAccountingTurnoversLastAnalyticalLevelCardIndexFilterManager filterManager, IPopupUIService popupUIService, IContainerProvider container)
-            : base(fkNavigator, "AccountingTurnoversLastAnalyticalLevelParameters")
+            : base(fkNavigator, "AccountingTurnoversLastAnalyticalLevelParameters", "Parametry obrotów na ostatnim poziomie analityki", filterManager, popupUIService, container)
         {
-            this.filterManager = filterManager;
-            this.popupUIService = popupUIService;
-            this.container = container;
         }
 
-        public void ShowAccountingTurnoversLastAnalyticalLevelParameters(IUniqueElement uniqueElement)
-            => this.ShowParameters(uniqueElement, this.filterManager, this.popupUIService, this.container, "Parametry obrotów na ostatnim poziomie analityki");
+        public void ShowAccountingTurnoversLastAnalyticalLevelParameters(IUniqueElement uniqueElement) => this.ShowParameters(uniqueElement);
     }
 }

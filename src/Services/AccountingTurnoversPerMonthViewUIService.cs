@@ -11,19 +11,11 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
     /// </summary>
     public class AccountingTurnoversPerMonthViewUIService : AccountsPlanChooserUIService, IAccountingTurnoversPerMonthViewUIService
     {
-        private readonly IAccountingTurnoversPerMonthCardIndexFilterManager filterManager;
-        private readonly IPopupUIService popupUIService;
-        private readonly IContainerProvider container;
-
         public AccountingTurnoversPerMonthViewUIService(IFkNavigator fkNavigator, IAccountingTurnoversPerMonthCardIndexFilterManager filterManager, IPopupUIService popupUIService, IContainerProvider container)
-            : base(fkNavigator, "AccountingTurnoverPerMonthParameters")
+            : base(fkNavigator, "AccountingTurnoverPerMonthParameters", "Parametry obrotów miesięcznych", filterManager, popupUIService, container)
         {
-            this.filterManager = filterManager;
-            this.popupUIService = popupUIService;
-            this.container = container;
         }
 
-        public void ShowAccountingTurnoversParameters(IUniqueElement uniqueElement)
-            => this.ShowParameters(uniqueElement, this.filterManager, this.popupUIService, this.container, "Parametry obrotów miesięcznych");
+        public void ShowAccountingTurnoversParameters(IUniqueElement uniqueElement) => this.ShowParameters(uniqueElement);
     }
 }

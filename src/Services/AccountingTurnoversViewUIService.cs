@@ -11,19 +11,11 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
     /// </summary>
     public class AccountingTurnoversViewUIService : AccountsPlanChooserUIService, IAccountingTurnoversViewUIService
     {
-        private readonly IAccountingTurnoversCardIndexFilterManager filterManager;
-        private readonly IPopupUIService popupUIService;
-        private readonly IContainerProvider container;
-
         public AccountingTurnoversViewUIService(IFkNavigator fkNavigator, IAccountingTurnoversCardIndexFilterManager filterManager, IPopupUIService popupUIService, IContainerProvider container)
-            : base(fkNavigator, "AccountingTurnoverParameters")
+            : base(fkNavigator, "AccountingTurnoverParameters", "Parametry obrotów kont", filterManager, popupUIService, container)
         {
-            this.filterManager = filterManager;
-            this.popupUIService = popupUIService;
-            this.container = container;
         }
 
-        public void ShowAccountingTurnoversParameters(IUniqueElement uniqueElement)
-            => this.ShowParameters(uniqueElement, this.filterManager, this.popupUIService, this.container, "Parametry obrotów kont");
+        public void ShowAccountingTurnoversParameters(IUniqueElement uniqueElement) => this.ShowParameters(uniqueElement);
     }
 }

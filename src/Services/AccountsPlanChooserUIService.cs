@@ -12,7 +12,8 @@ using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
 namespace Sage.PL.FK.Api.ViewLayer.Services
 {
     /// <summary>
-    /// Wybór kont z planu kont do pola Konto okna parametrów; konta wpisywane rozdzielone ';'
+    /// Okno parametrów kartoteki: jego otwarcie dla okna kartoteki i wybór kont z planu kont do pola Konto
+    /// (konta wpisywane rozdzielone ';')
     /// </summary>
     public abstract class AccountsPlanChooserUIService
     {
@@ -28,32 +29,48 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
         /// </summary>
         private readonly string parametersName;
 
+        /// <summary>
+        /// Tytuł okna parametrów
+        /// </summary>
+        private readonly string title;
+
+        private readonly ICardIndexFilterManager filterManager;
+        private readonly IPopupUIService popupUIService;
+        private readonly IContainerProvider container;
+
         /// <param name="fkNavigator">Nawigacja FK</param>
         /// <param name="parametersName">Nazwa (korzeń danych) okna parametrów</param>
-        protected AccountsPlanChooserUIService(IFkNavigator fkNavigator, string parametersName)
+        /// <param name="title">Tytuł okna parametrów</param>
+        /// <param name="filterManager">Menadżer parametrów okien kartoteki</param>
+        protected AccountsPlanChooserUIService(IFkNavigator fkNavigator, string parametersName, string title,
+            ICardIndexFilterManager filterManager, IPopupUIService popupUIService, IContainerProvider container)
         {
             this.fkNavigator = fkNavigator;
             this.accountXPath = XPathExtensions.JoinWithRoot(parametersName, "Account");
             this.parametersName = parametersName;
+            this.title = title;
+            this.filterManager = filterManager;
+            this.popupUIService = popupUIService;
+            this.container = container;
         }
 
         /// <summary>
         /// Okno parametrów dla okna kartoteki; okno bez parametrów dostaje parametry domyślne
         /// </summary>
-        protected void ShowParameters(IUniqueElement uniqueElement, ICardIndexFilterManager filterManager, IPopupUIService popupUIService, IContainerProvider container, string title)
+        protected void ShowParameters(IUniqueElement uniqueElement)
         {
-            if (!filterManager.ContainsParametersFor(uniqueElement))
+            if (!this.filterManager.ContainsParametersFor(uniqueElement))
             {
-                filterManager.CreateParametersFor(uniqueElement);
+                this.filterManager.CreateParametersFor(uniqueElement);
             }
 
-            popupUIService.Show(
+            this.popupUIService.Show(
                 this.parametersName,
-                new PopupServicePresentationArgs { Title = title, Name = this.parametersName, IsSingleInstanceWindow = true },
+                new PopupServicePresentationArgs { Title = this.title, Name = this.parametersName, IsSingleInstanceWindow = true },
                 new PopupServiceArgs
                 {
-                    InitialData = filterManager.GetParametersFor(uniqueElement),
-                    DataOperationsService = container.Resolve<IDataOperationsService>("/" + this.parametersName),
+                    InitialData = this.filterManager.GetParametersFor(uniqueElement),
+                    DataOperationsService = this.container.Resolve<IDataOperationsService>("/" + this.parametersName),
                     PossibleButtons = PossibleResults.OkCancel
                 });
         }

@@ -125,32 +125,5 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
             var parameters = source.Parameters.ToDictionary(p => p.ParameterName, p => p.Value);
             Assert.Equal(("W1", 1, 0), (parameters["@uniqueId"], parameters["@showOffsetAccounts"], parameters["@showRecordFeatures"]));
         }
-
-        /// <summary>
-        /// The host's grid: a selection of rows by their ids.
-        /// </summary>
-        private class SelectedRows : ICardIndexGrid
-        {
-            public List<int> Ids { get; } = new List<int>();
-
-            public SelectionStatus SelectionStatus { get; private set; }
-
-            public int SelectedRowsCount => this.Ids.Count;
-
-            public event System.EventHandler RowSelectionChanged;
-
-            public void Raise(SelectionStatus status)
-            {
-                this.SelectionStatus = status;
-                this.RowSelectionChanged?.Invoke(this, System.EventArgs.Empty);
-            }
-
-            public string PrepareSqlSubqueryWithParameters(bool selection, string keyColumnAlias, string inputParameters)
-                => $"SELECT {keyColumnAlias} FROM Records({inputParameters}) WHERE {keyColumnAlias} IN ({string.Join(",", this.Ids)})";
-
-            public void SetFocus()
-            {
-            }
-        }
     }
 }

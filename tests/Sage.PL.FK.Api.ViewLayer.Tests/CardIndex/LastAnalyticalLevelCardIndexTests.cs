@@ -83,7 +83,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
             Assert.Equal((10m, 0m, 0m, 30m, 110m, 30m, 80m, 0m), Values(rows[0]));
             Assert.Equal((0m, 4m, 70m, 0m, 70m, 4m, 66m, 0m), Values(rows[1]));
 
-            var grid = new SelectedAccounts();
+            var grid = new SelectedRows { Ids = { 1, 2 } };
             plugin.SelectionViewModel = grid;
             grid.Raise(SelectionStatus.RowsSelected);
             Assert.Equal(146m.ToString("N"), TestHost.Eventually(() => plugin.BalanceSelectedDebitAmount, v => v != "Wczytywanie..."));
@@ -105,30 +105,5 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
 
         private static (decimal, decimal, decimal, decimal, decimal, decimal, decimal, decimal) Values(AccountingTurnoversLastAnalyticalLevelCardIndexDTO row) =>
             (row.BODebitAmount, row.BOCreditAmount, row.DebitAmount, row.CreditAmount, row.AccumulatedDebit, row.AccumulatedCredit, row.BalanceDebit, row.BalanceCredit);
-
-        /// <summary>
-        /// The host's grid with the rows 1 and 2 selected.
-        /// </summary>
-        private class SelectedAccounts : ICardIndexGrid
-        {
-            public SelectionStatus SelectionStatus { get; private set; }
-
-            public int SelectedRowsCount => 2;
-
-            public event EventHandler RowSelectionChanged;
-
-            public void Raise(SelectionStatus status)
-            {
-                this.SelectionStatus = status;
-                this.RowSelectionChanged?.Invoke(this, EventArgs.Empty);
-            }
-
-            public string PrepareSqlSubqueryWithParameters(bool selection, string keyColumnAlias, string inputParameters)
-                => $"SELECT {keyColumnAlias} FROM Turnovers({inputParameters}) WHERE {keyColumnAlias} IN (1,2)";
-
-            public void SetFocus()
-            {
-            }
-        }
     }
 }
