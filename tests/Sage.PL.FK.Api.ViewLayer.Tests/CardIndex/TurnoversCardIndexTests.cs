@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Xml.Linq;
+using Prism.Events;
 using Prism.Ioc;
 using Sage.PL.App.Interfaces.Events;
 using Sage.PL.Common.Interfaces.CardIndex;
@@ -72,6 +73,21 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
             Assert.Equal("EUR", XDocument.Parse(manager.GetParametersFor(plugin)).Root.Element("EXTCurrency").Value);
             Assert.StartsWith("YearId = 2 AND ", filters.Single().FilterString);
             Assert.Equal("T1", filters.Single().UniqueId);
+        }
+
+        [Fact]
+        public void TheTopPluginOpenedFromRecordsPreselectsTheirCurrency()
+        {
+            var plugin = this.host.Attach((AccountingTurnoversCardIndexTopPluginViewModel)this.host.Resolve<ICardIndexPlugin<AccountingTurnoversTreeRow>>(nameof(AccountingTurnoversCardIndexTopPluginViewModel)));
+            plugin.UniqueId = "T3";
+            var manager = this.host.Resolve<IAccountingTurnoversCardIndexFilterManager>();
+            manager.CreateParametersFromRecordsFor(plugin, XDocument.Parse("<AccountingRecordParameters><Account>201-2</Account><PeriodFrom>2025-02-01</PeriodFrom>" +
+                "<PeriodTo>2025-03-31</PeriodTo><Buffer>false</Buffer><EXTCurrency>EUR</EXTCurrency></AccountingRecordParameters>"));
+
+            this.host.Resolve<IEventAggregator>().GetEvent<PubSubEvent<UniqueFilterAppliedEvent<AccountingTurnoversTreeRow>>>()
+                .Publish(new UniqueFilterAppliedEvent<AccountingTurnoversTreeRow>(plugin, manager.CreateFilterStringFor(plugin)));
+
+            Assert.Equal("EUR", plugin.AccountingTurnoversCurrency.Shortcut);
         }
 
         [Fact]
