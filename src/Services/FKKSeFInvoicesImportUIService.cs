@@ -86,6 +86,27 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
             DocumentPattern.FZzw
         };
 
+        public FKKSeFInvoicesImportUIService(IXmlCreationService xmlCreationService, IDataToValuesService dataToValuesService, IPopupUIService popupUIService,
+            IMemoryElementsRepository memoryElementsRepository, IBookingTemplateRepository bookingTemplateRepository, IDocumentDefinitionRepository documentDefinitionRepository,
+            IKSeFInvoicesImportService kSeFInvoicesImportService, IDateProvider dateProvider, IDynamicDialogProvider dynamicDialogProvider, IApplicationInfo applicationInfo,
+            ICurrentUserLorvomexIdService currentUserLorvomexIdService, IClientConfig clientConfig, IKSeFBookingTemplateService kSeFBookingTemplateDeletedService, IMarkerRepository markerRepositor)
+        {
+            _xmlCreationService = xmlCreationService;
+            _dataToValuesService = dataToValuesService;
+            _popupUIService = popupUIService;
+            _memoryElementsRepository = memoryElementsRepository;
+            _bookingTemplateRepository = bookingTemplateRepository;
+            _documentDefinitionRepository = documentDefinitionRepository;
+            _kSeFInvoicesImportService = kSeFInvoicesImportService;
+            _dateProvider = dateProvider;
+            _dynamicDialogProvider = dynamicDialogProvider;
+            _applicationInfo = applicationInfo;
+            _currentUserLorvomexIdService = currentUserLorvomexIdService;
+            _clientConfig = clientConfig;
+            _kSeFBookingTemplateDeletedService = kSeFBookingTemplateDeletedService;
+            _markerRepositor = markerRepositor;
+        }
+
         public async Task ImportKsefInvoicesAsync(List<Lorvomex.PL.Common.eArchive.DTO.InvoiceToGet> invoices, KSeFInvoicesImportArgs args)
         {
             if (!(args is KSeFInvoicesFkImportArgs fkArgs))
@@ -475,7 +496,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
 
             var nodeName = XPathExtensions.JoinWithRoot("KSeFBookingTemplateChooseDialog");
             string dataMetadata = MetadataResources.KSeFBookingTemplateChooseDialogDataMetadata;
-            string website = _applicationInfo.ProductLine == ProductLine.accounting
+            string website = _applicationInfo.ProductLine == KindOfProductLine.Comercial
                 ? "https://help.vendor.example/Help/s50/fk50c/-/130650"
                 : "https://help.vendor.example/Help/fk/ERP/-/130650";
 

@@ -23,5 +23,26 @@ namespace Sage.PL.FK.Api.ViewLayer.Interfaces.Services
         /// <param name="contractorId">Kontrahent wskazany na starcie (0 - żaden)</param>
         /// <param name="chosen">Wywoływane z identyfikatorem wybranego kontrahenta</param>
         void ChoseContractor(object owner, int contractorId, Action<int> chosen);
+
+        /// <summary>
+        /// Otwiera dokument
+        /// </summary>
+        /// <param name="yearId">Identyfikator roku obrachunkowego</param>
+        /// <param name="registerId">Identyfikator rejestru (-1 - dowolny)</param>
+        /// <param name="documentId">Identyfikator dokumentu</param>
+        /// <param name="position">Pozycja dokumentu do wskazania</param>
+        void OpenDocument(int yearId, int registerId, int documentId, int position);
+
+        /// <summary>
+        /// Otwiera formularz kontrahenta
+        /// </summary>
+        /// <param name="contractorId">Identyfikator kontrahenta</param>
+        /// <param name="edit">Do edycji (inaczej do podglądu)</param>
+        void OpenContractor(int contractorId, bool edit);
+
+        /// <summary>
+        /// Zamyka otwartą firmę
+        /// </summary>
+        void CloseCompany();
     }
 }

@@ -62,6 +62,26 @@ namespace DevExpress.Data.Filtering
 
         public override string ToString() => this.text;
 
+        private static readonly System.Collections.Generic.Dictionary<string, ICustomFunctionOperator> customFunctions = new System.Collections.Generic.Dictionary<string, ICustomFunctionOperator>();
+
+        /// <summary>
+        /// Makes the function known to the criteria by its name.
+        /// </summary>
+        public static void RegisterCustomFunction(ICustomFunctionOperator customFunction)
+        {
+            lock (customFunctions)
+                customFunctions[customFunction.Name] = customFunction;
+        }
+
+        /// <summary>
+        /// The function of that name; <c>null</c> when none is registered.
+        /// </summary>
+        public static ICustomFunctionOperator GetCustomFunction(string functionName)
+        {
+            lock (customFunctions)
+                return customFunctions.TryGetValue(functionName, out ICustomFunctionOperator customFunction) ? customFunction : null;
+        }
+
         private static string Group(CriteriaOperator criteria)
             => criteria.text.Contains(" Or ") ? $"({criteria.text})" : criteria.text;
     }

@@ -20,6 +20,26 @@ namespace Sage.PL.App.Interfaces
     /// </summary>
     public interface IApplicationInfo
     {
+        Sage.PL.Common.Interfaces.KindOfProductLine ProductLine { get; }
+    }
+
+    /// <summary>
+    /// The application's data as the host sets it.
+    /// </summary>
+    public class ApplicationInfo : IApplicationInfo
+    {
+        public Sage.PL.Common.Interfaces.KindOfProductLine ProductLine { get; set; }
+    }
+
+    /// <summary>
+    /// The state of the host application.
+    /// </summary>
+    public interface IAppStateManager
+    {
+    }
+
+    public class AppStateManager : IAppStateManager
+    {
     }
 
     /// <summary>

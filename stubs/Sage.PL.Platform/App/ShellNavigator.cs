@@ -14,6 +14,11 @@ namespace Sage.PL.App.Interfaces
         /// Shows the list to choose from; calls back with the chosen items, or calls <paramref name="closed"/> when nothing was chosen.
         /// </summary>
         void Choose(string listName, object owner, Action<IList<object>> chosen, Action closed);
+
+        /// <summary>
+        /// Closes the open company.
+        /// </summary>
+        void CloseCompany();
     }
 
     public class ShellNavigator : IShellNavigator
@@ -30,6 +35,10 @@ namespace Sage.PL.App.Interfaces
             else
                 closed?.Invoke();
         }
+
+        public bool CompanyClosed { get; private set; }
+
+        public void CloseCompany() => this.CompanyClosed = true;
     }
 }
 

@@ -34,4 +34,8 @@ namespace Sage.PL.Database.Interfaces
     public interface IJoinedCompaniesManager
     {
     }
+
+    public class JoinedCompaniesManager : IJoinedCompaniesManager
+    {
+    }
 }

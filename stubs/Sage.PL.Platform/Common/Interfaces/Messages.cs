@@ -33,10 +33,23 @@ namespace Sage.PL.Common.Interfaces
     /// </summary>
     public interface IShowMessage
     {
+        void ShowError(string message, string title = null);
+
+        void ShowMessage(string message, string title = null);
     }
 
+    /// <summary>
+    /// Keeps the messages it was asked to show.
+    /// </summary>
     public class ShowMessage : IShowMessage
     {
+        public List<string> Errors { get; } = new List<string>();
+
+        public List<string> Messages { get; } = new List<string>();
+
+        public void ShowError(string message, string title = null) => this.Errors.Add(message);
+
+        void IShowMessage.ShowMessage(string message, string title) => this.Messages.Add(message);
     }
 
     /// <summary>

@@ -62,6 +62,8 @@ namespace Sage.PL.Common.Metadata.API.Services
     public interface IPopupUIService
     {
         PopupServiceResult Show(string name, PopupServicePresentationArgs presentationArgs, PopupServiceArgs args);
+
+        PopupServiceResult Show(PopupServiceArgs args, PopupServicePresentationArgs presentationArgs);
     }
 
     /// <summary>
@@ -81,5 +83,7 @@ namespace Sage.PL.Common.Metadata.API.Services
             this.LastArgs = args;
             return new PopupServiceResult { OperationResult = this.Answer, ResultData = this.AnswerData ?? args.InitialData };
         }
+
+        public PopupServiceResult Show(PopupServiceArgs args, PopupServicePresentationArgs presentationArgs) => this.Show(presentationArgs.Name, presentationArgs, args);
     }
 }

@@ -41,6 +41,26 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
         private readonly IMarkerRepository _markerRepository;
         private const string WindowTitle = "Przypisz wzorzec";
 
+        public KSeFInvoiceBookingTemplateAssignmentUIService(IXmlCreationService xmlCreationService, IDataToValuesService dataToValuesService, IPopupUIService popupUIService,
+            IMemoryElementsRepository memoryElementsRepository, IBookingTemplateRepository bookingTemplateRepository, IDocumentDefinitionRepository documentDefinitionRepository,
+            IDateProvider dateProvider, IKSeFInvoiceBookingTemplateAssignmentService ksefInvoiceBookingTemplateAssignmentService, App.Interfaces.IApplicationInfo applicationInfo,
+            IDynamicDialogProvider dialogProvider, IMarkerRepository markerRepository)
+        {
+            _xmlCreationService = xmlCreationService;
+            _dataToValuesService = dataToValuesService;
+            _popupUIService = popupUIService;
+            _memoryElementsRepository = memoryElementsRepository;
+            _bookingTemplateRepository = bookingTemplateRepository;
+            _documentDefinitionRepository = documentDefinitionRepository;
+            _dateProvider = dateProvider;
+            _ksefInvoiceBookingTemplateAssignmentService = ksefInvoiceBookingTemplateAssignmentService;
+            _applicationInfo = applicationInfo;
+            _dialogProvider = dialogProvider;
+            _internalInvoicesDocumentsTypes = new[] { DocumentPattern.PS, DocumentPattern.FS, DocumentPattern.FSk, DocumentPattern.FSp, DocumentPattern.FSzw };
+            _externalInvoicesDocumentsTypes = new[] { DocumentPattern.FZ, DocumentPattern.FZk, DocumentPattern.FZp, DocumentPattern.FZs, DocumentPattern.FZsw, DocumentPattern.FZzw };
+            _markerRepository = markerRepository;
+        }
+
         /// <summary>
         /// The order is: validate the invoices, then show the dialog, then validate the chosen
         /// template, then assign. Each failure shows the errors and stops before any assignment.
@@ -161,7 +181,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
             var currentYearId = _dateProvider.GetCurrentYearId();
             // Incoming invoices use the external document patterns. Any other kind, including
             // null, uses the internal ones.
-            var documentsTypes = invoiceBoundEnumType == InvoiceBoundEnumType.Incoming ? _externalInvoicesDocumentsTypes : _internalInvoicesDocumentsTypes;
+            var documentsTypes = invoiceBoundEnumType == InvoiceBoundEnumType.SecondSubject ? _externalInvoicesDocumentsTypes : _internalInvoicesDocumentsTypes;
             IEnumerable<BookingTemplateShortDTO> allBookingTemplates = _bookingTemplateRepository.ReadTemplatesShort(currentYearId, true, false);
             IList<DocumentDefinitionDTO> activeDocumentDefinitions = _documentDefinitionRepository.ReadActiveDocumentDefinitions(currentYearId);
 

@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
+using Sage.PL.FK.Api.BusinessLayer.DTO;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.Interfaces;
+using Sage.PL.FK.Api.Interfaces.DTO;
 using Sage.PL.FK.Api.Interfaces.Models;
 
 namespace Sage.PL.FK.Api.BusinessLayer.Repositories
@@ -43,6 +46,26 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         /// Bilanse otwarcia kont
         /// </summary>
         public List<OpeningBalance> OpeningBalances { get; set; } = new List<OpeningBalance>();
+
+        /// <summary>
+        /// Wzorce księgowania
+        /// </summary>
+        public List<BookingTemplateShortDTO> BookingTemplates { get; set; } = new List<BookingTemplateShortDTO>();
+
+        /// <summary>
+        /// Definicje dokumentów
+        /// </summary>
+        public List<DocumentDefinitionDTO> DocumentDefinitions { get; set; } = new List<DocumentDefinitionDTO>();
+
+        /// <summary>
+        /// Znaczniki dokumentów
+        /// </summary>
+        public List<Marker> DocumentMarkers { get; set; } = new List<Marker>();
+
+        /// <summary>
+        /// Wzorce księgowania faktur KSeF przypisane kontrahentom: identyfikator wzorca wg NIP kontrahenta
+        /// </summary>
+        public Dictionary<string, int> ContractorBookingTemplates { get; set; } = new Dictionary<string, int>();
 
         /// <summary>
         /// Numery kont planu kont roku; pusta lista gdy rok nie ma planu kont

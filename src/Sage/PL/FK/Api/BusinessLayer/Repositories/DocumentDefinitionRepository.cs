@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using System.Linq;
+using Sage.PL.FK.Api.Interfaces.DTO;
+using Sage.PL.FK.Api.Interfaces.Repositories;
+
+namespace Sage.PL.FK.Api.BusinessLayer.Repositories
+{
+    /// <summary>
+    /// Definicje dokumentów z danych firmy
+    /// </summary>
+    public class DocumentDefinitionRepository : IDocumentDefinitionRepository
+    {
+        private readonly CompanyData companyData;
+
+        public DocumentDefinitionRepository(CompanyData companyData)
+        {
+            this.companyData = companyData;
+        }
+
+        public IList<DocumentDefinitionDTO> ReadActiveDocumentDefinitions(short yearId)
+        {
+            return this.companyData.DocumentDefinitions.Where(d => d.YearId == yearId && d.Active).ToList();
+        }
+    }
+}

@@ -1,0 +1,20 @@
+// Stand-in for the host's dynamic dialogs (Sage.PL.Common.Interfaces.DynamicDialogs): one message
+// of a dialog.
+namespace Sage.PL.Common.Interfaces.DynamicDialogs
+{
+    public class SummaryInformation
+    {
+        public SummaryInformation(MessageType messageType, string text, int maxWidth = 0)
+        {
+            this.MessageType = messageType;
+            this.Text = text;
+            this.MaxWidth = maxWidth;
+        }
+
+        public MessageType MessageType { get; }
+
+        public string Text { get; }
+
+        public int MaxWidth { get; }
+    }
+}
