@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Lorvomex.Business.Cloud.ViewLayer.Interfaces.Services;
 using Prism.Ioc;
 using Prism.Modularity;
 using Sage.PL.Common.Interfaces.CardIndex;
+using Sage.PL.Common.Interfaces.UserOperationsHistory;
 using Sage.PL.Common.Metadata.API.Services;
+using Sage.PL.FK.Api.ApplicationLayer.Services;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
@@ -13,6 +16,7 @@ using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.Interfaces.Services;
+using Sage.PL.FK.Api.ViewLayer.Helpers;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels;
 using Sage.PL.FK.Api.ViewLayer.Manager;
@@ -108,10 +112,26 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterForms<IDataOperationsService, AccountNoteDataOperationsUIService>(containerRegistry, AccountNoteDataOperationsUIService.DataXPaths);
             RegisterForms<IDataOperationsService, DeclarationDataOperationsUIService>(containerRegistry, DeclarationDataOperationsUIService.DataXPaths);
             RegisterForms<IUIMetadataService, DeclarationParametersUIMetadataService>(containerRegistry, DeclarationParametersUIMetadataService.DataXPaths);
+
+            // Obszar 12: faktury KSeF, kontrahenci, komunikaty walidacji, wylogowanie, plik XML, historia operacji
+            containerRegistry.RegisterSingleton<IBookingTemplateRepository, BookingTemplateRepository>();
+            containerRegistry.RegisterSingleton<IDocumentDefinitionRepository, DocumentDefinitionRepository>();
+            containerRegistry.RegisterSingleton<IMarkerRepository, MarkerRepository>();
+            containerRegistry.RegisterSingleton<IKSeFBookingTemplateService, KSeFBookingTemplateService>();
+            containerRegistry.RegisterSingleton<IKSeFInvoiceBookingTemplateAssignmentService, KSeFInvoiceBookingTemplateAssignmentService>();
+            containerRegistry.RegisterSingleton<IKSeFInvoicesImportUIService, FKKSeFInvoicesImportUIService>();
+            containerRegistry.RegisterSingleton<IKSeFInvoiceBookingTemplateAssignmentUIService, KSeFInvoiceBookingTemplateAssignmentUIService>();
+            containerRegistry.RegisterSingleton<IContractorsUIService, ContractorsUIService>();
+            containerRegistry.RegisterSingleton<IFkApiValidationInfoUIService, FkApiValidationInfoUIService>();
+            containerRegistry.RegisterSingleton<ILogoutService, LogoutService>();
+            containerRegistry.RegisterSingleton<IPickXmlFileDialogUIService, PickXmlFileDialogUIService>();
+            containerRegistry.RegisterSingleton<IUserOperationsHistoryObjectDetailsUIService, UserOperationsHistoryDetailsUIService>();
         }
 
         public void OnInitialized(IContainerProvider containerProvider)
         {
+            // Funkcja filtrów CurrentProgramDate() podaje datę księgowania programu
+            CurrentProgramDateOperator.Register(containerProvider.Resolve<IDateProvider>());
         }
 
         /// <summary>
