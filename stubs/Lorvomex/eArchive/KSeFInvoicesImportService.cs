@@ -79,23 +79,27 @@ namespace Lorvomex.PL.Common.eArchive.API.Interfaces
             }
         }
 
-        public Task ProcessKseFInvoicesImportedToBufferAsync() => Task.Run(() =>
+        public Task ProcessKseFInvoicesImportedToBufferAsync() => this.Process(() =>
         {
-            this.ThrowFault();
             this.InBuffer.AddRange(this.Imported);
             this.Imported.Clear();
         });
 
-        public Task ProcessKseFInvoiceDeletedFromBufferAsync(Guid invoiceId) => Task.Run(() =>
-        {
-            this.ThrowFault();
-            this.InBuffer.RemoveAll(i => i.Id == invoiceId);
-        });
+        public Task ProcessKseFInvoiceDeletedFromBufferAsync(Guid invoiceId) => this.Process(() => this.InBuffer.RemoveAll(i => i.Id == invoiceId));
 
-        private void ThrowFault()
+        /// <summary>
+        /// Runs the processing in the background; it fails with the fault set when it was called.
+        /// </summary>
+        private Task Process(Action process)
         {
-            if (this.Fault != null)
-                throw this.Fault;
+            Exception fault = this.Fault;
+            return Task.Run(() =>
+            {
+                if (fault != null)
+                    throw fault;
+                lock (this.InBuffer)
+                    process();
+            });
         }
     }
 }

@@ -1,7 +1,5 @@
-// Stand-in for the host's rights of the signed-in user (Sage.PL.Users.Interfaces.Services): the
-// user has the rights the host (a test, the example) grants.
-using System.Collections.Generic;
-
+// Stand-in for the host's rights of the signed-in user (Sage.PL.Users.Interfaces.Services): every
+// right is answered with the value the host (a test, the example) set.
 namespace Sage.PL.Users.Interfaces.Services
 {
     public interface IPermissionsManager
@@ -14,8 +12,8 @@ namespace Sage.PL.Users.Interfaces.Services
 
     public class PermissionsManager : IPermissionsManager
     {
-        public HashSet<string> Granted { get; } = new HashSet<string>();
+        public bool Allowed { get; set; } = true;
 
-        public bool SafeVerifyAccess(string right) => this.Granted.Contains(right);
+        public bool SafeVerifyAccess(string right) => this.Allowed;
     }
 }
