@@ -133,7 +133,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.KSeF
             this.Cloud.Imported.Add(invoice);
 
             service.ProcessKseFInvoicesImportedToBuffer();
-            Assert.Equal(new[] { invoice }, TestHost.Eventually(() => this.Cloud.InBuffer.ToList(), b => b.Count == 1));
+            TestHost.Eventually(() => this.Cloud.InBuffer.Count, c => c == 1);
+            Assert.Same(invoice, this.Cloud.InBuffer.Single());
 
             this.Cloud.Fault = new BadConfigurationException("Brak konfiguracji");
             service.ProcessKseFInvoiceDeletedFromBuffer(invoice.Id);
@@ -141,7 +142,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.KSeF
             this.Cloud.Fault = new EArchiveException("Usługa chwilowo niedostępna", true);
             service.ProcessKseFInvoiceDeletedFromBuffer(invoice.Id);
 
-            var error = TestHost.Eventually(() => this.Dialogs.Shown.ToList(), d => d.Count > 0).Single();
+            TestHost.Eventually(() => this.Dialogs.Shown.Count, c => c > 0);
+            var error = this.Dialogs.Shown.Single();
             Assert.Equal("Usuwanie z bufora", error.Title);
             Assert.Equal("Usługa chwilowo niedostępna", error.Texts.First());
             Assert.StartsWith("NIP firmy: 5260250274", error.Texts.Last());
@@ -166,7 +168,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.KSeF
 
             SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
             this.host.Resolve<IKSeFInvoicesImportUIService>().ProcessBookingTemplateDeleted(2);
-            Assert.Empty(TestHost.Eventually(() => this.data.ContractorBookingTemplates.Keys.ToList(), k => k.Count == 0));
+            Assert.Equal(0, TestHost.Eventually(() => this.data.ContractorBookingTemplates.Count, c => c == 0));
         }
 
         [Fact]

@@ -99,14 +99,23 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Services
             Assert.True(this.host.Resolve<IPickXmlFileDialogUIService>().IsImportDocumentsFromXmlEnabled);
             Assert.True(this.host.Resolve<IContractorsUIService>().ShouldShowOldContractorForm);
         }
+    }
 
+    /// <summary>
+    /// The filter function is static: every start registers its date provider, so no other test starts a host meanwhile.
+    /// </summary>
+    [CollectionDefinition(nameof(CurrentProgramDateTests), DisableParallelization = true)]
+    [Collection(nameof(CurrentProgramDateTests))]
+    public class CurrentProgramDateTests
+    {
         [Fact]
         public void CurrentProgramDateInAFilterIsThePostingDate()
         {
+            TestHost.Start(TestHost.Data(new DateTime(2025, 3, 31)));
             var function = (ICustomFunctionOperatorFormattable)CriteriaOperator.GetCustomFunction("CurrentProgramDate");
 
-            Assert.Equal(new DateTime(2025, 5, 20), function.Evaluate());
-            Assert.Equal("'2025-05-20'", function.Format(typeof(object)));
+            Assert.Equal(new DateTime(2025, 3, 31), function.Evaluate());
+            Assert.Equal("'2025-03-31'", function.Format(typeof(object)));
         }
     }
 }
