@@ -57,6 +57,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Reports
         {
             // The fields must be loaded before CreateReport runs, because every band reads
             // DeclarationDataField while it is being built.
+            DeclarationDataField.Clear();
             declarationDataRepository
                 .ReadDeclarationFields(declarationId)
                 .ToList()

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using Sage.PL.App.Interfaces;
 using Sage.PL.FK.Api.Interfaces;
+using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
 
 namespace Sage.PL.FK.Api.ViewLayer.Services
@@ -14,11 +16,13 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
     {
         private readonly IShellNavigator shellNavigator;
         private readonly IDateProvider dateProvider;
+        private readonly IAccountingRecordsCardIndexFilterManager accountingRecordsFilterManager;
 
-        public FkNavigator(IShellNavigator shellNavigator, IDateProvider dateProvider)
+        public FkNavigator(IShellNavigator shellNavigator, IDateProvider dateProvider, IAccountingRecordsCardIndexFilterManager accountingRecordsFilterManager)
         {
             this.shellNavigator = shellNavigator;
             this.dateProvider = dateProvider;
+            this.accountingRecordsFilterManager = accountingRecordsFilterManager;
         }
 
         public void ChooseAccountsFromPlan(object owner, Action<int, IList<string>> chosen, Action closed)
@@ -29,6 +33,23 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
         public void ChoseContractor(object owner, int contractorId, Action<int> chosen)
         {
             this.shellNavigator.Choose("Contractors", owner, items => chosen(Convert.ToInt32(items.First())), null);
+        }
+
+        /// <summary>
+        /// Nowe okno zapisów na kontach z parametrami jak przy przejściu z obrotów: konto, okres (narastająco od bilansu otwarcia), bufor i wynik finansowy
+        /// </summary>
+        public void OpenAccountEntries(string account, int buffer, int excludeFinancialResult, int accumulated, string period)
+        {
+            var uid = new UniqueElement(Guid.NewGuid().ToString());
+            var parameters = new XDocument(new XElement("AccountingTurnoverParameters",
+                new XElement("Account", account),
+                new XElement("PeriodFrom", accumulated == 1 ? "BO" : period + "-01"),
+                new XElement("PeriodTo", period + "-01"),
+                new XElement("Buffer", (buffer == 1).ToString().ToLowerInvariant()),
+                new XElement("YearEndTransfer", (excludeFinancialResult == 0).ToString()),
+                new XElement("EXTCurrency", "Wszystkie")));
+            this.accountingRecordsFilterManager.CreateParametersFromTurnoversFor(uid, parameters);
+            this.shellNavigator.OpenView("AccountingRecordsCardIndexView", uid);
         }
     }
 }

@@ -50,6 +50,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
             // this view model at once.
             DataContext = viewModel;
             _viewModel = viewModel;
+            ExportToExcelCommand = viewModel.ExportToExcelCommand;
 
             _serviceLocator = serviceLocator;
             _shellNavigator = shellNavigator;
@@ -225,11 +226,11 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
             {
                 if (view.viewModel.SetCost)
                 {
-                    _viewModel.GroupSetProfitCost(AccountKind.Cost);
+                    _viewModel.GroupSetProfitCost(AccountKind.AccountKindCost);
                 }
                 else
                 {
-                    _viewModel.GroupSetProfitCost(AccountKind.Profit);
+                    _viewModel.GroupSetProfitCost(AccountKind.AccountKindProfit);
                 }
 
                 // Flags are recomputed after the group change so IsNoErrors reflects the new kinds

@@ -23,5 +23,15 @@ namespace Sage.PL.FK.Api.ViewLayer.Interfaces.Services
         /// <param name="contractorId">Kontrahent wskazany na starcie (0 - żaden)</param>
         /// <param name="chosen">Wywoływane z identyfikatorem wybranego kontrahenta</param>
         void ChoseContractor(object owner, int contractorId, Action<int> chosen);
+
+        /// <summary>
+        /// Otwarcie zapisów konta (kartoteka zapisów na kontach)
+        /// </summary>
+        /// <param name="account">Konto, z kontami analitycznymi</param>
+        /// <param name="buffer">1 - z zapisami w buforze</param>
+        /// <param name="excludeFinancialResult">1 - bez kwot wyksięgowanych na konto "Wynik finansowy"</param>
+        /// <param name="accumulated">1 - od początku roku, 0 - za sam okres</param>
+        /// <param name="period">Okres "yyyy-MM"</param>
+        void OpenAccountEntries(string account, int buffer, int excludeFinancialResult, int accumulated, string period);
     }
 }

@@ -45,6 +45,13 @@ namespace DevExpress.Xpf.Grid
 
         public string FieldName { get; set; }
 
+        /// <summary>
+        /// The value a column shows when it names no field.
+        /// </summary>
+        public System.Windows.Data.BindingBase Binding { get; set; }
+
+        public DevExpress.XtraGrid.ColumnSortMode SortMode { get; set; }
+
         public BaseEditSettings EditSettings { get; set; }
 
         public ColumnSortOrder SortOrder { get; set; }
@@ -157,6 +164,15 @@ namespace DevExpress.Xpf.Grid
 
         public event FilterPopupEventHandler ShowFilterPopup;
 
+        public event GridRowValidationEventHandler ValidateRow;
+
+        /// <summary>
+        /// Ends a cell edit; the stand-in opens no editor, so there is nothing to commit.
+        /// </summary>
+        public void CommitEditing()
+        {
+        }
+
         public void MoveNextRow() => this.FocusedRowHandle = Math.Min(this.FocusedRowHandle + 1, this.Owner.VisibleRowCount - 1);
 
         public void RaiseShowFilterPopup(PopupBaseEdit edit) => this.ShowFilterPopup?.Invoke(this, new FilterPopupEventArgs(edit));
@@ -169,14 +185,31 @@ namespace DevExpress.Xpf.Grid
     {
         private readonly Dictionary<string, string> columnFilters = new Dictionary<string, string>();
 
-        public IEnumerable ItemsSource { get; set; }
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
+            nameof(ItemsSource), typeof(IEnumerable), typeof(DataControlBase));
+
+        public IEnumerable ItemsSource
+        {
+            get => (IEnumerable)this.GetValue(ItemsSourceProperty);
+            set => this.SetValue(ItemsSourceProperty, value);
+        }
 
         /// <summary>
-        /// The column filters joined into one criterion.
+        /// The column filters joined into one criterion; setting it replaces them all.
         /// </summary>
         public string FilterString
         {
             get => this.columnFilters.Values.Select(CriteriaOperator.Parse).Aggregate((CriteriaOperator)null, (all, next) => all & next)?.ToString() ?? string.Empty;
+            set
+            {
+                this.columnFilters.Clear();
+                if (!string.IsNullOrEmpty(value))
+                {
+                    this.columnFilters[string.Empty] = value;
+                }
+
+                this.FilterChanged?.Invoke(this, new RoutedEventArgs());
+            }
         }
 
         public event RoutedEventHandler FilterChanged;
@@ -214,7 +247,27 @@ namespace DevExpress.Xpf.Grid
 
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
 
-        public TableView View { get; }
+        public static readonly DependencyProperty SelectedItemsProperty = DependencyProperty.Register(
+            nameof(SelectedItems), typeof(IList), typeof(GridControl));
+
+        public TableView View
+        {
+            get;
+            set
+            {
+                field = value;
+                value.Owner = this;
+            }
+        }
+
+        /// <summary>
+        /// The selected rows (the list the grid keeps in step with its selection).
+        /// </summary>
+        public IList SelectedItems
+        {
+            get => (IList)this.GetValue(SelectedItemsProperty);
+            set => this.SetValue(SelectedItemsProperty, value);
+        }
 
         public MultiSelectMode SelectionMode { get; set; }
 
@@ -227,6 +280,15 @@ namespace DevExpress.Xpf.Grid
         public int TotalRowsCount => this.VisibleRowCount;
 
         public event RoutedEventHandler StartSorting;
+
+        public event CustomColumnSortEventHandler CustomColumnSort;
+
+        /// <summary>
+        /// Reads the rows again; the stand-in keeps no copy of them, so it reads them when asked.
+        /// </summary>
+        public void RefreshData()
+        {
+        }
 
         /// <summary>
         /// The sum of the item's column over the rows; <c>null</c> when the item sums nothing.

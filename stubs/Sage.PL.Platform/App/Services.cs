@@ -20,6 +20,15 @@ namespace Sage.PL.App.Interfaces
     /// </summary>
     public interface IApplicationInfo
     {
+        string ProductNameWithLineAndCompanyAndVersion { get; }
+    }
+
+    /// <summary>
+    /// Returns the product name the host set.
+    /// </summary>
+    public class ApplicationInfo : IApplicationInfo
+    {
+        public string ProductNameWithLineAndCompanyAndVersion { get; set; }
     }
 
     /// <summary>

@@ -14,6 +14,18 @@ namespace Sage.PL.App.Interfaces
         /// Shows the list to choose from; calls back with the chosen items, or calls <paramref name="closed"/> when nothing was chosen.
         /// </summary>
         void Choose(string listName, object owner, Action<IList<object>> chosen, Action closed);
+
+        void ShowError(string message);
+
+        /// <summary>
+        /// Shows the view in a dialog window; the result the window was closed with.
+        /// </summary>
+        bool? ShowDialog(object view, string title, Enums.WindowLayoutType layoutType);
+
+        /// <summary>
+        /// Opens the view registered under the name for the window's parameters.
+        /// </summary>
+        void OpenView(string viewName, IUniqueElement uniqueElement);
     }
 
     public class ShellNavigator : IShellNavigator
@@ -22,6 +34,24 @@ namespace Sage.PL.App.Interfaces
         /// The items chosen from each list; a list with no entry is closed without a choice.
         /// </summary>
         public Dictionary<string, IList<object>> Selections { get; } = new Dictionary<string, IList<object>>();
+
+        public List<string> Errors { get; } = new List<string>();
+
+        /// <summary>
+        /// The result every dialog closes with.
+        /// </summary>
+        public bool? DialogResult { get; set; }
+
+        /// <summary>
+        /// The views opened, with their windows.
+        /// </summary>
+        public List<KeyValuePair<string, IUniqueElement>> Opened { get; } = new List<KeyValuePair<string, IUniqueElement>>();
+
+        public void ShowError(string message) => this.Errors.Add(message);
+
+        public bool? ShowDialog(object view, string title, Enums.WindowLayoutType layoutType) => this.DialogResult;
+
+        public void OpenView(string viewName, IUniqueElement uniqueElement) => this.Opened.Add(new KeyValuePair<string, IUniqueElement>(viewName, uniqueElement));
 
         public void Choose(string listName, object owner, Action<IList<object>> chosen, Action closed)
         {

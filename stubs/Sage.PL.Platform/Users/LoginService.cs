@@ -8,6 +8,11 @@ namespace Sage.PL.Users.Interfaces
     public class User
     {
         public int Id { get; set; }
+
+        /// <summary>
+        /// Login, np. "DOMENA\\jan"
+        /// </summary>
+        public string Login { get; set; }
     }
 }
 

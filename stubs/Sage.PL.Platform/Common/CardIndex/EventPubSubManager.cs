@@ -9,6 +9,7 @@ namespace Sage.PL.App.Interfaces.Services
     public enum EventPubSubScope
     {
         Global,
+        GlobalEvent,
         Process,
         Local,
         OnlyThisInstance

@@ -34,6 +34,14 @@ namespace Sage.PL.Common.Wpf.ViewModel
             }
         }
 
+        /// <summary>
+        /// The view model of a window the host does not hand a signal manager: it makes its own over the host's events.
+        /// </summary>
+        protected void CreateMasterSignalManager(Prism.Events.IEventAggregator eventAggregator)
+        {
+            this.SignalManager = new EventPubSubManager(eventAggregator);
+        }
+
         protected virtual void SubscribeSignals()
         {
         }

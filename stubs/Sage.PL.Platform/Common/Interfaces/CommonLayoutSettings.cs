@@ -30,6 +30,11 @@ namespace Sage.PL.Common.Interfaces
     {
         CommonUserSetting ReadLayoutSetting(string app, string settingKey, string settingName, int userId);
 
+        /// <summary>
+        /// The setting of the key last used (or not) by any user.
+        /// </summary>
+        CommonUserSetting ReadLayoutSetting(string app, string settingKey, bool lastUsed);
+
         void SaveLayoutSetting(CommonUserSetting setting);
     }
 
@@ -45,6 +50,14 @@ namespace Sage.PL.Common.Interfaces
             lock (this.settings)
             {
                 return this.settings.FirstOrDefault(s => s.App == app && s.SettingKey == settingKey && s.SettingName == settingName && s.UserId == userId);
+            }
+        }
+
+        public CommonUserSetting ReadLayoutSetting(string app, string settingKey, bool lastUsed)
+        {
+            lock (this.settings)
+            {
+                return this.settings.LastOrDefault(s => s.App == app && s.SettingKey == settingKey && s.LastUsed == lastUsed);
             }
         }
 

@@ -25,7 +25,18 @@ namespace Sage.PL.Common.Interfaces
         Ok,
         OkCancel,
         YesNo,
-        Accept
+        Accept,
+        Yes = 16,
+        No = 32,
+        Cancel = 64
+    }
+
+    public enum MessageType
+    {
+        Information,
+        Warning,
+        Error,
+        Question
     }
 
     /// <summary>
@@ -33,10 +44,33 @@ namespace Sage.PL.Common.Interfaces
     /// </summary>
     public interface IShowMessage
     {
+        void ShowError(string message);
+
+        MessageResult ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult);
     }
 
+    /// <summary>
+    /// Keeps the messages shown; a question is answered with <see cref="Answer"/> when its caller set one, else with its default.
+    /// </summary>
     public class ShowMessage : IShowMessage
     {
+        public List<string> Messages { get; } = new List<string>();
+
+        public MessageResult? Answer { get; set; }
+
+        public void ShowError(string message)
+        {
+            lock (this.Messages)
+            {
+                this.Messages.Add(message);
+            }
+        }
+
+        MessageResult IShowMessage.ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult)
+        {
+            this.ShowError(message);
+            return this.Answer ?? defaultResult;
+        }
     }
 
     /// <summary>

@@ -16,5 +16,10 @@ namespace Sage.PL.FK.Api.Interfaces
         /// Bieżąca data księgowania
         /// </summary>
         DateTime GetCurrentPostingDate();
+
+        /// <summary>
+        /// Rok kalendarzowy początku bieżącego roku obrachunkowego (0 gdy brak roku)
+        /// </summary>
+        int GetCurrentYear();
     }
 }

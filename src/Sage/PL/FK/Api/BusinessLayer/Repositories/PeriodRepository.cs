@@ -47,6 +47,11 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             }
         }
 
+        public List<string> ReadAllPeriodsForDocuments(short yearId)
+        {
+            return this.ReadFinancialPeriods(yearId).Select(p => p.ToString("yyyy-MM")).ToList();
+        }
+
         public Tuple<DateTime, DateTime> ReadPeriodsBordersForYear(short yearId)
         {
             var year = this.ReadFinancialYear(yearId);

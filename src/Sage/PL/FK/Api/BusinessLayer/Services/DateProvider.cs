@@ -24,6 +24,11 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
             return this.companyData.PostingDate ?? DateTime.Today;
         }
 
+        public int GetCurrentYear()
+        {
+            return this.periodRepository.ReadFinancialYear(this.GetCurrentYearId())?.BeginDate.Year ?? 0;
+        }
+
         /// <summary>
         /// Rok wskazany w danych firmy, a gdy go nie wskazano, rok w którym leży data księgowania (0 gdy żaden)
         /// </summary>

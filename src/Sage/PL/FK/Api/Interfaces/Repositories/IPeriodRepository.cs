@@ -33,5 +33,10 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         /// Pierwszy i ostatni dzień roku obrachunkowego
         /// </summary>
         Tuple<DateTime, DateTime> ReadPeriodsBordersForYear(short yearId);
+
+        /// <summary>
+        /// Okresy roku obrachunkowego jako "yyyy-MM", od pierwszego
+        /// </summary>
+        List<string> ReadAllPeriodsForDocuments(short yearId);
     }
 }

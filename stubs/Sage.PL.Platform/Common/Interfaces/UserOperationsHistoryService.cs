@@ -1,0 +1,44 @@
+// Stand-in for the host's history of the users' operations (Sage.PL.Common.Interfaces): it keeps
+// the records it is given.
+using System.Collections.Generic;
+
+namespace Sage.PL.Common.Interfaces
+{
+    /// <summary>
+    /// One recorded operation.
+    /// </summary>
+    public class UserOperationsHistoryRecord
+    {
+        public string Login { get; set; }
+
+        public string Category { get; set; }
+
+        public string Operation { get; set; }
+
+        public string Description { get; set; }
+
+        public string App { get; set; }
+
+        public int Year { get; set; }
+    }
+
+    public interface IUserOperationsHistoryService
+    {
+        void AddNewRecord(string login, string category, string operation, string documentNumber, string documentDate, string contractor,
+            string field1, string field2, string description, string app, int objectId, int year, string objectType, object details);
+    }
+
+    public class UserOperationsHistoryService : IUserOperationsHistoryService
+    {
+        public List<UserOperationsHistoryRecord> Records { get; } = new List<UserOperationsHistoryRecord>();
+
+        public void AddNewRecord(string login, string category, string operation, string documentNumber, string documentDate, string contractor,
+            string field1, string field2, string description, string app, int objectId, int year, string objectType, object details)
+        {
+            lock (this.Records)
+            {
+                this.Records.Add(new UserOperationsHistoryRecord { Login = login, Category = category, Operation = operation, Description = description, App = app, Year = year });
+            }
+        }
+    }
+}
