@@ -21,6 +21,12 @@ using Sage.PL.FK.Api.ViewLayer.Plugins;
 using Sage.PL.FK.Api.ViewLayer.Services;
 using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
 using Sage.PL.FK.Api.ViewLayer.Views;
+using Sage.PL.FK.Api.Interfaces.Providers;
+using Sage.PL.FK.Api.ViewLayer.Helpers;
+using Sage.PL.FK.Api.ViewLayer.Interfaces.Reports;
+using Sage.PL.FK.Api.ViewLayer.Reports;
+using Sage.PL.FK.Api.ViewLayer.ViewModel;
+using Sage.PL.FK.Api.ViewLayer.Views.Dialogs;
 
 namespace Sage.PL.FK.Api.ViewLayer
 {
@@ -108,6 +114,17 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterForms<IDataOperationsService, AccountNoteDataOperationsUIService>(containerRegistry, AccountNoteDataOperationsUIService.DataXPaths);
             RegisterForms<IDataOperationsService, DeclarationDataOperationsUIService>(containerRegistry, DeclarationDataOperationsUIService.DataXPaths);
             RegisterForms<IUIMetadataService, DeclarationParametersUIMetadataService>(containerRegistry, DeclarationParametersUIMetadataService.DataXPaths);
+
+            // Obszar 11: konta niepodatkowe, zaliczka CIT, zestawienie przelewów
+            containerRegistry.RegisterSingleton<INonTaxAccountsRepository, NonTaxAccountsRepository>();
+            containerRegistry.RegisterSingleton<INonTaxAccountsSettingsService, NonTaxAccountsSettingsService>();
+            containerRegistry.RegisterSingleton<IDeclarationDataRepository, DeclarationDataRepository>();
+            containerRegistry.RegisterSingleton<IPdfReportLayout, PdfReportLayout>();
+            containerRegistry.Register<INonTaxAccountsReport<NonTaxAccountsParamsViewModel>, NonTaxAccountsReport>();
+            containerRegistry.Register<IAdvancePaymentReport, AdvancePaymentReport>();
+            containerRegistry.Register<IRepSummaryBankTransferHelper, RepSummaryBankTransferHelper>();
+            RegisterView(containerRegistry, nameof(NonTaxAccountsParamsView), c => c.Resolve<NonTaxAccountsParamsView>());
+            RegisterView(containerRegistry, nameof(NonTaxAccountsChooseCostProfitView), c => c.Resolve<NonTaxAccountsChooseCostProfitView>());
         }
 
         public void OnInitialized(IContainerProvider containerProvider)

@@ -8,7 +8,8 @@ using Sage.PL.FK.Api.Interfaces.Models;
 namespace Sage.PL.FK.Api.BusinessLayer.Repositories
 {
     /// <summary>
-    /// Dane firmy czytane przez repozytoria FK: lata obrachunkowe, waluty, bieżący rok, data księgowania, plan kont, zapisy i bilanse otwarcia
+    /// Dane firmy czytane przez repozytoria FK: lata obrachunkowe, waluty, bieżący rok, data księgowania, plan kont, zapisy i bilanse otwarcia,
+    /// nazwy kont, konta niepodatkowe i pola deklaracji
     /// </summary>
     public class CompanyData
     {
@@ -43,6 +44,21 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         /// Bilanse otwarcia kont
         /// </summary>
         public List<OpeningBalance> OpeningBalances { get; set; } = new List<OpeningBalance>();
+
+        /// <summary>
+        /// Nazwy (skróty) kont wg numeru konta
+        /// </summary>
+        public Dictionary<string, string> AccountNames { get; set; } = new Dictionary<string, string>();
+
+        /// <summary>
+        /// Zapisane konta niepodatkowe (konto i rodzaj) wg identyfikatora roku obrachunkowego
+        /// </summary>
+        public Dictionary<short, List<NonTaxAccountDTO>> NonTaxAccounts { get; set; } = new Dictionary<short, List<NonTaxAccountDTO>>();
+
+        /// <summary>
+        /// Pola deklaracji (np. zaliczki CIT)
+        /// </summary>
+        public List<DeclarationDataFieldDTO> DeclarationFields { get; set; } = new List<DeclarationDataFieldDTO>();
 
         /// <summary>
         /// Numery kont planu kont roku; pusta lista gdy rok nie ma planu kont
