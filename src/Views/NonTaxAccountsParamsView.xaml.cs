@@ -163,8 +163,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
             // IsDataChanged keeps a later CanClose from prompting again.
             if (_viewModel.IsNoErrors)
             {
-                _viewModel.SaveCommand.Execute(this);
                 _viewModel.UserOperationsHistory(_viewModel.Accounts.ToList()); //historia operacji
+                _viewModel.SaveCommand.Execute(this);
                 _viewModel.IsDataChanged = false;
                 ClerarFocusOkButton(); //Usunięcie focusu z przycisku OK
                 return true;

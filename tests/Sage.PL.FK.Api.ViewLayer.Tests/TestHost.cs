@@ -11,6 +11,7 @@ using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Metadata.API.DTO;
 using Sage.PL.Common.Metadata.API.Repositories;
 using Sage.PL.Common.Metadata.API.Services;
+using Sage.PL.Company.Interfaces.Services;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
 using Sage.PL.FK.Api.Interfaces.Models;
@@ -40,6 +41,9 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests
             container.RegisterInstance<IContractorsRepository>(new ContractorsRepository());
             container.RegisterInstance<IDataToValuesService>(new DataToValuesService());
             container.RegisterInstance<IMemoryElementsRepository>(new MemoryElementsRepository());
+            container.RegisterInstance<IUserOperationsHistoryService>(new UserOperationsHistoryService());
+            container.RegisterInstance<ICompanyDataService>(new CompanyDataService());
+            container.RegisterInstance<IApplicationInfo>(new ApplicationInfo());
             var updates = new BasUpdateSubscription();
             container.RegisterInstance<IBasUpdateSubscription>(updates);
             container.RegisterInstance(updates);

@@ -15,7 +15,11 @@ namespace Sage.PL.FK.Api.BusinessLayer.Entities
         public static Action accountValidation;
 
         private string account;
+        private string fullName;
         private int kind;
+        private decimal debitBalance;
+        private decimal creditBalance;
+        private AccountValidationFlag validationFlag;
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -25,7 +29,11 @@ namespace Sage.PL.FK.Api.BusinessLayer.Entities
             set => this.Set(ref this.account, value);
         }
 
-        public string FullName { get; set; }
+        public string FullName
+        {
+            get => this.fullName;
+            set => this.Set(ref this.fullName, value);
+        }
 
         /// <summary>
         /// Rodzaj (<see cref="AccountKind"/>)
@@ -40,11 +48,23 @@ namespace Sage.PL.FK.Api.BusinessLayer.Entities
 
         public string ShortKindDescription => this.Kind == (int)AccountKind.AccountKindCost ? "Koszt" : this.Kind == (int)AccountKind.AccountKindProfit ? "Przychód" : string.Empty;
 
-        public decimal DebitBalance { get; set; }
+        public decimal DebitBalance
+        {
+            get => this.debitBalance;
+            set => this.Set(ref this.debitBalance, value);
+        }
 
-        public decimal CreditBalance { get; set; }
+        public decimal CreditBalance
+        {
+            get => this.creditBalance;
+            set => this.Set(ref this.creditBalance, value);
+        }
 
-        public AccountValidationFlag ValidationFlag { get; set; }
+        public AccountValidationFlag ValidationFlag
+        {
+            get => this.validationFlag;
+            set => this.Set(ref this.validationFlag, value);
+        }
 
         /// <summary>
         /// Sprawdzenie wiersza; wyjątek z opisem błędu blokującego zapis
