@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using DevExpress.Utils;
 using DevExpress.XtraPrinting;
 
@@ -107,17 +109,24 @@ namespace DevExpress.XtraReports.UI
             => new[] { this.TextFor(row) }.Where(t => !string.IsNullOrEmpty(t)).Concat(this.Controls.SelectMany(c => c.Lines(row)));
 
         /// <summary>
-        /// The text, or the value of the data row's field when the text is bound to a plain "[Field]".
+        /// The text with the data row's "[Field]" values put in; a text bound to a plain "[Field]"
+        /// is that value in the control's format.
         /// </summary>
         internal string TextFor(object row)
         {
             string expression = this.ExpressionBindings.FirstOrDefault(b => b.PropertyName == "Text")?.Expression?.Trim();
-            if (row == null || expression == null || !expression.StartsWith("[") || !expression.EndsWith("]") || expression.IndexOf('[', 1) >= 0)
+            if (row == null)
             {
                 return this.Text;
             }
 
-            return System.Convert.ToString(row.GetType().GetProperty(expression.Trim('[', ']'))?.GetValue(row));
+            if (expression != null && Regex.IsMatch(expression, @"^\[\w+\]$"))
+            {
+                object value = row.GetType().GetProperty(expression.Trim('[', ']'))?.GetValue(row);
+                return this.TextFormatString == null ? System.Convert.ToString(value) : string.Format(this.TextFormatString, value);
+            }
+
+            return this.Text == null ? null : Regex.Replace(this.Text, @"\[(\w+)\]", m => row.GetType().GetProperty(m.Groups[1].Value) is PropertyInfo property ? System.Convert.ToString(property.GetValue(row)) : m.Value);
         }
     }
 
