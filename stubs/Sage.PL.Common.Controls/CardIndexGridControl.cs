@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
+using DevExpress.Data.Async.Helpers;
 using System.Windows.Input;
 using DevExpress.Xpf.Grid;
 using Sage.PL.App.Interfaces;
@@ -60,6 +62,47 @@ namespace Sage.PL.Common.Controls
         {
             this.ItemsSource = rows.ToList();
             this.AfterCollectionLoaded?.Invoke();
+        }
+
+        public int SelectedItemsCount { get; set; }
+
+        public event GridSelectionChangedEventHandler SelectionChanged;
+
+        /// <summary>
+        /// Raised for two values of a column while the rows are sorted.
+        /// </summary>
+        public event CustomColumnSortEventHandler CustomColumnSort;
+
+        /// <summary>
+        /// The handles (indexes among the rows) of the selected rows.
+        /// </summary>
+        public int[] GetSelectedRowHandles()
+        {
+            var rows = this.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            return this.SelectedItems.Select(row => rows.IndexOf(row)).Where(handle => handle >= 0).ToArray();
+        }
+
+        /// <summary>
+        /// The row of the handle, as the asynchronous source hands it from its thread.
+        /// </summary>
+        public object GetRow(int rowHandle)
+        {
+            object row = this.ItemsSource?.Cast<object>().ElementAtOrDefault(rowHandle);
+            return row == null ? null : new ReadonlyThreadSafeProxyForObjectFromAnotherThread(row);
+        }
+
+        public Task<object> GetRowAsync(int rowHandle) => Task.FromResult(this.GetRow(rowHandle));
+
+        public void SelectAll() => this.Select(this.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>());
+
+        public void UnselectAll() => this.Select(Enumerable.Empty<object>());
+
+        private void Select(IEnumerable<object> rows)
+        {
+            this.SelectedItems.Clear();
+            this.SelectedItems.AddRange(rows);
+            this.SelectedItemsCount = this.SelectedItems.Count;
+            this.SelectionChanged?.Invoke(this, new GridSelectionChangedEventArgs());
         }
     }
 

@@ -53,6 +53,8 @@ namespace DevExpress.Xpf.Editors
     /// </summary>
     public class PopupBaseEdit : BaseEdit
     {
+        public ControlTemplate PopupContentTemplate { get; set; }
+
         public event ClosePopupEventHandler PopupClosed;
 
         public void ClosePopup() => this.PopupClosed?.Invoke(this, new ClosePopupEventArgs());

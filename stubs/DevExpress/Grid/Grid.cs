@@ -29,6 +29,21 @@ namespace DevExpress.Xpf.Grid
         Cell
     }
 
+    public enum ShowFilterPanelMode
+    {
+        Default,
+        ShowAlways,
+        Never
+    }
+
+    public enum AutoGenerateColumnsMode
+    {
+        None,
+        AddNew,
+        KeepOld,
+        RemoveOld
+    }
+
     public enum ShowSearchPanelMode
     {
         Default,
@@ -46,6 +61,31 @@ namespace DevExpress.Xpf.Grid
         public string FieldName { get; set; }
 
         public BaseEditSettings EditSettings { get; set; }
+
+        public object Header { get; set; }
+
+        public GridColumnWidth Width { get; set; }
+
+        public bool Visible { get; set; } = true;
+
+        public DefaultBoolean AllowEditing { get; set; }
+
+        public DefaultBoolean AllowColumnFiltering { get; set; }
+
+        public Style PrintCellStyle { get; set; }
+
+        public Style PrintColumnHeaderStyle { get; set; }
+
+        /// <summary>
+        /// The column's place among the grid's visible columns; -1 when hidden.
+        /// </summary>
+        public int ActualVisibleIndex => this.Visible ? this.Owner?.Columns.Where(c => c.Visible).ToList().IndexOf(this) ?? -1 : -1;
+
+        /// <summary>
+        /// The grid's total summaries of the column with their values.
+        /// </summary>
+        public IList<GridTotalSummaryData> TotalSummaries => this.Owner?.TotalSummary.Where(s => s.FieldName == this.FieldName)
+            .Select(s => new GridTotalSummaryData { Item = s, Value = this.Owner.GetTotalSummaryValue(s) }).ToList() ?? new List<GridTotalSummaryData>();
 
         public ColumnSortOrder SortOrder { get; set; }
 
@@ -135,9 +175,37 @@ namespace DevExpress.Xpf.Grid
     /// <summary>
     /// The view of a grid: its options and the focused row.
     /// </summary>
-    public class TableView
+    public class TableView : DependencyObject
     {
         internal GridControl Owner { get; set; }
+
+        public bool AllowPerPixelScrolling { get; set; }
+
+        public bool AutoWidth { get; set; }
+
+        public bool ShowGroupPanel { get; set; }
+
+        public bool ShowIndicator { get; set; }
+
+        public bool ShowHorizontalLines { get; set; }
+
+        public bool ShowVerticalLines { get; set; }
+
+        public bool PrintAutoWidth { get; set; }
+
+        public Style PrintCellStyle { get; set; }
+
+        public Style PrintColumnHeaderStyle { get; set; }
+
+        public bool AllowColumnFiltering { get; set; }
+
+        public bool ShowAutoFilterRow { get; set; }
+
+        public ShowFilterPanelMode ShowFilterPanelMode { get; set; }
+
+        public bool ShowSearchPanelCloseButton { get; set; }
+
+        public bool ShowCheckBoxSelectorColumn { get; set; }
 
         public DefaultBoolean AllowFilterEditor { get; set; }
 
@@ -209,12 +277,24 @@ namespace DevExpress.Xpf.Grid
         public GridControl()
         {
             this.Columns.CollectionChanged += (s, e) => this.Columns.ToList().ForEach(c => c.Owner = this);
-            this.View = new TableView { Owner = this };
+            this.view = new TableView { Owner = this };
         }
 
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
 
-        public TableView View { get; }
+        public AutoGenerateColumnsMode AutoGenerateColumns { get; set; }
+
+        private TableView view;
+
+        public TableView View
+        {
+            get => this.view;
+            set
+            {
+                this.view = value;
+                this.view.Owner = this;
+            }
+        }
 
         public MultiSelectMode SelectionMode { get; set; }
 

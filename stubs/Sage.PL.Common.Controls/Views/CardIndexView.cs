@@ -1,7 +1,10 @@
 // Plain stand-in for the host's card index view and control (Sage.PL.Common.Controls.Views): they
 // keep what they are handed; the control's grid reads the rows of the view model's source.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using DevExpress.Data;
+using DevExpress.Data.Filtering;
 using System.Windows;
 using System.Windows.Controls;
 using Sage.PL.App.Interfaces;
@@ -29,6 +32,11 @@ namespace Sage.PL.Common.Controls.Views
 
         public ICardIndexGrid CardIndexGrid => this.cardIndexControl?.Grid;
 
+        /// <summary>
+        /// Hands the card index's view model the parameters of its query.
+        /// </summary>
+        public void SetParams(Dictionary<string, object> parameters) => ((CardIndexViewModel)this.DataContext).SetParams(parameters);
+
         protected void Initialize(CardIndexControl control, IShowMessage showMessageService)
         {
             this.cardIndexControl = control;
@@ -50,6 +58,7 @@ namespace Sage.PL.Common.Controls.Views
         public CardIndexControl()
         {
             this.Content = this.Grid;
+            this.Grid.FilterChanged += (sender, e) => this.GridSubstituteFilter?.Invoke(this, new SubstituteFilterEventArgs(CriteriaOperator.Parse(this.Grid.FilterString)));
         }
 
         public string UniqueId { get; set; } = Guid.NewGuid().ToString();
@@ -68,6 +77,13 @@ namespace Sage.PL.Common.Controls.Views
 
         public bool ShowGridGroupPanelLikeInGridControl { get; set; }
 
+        public bool EnableExportGridDataToExcelBySQL { get; set; }
+
+        /// <summary>
+        /// Raised when the grid's filter is replaced.
+        /// </summary>
+        public event EventHandler<SubstituteFilterEventArgs> GridSubstituteFilter;
+
         public void Initialize(CardIndexViewModel viewModel, LayoutManagerViewModel layoutManagerViewModel, ISettingsService settingsService,
             ICardIndexIdentifiersRepository identifiersRepository, ICommonLayoutSettingsService layoutSettingsService, IShellNavigator shellNavigator,
             ResourceDictionary dataTemplates, IShowMessage messageService, IUserSettingsService userSettingsService = null,
@@ -79,6 +95,7 @@ namespace Sage.PL.Common.Controls.Views
             if (viewModel.Source is CardIndexQueryableSource source)
             {
                 source.Reloaded += (sender, e) => this.Grid.LoadCollection(source.Rows.Cast<object>());
+                this.Loaded += (sender, e) => this.Grid.LoadCollection(source.Rows.Cast<object>());
             }
             this.ClipboardCopier = cardIndexClipboardCopier;
         }

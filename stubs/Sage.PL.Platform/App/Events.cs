@@ -69,7 +69,9 @@ namespace Sage.PL.App.Interfaces.Enums
     {
         LocationByX,
         DockableWindow,
-        MessageBoxWindow
+        MessageBoxWindow,
+        Standard,
+        Modal
     }
 
     public enum WindowType

@@ -20,6 +20,19 @@ namespace Sage.PL.App.Interfaces
     /// </summary>
     public interface IApplicationInfo
     {
+        string ProductNameWithLineAndCompany { get; }
+
+        string ProductVersion { get; }
+    }
+
+    /// <summary>
+    /// The data the host application is started with.
+    /// </summary>
+    public class ApplicationInfo : IApplicationInfo
+    {
+        public string ProductNameWithLineAndCompany { get; set; }
+
+        public string ProductVersion { get; set; }
     }
 
     /// <summary>

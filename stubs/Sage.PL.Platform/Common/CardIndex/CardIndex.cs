@@ -120,6 +120,20 @@ namespace Sage.PL.Common.Interfaces.CardIndex
             this.Reloaded?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// The card index's query: its rows for the parameters (the FK module's function of the card index).
+        /// </summary>
+        public Func<IDictionary<string, object>, IList> Query { get; set; }
+
+        /// <summary>
+        /// Reads the rows of the query for the parameters and reloads the card index.
+        /// </summary>
+        public void SetParams(IDictionary<string, object> parameters)
+        {
+            this.Rows = this.Query?.Invoke(parameters) ?? new ArrayList();
+            this.Reloaded?.Invoke(this, EventArgs.Empty);
+        }
+
         public DataTable GetDataTable(IEnumerable<string> columns, string where, IEnumerable<string> columnsToSort,
             IEnumerable<string> columnsSortedDescending, IEnumerable<SqlParameter> parameters)
         {
@@ -175,6 +189,9 @@ namespace Sage.PL.Common.Interfaces.CardIndex
 
 namespace Sage.PL.Common.Application.ViewModels.CardIndex
 {
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Linq;
     using Sage.PL.Common.Interfaces.CardIndex;
     using Sage.PL.Common.Wpf.ViewModel;
 
@@ -186,6 +203,24 @@ namespace Sage.PL.Common.Application.ViewModels.CardIndex
         public ICardIndexQueryableSource Source { get; set; } = new CardIndexQueryableSource();
 
         public string FilterString { get; private set; }
+
+        /// <summary>
+        /// The card index's top plug-in, which the host's card index creates from those registered for its row type.
+        /// </summary>
+        public ICardIndexPlugin TopPlugin { get; set; }
+
+        /// <summary>
+        /// The rows the card index shows.
+        /// </summary>
+        public IQueryable Queryable => ((this.Source as CardIndexQueryableSource)?.Rows ?? new ArrayList()).AsQueryable();
+
+        /// <summary>
+        /// Hands the card index's query its parameters and reloads it.
+        /// </summary>
+        public virtual void SetParams(Dictionary<string, object> parameters)
+        {
+            (this.Source as CardIndexQueryableSource)?.SetParams(parameters);
+        }
 
         /// <summary>
         /// Reloads the card index with the filter.

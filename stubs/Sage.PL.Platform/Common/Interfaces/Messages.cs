@@ -33,10 +33,31 @@ namespace Sage.PL.Common.Interfaces
     /// </summary>
     public interface IShowMessage
     {
+        void ShowError(string message, string caption = null);
+
+        void ShowWarning(string message);
+
+        MessageResult ShowQuestion(string message);
     }
 
+    /// <summary>
+    /// Keeps the messages it is given; a question is answered with <see cref="Answer"/>.
+    /// </summary>
     public class ShowMessage : IShowMessage
     {
+        public List<string> Messages { get; } = new List<string>();
+
+        public MessageResult Answer { get; set; } = MessageResult.No;
+
+        public void ShowError(string message, string caption = null) => this.Messages.Add(message);
+
+        public void ShowWarning(string message) => this.Messages.Add(message);
+
+        public MessageResult ShowQuestion(string message)
+        {
+            this.Messages.Add(message);
+            return this.Answer;
+        }
     }
 
     /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
+using Sage.PL.FK.Api.BusinessLayer.DTO;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.Interfaces.Models;
 
@@ -43,6 +44,39 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         /// Bilanse otwarcia kont
         /// </summary>
         public List<OpeningBalance> OpeningBalances { get; set; } = new List<OpeningBalance>();
+
+        /// <summary>
+        /// Nazwy kont wg numeru konta
+        /// </summary>
+        public Dictionary<string, string> AccountNames { get; set; } = new Dictionary<string, string>();
+
+        /// <summary>
+        /// Konta pozabilansowe (numery kont syntetycznych)
+        /// </summary>
+        public List<string> OffBalanceAccounts { get; set; } = new List<string>();
+
+        /// <summary>
+        /// Konta specjalne: numer konta syntetycznego wg typu konta specjalnego
+        /// </summary>
+        public Dictionary<int, string> SpecialAccounts { get; set; } = new Dictionary<int, string>();
+
+        /// <summary>
+        /// Definicje (typy) dokumentów
+        /// </summary>
+        public List<DocumentDefinitionDTO> DocumentDefinitions { get; set; } = new List<DocumentDefinitionDTO>();
+
+        /// <summary>
+        /// Dokumenty z dekretami
+        /// </summary>
+        public List<Document> Documents { get; set; } = new List<Document>();
+
+        /// <summary>
+        /// Nazwa konta; pusta gdy konto jej nie ma
+        /// </summary>
+        public string ReadAccountName(string account)
+        {
+            return this.AccountNames.TryGetValue(account, out string name) ? name : string.Empty;
+        }
 
         /// <summary>
         /// Numery kont planu kont roku; pusta lista gdy rok nie ma planu kont

@@ -52,5 +52,10 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             var year = this.ReadFinancialYear(yearId);
             return year == null ? null : new Tuple<DateTime, DateTime>(year.BeginDate, year.EndDate);
         }
+
+        public List<string> ReadAllPeriodsForDocuments(int yearId)
+        {
+            return this.ReadFinancialPeriods((short)yearId).Select(period => period.ToString("yyyy-MM")).ToList();
+        }
     }
 }

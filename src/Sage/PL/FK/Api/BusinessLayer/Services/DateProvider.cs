@@ -34,5 +34,13 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
 
             return this.periodRepository.ReadFinancialYearByDate(this.GetCurrentPostingDate())?.Id ?? 0;
         }
+
+        /// <summary>
+        /// Nazwa bieżącego roku obrachunkowego; pusta gdy roku nie ma
+        /// </summary>
+        public string GetCurrentYear()
+        {
+            return this.periodRepository.ReadFinancialYear(this.GetCurrentYearId())?.Name ?? string.Empty;
+        }
     }
 }

@@ -1,0 +1,17 @@
+// Plain stand-in for the DevExpress tree list node filter event (DevExpress.Xpf.Grid.TreeList).
+namespace DevExpress.Xpf.Grid.TreeList
+{
+    public class TreeListNodeFilterEventArgs
+    {
+        public TreeListNodeFilterEventArgs(TreeListNode node)
+        {
+            this.Node = node;
+        }
+
+        public TreeListNode Node { get; }
+
+        public bool Handled { get; set; }
+    }
+
+    public delegate void TreeListNodeFilterEventHandler(object sender, TreeListNodeFilterEventArgs e);
+}
