@@ -14,12 +14,14 @@ using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
+using Sage.PL.FK.Api.ViewLayer.Export;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels;
 using Sage.PL.FK.Api.ViewLayer.Manager;
 using Sage.PL.FK.Api.ViewLayer.Metadata.Services;
 using Sage.PL.FK.Api.ViewLayer.Plugins;
 using Sage.PL.FK.Api.ViewLayer.Services;
 using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
+using Sage.PL.FK.Api.ViewLayer.ViewModel;
 using Sage.PL.FK.Api.ViewLayer.Views;
 
 namespace Sage.PL.FK.Api.ViewLayer
@@ -108,6 +110,32 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterForms<IDataOperationsService, AccountNoteDataOperationsUIService>(containerRegistry, AccountNoteDataOperationsUIService.DataXPaths);
             RegisterForms<IDataOperationsService, DeclarationDataOperationsUIService>(containerRegistry, DeclarationDataOperationsUIService.DataXPaths);
             RegisterForms<IUIMetadataService, DeclarationParametersUIMetadataService>(containerRegistry, DeclarationParametersUIMetadataService.DataXPaths);
+
+            // Obszar 10: korespondencja kont, dokumenty bez rozrachunków, obroty rozpoczęcia; kartoteka czyta wiersze zapytania
+            // z repozytorium FK dla parametrów przekazanych pod kluczem "Parameters", a jej górnym panelem jest panel zarejestrowany niżej
+            containerRegistry.RegisterSingleton<IDocumentDefinitionRepository, DocumentDefinitionRepository>();
+            containerRegistry.RegisterSingleton<AccountsCorrespondenceCardIndexRepository, AccountsCorrespondenceCardIndexRepository>();
+            containerRegistry.RegisterSingleton<DocumentsWithoutSettlementCardIndexRepository, DocumentsWithoutSettlementCardIndexRepository>();
+            containerRegistry.RegisterSingleton<OpeningTurnoversCardIndexRepository, OpeningTurnoversCardIndexRepository>();
+            containerRegistry.RegisterSingleton<IOpeningTurnoversExportService, OpeningTurnoversExportService>();
+            containerRegistry.Register<ICardIndexPlugin<AccountsCorrespondenceCardIndexDTO>, AccountsCorrespondenceCardIndexTopPluginViewModel>(nameof(AccountsCorrespondenceCardIndexTopPluginViewModel));
+            containerRegistry.Register<ICardIndexPlugin<DocumentsWithoutSettlementCardIndexDTO>, DocumentsWithoutSettlementCardIndexTopPluginViewModel>(nameof(DocumentsWithoutSettlementCardIndexTopPluginViewModel));
+            containerRegistry.Register(typeof(AccountsCorrespondenceCardIndexViewModel), null, c => new AccountsCorrespondenceCardIndexViewModel
+            {
+                TopPlugin = c.Resolve<ICardIndexPlugin<AccountsCorrespondenceCardIndexDTO>>(nameof(AccountsCorrespondenceCardIndexTopPluginViewModel)),
+                Source = new CardIndexQueryableSource { Query = p => c.Resolve<AccountsCorrespondenceCardIndexRepository>().Read((AccountsCorrespondenceParameters)p["Parameters"]) },
+            });
+            containerRegistry.Register(typeof(DocumentsWithoutSettlementCardIndexViewModel), null, c => new DocumentsWithoutSettlementCardIndexViewModel
+            {
+                TopPlugin = c.Resolve<ICardIndexPlugin<DocumentsWithoutSettlementCardIndexDTO>>(nameof(DocumentsWithoutSettlementCardIndexTopPluginViewModel)),
+                Source = new CardIndexQueryableSource { Query = p => c.Resolve<DocumentsWithoutSettlementCardIndexRepository>().Read((DocumentsWithoutSettlementParameters)p["Parameters"]) },
+            });
+            RegisterView(containerRegistry, nameof(AccountsCorrespondenceCardIndexView), c => c.Resolve<AccountsCorrespondenceCardIndexView>());
+            RegisterView(containerRegistry, nameof(AccountsCorrespondenceCardIndexTopPluginView), c => c.Resolve<AccountsCorrespondenceCardIndexTopPluginView>());
+            RegisterView(containerRegistry, nameof(AccountsCorrespondenceParametersView), c => c.Resolve<AccountsCorrespondenceParametersView>());
+            RegisterView(containerRegistry, nameof(DocumentsWithoutSettlementCardIndexView), c => c.Resolve<DocumentsWithoutSettlementCardIndexView>());
+            RegisterView(containerRegistry, nameof(DocumentsWithoutSettlementParametersView), c => c.Resolve<DocumentsWithoutSettlementParametersView>());
+            RegisterView(containerRegistry, nameof(OpeningTurnoversCardIndexView), c => c.Resolve<OpeningTurnoversCardIndexView>());
         }
 
         public void OnInitialized(IContainerProvider containerProvider)

@@ -276,6 +276,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             ToAccountsCheckedText = string.Join(",", allSelectedTo);
 
             DialogResult = true;
+            CloseDialogAction?.Invoke(true);
         }
 
         private List<DataFieldMessage> Validate()
@@ -327,6 +328,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         public void Cancel()
         {
             DialogResult = false;
+            CloseDialogAction?.Invoke(false);
         }
 
         /// <summary>

@@ -216,6 +216,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             DocumentTypesSelectionText = BuildDocumentTypesSelectionText(false).Replace(" ", "");
             DocumentTypesSelection = BuildDocumentTypesSelection();
             DialogResult = true;
+            CloseDialogAction?.Invoke(true);
         }
         private List<DataFieldMessage> Validate()
         {
@@ -246,6 +247,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         public void Cancel()
         {
             DialogResult = false;
+            CloseDialogAction?.Invoke(false);
         }
 
         #endregion

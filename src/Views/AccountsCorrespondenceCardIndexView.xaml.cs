@@ -129,8 +129,11 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
         private void TopPluginViewModel_ShowDocumentsWithDifferenceChanged(object sender,
             bool newValue)
         {
-            var pageParametersView = _controlsFactory.Create<AccountsCorrespondenceParametersView>();
-            var dateTo = DateTime.Parse(pageParametersView.AccountsCorrespondenceParametersViewModel.PeriodTo);
+            if (_viewModel.AccountsCorrespondenceParameters == null)
+            {
+                return;
+            }
+
             // The flag is stored as a short, 1 for on and 0 for off, in the same way as when the
             // parameters dialog is confirmed.
             _viewModel.AccountsCorrespondenceParameters.ShowDocumentsWithDifference = (short)(newValue ? 1 : 0);

@@ -38,11 +38,11 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
         }
 
         /// <summary>
-        /// The flag from the view model is ignored; the hosting window is closed either way.
+        /// The flag from the view model becomes the dialog result, which closes the hosting window.
         /// </summary>
         private void CloseWindow(bool b)
         {
-            System.Windows.Window.GetWindow(this).Close();
+            System.Windows.Window.GetWindow(this).DialogResult = b;
         }
 
         /// <summary>

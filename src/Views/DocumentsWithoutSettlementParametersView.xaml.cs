@@ -47,12 +47,12 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
         }
 
         /// <summary>
-        /// The bool is ignored; the result seen by the caller comes from the window, not from this
-        /// argument. GetWindow returns null if the control is not hosted in a window.
+        /// The bool becomes the window's dialog result, which the caller sees and which closes the
+        /// window. GetWindow returns null if the control is not hosted in a window.
         /// </summary>
         private void CloseWindow(bool b)
         {
-            Window.GetWindow(this).Close();
+            Window.GetWindow(this).DialogResult = b;
         }
     }
 }

@@ -49,6 +49,7 @@ namespace Sage.PL.Common.Controls
         public CardIndexGridControl()
         {
             this.SelectionStrategy = new CardIndexSelectionStrategy(this);
+            this.View = new CardIndexTableView();
         }
 
         public CardIndexSelectionStrategy SelectionStrategy { get; }
