@@ -37,6 +37,9 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Area10
 
             dialog.DocumentsTypesSource.Single(t => t.Name == "FZ").IsSelected = true;
             dialog.ApplyDropCommand.Execute("DocumentTypesSelectionText");
+            dialog.DocumentsTypesSource.Single(t => t.Name == "FZ").IsSelected = false;
+            dialog.CancelDropCommand.Execute("DocumentTypesSelectionText");
+            Assert.Equal(new bool?[] { false, false, true }, dialog.DocumentsTypesSource.Select(t => t.IsSelected));
             dialog.Save();
             Assert.True(closed);
             Assert.Equal(("FZ", "FZ"), (dialog.DocumentTypesSelectionText, dialog.DocumentTypesSelection));
