@@ -5,6 +5,7 @@ using Sage.PL.Common.Interfaces.Entities;
 using Sage.PL.Common.Tools;
 using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.Interfaces.Models;
+using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.Subjects.Interfaces.Contractors;
 using Sage.PL.Subjects.Interfaces.Contractors.DTO;
 using Sage.PL.Subjects.Interfaces.Contractors.Services;
@@ -33,7 +34,9 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
 
         //==============
 
-        public IList<EUExportLimit> Source { get; set; }
+        public IList<EUExportLimit> Source { get => this.source; set { this.source = value; this.OnPropertyChanged(); } }
+
+        private IList<EUExportLimit> source;
 
         public EUExportLimit CurrentItem { get; set; }
 
@@ -46,7 +49,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
 
         //===========
 
-        public EUExportLimitsViewModel(IShowMessage showMessage, IContractorChecksUIService contractorChecksUIService, ICommonLayoutSettingsService settingsService, ILoginService loginService)
+        public EUExportLimitsViewModel(IShowMessage showMessage, IContractorChecksUIService contractorChecksUIService, ICommonLayoutSettingsService settingsService, ILoginService loginService, IEUExportLimitsRepository euExportLimitsRepository)
         {
             this.showMessage = showMessage;
             this.contractorChecksUIService = contractorChecksUIService;
@@ -56,6 +59,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             this.ApplyCmd = new DelegateCommand(ApplyExecute, CanApplyExecute);
             this.CancelEditCmd = new DelegateCommand(CancelExecute, CanCancelExecute);
             this.EditCmd = new DelegateCommand(EditExecute, CanEditExecute);
+            this.Source = euExportLimitsRepository.ReadEUExportLimits();
         }
 
         #region Zapisywanie ustawien widokow

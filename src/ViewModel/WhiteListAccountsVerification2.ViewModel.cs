@@ -49,14 +49,14 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             set
             {
                 source = value;
-                this.OnPropertyChanged("source");
+                this.OnPropertyChanged(nameof(Source));
                 // Error flags are computed for every contractor as soon as a non-empty list is
                 // assigned; an empty list leaves the flags untouched.
                 if (source.Count > 0)
                 {
                     IsErrorInContractorBankAccount();
 
-                    OnPropertyChanged("source");
+                    OnPropertyChanged(nameof(Source));
                 }
             }
         }

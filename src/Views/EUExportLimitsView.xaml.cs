@@ -22,13 +22,13 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
         /// Dialog for editing EU export limits. The view model is built here rather than injected.
         /// </summary>
         public EUExportLimitsView(IShowMessage showMessage, Subjects.Interfaces.Contractors.Services.IContractorChecksUIService contractorChecksUIService
-            , ICommonLayoutSettingsService settingsService, Users.Interfaces.Services.ILoginService loginService)
+            , ICommonLayoutSettingsService settingsService, Users.Interfaces.Services.ILoginService loginService, FK.Api.Interfaces.Repositories.IEUExportLimitsRepository euExportLimitsRepository)
         {
             this.InitializeComponent();
 
             // ViewModel and DataContext are set before CloseView, so the command always has a view
             // model to read DialogResult from.
-            this.DataContext = ViewModel = new EUExportLimitsViewModel(showMessage, contractorChecksUIService, settingsService, loginService);
+            this.DataContext = ViewModel = new EUExportLimitsViewModel(showMessage, contractorChecksUIService, settingsService, loginService, euExportLimitsRepository);
             this.ViewModel.CloseView = new DelegateCommand(this.CloseWindow);
         }
 
@@ -109,10 +109,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
 
         private void CloseWindow()
         {
-            ViewHelper.CloseView(this, true);
-            // DialogResult is set after CloseView. WPF accepts it only while the window is still
-            // shown as a dialog, so the order matters if CloseView closes the window first.
-            Window.GetWindow(this).DialogResult = this.ViewModel.DialogResult == MessageResult.OK;
+            ViewHelper.CloseView(this, this.ViewModel.DialogResult == MessageResult.OK);
         }
 
         private void Dispose() { }

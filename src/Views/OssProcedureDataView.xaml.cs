@@ -46,8 +46,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
         private void ViewModel_LoadData(IEnumerable<OSSDetailedDataDTO> data, short period, short year)
         {
             ViewModel.ShowWaitIndicator = true;
-            // Paired with EndUpdate in SpreadSheetControl_Loaded, which calls it only while
-            // ShowWaitIndicator is true.
+            // Paired with EndUpdate in SpreadSheetControl_Loaded, which runs on the first Loaded
+            // and again at the end of a push into a control already loaded.
             spreadSheetControl.BeginUpdate();
             // Summary rows sit above their detail, so the parent data row just above each group
             // carries the expand/collapse button. Each group starts at the child's header row, so
@@ -298,6 +298,10 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                 {
                     spreadSheetControl.ActiveWorksheet.Columns[i].Width = 20;
                 }
+            }
+            if (spreadSheetControl.IsLoaded)
+            {
+                SpreadSheetControl_Loaded(spreadSheetControl, null);
             }
         }
 

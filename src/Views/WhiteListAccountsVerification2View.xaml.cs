@@ -224,6 +224,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                 return;
 
             var id = item.ContractorId;
+            this.ViewModel.contractorSettlements = this.ViewModel.Source.Where(x => x.ContractorId == id).ToList();
             // A null result means nothing was picked, and the row is left unchanged.
             var contractorBankAccount = this.cardIndexFormsNavigator.OpenForm(new OpenEditFormArgs("SelectContractorBankAccount", FormState.ViewOnly, id)).Get<BankAccount>();
 

@@ -131,7 +131,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
 		}
 		private void CloseWindow()
 		{
-			ViewHelper.CloseView(this, ViewModel.DialogResult.Equals(MessageResult.Yes));
+			ViewHelper.CloseView(this, ViewModel.DialogResult.Equals(MessageResult.OK));
 		}
 
 		#region Event Hadlers

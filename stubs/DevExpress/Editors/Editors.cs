@@ -51,11 +51,25 @@ namespace DevExpress.Xpf.Editors
     /// <summary>
     /// An editor with a drop-down.
     /// </summary>
+    public class OpenPopupEventArgs : RoutedEventArgs
+    {
+    }
+
+    public delegate void OpenPopupEventHandler(object sender, OpenPopupEventArgs e);
+
     public class PopupBaseEdit : BaseEdit
     {
         public event ClosePopupEventHandler PopupClosed;
 
-        public void ClosePopup() => this.PopupClosed?.Invoke(this, new ClosePopupEventArgs());
+        public event OpenPopupEventHandler PopupOpening;
+
+        public event ClosePopupEventHandler PopupClosing;
+
+        public void ClosePopup()
+        {
+            this.PopupClosing?.Invoke(this, new ClosePopupEventArgs());
+            this.PopupClosed?.Invoke(this, new ClosePopupEventArgs());
+        }
     }
 
     /// <summary>
@@ -72,7 +86,18 @@ namespace DevExpress.Xpf.Editors
             set => this.SetValue(ItemsSourceProperty, value);
         }
 
+        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(
+            nameof(SelectedItem), typeof(object), typeof(LookUpEditBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public object SelectedItem
+        {
+            get => this.GetValue(SelectedItemProperty);
+            set => this.SetValue(SelectedItemProperty, value);
+        }
+
         public string DisplayMember { get; set; }
+
+        public string ValueMember { get; set; }
 
         public ObservableCollection<object> SelectedItems { get; } = new ObservableCollection<object>();
 

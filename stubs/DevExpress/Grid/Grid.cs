@@ -4,9 +4,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Xml.Linq;
 using DevExpress.Data;
 using DevExpress.Data.Filtering;
 using DevExpress.Utils;
@@ -46,6 +49,10 @@ namespace DevExpress.Xpf.Grid
         public string FieldName { get; set; }
 
         public BaseEditSettings EditSettings { get; set; }
+
+        public ColumnSortMode SortMode { get; set; }
+
+        public DataTemplate CellTemplate { get; set; }
 
         public ColumnSortOrder SortOrder { get; set; }
 
@@ -160,6 +167,13 @@ namespace DevExpress.Xpf.Grid
         public void MoveNextRow() => this.FocusedRowHandle = Math.Min(this.FocusedRowHandle + 1, this.Owner.VisibleRowCount - 1);
 
         public void RaiseShowFilterPopup(PopupBaseEdit edit) => this.ShowFilterPopup?.Invoke(this, new FilterPopupEventArgs(edit));
+
+        /// <summary>
+        /// Ends the cell edit; the edited value is already in the row.
+        /// </summary>
+        public void CloseEditor()
+        {
+        }
     }
 
     /// <summary>
@@ -169,7 +183,92 @@ namespace DevExpress.Xpf.Grid
     {
         private readonly Dictionary<string, string> columnFilters = new Dictionary<string, string>();
 
-        public IEnumerable ItemsSource { get; set; }
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
+            nameof(ItemsSource), typeof(IEnumerable), typeof(DataControlBase),
+            new PropertyMetadata(null, (d, e) => ((DataControlBase)d).ItemsSourceChanged?.Invoke(d, new ItemsSourceChangedEventArgs(e.OldValue, e.NewValue))));
+
+        public static readonly DependencyProperty SelectedItemsProperty = DependencyProperty.Register(
+            nameof(SelectedItems), typeof(IList), typeof(DataControlBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedItemsChanged));
+
+        public static readonly DependencyProperty CurrentItemProperty = DependencyProperty.Register(
+            nameof(CurrentItem), typeof(object), typeof(DataControlBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public IEnumerable ItemsSource
+        {
+            get => (IEnumerable)this.GetValue(ItemsSourceProperty);
+            set => this.SetValue(ItemsSourceProperty, value);
+        }
+
+        /// <summary>
+        /// The selected rows; a change to the list raises <see cref="SelectionChanged"/>.
+        /// </summary>
+        public IList SelectedItems
+        {
+            get => (IList)this.GetValue(SelectedItemsProperty);
+            set => this.SetValue(SelectedItemsProperty, value);
+        }
+
+        public object CurrentItem
+        {
+            get => this.GetValue(CurrentItemProperty);
+            set => this.SetValue(CurrentItemProperty, value);
+        }
+
+        /// <summary>
+        /// The value of the current row's cell in the current column, when it has been set.
+        /// </summary>
+        public object CurrentCellValue { get; set; }
+
+        public event ItemsSourceChangedEventHandler ItemsSourceChanged;
+
+        public event GridSelectionChangedEventHandler SelectionChanged;
+
+        public event CustomColumnSortEventHandler CustomColumnSort;
+
+        public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText;
+
+        /// <summary>
+        /// Writes the columns' field names in their order.
+        /// </summary>
+        public void SaveLayoutToStream(Stream stream)
+        {
+            new XElement("Layout", this.GetColumns().Select(c => new XElement("Column", new XAttribute("FieldName", c.FieldName ?? string.Empty)))).Save(stream);
+        }
+
+        /// <summary>
+        /// Puts the columns named in a saved layout in its order; other columns follow.
+        /// </summary>
+        public void RestoreLayoutFromStream(Stream stream)
+        {
+            List<string> order = XElement.Load(stream).Elements("Column").Select(c => (string)c.Attribute("FieldName")).ToList();
+            if (this.GetColumns() is ObservableCollection<GridColumn> columns)
+            {
+                foreach (GridColumn column in columns.Where(c => order.Contains(c.FieldName)).OrderBy(c => order.IndexOf(c.FieldName)).ToList())
+                {
+                    columns.Move(columns.IndexOf(column), columns.Count - 1);
+                }
+            }
+        }
+
+        protected virtual IList<GridColumn> GetColumns() => new List<GridColumn>();
+
+        private static void OnSelectedItemsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var control = (DataControlBase)d;
+            if (e.OldValue is INotifyCollectionChanged oldItems)
+            {
+                oldItems.CollectionChanged -= control.OnSelectionChanged;
+            }
+
+            if (e.NewValue is INotifyCollectionChanged newItems)
+            {
+                newItems.CollectionChanged += control.OnSelectionChanged;
+            }
+
+            control.OnSelectionChanged(control, null);
+        }
+
+        private void OnSelectionChanged(object sender, NotifyCollectionChangedEventArgs e) => this.SelectionChanged?.Invoke(this, new GridSelectionChangedEventArgs());
 
         /// <summary>
         /// The column filters joined into one criterion.
@@ -206,6 +305,8 @@ namespace DevExpress.Xpf.Grid
     {
         private readonly List<GridColumn> sorted = new List<GridColumn>();
 
+        private TableView view;
+
         public GridControl()
         {
             this.Columns.CollectionChanged += (s, e) => this.Columns.ToList().ForEach(c => c.Owner = this);
@@ -214,7 +315,15 @@ namespace DevExpress.Xpf.Grid
 
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
 
-        public TableView View { get; }
+        public TableView View
+        {
+            get => this.view;
+            set
+            {
+                this.view = value;
+                this.view.Owner = this;
+            }
+        }
 
         public MultiSelectMode SelectionMode { get; set; }
 
@@ -243,6 +352,8 @@ namespace DevExpress.Xpf.Grid
         }
 
         public void RaiseStartSorting() => this.StartSorting?.Invoke(this, new RoutedEventArgs());
+
+        protected override IList<GridColumn> GetColumns() => this.Columns;
 
         internal void MoveSort(GridColumn column)
         {

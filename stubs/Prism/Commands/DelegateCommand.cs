@@ -25,6 +25,8 @@ namespace Prism.Commands
 
         public void Execute(object parameter) => this.executeMethod();
 
+        public void Execute() => this.executeMethod();
+
         public void RaiseCanExecuteChanged() => this.CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 

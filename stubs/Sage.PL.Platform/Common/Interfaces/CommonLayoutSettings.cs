@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Sage.PL.Common.Interfaces.Entities;
+using Sage.PL.Users.Interfaces.Services;
 
 namespace Sage.PL.Common.Interfaces.Entities
 {
@@ -30,7 +31,14 @@ namespace Sage.PL.Common.Interfaces
     {
         CommonUserSetting ReadLayoutSetting(string app, string settingKey, string settingName, int userId);
 
+        /// <summary>
+        /// The setting under the key; with <paramref name="currentUser"/> the signed-in user's one.
+        /// </summary>
+        CommonUserSetting ReadLayoutSetting(string app, string settingKey, bool currentUser);
+
         void SaveLayoutSetting(CommonUserSetting setting);
+
+        void RemoveLayoutSetting(CommonUserSetting setting);
     }
 
     /// <summary>
@@ -39,6 +47,29 @@ namespace Sage.PL.Common.Interfaces
     public class CommonLayoutSettingsService : ICommonLayoutSettingsService
     {
         private readonly List<CommonUserSetting> settings = new List<CommonUserSetting>();
+
+        private readonly ILoginService loginService;
+
+        public CommonLayoutSettingsService(ILoginService loginService = null)
+        {
+            this.loginService = loginService;
+        }
+
+        public CommonUserSetting ReadLayoutSetting(string app, string settingKey, bool currentUser)
+        {
+            lock (this.settings)
+            {
+                return this.settings.FirstOrDefault(s => s.App == app && s.SettingKey == settingKey && (!currentUser || s.UserId == this.loginService?.CurrentUser?.Id));
+            }
+        }
+
+        public void RemoveLayoutSetting(CommonUserSetting setting)
+        {
+            lock (this.settings)
+            {
+                this.settings.Remove(setting);
+            }
+        }
 
         public CommonUserSetting ReadLayoutSetting(string app, string settingKey, string settingName, int userId)
         {

@@ -33,10 +33,35 @@ namespace Sage.PL.Common.Interfaces
     /// </summary>
     public interface IShowMessage
     {
+        void ShowMessage(string message, string caption = null);
+
+        MessageResult ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner = null);
+
+        void ShowWarning(string message, string caption = null);
+
+        void ShowError(string message, string caption = null);
     }
 
+    /// <summary>
+    /// Keeps the messages it was given; a question is answered with <see cref="Answer"/>.
+    /// </summary>
     public class ShowMessage : IShowMessage
     {
+        public MessageResult Answer { get; set; } = MessageResult.Yes;
+
+        public List<string> Messages { get; } = new List<string>();
+
+        void IShowMessage.ShowMessage(string message, string caption) => this.Messages.Add(message);
+
+        MessageResult IShowMessage.ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner)
+        {
+            this.Messages.Add(message);
+            return this.Answer;
+        }
+
+        public void ShowWarning(string message, string caption = null) => this.Messages.Add(message);
+
+        public void ShowError(string message, string caption = null) => this.Messages.Add(message);
     }
 
     /// <summary>

@@ -13,6 +13,11 @@ namespace Sage.PL.FK.Api.Interfaces
         short GetCurrentYearId();
 
         /// <summary>
+        /// Nazwa bieżącego roku obrachunkowego, np. "2025"; pusta gdy brak roku
+        /// </summary>
+        string GetCurrentYear();
+
+        /// <summary>
         /// Bieżąca data księgowania
         /// </summary>
         DateTime GetCurrentPostingDate();

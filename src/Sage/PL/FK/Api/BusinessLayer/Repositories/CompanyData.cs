@@ -45,6 +45,21 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         public List<OpeningBalance> OpeningBalances { get; set; } = new List<OpeningBalance>();
 
         /// <summary>
+        /// Zapisy dokumentów z procedurą OSS (kraje, rodzaj dostawy, stawka, waluta, kwoty w walucie, okres rejestru, bufor)
+        /// </summary>
+        public List<OSSDetailedDataDTO> OssRecords { get; set; } = new List<OSSDetailedDataDTO>();
+
+        /// <summary>
+        /// Kursy EBC walut na kwartały procedury OSS
+        /// </summary>
+        public List<ECBCurrencyRate> ECBCurrencyRates { get; set; } = new List<ECBCurrencyRate>();
+
+        /// <summary>
+        /// Limity sprzedaży wysyłkowej do krajów UE
+        /// </summary>
+        public List<EUExportLimit> EUExportLimits { get; set; } = new List<EUExportLimit>();
+
+        /// <summary>
         /// Numery kont planu kont roku; pusta lista gdy rok nie ma planu kont
         /// </summary>
         public List<string> ReadAccounts(int yearId)

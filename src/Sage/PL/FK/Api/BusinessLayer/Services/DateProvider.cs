@@ -24,6 +24,11 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
             return this.companyData.PostingDate ?? DateTime.Today;
         }
 
+        public string GetCurrentYear()
+        {
+            return this.periodRepository.ReadFinancialYear(this.GetCurrentYearId())?.Name ?? string.Empty;
+        }
+
         /// <summary>
         /// Rok wskazany w danych firmy, a gdy go nie wskazano, rok w którym leży data księgowania (0 gdy żaden)
         /// </summary>

@@ -1,0 +1,68 @@
+// Stand-in for the host's card index forms (Sage.PL.Common.Interfaces.CardIndex): no form is shown;
+// a form answers with the object its caller (a test, the example host) set for it.
+using System.Collections.Generic;
+
+namespace Sage.PL.Common.Interfaces.CardIndex
+{
+    public enum FormState
+    {
+        ViewOnly,
+        Edit,
+        New
+    }
+
+    /// <summary>
+    /// The form to open, its state and the id of its object.
+    /// </summary>
+    public class OpenEditFormArgs
+    {
+        public OpenEditFormArgs(string formName, FormState formState, int id)
+        {
+            this.FormName = formName;
+            this.FormState = formState;
+            this.Id = id;
+        }
+
+        public string FormName { get; }
+
+        public FormState FormState { get; }
+
+        public int Id { get; }
+    }
+
+    /// <summary>
+    /// What a form was closed with.
+    /// </summary>
+    public class OpenFormResult
+    {
+        private readonly object value;
+
+        public OpenFormResult(object value)
+        {
+            this.value = value;
+        }
+
+        /// <summary>
+        /// The chosen object; default when none or of another type.
+        /// </summary>
+        public T Get<T>() => this.value is T result ? result : default;
+    }
+
+    public interface ICardIndexFormsNavigator
+    {
+        OpenFormResult OpenForm(OpenEditFormArgs args);
+    }
+
+    public class CardIndexFormsNavigator : ICardIndexFormsNavigator
+    {
+        /// <summary>
+        /// The object each form answers with; a form with no entry is closed without one.
+        /// </summary>
+        public Dictionary<string, object> Answers { get; } = new Dictionary<string, object>();
+
+        public OpenFormResult OpenForm(OpenEditFormArgs args)
+        {
+            return new OpenFormResult(this.Answers.TryGetValue(args.FormName, out object answer) ? answer : null);
+        }
+    }
+}
