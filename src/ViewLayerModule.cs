@@ -108,6 +108,16 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterForms<IDataOperationsService, AccountNoteDataOperationsUIService>(containerRegistry, AccountNoteDataOperationsUIService.DataXPaths);
             RegisterForms<IDataOperationsService, DeclarationDataOperationsUIService>(containerRegistry, DeclarationDataOperationsUIService.DataXPaths);
             RegisterForms<IUIMetadataService, DeclarationParametersUIMetadataService>(containerRegistry, DeclarationParametersUIMetadataService.DataXPaths);
+
+            // Obszar 8: procedura OSS, limity sprzedaży wysyłkowej do UE, sprawdzanie rachunków na białej liście VAT
+            containerRegistry.RegisterSingleton<IOSSProcedureDataService, OSSProcedureDataService>();
+            containerRegistry.RegisterSingleton<IECBCurrencyRatesRepository, ECBCurrencyRatesRepository>();
+            containerRegistry.RegisterSingleton<IEUExportLimitsRepository, EUExportLimitsRepository>();
+            containerRegistry.RegisterSingleton<IOssProcedureUIService, OssProcedureUIService>();
+            RegisterView(containerRegistry, nameof(OssProcedureView), c => c.Resolve<OssProcedureView>());
+            RegisterView(containerRegistry, nameof(EUExportLimitsView), c => c.Resolve<EUExportLimitsView>());
+            RegisterView(containerRegistry, nameof(WhiteListAccountsVerificationView), c => c.Resolve<WhiteListAccountsVerificationView>());
+            RegisterView(containerRegistry, nameof(WhiteListAccountsVerification2View), c => c.Resolve<WhiteListAccountsVerification2View>());
         }
 
         public void OnInitialized(IContainerProvider containerProvider)

@@ -14,7 +14,9 @@ using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
 using Sage.PL.FK.Api.Interfaces.Models;
+using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Subjects.Interfaces.Contractors.Repositories;
+using Sage.PL.Subjects.Interfaces.Contractors.Services;
 using Sage.PL.Users.Interfaces;
 using Sage.PL.Users.Interfaces.Services;
 
@@ -28,8 +30,9 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests
         public static IContainerProvider Start(CompanyData data = null, LoginService login = null)
         {
             var container = new UnityContainerExtension();
-            container.RegisterInstance<ILoginService>(login ?? new LoginService { CurrentUser = new User { Id = 7 } });
-            container.RegisterInstance<ICommonLayoutSettingsService>(new CommonLayoutSettingsService());
+            login = login ?? new LoginService { CurrentUser = new User { Id = 7 } };
+            container.RegisterInstance<ILoginService>(login);
+            container.RegisterInstance<ICommonLayoutSettingsService>(new CommonLayoutSettingsService(login));
             container.RegisterInstance<IMetadataDTOFactory>(new MetadataDTOFactory());
             container.RegisterInstance<IEventAggregator>(new EventAggregator());
             container.RegisterInstance<IShowMessage>(new ShowMessage());
@@ -37,7 +40,11 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests
             container.RegisterInstance<IServiceFactory>(new ServiceFactory());
             container.RegisterInstance<IPopupUIService>(new PopupUIService());
             container.RegisterInstance<IShellNavigator>(new ShellNavigator());
-            container.RegisterInstance<IContractorsRepository>(new ContractorsRepository());
+            var contractors = new ContractorsRepository();
+            container.RegisterInstance<IContractorsRepository>(contractors);
+            container.RegisterInstance<IContractorChecksUIService>(new ContractorChecksUIService(contractors));
+            container.RegisterInstance<ISynchronizationContextHelper>(new SynchronizationContextHelper());
+            container.RegisterInstance<ICardIndexFormsNavigator>(new CardIndexFormsNavigator());
             container.RegisterInstance<IDataToValuesService>(new DataToValuesService());
             container.RegisterInstance<IMemoryElementsRepository>(new MemoryElementsRepository());
             var updates = new BasUpdateSubscription();
