@@ -40,6 +40,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Area10
             ((IContainerRegistry)this.host).RegisterInstance<IPrintContextDataSource>(new PrintContextDataSource());
             var export = this.host.Resolve<IOpeningTurnoversExportService>();
             var messages = (ShowMessage)this.host.Resolve<IShowMessage>();
+            messages.Answer = MessageResult.No;
             string path = Path.GetTempFileName();
             ExportDataHelper.SavePath = path;
 

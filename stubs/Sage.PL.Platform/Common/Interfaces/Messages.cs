@@ -33,31 +33,39 @@ namespace Sage.PL.Common.Interfaces
     /// </summary>
     public interface IShowMessage
     {
-        void ShowError(string message, string caption = null);
+        void ShowMessage(string message, string caption = null);
 
-        void ShowWarning(string message);
+        MessageResult ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner = null);
+
+        void ShowWarning(string message, string caption = null);
+
+        void ShowError(string message, string caption = null);
 
         MessageResult ShowQuestion(string message);
     }
 
     /// <summary>
-    /// Keeps the messages it is given; a question is answered with <see cref="Answer"/>.
+    /// Keeps the messages it was given; a question is answered with <see cref="Answer"/>.
     /// </summary>
     public class ShowMessage : IShowMessage
     {
+        public MessageResult Answer { get; set; } = MessageResult.Yes;
+
         public List<string> Messages { get; } = new List<string>();
 
-        public MessageResult Answer { get; set; } = MessageResult.No;
+        void IShowMessage.ShowMessage(string message, string caption) => this.Messages.Add(message);
 
-        public void ShowError(string message, string caption = null) => this.Messages.Add(message);
+        public MessageResult ShowQuestion(string message) => ((IShowMessage)this).ShowMessage(message, null, PossibleResults.YesNo, default, MessageResult.No);
 
-        public void ShowWarning(string message) => this.Messages.Add(message);
-
-        public MessageResult ShowQuestion(string message)
+        MessageResult IShowMessage.ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner)
         {
             this.Messages.Add(message);
             return this.Answer;
         }
+
+        public void ShowWarning(string message, string caption = null) => this.Messages.Add(message);
+
+        public void ShowError(string message, string caption = null) => this.Messages.Add(message);
     }
 
     /// <summary>
