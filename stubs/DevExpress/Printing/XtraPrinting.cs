@@ -1,4 +1,4 @@
-// Stand-in for DevExpress.XtraPrinting: the alignment, borders and padding that report controls keep.
+// Stand-in for DevExpress.XtraPrinting: the text alignment that report controls keep.
 using System;
 
 namespace DevExpress.XtraPrinting
@@ -15,36 +15,6 @@ namespace DevExpress.XtraPrinting
         BottomLeft,
         BottomCenter,
         BottomRight
-    }
-
-    [Flags]
-    public enum BorderSide
-    {
-        None = 0,
-        Left = 1,
-        Top = 2,
-        Right = 4,
-        Bottom = 8,
-        All = Left | Top | Right | Bottom
-    }
-
-    public struct PaddingInfo
-    {
-        public PaddingInfo(int left, int right, int top, int bottom)
-        {
-            this.Left = left;
-            this.Right = right;
-            this.Top = top;
-            this.Bottom = bottom;
-        }
-
-        public int Left { get; set; }
-
-        public int Right { get; set; }
-
-        public int Top { get; set; }
-
-        public int Bottom { get; set; }
     }
 }
 

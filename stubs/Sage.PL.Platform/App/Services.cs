@@ -20,14 +20,22 @@ namespace Sage.PL.App.Interfaces
     /// </summary>
     public interface IApplicationInfo
     {
+        string ProductNameWithLineAndCompany { get; }
+
+        string ProductVersion { get; }
+
         string ProductNameWithLineAndCompanyAndVersion { get; }
     }
 
     /// <summary>
-    /// Returns the product name the host set.
+    /// The data the host application is started with.
     /// </summary>
     public class ApplicationInfo : IApplicationInfo
     {
+        public string ProductNameWithLineAndCompany { get; set; }
+
+        public string ProductVersion { get; set; }
+
         public string ProductNameWithLineAndCompanyAndVersion { get; set; }
     }
 

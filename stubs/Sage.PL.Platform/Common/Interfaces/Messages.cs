@@ -31,46 +31,44 @@ namespace Sage.PL.Common.Interfaces
         Cancel = 64
     }
 
-    public enum MessageType
-    {
-        Information,
-        Warning,
-        Error,
-        Question
-    }
-
     /// <summary>
     /// Shows messages to the user.
     /// </summary>
     public interface IShowMessage
     {
-        void ShowError(string message);
+        void ShowMessage(string message, string caption = null);
 
-        MessageResult ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult);
+        MessageResult ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner = null);
+
+        void ShowWarning(string message, string caption = null);
+
+        void ShowError(string message, string caption = null);
+
+        MessageResult ShowQuestion(string message);
     }
 
     /// <summary>
-    /// Keeps the messages shown; a question is answered with <see cref="Answer"/> when its caller set one, else with its default.
+    /// Keeps the messages it was given; a question is answered with <see cref="Answer"/>.
     /// </summary>
     public class ShowMessage : IShowMessage
     {
+        public MessageResult Answer { get; set; } = MessageResult.Yes;
+
         public List<string> Messages { get; } = new List<string>();
 
-        public MessageResult? Answer { get; set; }
+        void IShowMessage.ShowMessage(string message, string caption) => this.Messages.Add(message);
 
-        public void ShowError(string message)
+        public MessageResult ShowQuestion(string message) => ((IShowMessage)this).ShowMessage(message, null, PossibleResults.YesNo, default, MessageResult.No);
+
+        MessageResult IShowMessage.ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner)
         {
-            lock (this.Messages)
-            {
-                this.Messages.Add(message);
-            }
+            this.Messages.Add(message);
+            return this.Answer;
         }
 
-        MessageResult IShowMessage.ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult)
-        {
-            this.ShowError(message);
-            return this.Answer ?? defaultResult;
-        }
+        public void ShowWarning(string message, string caption = null) => this.Messages.Add(message);
+
+        public void ShowError(string message, string caption = null) => this.Messages.Add(message);
     }
 
     /// <summary>

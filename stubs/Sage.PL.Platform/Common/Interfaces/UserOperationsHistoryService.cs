@@ -19,13 +19,13 @@ namespace Sage.PL.Common.Interfaces
 
         public string App { get; set; }
 
-        public int Year { get; set; }
+        public string Year { get; set; }
     }
 
     public interface IUserOperationsHistoryService
     {
         void AddNewRecord(string login, string category, string operation, string documentNumber, string documentDate, string contractor,
-            string field1, string field2, string description, string app, int objectId, int year, string objectType, object details);
+            string field1, string field2, string description, string app, int objectId, string year, string objectType, object details);
     }
 
     public class UserOperationsHistoryService : IUserOperationsHistoryService
@@ -33,7 +33,7 @@ namespace Sage.PL.Common.Interfaces
         public List<UserOperationsHistoryRecord> Records { get; } = new List<UserOperationsHistoryRecord>();
 
         public void AddNewRecord(string login, string category, string operation, string documentNumber, string documentDate, string contractor,
-            string field1, string field2, string description, string app, int objectId, int year, string objectType, object details)
+            string field1, string field2, string description, string app, int objectId, string year, string objectType, object details)
         {
             lock (this.Records)
             {

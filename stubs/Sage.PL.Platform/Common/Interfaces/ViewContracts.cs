@@ -1,5 +1,5 @@
-// Stand-in for the host's contracts of a view it shows (Sage.PL.Common.Interfaces): the question
-// before closing and the zoom areas.
+// Stand-in for the host's contract of a view it shows (Sage.PL.Common.Interfaces): the question
+// before closing.
 namespace Sage.PL.Common.Interfaces
 {
     /// <summary>
@@ -8,13 +8,6 @@ namespace Sage.PL.Common.Interfaces
     public interface IAskBeforeClose
     {
         bool CanClose();
-    }
-
-    /// <summary>
-    /// A view that chooses its own zoom areas.
-    /// </summary>
-    public interface ICustomZoomAreas
-    {
     }
 }
 

@@ -13,13 +13,14 @@ namespace Sage.PL.FK.Api.Interfaces
         short GetCurrentYearId();
 
         /// <summary>
+        /// Nazwa bieżącego roku obrachunkowego, np. "2025"; pusta gdy brak roku
+        /// </summary>
+        string GetCurrentYear();
+
+        /// <summary>
         /// Bieżąca data księgowania
         /// </summary>
         DateTime GetCurrentPostingDate();
 
-        /// <summary>
-        /// Rok kalendarzowy początku bieżącego roku obrachunkowego (0 gdy brak roku)
-        /// </summary>
-        int GetCurrentYear();
     }
 }

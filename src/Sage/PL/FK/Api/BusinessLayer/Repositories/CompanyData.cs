@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
+using Sage.PL.FK.Api.BusinessLayer.DTO;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.Interfaces.Models;
 
@@ -46,9 +47,52 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         public List<OpeningBalance> OpeningBalances { get; set; } = new List<OpeningBalance>();
 
         /// <summary>
-        /// Nazwy (skróty) kont wg numeru konta
+        /// Zapisy dokumentów z procedurą OSS (kraje, rodzaj dostawy, stawka, waluta, kwoty w walucie, okres rejestru, bufor)
+        /// </summary>
+        public List<OSSDetailedDataDTO> OssRecords { get; set; } = new List<OSSDetailedDataDTO>();
+
+        /// <summary>
+        /// Kursy EBC walut na kwartały procedury OSS
+        /// </summary>
+        public List<ECBCurrencyRate> ECBCurrencyRates { get; set; } = new List<ECBCurrencyRate>();
+
+        /// <summary>
+        /// Limity sprzedaży wysyłkowej do krajów UE
+        /// </summary>
+        public List<EUExportLimit> EUExportLimits { get; set; } = new List<EUExportLimit>();
+
+        /// <summary>
+        /// Nazwy kont wg numeru konta
         /// </summary>
         public Dictionary<string, string> AccountNames { get; set; } = new Dictionary<string, string>();
+
+        /// <summary>
+        /// Konta pozabilansowe (numery kont syntetycznych)
+        /// </summary>
+        public List<string> OffBalanceAccounts { get; set; } = new List<string>();
+
+        /// <summary>
+        /// Konta specjalne: numer konta syntetycznego wg typu konta specjalnego
+        /// </summary>
+        public Dictionary<int, string> SpecialAccounts { get; set; } = new Dictionary<int, string>();
+
+        /// <summary>
+        /// Definicje (typy) dokumentów
+        /// </summary>
+        public List<DocumentDefinitionDTO> DocumentDefinitions { get; set; } = new List<DocumentDefinitionDTO>();
+
+        /// <summary>
+        /// Dokumenty z dekretami
+        /// </summary>
+        public List<Document> Documents { get; set; } = new List<Document>();
+
+        /// <summary>
+        /// Nazwa konta; pusta gdy konto jej nie ma
+        /// </summary>
+        public string ReadAccountName(string account)
+        {
+            return this.AccountNames.TryGetValue(account, out string name) ? name : string.Empty;
+        }
 
         /// <summary>
         /// Zapisane konta niepodatkowe (konto i rodzaj) wg identyfikatora roku obrachunkowego

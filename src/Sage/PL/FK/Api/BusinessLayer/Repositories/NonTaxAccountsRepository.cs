@@ -58,7 +58,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
                 {
                     Account = a.Account,
                     Kind = a.Kind,
-                    FullName = this.ReadName(a.Account),
+                    FullName = this.companyData.ReadAccountName(a.Account),
                     DebitBalance = Math.Max(balance, 0m),
                     CreditBalance = Math.Max(-balance, 0m)
                 };
@@ -78,7 +78,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
                     return new NonTaxAccountsRecordsDTO
                     {
                         Account = account.Account,
-                        FullName = this.ReadName(account.Account),
+                        FullName = this.companyData.ReadAccountName(account.Account),
                         Kind = account.KindDescription,
                         Synt = levels[0], Poz1 = levels[1], Poz2 = levels[2], Poz3 = levels[3], Poz4 = levels[4], Poz5 = levels[5],
                         Period = r.PeriodDate.ToString("yyyy-MM"),
@@ -108,11 +108,6 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
                 && r.PeriodDate >= periodFrom && r.PeriodDate < periodTo
                 && (includeBuffer || !r.Buffer)
                 && (includeFinancialResults || r.IncludeFinancialResult == 0));
-        }
-
-        private string ReadName(string account)
-        {
-            return this.companyData.AccountNames.TryGetValue(account, out string name) ? name : string.Empty;
         }
     }
 }

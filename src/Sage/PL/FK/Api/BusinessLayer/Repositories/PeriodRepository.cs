@@ -47,15 +47,15 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             }
         }
 
-        public List<string> ReadAllPeriodsForDocuments(short yearId)
-        {
-            return this.ReadFinancialPeriods(yearId).Select(p => p.ToString("yyyy-MM")).ToList();
-        }
-
         public Tuple<DateTime, DateTime> ReadPeriodsBordersForYear(short yearId)
         {
             var year = this.ReadFinancialYear(yearId);
             return year == null ? null : new Tuple<DateTime, DateTime>(year.BeginDate, year.EndDate);
+        }
+
+        public List<string> ReadAllPeriodsForDocuments(int yearId)
+        {
+            return this.ReadFinancialPeriods((short)yearId).Select(period => period.ToString("yyyy-MM")).ToList();
         }
     }
 }

@@ -24,9 +24,9 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
             return this.companyData.PostingDate ?? DateTime.Today;
         }
 
-        public int GetCurrentYear()
+        public string GetCurrentYear()
         {
-            return this.periodRepository.ReadFinancialYear(this.GetCurrentYearId())?.BeginDate.Year ?? 0;
+            return this.periodRepository.ReadFinancialYear(this.GetCurrentYearId())?.Name ?? string.Empty;
         }
 
         /// <summary>

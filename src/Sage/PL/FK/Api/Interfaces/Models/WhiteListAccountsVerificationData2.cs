@@ -1,22 +1,32 @@
 namespace Sage.PL.FK.Api.Interfaces.Models
 {
     /// <summary>
-    /// Pozycja weryfikacji rachunku kontrahenta na białej liście (płatność do przelewu)
+    /// Rozrachunek do sprawdzenia przed przelewem zbiorczym: z rachunkiem, nazwą kontrahenta i kwotą VAT (podzielona płatność)
     /// </summary>
-    public class WhiteListAccountsVerificationData2
+    public class WhiteListAccountsVerificationData2 : WhiteListAccountsVerificationData
     {
-        public bool IsSelected { get; set; }
-
-        public int ContractorPosition { get; set; }
+        public int AccountId { get; set; }
 
         public string ContractorName { get; set; }
 
-        public string AccountNumber { get; set; }
+        /// <summary>
+        /// Numer (pozycja) kontrahenta na liście kontrahentów
+        /// </summary>
+        public int ContractorPosition { get; set; }
 
-        public string DocumentNumber { get; set; }
+        /// <summary>
+        /// Kwota przelewu
+        /// </summary>
+        public decimal AmountOfTransaction { get; set; }
 
-        public double AmountOfTransaction { get; set; }
+        /// <summary>
+        /// Kwota VAT przelewu
+        /// </summary>
+        public decimal AmountOfVatTax { get; set; }
 
-        public double AmountOfVatTax { get; set; }
+        /// <summary>
+        /// Kontrahent ma rozrachunek bez rachunku albo kilka różnych rachunków
+        /// </summary>
+        public bool IsErrorInData { get; set; }
     }
 }

@@ -35,8 +35,8 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         Tuple<DateTime, DateTime> ReadPeriodsBordersForYear(short yearId);
 
         /// <summary>
-        /// Okresy roku obrachunkowego jako "yyyy-MM", od pierwszego
+        /// Okresy roku obrachunkowego, w których leżą dokumenty, jako "yyyy-MM" od najwcześniejszego
         /// </summary>
-        List<string> ReadAllPeriodsForDocuments(short yearId);
+        List<string> ReadAllPeriodsForDocuments(int yearId);
     }
 }
