@@ -99,7 +99,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         /// <summary>
         /// Zapisy konta i jego kont analitycznych w roku: narastająco od początku roku albo za sam miesiąc daty okresu
         /// </summary>
-        private IEnumerable<Entities.AccountingRecordsCardIndexDTO> ReadRecords(string account, short yearId, bool includeBuffer, bool includeFinancialResults, bool accumulated, DateTime periodDate)
+        private IEnumerable<AccountingRecordsCardIndexDTO> ReadRecords(string account, short yearId, bool includeBuffer, bool includeFinancialResults, bool accumulated, DateTime periodDate)
         {
             var periodTo = new DateTime(periodDate.Year, periodDate.Month, 1).AddMonths(1);
             var periodFrom = accumulated ? DateTime.MinValue : new DateTime(periodDate.Year, periodDate.Month, 1);
