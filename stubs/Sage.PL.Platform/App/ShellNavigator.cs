@@ -38,9 +38,9 @@ namespace Sage.PL.App.Interfaces
         public List<string> Errors { get; } = new List<string>();
 
         /// <summary>
-        /// The result every dialog closes with.
+        /// The result every dialog closes with; cancelled unless its caller set another.
         /// </summary>
-        public bool? DialogResult { get; set; }
+        public bool? DialogResult { get; set; } = false;
 
         /// <summary>
         /// The views opened, with their windows.
