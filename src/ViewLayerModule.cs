@@ -5,6 +5,8 @@ using Prism.Ioc;
 using Prism.Modularity;
 using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Metadata.API.Services;
+using Sage.PL.FK.Api.ApplicationLayer.Services;
+using Sage.PL.FK.Api.BusinessLayer.Interfaces;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
@@ -108,6 +110,13 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterForms<IDataOperationsService, AccountNoteDataOperationsUIService>(containerRegistry, AccountNoteDataOperationsUIService.DataXPaths);
             RegisterForms<IDataOperationsService, DeclarationDataOperationsUIService>(containerRegistry, DeclarationDataOperationsUIService.DataXPaths);
             RegisterForms<IUIMetadataService, DeclarationParametersUIMetadataService>(containerRegistry, DeclarationParametersUIMetadataService.DataXPaths);
+
+            // Obszar 9: sprawozdania finansowe (silnik sprawozdań osobny dla każdej kartoteki: pamięta układ i pozycję)
+            containerRegistry.Register<IBRWInfoInterface, BRWInfoService>();
+            containerRegistry.RegisterSingleton<IFinancialStatementsParametersService, FinancialStatementsParametersService>();
+            containerRegistry.RegisterSingleton<IFinancialStatementUnboundDataHandler, FinancialStatementUnboundDataHandler>();
+            containerRegistry.RegisterSingleton<IFinancialStatementParametersUIService, FinancialStatementParametersUIService>();
+            RegisterView(containerRegistry, nameof(FinancialStatementsCardIndexView), c => c.Resolve<FinancialStatementsCardIndexView>());
         }
 
         public void OnInitialized(IContainerProvider containerProvider)

@@ -238,7 +238,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
                 Application.Current.Dispatcher.Invoke(() =>
                 {
                     _eventAggregator.GetEvent<PubSubEvent<FinancialStatementAction>>()
-                        .Publish(FinancialStatementAction.RefreshDataSource);
+                        .Publish(FinancialStatementAction.RefreshTreeList);
                 });
             }
             catch (Exception ex)
@@ -496,7 +496,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
 
                 // Publikuj zdarzenie o zakończeniu ładowania danych
                 _eventAggregator.GetEvent<PubSubEvent<FinancialStatementAction>>()
-                    .Publish(FinancialStatementAction.LoadDataSource);
+                    .Publish(FinancialStatementAction.GenerateColumns);
             });
         }
 
@@ -653,7 +653,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             // Jeżeli wybrano opcję "Rok obrotowy"
             if (FinancialStatementsParameters.CalculateEndOfYear)
             {
-                item.Amounts[0] = (decimal)_brwInfoService.Wynik(periods);
+                item.Amounts[0] = (decimal)_brwInfoService.Wynik(periods - 1);
 
                 return;
             }
@@ -664,8 +664,8 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
                 // Oblicz wynik dla danego okresu (ostatniego miesiąca w danym okresie)
                 item.Amounts[idxPeriod] = (decimal)_brwInfoService.Wynik((idxPeriod * monthsPerPeriod) + (monthsPerPeriod - 1));
 
-                // Jeżeli jest to tryb roczny to odejmij saldo z poprzedniego okresu dla bieżącego okresu
-                if (TopPlugin.SelectedDisplayMode == FinancialStatementsDisplayMode.AnnualOnly && idxPeriod > 0)
+                // Jeżeli są to dane w okresach to odejmij saldo z poprzedniego okresu dla bieżącego okresu
+                if (TopPlugin.SelectedDisplayMode == FinancialStatementsDisplayMode.InPeriods && idxPeriod > 0)
                 {
                     item.Amounts[idxPeriod] -= (decimal)_brwInfoService.Wynik(((idxPeriod - 1) * monthsPerPeriod) + (monthsPerPeriod - 1));
                 }

@@ -328,7 +328,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
 
         /// <summary>
         /// Fills the total row only in the Finalize pass of a total summary. Items tagged "AllRows"
-        /// are the only ones this handler changes. The total row is shown only in the analytical
+        /// are the only ones this handler changes. The total row is shown only in the balance sheet
         /// arrangement.
         /// </summary>
         private void FinancialStatementCustomSummary(object sender, TreeListCustomSummaryEventArgs e)
@@ -341,7 +341,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                     // Read on every finalize call, so a change of arrangement in the parameters
                     // takes effect on the next summary recalculation.
                     var accountingArrangement = _viewModel.FinancialStatementsParameters.AccountingArrangement.Type;
-                    if (e.SummaryItem.FieldName.StartsWith("Amount") && accountingArrangement == AccountingArrangementType.Analytical)
+                    if (e.SummaryItem.FieldName.StartsWith("Amount") && accountingArrangement == AccountingArrangementType.balance)
                     {
                         var view = sender as TreeListView;
                         // The column index comes from the field name. For example, "Amount3" gives
@@ -352,14 +352,14 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                         {
                             decimal totalEv;
                             totalEv = 0;
-                            if (_viewModel.FinancialStatementsParameters.AccountingArrangement.Type == AccountingArrangementType.Analytical)
+                            if (_viewModel.FinancialStatementsParameters.AccountingArrangement.Type == AccountingArrangementType.balance)
                             {
                                 decimal aktywa = 0;
                                 decimal pasywa = 0;
                                 foreach (TreeListNode node in view.Nodes)
                                 {
-                                    // Only root rows count. The Debit root gives assets and the
-                                    // Credit root gives liabilities. If several roots share a
+                                    // Only root rows count. The assets root gives assets and the
+                                    // liabilities root gives liabilities. If several roots share a
                                     // side, the last one wins. A root whose Amounts is null or too
                                     // short for the index adds nothing, so its side stays 0.
                                     if (node.Level == 0)
@@ -367,15 +367,15 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                                         var itemInternal = node.Content as Sage.PL.FK.Api.ViewLayer.ViewModel.FinancialStatementTreeItem;
                                         if (itemInternal != null && itemInternal.Amounts != null && amountIndex < itemInternal.Amounts.Length)
                                         {
-                                            if (itemInternal.BRWStrona == BusinessLayer.Enums._BRWStrona.Debit)
+                                            if (itemInternal.BRWStrona == BusinessLayer.Enums._BRWStrona.brwsAktywa)
                                                 aktywa = itemInternal.Amounts[amountIndex];
-                                            else if (itemInternal.BRWStrona == BusinessLayer.Enums._BRWStrona.Credit)
+                                            else if (itemInternal.BRWStrona == BusinessLayer.Enums._BRWStrona.brwsPasywa)
                                                 pasywa = itemInternal.Amounts[amountIndex];
                                         }
                                     }
                                 }
                                 // Worked number: assets 1500 and liabilities 1200 give 300. With
-                                // no Credit root, the total equals the assets value.
+                                // no liabilities root, the total equals the assets value.
                                 totalEv = aktywa - pasywa;
                             }
                             e.TotalValue = totalEv;
@@ -387,7 +387,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                         e.TotalValue = TotalBilenceText;
                     }
                     // Pokazywanie danych podsumowania w zależności od typu arrangementu
-                    view.ShowTotalSummary = accountingArrangement == AccountingArrangementType.Analytical;
+                    view.ShowTotalSummary = accountingArrangement == AccountingArrangementType.balance;
                 }
             }
         }

@@ -95,5 +95,9 @@ namespace DevExpress.Xpf.Editors.Settings
         public CultureInfo MaskCulture { get; set; }
 
         public bool MaskUseAsDisplayFormat { get; set; }
+
+        public MaskType MaskType { get; set; }
+
+        public EditSettingsHorizontalAlignment HorizontalContentAlignment { get; set; }
     }
 }

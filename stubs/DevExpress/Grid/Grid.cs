@@ -169,7 +169,14 @@ namespace DevExpress.Xpf.Grid
     {
         private readonly Dictionary<string, string> columnFilters = new Dictionary<string, string>();
 
-        public IEnumerable ItemsSource { get; set; }
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
+            nameof(ItemsSource), typeof(IEnumerable), typeof(DataControlBase));
+
+        public IEnumerable ItemsSource
+        {
+            get => (IEnumerable)this.GetValue(ItemsSourceProperty);
+            set => this.SetValue(ItemsSourceProperty, value);
+        }
 
         /// <summary>
         /// The column filters joined into one criterion.

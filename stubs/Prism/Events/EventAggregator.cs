@@ -57,6 +57,14 @@ namespace Prism.Events
             return token;
         }
 
+        public void Unsubscribe(Action<TPayload> subscriber)
+        {
+            lock (this.subscriptions)
+            {
+                this.subscriptions.RemoveAll(s => s.Action == subscriber);
+            }
+        }
+
         public void Publish(TPayload payload)
         {
             List<(SubscriptionToken Token, Action<TPayload> Action, ThreadOption Thread, Predicate<TPayload> Filter)> current;

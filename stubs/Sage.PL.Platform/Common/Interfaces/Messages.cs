@@ -33,10 +33,29 @@ namespace Sage.PL.Common.Interfaces
     /// </summary>
     public interface IShowMessage
     {
+        void ShowError(string message, string caption = null);
+
+        MessageResult ShowQuestion(string message, string caption = null);
     }
 
+    /// <summary>
+    /// Keeps the errors it is shown; a question answers with <see cref="Answer"/>.
+    /// </summary>
     public class ShowMessage : IShowMessage
     {
+        public List<string> Errors { get; } = new List<string>();
+
+        public MessageResult Answer { get; set; } = MessageResult.No;
+
+        public void ShowError(string message, string caption = null)
+        {
+            lock (this.Errors)
+            {
+                this.Errors.Add(message);
+            }
+        }
+
+        public MessageResult ShowQuestion(string message, string caption = null) => this.Answer;
     }
 
     /// <summary>

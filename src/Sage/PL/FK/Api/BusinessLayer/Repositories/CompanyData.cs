@@ -45,6 +45,11 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         public List<OpeningBalance> OpeningBalances { get; set; } = new List<OpeningBalance>();
 
         /// <summary>
+        /// Układy sprawozdań finansowych z pozycjami
+        /// </summary>
+        public List<AccountingArrangement> AccountingArrangements { get; set; } = new List<AccountingArrangement>();
+
+        /// <summary>
         /// Numery kont planu kont roku; pusta lista gdy rok nie ma planu kont
         /// </summary>
         public List<string> ReadAccounts(int yearId)

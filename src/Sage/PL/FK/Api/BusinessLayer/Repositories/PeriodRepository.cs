@@ -52,5 +52,15 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             var year = this.ReadFinancialYear(yearId);
             return year == null ? null : new Tuple<DateTime, DateTime>(year.BeginDate, year.EndDate);
         }
+
+        public FinancialYear ReadCurrentFinancialYear()
+        {
+            return this.ReadFinancialYear(this.companyData.CurrentYearId) ?? this.ReadFinancialYearByDate(this.companyData.PostingDate ?? DateTime.Today);
+        }
+
+        public List<DateTime> ReadMonthPeriodsForFinancialYear(short yearId)
+        {
+            return this.ReadFinancialPeriods(yearId).ToList();
+        }
     }
 }

@@ -33,5 +33,15 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         /// Pierwszy i ostatni dzień roku obrachunkowego
         /// </summary>
         Tuple<DateTime, DateTime> ReadPeriodsBordersForYear(short yearId);
+
+        /// <summary>
+        /// Bieżący rok obrachunkowy (wskazany w danych firmy albo ten, w którym leży data księgowania), <c>null</c> gdy żaden
+        /// </summary>
+        FinancialYear ReadCurrentFinancialYear();
+
+        /// <summary>
+        /// Pierwsze dni miesięcy roku obrachunkowego (lista)
+        /// </summary>
+        List<DateTime> ReadMonthPeriodsForFinancialYear(short yearId);
     }
 }

@@ -1,0 +1,54 @@
+// Plain stand-in for the DevExpress tree list node: the row's object, its place in the tree, its
+// check box and expansion.
+using System.Collections.Generic;
+
+namespace DevExpress.Xpf.Grid
+{
+    public class TreeListNode
+    {
+        private bool? isChecked = false;
+
+        internal TreeListView View { get; set; }
+
+        public object Content { get; set; }
+
+        public TreeListNode ParentNode { get; set; }
+
+        public List<TreeListNode> Nodes { get; } = new List<TreeListNode>();
+
+        /// <summary>
+        /// The node's depth: 0 for a root.
+        /// </summary>
+        public int Level => this.ParentNode == null ? 0 : this.ParentNode.Level + 1;
+
+        /// <summary>
+        /// The node's number in the tree's order, parents before their children.
+        /// </summary>
+        public int Id { get; internal set; }
+
+        public int RowHandle => this.Id;
+
+        public bool IsExpanded { get; set; }
+
+        /// <summary>
+        /// Shown when every parent is expanded.
+        /// </summary>
+        public bool IsVisible => this.ParentNode == null || (this.ParentNode.IsExpanded && this.ParentNode.IsVisible);
+
+        /// <summary>
+        /// The node's check box; a change is reported by the view's NodeCheckStateChanged.
+        /// </summary>
+        public bool? IsChecked
+        {
+            get => this.isChecked;
+            set
+            {
+                if (this.isChecked != value)
+                {
+                    this.isChecked = value;
+                    this.View?.RaiseNodeCheckStateChanged(this);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,166 @@
+// Plain stand-in for the DevExpress tree list view: builds its nodes from the tree list's rows and
+// their child lists (ChildNodesPath), expands, collapses and checks them, asks the unbound column
+// event for cell values and the custom summary event for totals; drawing does nothing.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using DevExpress.Data;
+using DevExpress.Xpf.Grid.TreeList;
+using DevExpress.XtraPrinting;
+
+namespace DevExpress.Xpf.Grid
+{
+    public class TreeListView : TableView
+    {
+        private List<TreeListNode> nodes = new List<TreeListNode>();
+        private IEnumerable builtFrom;
+
+        internal TreeListControl Control { get; set; }
+
+        /// <summary>
+        /// The row property that holds a row's child rows.
+        /// </summary>
+        public string ChildNodesPath { get; set; }
+
+        public bool ShowCheckboxes { get; set; }
+
+        public bool AutoWidth { get; set; }
+
+        public bool ShowIndicator { get; set; }
+
+        public bool ShowColumnHeaders { get; set; }
+
+        public bool AllowPerPixelScrolling { get; set; }
+
+        public TreeListNode FocusedNode { get; set; }
+
+        /// <summary>
+        /// The root nodes of the tree list's rows.
+        /// </summary>
+        public List<TreeListNode> Nodes
+        {
+            get
+            {
+                if (!ReferenceEquals(this.builtFrom, this.Control?.ItemsSource))
+                {
+                    this.ResetNodes();
+                }
+
+                return this.nodes;
+            }
+        }
+
+        public event TreeListUnboundColumnDataEventHandler CustomUnboundColumnData;
+
+        public event TreeListNodeEventHandler NodeCheckStateChanged;
+
+        public event TreeListCustomSummaryEventHandler CustomSummary;
+
+        public void ExpandAllNodes() => this.AllNodes().ForEach(n => n.IsExpanded = true);
+
+        public void CollapseAllNodes() => this.AllNodes().ForEach(n => n.IsExpanded = false);
+
+        public void ExpandNode(int rowHandle) => this.SetExpanded(rowHandle, true);
+
+        public void CollapseNode(int rowHandle) => this.SetExpanded(rowHandle, false);
+
+        public void UncheckAllNodes() => this.AllNodes().ForEach(n => n.IsChecked = false);
+
+        public TreeListNode GetNodeByRowHandle(int rowHandle) => this.AllNodes().FirstOrDefault(n => n.RowHandle == rowHandle);
+
+        public TreeListViewHitInfo CalcHitInfo(Point point) => new TreeListViewHitInfo();
+
+        /// <summary>
+        /// The value of a node's cell: the row's property, or what the unbound column event gives.
+        /// </summary>
+        public object GetNodeValue(TreeListNode node, GridColumn column)
+        {
+            var property = node.Content?.GetType().GetProperty(column.FieldName);
+            if (property != null && !(column is TreeListColumn treeListColumn && treeListColumn.UnboundType != UnboundColumnType.Bound))
+            {
+                return property.GetValue(node.Content);
+            }
+
+            var e = new TreeListUnboundColumnDataEventArgs(node, column, true);
+            this.CustomUnboundColumnData?.Invoke(this, e);
+            return e.Value;
+        }
+
+        /// <summary>
+        /// The total of a summary item, as the custom summary handler finalizes it.
+        /// </summary>
+        public object GetTotalSummaryValue(TreeListSummaryItem item)
+        {
+            foreach (CustomSummaryProcess process in new[] { CustomSummaryProcess.Start, CustomSummaryProcess.Calculate, CustomSummaryProcess.Finalize })
+            {
+                var e = new TreeListCustomSummaryEventArgs(item, process);
+                this.CustomSummary?.Invoke(this, e);
+                if (process == CustomSummaryProcess.Finalize)
+                {
+                    return e.TotalValue;
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Writes the columns' headers and every node's cells, one row a line, tab-separated (no
+        /// spreadsheet format: the stand-in has no spreadsheet writer).
+        /// </summary>
+        public void ExportToXlsx(string filePath, XlsxExportOptions options)
+        {
+            var columns = this.Control.Columns.ToList();
+            var lines = new[] { string.Join("\t", columns.Select(c => c.Header)) }
+                .Concat(this.AllNodes().Select(n => string.Join("\t", columns.Select(c => this.GetNodeValue(n, c)))));
+            File.WriteAllLines(filePath, lines);
+        }
+
+        internal List<TreeListNode> AllNodes()
+        {
+            var all = new List<TreeListNode>();
+            var iterator = new TreeListNodeIterator(this.Nodes, false);
+            while (iterator.MoveNext())
+            {
+                all.Add(iterator.Current);
+            }
+
+            return all;
+        }
+
+        internal void ResetNodes()
+        {
+            this.builtFrom = this.Control?.ItemsSource;
+            int id = 0;
+            this.nodes = this.Build(this.builtFrom, null, ref id);
+        }
+
+        internal void RaiseNodeCheckStateChanged(TreeListNode node) => this.NodeCheckStateChanged?.Invoke(this, new TreeListNodeEventArgs(node));
+
+        private List<TreeListNode> Build(IEnumerable rows, TreeListNode parent, ref int id)
+        {
+            var built = new List<TreeListNode>();
+            foreach (object row in rows ?? Enumerable.Empty<object>())
+            {
+                var node = new TreeListNode { Content = row, ParentNode = parent, View = this, Id = id++ };
+                var children = this.ChildNodesPath == null ? null : row.GetType().GetProperty(this.ChildNodesPath)?.GetValue(row) as IEnumerable;
+                node.Nodes.AddRange(this.Build(children, node, ref id));
+                built.Add(node);
+            }
+
+            return built;
+        }
+
+        private void SetExpanded(int rowHandle, bool expanded)
+        {
+            var node = this.GetNodeByRowHandle(rowHandle);
+            if (node != null)
+            {
+                node.IsExpanded = expanded;
+            }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+// Plain stand-in for the DevExpress tree list hit information; nothing is drawn, so a point hits
+// no row.
+namespace DevExpress.Xpf.Grid
+{
+    public class TreeListViewHitInfo
+    {
+        public GridColumn Column { get; internal set; }
+
+        public bool InRow { get; internal set; }
+
+        public bool InNodeCheckbox { get; internal set; }
+
+        public bool InNodeExpandButton { get; internal set; }
+
+        public bool InNodeIndent { get; internal set; }
+
+        public int RowHandle { get; internal set; } = -1;
+    }
+}
