@@ -37,13 +37,11 @@ namespace DevExpress.Xpf.Grid
         Never
     }
 
-    public class GridColumn
+    public class GridColumn : ColumnBase
     {
         private int sortIndex = -1;
 
         internal GridControl Owner { get; set; }
-
-        public string FieldName { get; set; }
 
         public BaseEditSettings EditSettings { get; set; }
 

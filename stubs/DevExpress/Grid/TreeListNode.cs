@@ -1,5 +1,6 @@
 // Plain stand-in for the DevExpress tree list node: the row's object, its place in the tree, its
 // check box and expansion.
+using System;
 using System.Collections.Generic;
 
 namespace DevExpress.Xpf.Grid
@@ -8,7 +9,10 @@ namespace DevExpress.Xpf.Grid
     {
         private bool? isChecked = false;
 
-        internal TreeListView View { get; set; }
+        /// <summary>
+        /// The view's report of a changed check box.
+        /// </summary>
+        internal Action<TreeListNode> CheckStateChanged { get; set; }
 
         public object Content { get; set; }
 
@@ -46,7 +50,7 @@ namespace DevExpress.Xpf.Grid
                 if (this.isChecked != value)
                 {
                     this.isChecked = value;
-                    this.View?.RaiseNodeCheckStateChanged(this);
+                    this.CheckStateChanged?.Invoke(this);
                 }
             }
         }

@@ -76,7 +76,7 @@ namespace DevExpress.Xpf.Grid
         /// <summary>
         /// The value of a node's cell: the row's property, or what the unbound column event gives.
         /// </summary>
-        public object GetNodeValue(TreeListNode node, GridColumn column)
+        public object GetNodeValue(TreeListNode node, ColumnBase column)
         {
             var property = node.Content?.GetType().GetProperty(column.FieldName);
             if (property != null && !(column is TreeListColumn treeListColumn && treeListColumn.UnboundType != UnboundColumnType.Bound))
@@ -145,7 +145,7 @@ namespace DevExpress.Xpf.Grid
             var built = new List<TreeListNode>();
             foreach (object row in rows ?? Enumerable.Empty<object>())
             {
-                var node = new TreeListNode { Content = row, ParentNode = parent, View = this, Id = id++ };
+                var node = new TreeListNode { Content = row, ParentNode = parent, CheckStateChanged = this.RaiseNodeCheckStateChanged, Id = id++ };
                 var children = this.ChildNodesPath == null ? null : row.GetType().GetProperty(this.ChildNodesPath)?.GetValue(row) as IEnumerable;
                 node.Nodes.AddRange(this.Build(children, node, ref id));
                 built.Add(node);

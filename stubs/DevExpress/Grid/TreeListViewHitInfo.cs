@@ -4,7 +4,7 @@ namespace DevExpress.Xpf.Grid
 {
     public class TreeListViewHitInfo
     {
-        public GridColumn Column { get; internal set; }
+        public ColumnBase Column { get; internal set; }
 
         public bool InRow { get; internal set; }
 

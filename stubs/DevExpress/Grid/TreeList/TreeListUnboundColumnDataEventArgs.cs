@@ -4,7 +4,7 @@ namespace DevExpress.Xpf.Grid.TreeList
 {
     public class TreeListUnboundColumnDataEventArgs
     {
-        public TreeListUnboundColumnDataEventArgs(TreeListNode node, GridColumn column, bool isGetData, object value = null)
+        public TreeListUnboundColumnDataEventArgs(TreeListNode node, ColumnBase column, bool isGetData, object value = null)
         {
             this.Node = node;
             this.Column = column;
@@ -14,7 +14,7 @@ namespace DevExpress.Xpf.Grid.TreeList
 
         public TreeListNode Node { get; }
 
-        public GridColumn Column { get; }
+        public ColumnBase Column { get; }
 
         public bool IsGetData { get; }
 

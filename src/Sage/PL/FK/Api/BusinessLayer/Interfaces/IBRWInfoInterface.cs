@@ -78,7 +78,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Interfaces
         bool Pierwsza(_BRWStrona strona);
 
         /// <summary>
-        /// Przechodzi do następnej pozycji; <c>false</c> gdy jej brak albo przerwano obliczenia
+        /// Przechodzi do następnej pozycji; <c>false</c> gdy jej brak (zostaje na ostatniej) albo przerwano obliczenia
         /// </summary>
         bool Kolejna();
 

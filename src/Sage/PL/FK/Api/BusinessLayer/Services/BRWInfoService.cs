@@ -119,15 +119,18 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
             return (strona == default || strona == this.Strona) && this.Kolejna();
         }
 
+        /// <summary>
+        /// Za ostatnią pozycją zostaje na niej, więc jej dane dalej można czytać
+        /// </summary>
         public bool Kolejna()
         {
-            if (this.stopped || this.current >= this.lines.Count)
+            if (this.stopped || this.current + 1 >= this.lines.Count)
             {
                 return false;
             }
 
             this.current++;
-            return this.current < this.lines.Count;
+            return true;
         }
 
         public double Wynik(int month)
