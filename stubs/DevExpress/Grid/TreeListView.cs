@@ -1,7 +1,6 @@
 // Plain stand-in for the DevExpress tree list view: builds its nodes from the tree list's rows and
-// their child lists (ChildNodesPath), expands, collapses and checks them, asks the unbound column
-// event for cell values and the custom summary event for totals; drawing does nothing.
-using System;
+// their child lists (ChildNodesPath), expands, collapses and checks them and asks the unbound
+// column event for cell values; drawing (and so the totals row) does nothing.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -87,24 +86,6 @@ namespace DevExpress.Xpf.Grid
             var e = new TreeListUnboundColumnDataEventArgs(node, column, true);
             this.CustomUnboundColumnData?.Invoke(this, e);
             return e.Value;
-        }
-
-        /// <summary>
-        /// The total of a summary item, as the custom summary handler finalizes it.
-        /// </summary>
-        public object GetTotalSummaryValue(TreeListSummaryItem item)
-        {
-            foreach (CustomSummaryProcess process in new[] { CustomSummaryProcess.Start, CustomSummaryProcess.Calculate, CustomSummaryProcess.Finalize })
-            {
-                var e = new TreeListCustomSummaryEventArgs(item, process);
-                this.CustomSummary?.Invoke(this, e);
-                if (process == CustomSummaryProcess.Finalize)
-                {
-                    return e.TotalValue;
-                }
-            }
-
-            return null;
         }
 
         /// <summary>
