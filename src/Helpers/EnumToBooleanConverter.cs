@@ -5,12 +5,10 @@ using System.Windows.Data;
 namespace Sage.PL.FK.Api.ViewLayer.Helpers
 {
     /// <summary>
-    /// Zaznaczenie przycisku opcji dla wartości wyliczenia podanej w parametrze; zaznaczony przycisk ustawia tę wartość
+    /// Zaznacza przycisk opcji, gdy wartość wyliczenia równa się parametrowi; zaznaczenie przycisku ustawia tę wartość
     /// </summary>
     public class EnumToBooleanConverter : IValueConverter
     {
-        public static readonly EnumToBooleanConverter Instance = new EnumToBooleanConverter();
-
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             return Equals(value, parameter);
@@ -18,7 +16,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Helpers
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value is true ? parameter : Binding.DoNothing;
+            return Equals(value, true) ? parameter : Binding.DoNothing;
         }
     }
 }

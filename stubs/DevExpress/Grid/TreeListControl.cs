@@ -9,8 +9,12 @@ namespace DevExpress.Xpf.Grid
 {
     public class TreeListControl : DataControlBase
     {
-        private readonly List<TreeListNode> selected = new List<TreeListNode>();
         private TreeListView view;
+
+        public TreeListControl()
+        {
+            this.SelectedItems = new ObservableCollection<object>();
+        }
 
         public TreeListView View
         {
@@ -28,8 +32,6 @@ namespace DevExpress.Xpf.Grid
 
         public bool ShowLoadingPanel { get; set; }
 
-        public IList<object> SelectedItems => this.selected.Select(n => n.Content).ToList();
-
         public void BeginSelection()
         {
         }
@@ -40,28 +42,27 @@ namespace DevExpress.Xpf.Grid
 
         public void SelectItem(TreeListNode node)
         {
-            if (!this.selected.Contains(node))
+            if (!this.SelectedItems.Contains(node.Content))
             {
-                this.selected.Add(node);
+                this.SelectedItems.Add(node.Content);
             }
         }
 
-        public void UnselectItem(TreeListNode node) => this.selected.Remove(node);
+        public void UnselectItem(TreeListNode node) => this.SelectedItems.Remove(node.Content);
 
-        public void SelectAll()
-        {
-            this.selected.Clear();
-            this.selected.AddRange(this.View.AllNodes());
-        }
+        public void SelectAll() => this.View.AllNodes().ForEach(this.SelectItem);
 
-        public void UnselectAll() => this.selected.Clear();
+        public void UnselectAll() => this.SelectedItems.Clear();
 
         public void SelectRange(int startRowHandle, int endRowHandle)
             => this.View.AllNodes().Where(n => n.RowHandle >= startRowHandle && n.RowHandle <= endRowHandle).ToList().ForEach(this.SelectItem);
 
-        public int[] GetSelectedRowHandles() => this.selected.Select(n => n.RowHandle).ToArray();
+        public int[] GetSelectedRowHandles() => this.GetSelectedNodes().Select(n => n.RowHandle).ToArray();
 
-        public IEnumerable<TreeListNode> GetSelectedNodes() => this.selected.ToList();
+        /// <summary>
+        /// The nodes of the selected rows, in the tree's order.
+        /// </summary>
+        public IEnumerable<TreeListNode> GetSelectedNodes() => this.View.AllNodes().Where(n => this.SelectedItems.Contains(n.Content)).ToList();
 
         /// <summary>
         /// The rows are built anew from the items source.
@@ -73,7 +74,7 @@ namespace DevExpress.Xpf.Grid
         /// </summary>
         public void CopyToClipboard()
         {
-            var rows = this.selected.OrderBy(n => n.RowHandle).Select(n => string.Join("\t", this.Columns.Select(c => this.View.GetNodeValue(n, c))));
+            var rows = this.GetSelectedNodes().Select(n => string.Join("\t", this.Columns.Select(c => this.View.GetNodeValue(n, c))));
             Clipboard.SetText(string.Join("\r\n", rows));
         }
     }

@@ -33,29 +33,43 @@ namespace Sage.PL.Common.Interfaces
     /// </summary>
     public interface IShowMessage
     {
+        void ShowMessage(string message, string caption = null);
+
+        MessageResult ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner = null);
+
+        void ShowWarning(string message, string caption = null);
+
         void ShowError(string message, string caption = null);
 
         MessageResult ShowQuestion(string message, string caption = null);
     }
 
     /// <summary>
-    /// Keeps the errors it is shown; a question answers with <see cref="Answer"/>.
+    /// Keeps the messages it was given; a question is answered with <see cref="Answer"/>.
     /// </summary>
     public class ShowMessage : IShowMessage
     {
-        public List<string> Errors { get; } = new List<string>();
+        public MessageResult Answer { get; set; } = MessageResult.Yes;
 
-        public MessageResult Answer { get; set; } = MessageResult.No;
+        public List<string> Messages { get; } = new List<string>();
 
-        public void ShowError(string message, string caption = null)
+        void IShowMessage.ShowMessage(string message, string caption) => this.Messages.Add(message);
+
+        MessageResult IShowMessage.ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner)
         {
-            lock (this.Errors)
-            {
-                this.Errors.Add(message);
-            }
+            this.Messages.Add(message);
+            return this.Answer;
         }
 
-        public MessageResult ShowQuestion(string message, string caption = null) => this.Answer;
+        public void ShowWarning(string message, string caption = null) => this.Messages.Add(message);
+
+        public void ShowError(string message, string caption = null) => this.Messages.Add(message);
+
+        public MessageResult ShowQuestion(string message, string caption = null)
+        {
+            this.Messages.Add(message);
+            return this.Answer;
+        }
     }
 
     /// <summary>
