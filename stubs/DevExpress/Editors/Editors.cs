@@ -59,6 +59,8 @@ namespace DevExpress.Xpf.Editors
 
     public class PopupBaseEdit : BaseEdit
     {
+        public ControlTemplate PopupContentTemplate { get; set; }
+
         public event ClosePopupEventHandler PopupClosed;
 
         public event OpenPopupEventHandler PopupOpening;

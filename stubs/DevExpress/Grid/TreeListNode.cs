@@ -20,6 +20,8 @@ namespace DevExpress.Xpf.Grid
 
         public List<TreeListNode> Nodes { get; } = new List<TreeListNode>();
 
+        public bool HasChildren => this.Nodes.Count > 0;
+
         /// <summary>
         /// The node's depth: 0 for a root.
         /// </summary>
@@ -33,6 +35,8 @@ namespace DevExpress.Xpf.Grid
         public int RowHandle => this.Id;
 
         public bool IsExpanded { get; set; }
+
+        public bool IsCheckBoxEnabled { get; set; } = true;
 
         /// <summary>
         /// Shown when every parent is expanded.

@@ -1,6 +1,7 @@
 // Plain stand-in for the DevExpress tree list view: builds its nodes from the tree list's rows and
 // their child lists (ChildNodesPath), expands, collapses and checks them and asks the unbound
-// column event for cell values; drawing (and so the totals row) does nothing.
+// column event for cell values; it raises the node filter event it is handed a node for; drawing
+// (and so the totals row) does nothing.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -57,6 +58,13 @@ namespace DevExpress.Xpf.Grid
         public event TreeListNodeEventHandler NodeCheckStateChanged;
 
         public event TreeListCustomSummaryEventHandler CustomSummary;
+
+        /// <summary>
+        /// Raised for each node while the tree is filtered; a handler that sets Handled decides the node.
+        /// </summary>
+        public event TreeListNodeFilterEventHandler CustomNodeFilter;
+
+        public void RaiseCustomNodeFilter(TreeListNodeFilterEventArgs e) => this.CustomNodeFilter?.Invoke(this, e);
 
         public void ExpandAllNodes() => this.AllNodes().ForEach(n => n.IsExpanded = true);
 

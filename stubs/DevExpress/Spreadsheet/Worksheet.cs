@@ -40,7 +40,7 @@ namespace DevExpress.Spreadsheet
 
     public class Cell
     {
-        public object Value { get; private set; }
+        public object Value { get; set; }
 
         public string NumberFormat { get; set; }
 
@@ -92,6 +92,8 @@ namespace DevExpress.Spreadsheet
     public class Column
     {
         public double Width { get; set; }
+
+        public string NumberFormat { get; set; }
     }
 
     /// <summary>
@@ -99,7 +101,14 @@ namespace DevExpress.Spreadsheet
     /// </summary>
     public class RowCollection
     {
+        private readonly Dictionary<int, Row> rows = new Dictionary<int, Row>();
+
         internal List<Dictionary<int, Cell>> Cells { get; } = new List<Dictionary<int, Cell>>();
+
+        /// <summary>
+        /// The format of the row at the index.
+        /// </summary>
+        public Row this[int index] => this.rows.TryGetValue(index, out Row row) ? row : this.rows[index] = new Row();
 
         /// <summary>
         /// Groups of rows as (first, last, collapsed).

@@ -55,6 +55,8 @@ namespace Sage.PL.Common.Interfaces
 
         void IShowMessage.ShowMessage(string message, string caption) => this.Messages.Add(message);
 
+        public MessageResult ShowQuestion(string message, string caption = null) => ((IShowMessage)this).ShowMessage(message, caption, PossibleResults.YesNo, default, MessageResult.No);
+
         MessageResult IShowMessage.ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner)
         {
             this.Messages.Add(message);
@@ -64,12 +66,6 @@ namespace Sage.PL.Common.Interfaces
         public void ShowWarning(string message, string caption = null) => this.Messages.Add(message);
 
         public void ShowError(string message, string caption = null) => this.Messages.Add(message);
-
-        public MessageResult ShowQuestion(string message, string caption = null)
-        {
-            this.Messages.Add(message);
-            return this.Answer;
-        }
     }
 
     /// <summary>

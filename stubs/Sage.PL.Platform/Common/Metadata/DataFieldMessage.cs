@@ -1,5 +1,4 @@
-// Stand-in for the host platform's form message (Sage.PL.Common.Metadata.API.DTO): a message about
-// a field of a form's data.
+// Stand-in for the host's validation message of a form field (Sage.PL.Common.Metadata.API.DTO).
 namespace Sage.PL.Common.Metadata.API.DTO
 {
     public class DataFieldMessage

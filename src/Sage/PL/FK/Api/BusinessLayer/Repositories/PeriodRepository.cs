@@ -53,6 +53,11 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             return year == null ? null : new Tuple<DateTime, DateTime>(year.BeginDate, year.EndDate);
         }
 
+        public List<string> ReadAllPeriodsForDocuments(int yearId)
+        {
+            return this.ReadFinancialPeriods((short)yearId).Select(period => period.ToString("yyyy-MM")).ToList();
+        }
+
         public FinancialYear ReadCurrentFinancialYear()
         {
             return this.ReadFinancialYear(this.companyData.CurrentYearId) ?? this.ReadFinancialYearByDate(this.companyData.PostingDate ?? DateTime.Today);

@@ -35,6 +35,11 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         Tuple<DateTime, DateTime> ReadPeriodsBordersForYear(short yearId);
 
         /// <summary>
+        /// Okresy roku obrachunkowego, w których leżą dokumenty, jako "yyyy-MM" od najwcześniejszego
+        /// </summary>
+        List<string> ReadAllPeriodsForDocuments(int yearId);
+
+        /// <summary>
         /// Bieżący rok obrachunkowy (wskazany w danych firmy albo ten, w którym leży data księgowania), <c>null</c> gdy żaden
         /// </summary>
         FinancialYear ReadCurrentFinancialYear();
