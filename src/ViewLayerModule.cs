@@ -5,6 +5,8 @@ using Prism.Ioc;
 using Prism.Modularity;
 using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Metadata.API.Services;
+using Sage.PL.FK.Api.ApplicationLayer.Services;
+using Sage.PL.FK.Api.BusinessLayer.Interfaces;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
@@ -151,6 +153,13 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterView(containerRegistry, nameof(DocumentsWithoutSettlementCardIndexView), c => c.Resolve<DocumentsWithoutSettlementCardIndexView>());
             RegisterView(containerRegistry, nameof(DocumentsWithoutSettlementParametersView), c => c.Resolve<DocumentsWithoutSettlementParametersView>());
             RegisterView(containerRegistry, nameof(OpeningTurnoversCardIndexView), c => c.Resolve<OpeningTurnoversCardIndexView>());
+
+            // Obszar 9: sprawozdania finansowe (silnik sprawozdań osobny dla każdej kartoteki: pamięta układ i pozycję)
+            containerRegistry.Register<IBRWInfoInterface, BRWInfoService>();
+            containerRegistry.RegisterSingleton<IFinancialStatementsParametersService, FinancialStatementsParametersService>();
+            containerRegistry.RegisterSingleton<IFinancialStatementUnboundDataHandler, FinancialStatementUnboundDataHandler>();
+            containerRegistry.RegisterSingleton<IFinancialStatementParametersUIService, FinancialStatementParametersUIService>();
+            RegisterView(containerRegistry, nameof(FinancialStatementsCardIndexView), c => c.Resolve<FinancialStatementsCardIndexView>());
 
             // Obszar 11: konta niepodatkowe, zaliczka CIT, zestawienie przelewów
             containerRegistry.RegisterSingleton<INonTaxAccountsRepository, NonTaxAccountsRepository>();

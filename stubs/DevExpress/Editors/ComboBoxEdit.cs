@@ -1,4 +1,4 @@
-// Stand-in for DevExpress.Xpf.Editors.ComboBoxEdit: a drop-down list whose value is the chosen item.
+// Plain stand-in for the DevExpress combo box editor.
 namespace DevExpress.Xpf.Editors
 {
     public class ComboBoxEdit : LookUpEditBase

@@ -55,13 +55,11 @@ namespace DevExpress.Xpf.Grid
         Never
     }
 
-    public class GridColumn
+    public class GridColumn : ColumnBase
     {
         private int sortIndex = -1;
 
         internal GridControl Owner { get; set; }
-
-        public string FieldName { get; set; }
 
         /// <summary>
         /// The value a column shows when it names no field.

@@ -44,7 +44,7 @@ namespace Sage.PL.Common.Interfaces
 
         void ShowError(string message, string caption = null);
 
-        MessageResult ShowQuestion(string message);
+        MessageResult ShowQuestion(string message, string caption = null);
     }
 
     /// <summary>
@@ -58,7 +58,7 @@ namespace Sage.PL.Common.Interfaces
 
         void IShowMessage.ShowMessage(string message, string caption) => this.Messages.Add(message);
 
-        public MessageResult ShowQuestion(string message) => ((IShowMessage)this).ShowMessage(message, null, PossibleResults.YesNo, default, MessageResult.No);
+        public MessageResult ShowQuestion(string message, string caption = null) => ((IShowMessage)this).ShowMessage(message, caption, PossibleResults.YesNo, default, MessageResult.No);
 
         MessageResult IShowMessage.ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner)
         {

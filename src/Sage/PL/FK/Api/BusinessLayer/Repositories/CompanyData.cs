@@ -62,6 +62,11 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         public List<EUExportLimit> EUExportLimits { get; set; } = new List<EUExportLimit>();
 
         /// <summary>
+        /// Układy sprawozdań finansowych z pozycjami
+        /// </summary>
+        public List<AccountingArrangement> AccountingArrangements { get; set; } = new List<AccountingArrangement>();
+
+        /// <summary>
         /// Nazwy kont wg numeru konta
         /// </summary>
         public Dictionary<string, string> AccountNames { get; set; } = new Dictionary<string, string>();

@@ -57,5 +57,15 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         {
             return this.ReadFinancialPeriods((short)yearId).Select(period => period.ToString("yyyy-MM")).ToList();
         }
+
+        public FinancialYear ReadCurrentFinancialYear()
+        {
+            return this.ReadFinancialYear(this.companyData.CurrentYearId) ?? this.ReadFinancialYearByDate(this.companyData.PostingDate ?? DateTime.Today);
+        }
+
+        public List<DateTime> ReadMonthPeriodsForFinancialYear(short yearId)
+        {
+            return this.ReadFinancialPeriods(yearId).ToList();
+        }
     }
 }

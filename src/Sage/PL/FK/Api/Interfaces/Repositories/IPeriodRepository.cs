@@ -38,5 +38,15 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         /// Okresy roku obrachunkowego, w których leżą dokumenty, jako "yyyy-MM" od najwcześniejszego
         /// </summary>
         List<string> ReadAllPeriodsForDocuments(int yearId);
+
+        /// <summary>
+        /// Bieżący rok obrachunkowy (wskazany w danych firmy albo ten, w którym leży data księgowania), <c>null</c> gdy żaden
+        /// </summary>
+        FinancialYear ReadCurrentFinancialYear();
+
+        /// <summary>
+        /// Pierwsze dni miesięcy roku obrachunkowego (lista)
+        /// </summary>
+        List<DateTime> ReadMonthPeriodsForFinancialYear(short yearId);
     }
 }
