@@ -8,6 +8,7 @@ using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Interfaces.UserOperationsHistory;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
+using Sage.PL.FK.Api.BusinessLayer.Interfaces;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
@@ -18,13 +19,20 @@ using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.Helpers;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
+using Sage.PL.FK.Api.ViewLayer.Export;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels;
 using Sage.PL.FK.Api.ViewLayer.Manager;
 using Sage.PL.FK.Api.ViewLayer.Metadata.Services;
 using Sage.PL.FK.Api.ViewLayer.Plugins;
 using Sage.PL.FK.Api.ViewLayer.Services;
 using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
+using Sage.PL.FK.Api.ViewLayer.ViewModel;
 using Sage.PL.FK.Api.ViewLayer.Views;
+using Sage.PL.FK.Api.Interfaces.Providers;
+using Sage.PL.FK.Api.ViewLayer.Helpers;
+using Sage.PL.FK.Api.ViewLayer.Interfaces.Reports;
+using Sage.PL.FK.Api.ViewLayer.Reports;
+using Sage.PL.FK.Api.ViewLayer.Views.Dialogs;
 
 namespace Sage.PL.FK.Api.ViewLayer
 {
@@ -113,9 +121,62 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterForms<IDataOperationsService, DeclarationDataOperationsUIService>(containerRegistry, DeclarationDataOperationsUIService.DataXPaths);
             RegisterForms<IUIMetadataService, DeclarationParametersUIMetadataService>(containerRegistry, DeclarationParametersUIMetadataService.DataXPaths);
 
+            // Obszar 8: procedura OSS, limity sprzedaży wysyłkowej do UE, sprawdzanie rachunków na białej liście VAT
+            containerRegistry.RegisterSingleton<IOSSProcedureDataService, OSSProcedureDataService>();
+            containerRegistry.RegisterSingleton<IECBCurrencyRatesRepository, ECBCurrencyRatesRepository>();
+            containerRegistry.RegisterSingleton<IEUExportLimitsRepository, EUExportLimitsRepository>();
+            containerRegistry.RegisterSingleton<IOssProcedureUIService, OssProcedureUIService>();
+            RegisterView(containerRegistry, nameof(OssProcedureView), c => c.Resolve<OssProcedureView>());
+            RegisterView(containerRegistry, nameof(EUExportLimitsView), c => c.Resolve<EUExportLimitsView>());
+            RegisterView(containerRegistry, nameof(WhiteListAccountsVerificationView), c => c.Resolve<WhiteListAccountsVerificationView>());
+            RegisterView(containerRegistry, nameof(WhiteListAccountsVerification2View), c => c.Resolve<WhiteListAccountsVerification2View>());
+
+            // Obszar 10: korespondencja kont, dokumenty bez rozrachunków, obroty rozpoczęcia; kartoteka czyta wiersze zapytania
+            // z repozytorium FK dla parametrów przekazanych pod kluczem "Parameters", a jej górnym panelem jest panel zarejestrowany niżej
+            containerRegistry.RegisterSingleton<IDocumentDefinitionRepository, DocumentDefinitionRepository>();
+            containerRegistry.RegisterSingleton<AccountsCorrespondenceCardIndexRepository, AccountsCorrespondenceCardIndexRepository>();
+            containerRegistry.RegisterSingleton<DocumentsWithoutSettlementCardIndexRepository, DocumentsWithoutSettlementCardIndexRepository>();
+            containerRegistry.RegisterSingleton<OpeningTurnoversCardIndexRepository, OpeningTurnoversCardIndexRepository>();
+            containerRegistry.RegisterSingleton<IOpeningTurnoversExportService, OpeningTurnoversExportService>();
+            containerRegistry.Register<ICardIndexPlugin<AccountsCorrespondenceCardIndexDTO>, AccountsCorrespondenceCardIndexTopPluginViewModel>(nameof(AccountsCorrespondenceCardIndexTopPluginViewModel));
+            containerRegistry.Register<ICardIndexPlugin<DocumentsWithoutSettlementCardIndexDTO>, DocumentsWithoutSettlementCardIndexTopPluginViewModel>(nameof(DocumentsWithoutSettlementCardIndexTopPluginViewModel));
+            containerRegistry.Register(typeof(AccountsCorrespondenceCardIndexViewModel), null, c => new AccountsCorrespondenceCardIndexViewModel
+            {
+                TopPlugin = c.Resolve<ICardIndexPlugin<AccountsCorrespondenceCardIndexDTO>>(nameof(AccountsCorrespondenceCardIndexTopPluginViewModel)),
+                Source = new CardIndexQueryableSource { Query = p => c.Resolve<AccountsCorrespondenceCardIndexRepository>().Read((AccountsCorrespondenceParameters)p["Parameters"]) },
+            });
+            containerRegistry.Register(typeof(DocumentsWithoutSettlementCardIndexViewModel), null, c => new DocumentsWithoutSettlementCardIndexViewModel
+            {
+                TopPlugin = c.Resolve<ICardIndexPlugin<DocumentsWithoutSettlementCardIndexDTO>>(nameof(DocumentsWithoutSettlementCardIndexTopPluginViewModel)),
+                Source = new CardIndexQueryableSource { Query = p => c.Resolve<DocumentsWithoutSettlementCardIndexRepository>().Read((DocumentsWithoutSettlementParameters)p["Parameters"]) },
+            });
+            RegisterView(containerRegistry, nameof(AccountsCorrespondenceCardIndexView), c => c.Resolve<AccountsCorrespondenceCardIndexView>());
+            RegisterView(containerRegistry, nameof(AccountsCorrespondenceCardIndexTopPluginView), c => c.Resolve<AccountsCorrespondenceCardIndexTopPluginView>());
+            RegisterView(containerRegistry, nameof(AccountsCorrespondenceParametersView), c => c.Resolve<AccountsCorrespondenceParametersView>());
+            RegisterView(containerRegistry, nameof(DocumentsWithoutSettlementCardIndexView), c => c.Resolve<DocumentsWithoutSettlementCardIndexView>());
+            RegisterView(containerRegistry, nameof(DocumentsWithoutSettlementParametersView), c => c.Resolve<DocumentsWithoutSettlementParametersView>());
+            RegisterView(containerRegistry, nameof(OpeningTurnoversCardIndexView), c => c.Resolve<OpeningTurnoversCardIndexView>());
+
+            // Obszar 9: sprawozdania finansowe (silnik sprawozdań osobny dla każdej kartoteki: pamięta układ i pozycję)
+            containerRegistry.Register<IBRWInfoInterface, BRWInfoService>();
+            containerRegistry.RegisterSingleton<IFinancialStatementsParametersService, FinancialStatementsParametersService>();
+            containerRegistry.RegisterSingleton<IFinancialStatementUnboundDataHandler, FinancialStatementUnboundDataHandler>();
+            containerRegistry.RegisterSingleton<IFinancialStatementParametersUIService, FinancialStatementParametersUIService>();
+            RegisterView(containerRegistry, nameof(FinancialStatementsCardIndexView), c => c.Resolve<FinancialStatementsCardIndexView>());
+
+            // Obszar 11: konta niepodatkowe, zaliczka CIT, zestawienie przelewów
+            containerRegistry.RegisterSingleton<INonTaxAccountsRepository, NonTaxAccountsRepository>();
+            containerRegistry.RegisterSingleton<INonTaxAccountsSettingsService, NonTaxAccountsSettingsService>();
+            containerRegistry.RegisterSingleton<IDeclarationDataRepository, DeclarationDataRepository>();
+            containerRegistry.RegisterSingleton<IPdfReportLayout, PdfReportLayout>();
+            containerRegistry.Register<INonTaxAccountsReport<NonTaxAccountsParamsViewModel>, NonTaxAccountsReport>();
+            containerRegistry.Register<IAdvancePaymentReport, AdvancePaymentReport>();
+            containerRegistry.Register<IRepSummaryBankTransferHelper, RepSummaryBankTransferHelper>();
+            RegisterView(containerRegistry, nameof(NonTaxAccountsParamsView), c => c.Resolve<NonTaxAccountsParamsView>());
+            RegisterView(containerRegistry, nameof(NonTaxAccountsChooseCostProfitView), c => c.Resolve<NonTaxAccountsChooseCostProfitView>());
+
             // Obszar 12: faktury KSeF, kontrahenci, komunikaty walidacji, wylogowanie, plik XML, historia operacji
             containerRegistry.RegisterSingleton<IBookingTemplateRepository, BookingTemplateRepository>();
-            containerRegistry.RegisterSingleton<IDocumentDefinitionRepository, DocumentDefinitionRepository>();
             containerRegistry.RegisterSingleton<IMarkerRepository, MarkerRepository>();
             containerRegistry.RegisterSingleton<IKSeFBookingTemplateService, KSeFBookingTemplateService>();
             containerRegistry.RegisterSingleton<IKSeFInvoiceBookingTemplateAssignmentService, KSeFInvoiceBookingTemplateAssignmentService>();

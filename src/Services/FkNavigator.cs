@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using Sage.PL.App.Interfaces;
-using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.FK.Api.Interfaces;
+using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
 
 namespace Sage.PL.FK.Api.ViewLayer.Services
@@ -18,13 +19,15 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
         private readonly IDateProvider dateProvider;
         private readonly ICardIndexFormsNavigator cardIndexFormsNavigator;
         private readonly IContractorsUIService contractorsUIService;
+        private readonly IAccountingRecordsCardIndexFilterManager accountingRecordsFilterManager;
 
-        public FkNavigator(IShellNavigator shellNavigator, IDateProvider dateProvider, ICardIndexFormsNavigator cardIndexFormsNavigator, IContractorsUIService contractorsUIService)
+        public FkNavigator(IShellNavigator shellNavigator, IDateProvider dateProvider, ICardIndexFormsNavigator cardIndexFormsNavigator, IContractorsUIService contractorsUIService, IAccountingRecordsCardIndexFilterManager accountingRecordsFilterManager)
         {
             this.shellNavigator = shellNavigator;
             this.dateProvider = dateProvider;
             this.cardIndexFormsNavigator = cardIndexFormsNavigator;
             this.contractorsUIService = contractorsUIService;
+            this.accountingRecordsFilterManager = accountingRecordsFilterManager;
         }
 
         public void ChooseAccountsFromPlan(object owner, Action<int, IList<string>> chosen, Action closed)
@@ -42,17 +45,34 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
         /// </summary>
         public void OpenDocument(int yearId, int registerId, int documentId, int position)
         {
-            this.cardIndexFormsNavigator.OpenForm(new OpenEditFormArgs("Document", FormState.View, documentId, new object[] { yearId, registerId, position }));
+            this.cardIndexFormsNavigator.OpenForm(new OpenEditFormArgs("Document", FormState.ViewOnly, documentId, new object[] { yearId, registerId, position }));
         }
 
         public void OpenContractor(int contractorId, bool edit)
         {
-            this.contractorsUIService.ShowContractorForm(contractorId, edit ? FormState.Edit : FormState.View);
+            this.contractorsUIService.ShowContractorForm(contractorId, edit ? FormState.Edit : FormState.ViewOnly);
         }
 
         public void CloseCompany()
         {
             this.shellNavigator.CloseCompany();
+        }
+
+        /// <summary>
+        /// Nowe okno zapisów na kontach z parametrami jak przy przejściu z obrotów: konto, okres (narastająco od bilansu otwarcia), bufor i wynik finansowy
+        /// </summary>
+        public void OpenAccountEntries(string account, int buffer, int excludeFinancialResult, int accumulated, string period)
+        {
+            var uid = new UniqueElement(Guid.NewGuid().ToString());
+            var parameters = new XDocument(new XElement("AccountingTurnoverParameters",
+                new XElement("Account", account),
+                new XElement("PeriodFrom", accumulated == 1 ? "BO" : period + "-01"),
+                new XElement("PeriodTo", period + "-01"),
+                new XElement("Buffer", (buffer == 1).ToString().ToLowerInvariant()),
+                new XElement("YearEndTransfer", (excludeFinancialResult == 0).ToString()),
+                new XElement("EXTCurrency", "Wszystkie")));
+            this.accountingRecordsFilterManager.CreateParametersFromTurnoversFor(uid, parameters);
+            this.shellNavigator.OpenView("AccountingRecordsCardIndexView", uid);
         }
     }
 }

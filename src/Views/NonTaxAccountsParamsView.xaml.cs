@@ -50,6 +50,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
             // this view model at once.
             DataContext = viewModel;
             _viewModel = viewModel;
+            ExportToExcelCommand = viewModel.ExportToExcelCommand;
 
             _serviceLocator = serviceLocator;
             _shellNavigator = shellNavigator;
@@ -162,8 +163,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
             // IsDataChanged keeps a later CanClose from prompting again.
             if (_viewModel.IsNoErrors)
             {
-                _viewModel.SaveCommand.Execute(this);
                 _viewModel.UserOperationsHistory(_viewModel.Accounts.ToList()); //historia operacji
+                _viewModel.SaveCommand.Execute(this);
                 _viewModel.IsDataChanged = false;
                 ClerarFocusOkButton(); //Usunięcie focusu z przycisku OK
                 return true;
@@ -225,11 +226,11 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
             {
                 if (view.viewModel.SetCost)
                 {
-                    _viewModel.GroupSetProfitCost(AccountKind.Cost);
+                    _viewModel.GroupSetProfitCost(AccountKind.AccountKindCost);
                 }
                 else
                 {
-                    _viewModel.GroupSetProfitCost(AccountKind.Profit);
+                    _viewModel.GroupSetProfitCost(AccountKind.AccountKindProfit);
                 }
 
                 // Flags are recomputed after the group change so IsNoErrors reflects the new kinds

@@ -21,7 +21,9 @@ using Sage.PL.Database.Interfaces;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
 using Sage.PL.FK.Api.Interfaces.Models;
+using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Subjects.Interfaces.Contractors.Repositories;
+using Sage.PL.Subjects.Interfaces.Contractors.Services;
 using Sage.PL.Users.Interfaces;
 using Sage.PL.Users.Interfaces.Services;
 
@@ -35,8 +37,9 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests
         public static IContainerProvider Start(CompanyData data = null, LoginService login = null)
         {
             var container = new UnityContainerExtension();
-            container.RegisterInstance<ILoginService>(login ?? new LoginService { CurrentUser = new User { Id = 7 } });
-            container.RegisterInstance<ICommonLayoutSettingsService>(new CommonLayoutSettingsService());
+            login = login ?? new LoginService { CurrentUser = new User { Id = 7 } };
+            container.RegisterInstance<ILoginService>(login);
+            container.RegisterInstance<ICommonLayoutSettingsService>(new CommonLayoutSettingsService(login));
             container.RegisterInstance<IMetadataDTOFactory>(new MetadataDTOFactory());
             container.RegisterInstance<IEventAggregator>(new EventAggregator());
             container.RegisterInstance<IShowMessage>(new ShowMessage());
@@ -44,15 +47,20 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests
             container.RegisterInstance<IServiceFactory>(new ServiceFactory());
             container.RegisterInstance<IPopupUIService>(new PopupUIService());
             container.RegisterInstance<IShellNavigator>(new ShellNavigator());
-            container.RegisterInstance<IContractorsRepository>(new ContractorsRepository());
+            var contractors = new ContractorsRepository();
+            container.RegisterInstance<IContractorsRepository>(contractors);
+            container.RegisterInstance<IContractorChecksUIService>(new ContractorChecksUIService(contractors));
+            container.RegisterInstance<ISynchronizationContextHelper>(new SynchronizationContextHelper());
+            container.RegisterInstance<ICardIndexFormsNavigator>(new CardIndexFormsNavigator());
             container.RegisterInstance<IDataToValuesService>(new DataToValuesService());
             container.RegisterInstance<IMemoryElementsRepository>(new MemoryElementsRepository());
+            container.RegisterInstance<IUserOperationsHistoryService>(new UserOperationsHistoryService());
+            container.RegisterInstance<ICompanyDataService>(new CompanyDataService());
+            container.RegisterInstance<IApplicationInfo>(new ApplicationInfo());
             container.RegisterInstance<IXmlCreationService>(new XmlCreationService());
             container.RegisterInstance<IDynamicDialogProvider>(new DynamicDialogProvider());
-            container.RegisterInstance<IApplicationInfo>(new ApplicationInfo());
             container.RegisterInstance<IAppStateManager>(new AppStateManager());
             container.RegisterInstance<IJoinedCompaniesManager>(new JoinedCompaniesManager());
-            container.RegisterInstance<ICardIndexFormsNavigator>(new CardIndexFormsNavigator());
             container.RegisterInstance<IPermissionsManager>(new PermissionsManager());
             container.RegisterInstance<IMetadataViewPool>(new MetadataViewPool());
             container.RegisterInstance<IValidationInfoUIService>(new ValidationInfoUIService());

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Sage.PL.Common.Interfaces;
+using Sage.PL.Common.Interfaces.CardIndex;
 
 namespace Sage.PL.FK.Api.ViewLayer.Interfaces.Services
 {

@@ -69,7 +69,10 @@ namespace Sage.PL.App.Interfaces.Enums
     {
         LocationByX,
         DockableWindow,
-        MessageBoxWindow
+        MessageBoxWindow,
+        Standard,
+        Modal,
+        Optimal
     }
 
     public enum WindowType

@@ -20,14 +20,26 @@ namespace Sage.PL.App.Interfaces
     /// </summary>
     public interface IApplicationInfo
     {
+        string ProductNameWithLineAndCompany { get; }
+
+        string ProductVersion { get; }
+
+        string ProductNameWithLineAndCompanyAndVersion { get; }
+
         Sage.PL.Common.Interfaces.KindOfProductLine ProductLine { get; }
     }
 
     /// <summary>
-    /// The application's data as the host sets it.
+    /// The data the host application is started with.
     /// </summary>
     public class ApplicationInfo : IApplicationInfo
     {
+        public string ProductNameWithLineAndCompany { get; set; }
+
+        public string ProductVersion { get; set; }
+
+        public string ProductNameWithLineAndCompanyAndVersion { get; set; }
+
         public Sage.PL.Common.Interfaces.KindOfProductLine ProductLine { get; set; }
     }
 

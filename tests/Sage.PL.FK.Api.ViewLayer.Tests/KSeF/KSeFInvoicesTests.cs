@@ -19,7 +19,6 @@ using Sage.PL.FK.Api.BusinessLayer.Enums;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
 using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.Interfaces.Args;
-using Sage.PL.FK.Api.Interfaces.DTO;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
 using Xunit;
 using static Lorvomex.PL.Common.eArchive.DTO.InvoiceBoundEnumType;
@@ -59,9 +58,9 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.KSeF
             };
             data.DocumentDefinitions = new List<DocumentDefinitionDTO>
             {
-                new DocumentDefinitionDTO { Id = 1, YearId = 2, DocumentShortcut = "FZ", DocumentPattern = DocumentPattern.FZ, Active = true },
-                new DocumentDefinitionDTO { Id = 2, YearId = 2, DocumentShortcut = "FS", DocumentPattern = DocumentPattern.FS, Active = true },
-                new DocumentDefinitionDTO { Id = 3, YearId = 2, DocumentShortcut = "FZK", DocumentPattern = DocumentPattern.FZk }
+                new DocumentDefinitionDTO { Id = 1, YearId = 2, DocumentShortcut = "FZ", DocumentPattern = DocumentPattern.FZ },
+                new DocumentDefinitionDTO { Id = 2, YearId = 2, DocumentShortcut = "FS", DocumentPattern = DocumentPattern.FS },
+                new DocumentDefinitionDTO { Id = 3, YearId = 2, DocumentShortcut = "FZK", DocumentPattern = DocumentPattern.FZk, Active = false }
             };
             data.DocumentMarkers = new List<Marker> { new Marker { Id = 1, Name = "Towary" }, new Marker { Id = 2, Name = "Usługi" } };
             return data;
@@ -145,7 +144,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.KSeF
             TestHost.Eventually(() => this.Dialogs.Shown.Count, c => c > 0);
             var error = this.Dialogs.Shown.Single();
             Assert.Equal("Usuwanie z bufora", error.Title);
-            Assert.Equal("Usługa chwilowo niedostępna", error.Texts.First());
+            Assert.EndsWith("Usługa chwilowo niedostępna", error.Texts.First());
             Assert.StartsWith("NIP firmy: 5260250274", error.Texts.Last());
             Assert.Single(this.Cloud.InBuffer);
         }

@@ -31,16 +31,16 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Services
             var contractors = this.host.Resolve<IContractorsUIService>();
             ((PermissionsManager)this.host.Resolve<IPermissionsManager>()).Allowed = false;
             Assert.False(contractors.ShowContractorForm(5, FormState.Edit));
-            Assert.StartsWith("Nie masz nadanych praw do przeglądania kontrahentów.", this.Messages.Errors.Single());
+            Assert.StartsWith("Nie masz nadanych praw do przeglądania kontrahentów.", this.Messages.Messages.Single());
 
             ((PermissionsManager)this.host.Resolve<IPermissionsManager>()).Allowed = true;
             Assert.True(contractors.ShowContractorForm(5, FormState.Edit, null, new Dictionary<string, object> { { "Source", "KSeF" } }));
-            Assert.False(contractors.ShowContractorForm(5, FormState.View, null, new Dictionary<string, object> { { "DataName", "Inny" } }));
+            Assert.False(contractors.ShowContractorForm(5, FormState.ViewOnly, null, new Dictionary<string, object> { { "DataName", "Inny" } }));
 
             var form = this.Forms.Opened.Single();
-            Assert.Equal(("Contractor", FormState.Edit, 5), (form.FormName, form.FormState, form.ObjectId));
+            Assert.Equal(("Contractor", FormState.Edit, 5), (form.FormName, form.FormState, form.Id));
             Assert.Equal(new[] { "KSeF", "Contractor" }, form.NamedParams.Values);
-            Assert.Equal(2, this.Messages.Errors.Count);
+            Assert.Equal(2, this.Messages.Messages.Count);
             Assert.True(contractors.PreallocateContractorForm());
             Assert.Equal(("Contractor", PreallocateKind.PreallocationForPreview), ((MetadataViewPool)this.host.Resolve<IMetadataViewPool>()).Preallocated.Single());
         }
@@ -56,7 +56,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Services
             Assert.False(contractors.ShowContractorAgreementsView(Guid.NewGuid(), "Nieznany"));
 
             Assert.Contains((ClientFacade.Agreements[contractor], "Umowy kontrahenta : Hurtownia"), ClientFacade.Shown);
-            Assert.Single(this.Messages.Errors);
+            Assert.Single(this.Messages.Messages);
         }
 
         [Fact]
@@ -69,7 +69,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Services
             details.ShowObjectView(new UserOperationsHistoryCardIndexDTO { Category = "Dokument" });
             details.ShowObjectView(new UserOperationsHistoryCardIndexDTO { Category = "Konto", ObjectId = 1 });
 
-            Assert.Equal(new[] { ("Document", FormState.View, 12), ("Contractor", FormState.View, 5) }, this.Forms.Opened.Select(f => (f.FormName, f.FormState, f.ObjectId)));
+            Assert.Equal(new[] { ("Document", FormState.ViewOnly, 12), ("Contractor", FormState.ViewOnly, 5) }, this.Forms.Opened.Select(f => (f.FormName, f.FormState, f.Id)));
             Assert.Equal(new object[] { 2, -1, 0 }, this.Forms.Opened[0].OpenArgs);
             Assert.Equal(new[] { "Podgląd nie jest możliwy.", "Podgląd nie jest możliwy." }, this.Messages.Messages);
         }
@@ -85,7 +85,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Services
         [Fact]
         public void ValidationMessagesAreShownErrorsFirst()
         {
-            var messages = new[] { MessageSeverity.Warning, MessageSeverity.Error, MessageSeverity.Information }.Select(s => new DataFieldMessage { Type = s, Message = s.ToString() }).ToList();
+            var messages = new[] { MessageSeverity.Warning, MessageSeverity.Error, MessageSeverity.Information }.Select(s => new DataFieldMessage(s.ToString(), "/Dokument", s)).ToList();
 
             this.host.Resolve<IFkApiValidationInfoUIService>().ShowValidationMessages(messages, "Zapis dokumentu");
 

@@ -1,13 +1,12 @@
-// Stand-in for the host platform's message kinds (Sage.PL.Common.Interfaces).
+// Stand-in for the host platform's kind of message (Sage.PL.Common.Interfaces).
 namespace Sage.PL.Common.Interfaces
 {
-    /// <summary>
-    /// The kind of a message, shown by its icon.
-    /// </summary>
     public enum MessageType
     {
-        Info,
+        Information,
+        Warning,
+        Error,
         Question,
-        Error
+        Info = Information
     }
 }

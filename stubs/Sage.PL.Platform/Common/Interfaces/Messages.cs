@@ -25,7 +25,10 @@ namespace Sage.PL.Common.Interfaces
         Ok,
         OkCancel,
         YesNo,
-        Accept
+        Accept,
+        Yes = 16,
+        No = 32,
+        Cancel = 64
     }
 
     /// <summary>
@@ -33,23 +36,39 @@ namespace Sage.PL.Common.Interfaces
     /// </summary>
     public interface IShowMessage
     {
-        void ShowError(string message, string title = null);
+        void ShowMessage(string message, string caption = null);
 
-        void ShowMessage(string message, string title = null);
+        MessageResult ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner = null);
+
+        void ShowWarning(string message, string caption = null);
+
+        void ShowError(string message, string caption = null);
+
+        MessageResult ShowQuestion(string message, string caption = null);
     }
 
     /// <summary>
-    /// Keeps the messages it was asked to show.
+    /// Keeps the messages it was given; a question is answered with <see cref="Answer"/>.
     /// </summary>
     public class ShowMessage : IShowMessage
     {
-        public List<string> Errors { get; } = new List<string>();
+        public MessageResult Answer { get; set; } = MessageResult.Yes;
 
         public List<string> Messages { get; } = new List<string>();
 
-        public void ShowError(string message, string title = null) => this.Errors.Add(message);
+        void IShowMessage.ShowMessage(string message, string caption) => this.Messages.Add(message);
 
-        void IShowMessage.ShowMessage(string message, string title) => this.Messages.Add(message);
+        public MessageResult ShowQuestion(string message, string caption = null) => ((IShowMessage)this).ShowMessage(message, caption, PossibleResults.YesNo, default, MessageResult.No);
+
+        MessageResult IShowMessage.ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner)
+        {
+            this.Messages.Add(message);
+            return this.Answer;
+        }
+
+        public void ShowWarning(string message, string caption = null) => this.Messages.Add(message);
+
+        public void ShowError(string message, string caption = null) => this.Messages.Add(message);
     }
 
     /// <summary>

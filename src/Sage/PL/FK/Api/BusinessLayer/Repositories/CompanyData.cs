@@ -5,13 +5,13 @@ using Newtonsoft.Json;
 using Sage.PL.FK.Api.BusinessLayer.DTO;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.Interfaces;
-using Sage.PL.FK.Api.Interfaces.DTO;
 using Sage.PL.FK.Api.Interfaces.Models;
 
 namespace Sage.PL.FK.Api.BusinessLayer.Repositories
 {
     /// <summary>
-    /// Dane firmy czytane przez repozytoria FK: lata obrachunkowe, waluty, bieżący rok, data księgowania, plan kont, zapisy i bilanse otwarcia
+    /// Dane firmy czytane przez repozytoria FK: lata obrachunkowe, waluty, bieżący rok, data księgowania, plan kont, zapisy i bilanse otwarcia,
+    /// nazwy kont, konta niepodatkowe i pola deklaracji
     /// </summary>
     public class CompanyData
     {
@@ -48,14 +48,72 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         public List<OpeningBalance> OpeningBalances { get; set; } = new List<OpeningBalance>();
 
         /// <summary>
+        /// Zapisy dokumentów z procedurą OSS (kraje, rodzaj dostawy, stawka, waluta, kwoty w walucie, okres rejestru, bufor)
+        /// </summary>
+        public List<OSSDetailedDataDTO> OssRecords { get; set; } = new List<OSSDetailedDataDTO>();
+
+        /// <summary>
+        /// Kursy EBC walut na kwartały procedury OSS
+        /// </summary>
+        public List<ECBCurrencyRate> ECBCurrencyRates { get; set; } = new List<ECBCurrencyRate>();
+
+        /// <summary>
+        /// Limity sprzedaży wysyłkowej do krajów UE
+        /// </summary>
+        public List<EUExportLimit> EUExportLimits { get; set; } = new List<EUExportLimit>();
+
+        /// <summary>
+        /// Układy sprawozdań finansowych z pozycjami
+        /// </summary>
+        public List<AccountingArrangement> AccountingArrangements { get; set; } = new List<AccountingArrangement>();
+
+        /// <summary>
+        /// Nazwy kont wg numeru konta
+        /// </summary>
+        public Dictionary<string, string> AccountNames { get; set; } = new Dictionary<string, string>();
+
+        /// <summary>
+        /// Konta pozabilansowe (numery kont syntetycznych)
+        /// </summary>
+        public List<string> OffBalanceAccounts { get; set; } = new List<string>();
+
+        /// <summary>
+        /// Konta specjalne: numer konta syntetycznego wg typu konta specjalnego
+        /// </summary>
+        public Dictionary<int, string> SpecialAccounts { get; set; } = new Dictionary<int, string>();
+
+        /// <summary>
+        /// Definicje (typy) dokumentów
+        /// </summary>
+        public List<DocumentDefinitionDTO> DocumentDefinitions { get; set; } = new List<DocumentDefinitionDTO>();
+
+        /// <summary>
+        /// Dokumenty z dekretami
+        /// </summary>
+        public List<Document> Documents { get; set; } = new List<Document>();
+
+        /// <summary>
+        /// Nazwa konta; pusta gdy konto jej nie ma
+        /// </summary>
+        public string ReadAccountName(string account)
+        {
+            return this.AccountNames.TryGetValue(account, out string name) ? name : string.Empty;
+        }
+
+        /// <summary>
+        /// Zapisane konta niepodatkowe (konto i rodzaj) wg identyfikatora roku obrachunkowego
+        /// </summary>
+        public Dictionary<short, List<NonTaxAccountDTO>> NonTaxAccounts { get; set; } = new Dictionary<short, List<NonTaxAccountDTO>>();
+
+        /// <summary>
+        /// Pola deklaracji (np. zaliczki CIT)
+        /// </summary>
+        public List<DeclarationDataFieldDTO> DeclarationFields { get; set; } = new List<DeclarationDataFieldDTO>();
+
+        /// <summary>
         /// Wzorce księgowania
         /// </summary>
         public List<BookingTemplateShortDTO> BookingTemplates { get; set; } = new List<BookingTemplateShortDTO>();
-
-        /// <summary>
-        /// Definicje dokumentów
-        /// </summary>
-        public List<DocumentDefinitionDTO> DocumentDefinitions { get; set; } = new List<DocumentDefinitionDTO>();
 
         /// <summary>
         /// Znaczniki dokumentów

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Sage.PL.FK.Api.Interfaces.DTO;
+using Sage.PL.FK.Api.BusinessLayer.DTO;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 
 namespace Sage.PL.FK.Api.BusinessLayer.Repositories
@@ -15,6 +15,11 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         public DocumentDefinitionRepository(CompanyData companyData)
         {
             this.companyData = companyData;
+        }
+
+        public IEnumerable<string> ReadDocumentDefinitionsForUser(int userId)
+        {
+            return this.companyData.DocumentDefinitions.Where(d => d.UserIds.Contains(userId)).Select(d => d.DocumentShortcut).Distinct().ToList();
         }
 
         public IList<DocumentDefinitionDTO> ReadActiveDocumentDefinitions(short yearId)

@@ -1,13 +1,18 @@
 using System.Collections.Generic;
-using Sage.PL.FK.Api.Interfaces.DTO;
+using Sage.PL.FK.Api.BusinessLayer.DTO;
 
 namespace Sage.PL.FK.Api.Interfaces.Repositories
 {
     /// <summary>
-    /// Repozytorium definicji dokumentów
+    /// Repozytorium definicji (typów) dokumentów
     /// </summary>
     public interface IDocumentDefinitionRepository
     {
+        /// <summary>
+        /// Skróty typów dokumentów, do których użytkownik ma uprawnienia
+        /// </summary>
+        IEnumerable<string> ReadDocumentDefinitionsForUser(int userId);
+
         /// <summary>
         /// Aktywne definicje dokumentów roku obrachunkowego
         /// </summary>
