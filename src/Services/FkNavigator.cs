@@ -26,9 +26,9 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
             this.shellNavigator.Choose("AccountsPlan", owner, items => chosen(this.dateProvider.GetCurrentYearId(), items.Select(i => i.ToString()).ToList()), closed);
         }
 
-        public void ChoseContractor(object owner, int contractorId, Action<int> chosen)
+        public void ChoseContractor(object owner, int contractorId, Action<int> chosen, Action closed = null)
         {
-            this.shellNavigator.Choose("Contractors", owner, items => chosen(Convert.ToInt32(items.First())), null);
+            this.shellNavigator.Choose("Contractors", owner, items => chosen(Convert.ToInt32(items.First())), closed);
         }
     }
 }

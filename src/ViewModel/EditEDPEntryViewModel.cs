@@ -281,7 +281,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             set
             {
                 isReadOnlyContractor = value;
-                OnPropertyChanged("isReadOnlyContractor");
+                OnPropertyChanged(nameof(IsReadOnlyContractor));
             }
         }
 
@@ -291,7 +291,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             set
             {
                 isEntryFromBOOR = value;
-                OnPropertyChanged("isEntryFromBOOR");
+                OnPropertyChanged(nameof(IsEntryFromBOOR));
             }
         }
 
@@ -543,7 +543,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             else
             {
                 period = "";
-                PeriodYear = _periodRepository.ReadFinancialYear((int) _dateProvider.GetCurrentYearId());
+                PeriodYear = _periodRepository.ReadFinancialYear(_dateProvider.GetCurrentYearId());
             }
             // Period was set through its field above, so the view is notified once here after the
             // period and year are settled.

@@ -54,7 +54,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
 
             switch (validationResult)
             {
-                case EDPDeclarationValidationResult.CategoryIsNotSelected:
+                case EDPDeclarationValidationResult.IncorrectCategory:
                     showMessageService.ShowError("Należy wskazać konkretną kategorię.", "Ustawienie kategorii");
                     break;
                 case EDPDeclarationValidationResult.NoViewFieldInSelectedDeclaration:
@@ -72,7 +72,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                     break;
             }
 
-            if (validationResult == EDPDeclarationValidationResult.Success || messageResult == MessageResult.Yes)
+            if (validationResult == EDPDeclarationValidationResult.Correct || messageResult == MessageResult.Yes)
             {
                 ViewModel.SaveEDPEntriesFromAccountingRecords();
                 ViewModel.SaveLastUsedCategorySettings(ViewModel.LastUsedCategory);

@@ -3,15 +3,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows;
 using System.Windows.Input;
+using DevExpress.Data.Async.Helpers;
 using DevExpress.Xpf.Grid;
 using Sage.PL.App.Interfaces;
 using Sage.PL.App.Interfaces.Enums;
+using Sage.PL.App.Interfaces.Lists;
 using Sage.PL.Common.Interfaces.CardIndex;
 
 namespace Sage.PL.Common.Controls
 {
-    public class BaseGridControl : GridControl, ICardIndexGrid, IUniqueElement
+    public class BaseGridControl : GridControl, ICardIndexGrid, IUniqueElement, ICurrentRowProvider, ICardIndexLinkInfo
     {
         public ICardIndexQueryableSource QueryableSource { get; set; }
 
@@ -37,6 +40,39 @@ namespace Sage.PL.Common.Controls
             return $"SELECT {keyColumnAlias} FROM CardIndexSource({inputParameters}) WHERE {keyColumnAlias} IN ({ids})";
         }
 
+        public string PrepareSqlSubquery(bool selection, string keyColumnAlias) => this.PrepareSqlSubqueryWithParameters(selection, keyColumnAlias, string.Empty);
+
+        public void ClearSelection()
+        {
+            this.SelectedItems.Clear();
+            this.RaiseRowSelectionChanged();
+        }
+
+        /// <summary>
+        /// The focused row, as the grid's asynchronous source hands it.
+        /// </summary>
+        public object CurrentRow => this.ItemsSource?.Cast<object>().ElementAtOrDefault(this.View.FocusedRowHandle) is object row
+            ? new ReadonlyThreadSafeProxyForObjectFromAnotherThread(row) : null;
+
+        /// <summary>
+        /// The id of the focused row; 0 without one.
+        /// </summary>
+        public int CurrentRowId
+        {
+            get
+            {
+                object row = (this.CurrentRow as ReadonlyThreadSafeProxyForObjectFromAnotherThread)?.OriginalRow;
+                return Convert.ToInt32(row?.GetType().GetProperty("Id")?.GetValue(row) ?? 0);
+            }
+        }
+
+        /// <summary>
+        /// The criteria a row must meet to be linked by the window that opened the card index.
+        /// </summary>
+        public string LinkFilterCriteria { get; set; }
+
+        public string GetLinkFilterCriteria() => this.LinkFilterCriteria;
+
         public void SetFocus() => this.Focus();
 
         public void RaiseRowSelectionChanged() => this.RowSelectionChanged?.Invoke(this, EventArgs.Empty);
@@ -56,10 +92,16 @@ namespace Sage.PL.Common.Controls
         /// </summary>
         public event Action AfterCollectionLoaded;
 
+        /// <summary>
+        /// Raised when the rows were loaded.
+        /// </summary>
+        public event RoutedEventHandler AsyncOperationCompleted;
+
         public void LoadCollection(IEnumerable<object> rows)
         {
             this.ItemsSource = rows.ToList();
             this.AfterCollectionLoaded?.Invoke();
+            this.AsyncOperationCompleted?.Invoke(this, new RoutedEventArgs());
         }
     }
 
@@ -135,5 +177,18 @@ namespace Sage.PL.Common.Controls
     public static class CommonHostControl
     {
         public static readonly RoutedCommand HideInfoMessageCommand = new RoutedCommand();
+    }
+}
+
+namespace Sage.PL.Common.Controls.Commands
+{
+    using System.Windows.Input;
+
+    /// <summary>
+    /// The card index grid's commands; the card index control handles them.
+    /// </summary>
+    public static class CardIndexGridControlCommands
+    {
+        public static readonly RoutedUICommand Refresh = new RoutedUICommand("Odśwież", nameof(Refresh), typeof(CardIndexGridControlCommands));
     }
 }

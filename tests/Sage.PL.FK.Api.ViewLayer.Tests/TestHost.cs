@@ -32,7 +32,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests
             container.RegisterInstance<ICommonLayoutSettingsService>(new CommonLayoutSettingsService());
             container.RegisterInstance<IMetadataDTOFactory>(new MetadataDTOFactory());
             container.RegisterInstance<IEventAggregator>(new EventAggregator());
-            container.RegisterInstance<IShowMessage>(new ShowMessage());
+            container.RegisterInstance<IShowMessage>(new ShowMessageService());
             container.RegisterInstance<ITelemetryService>(new TelemetryService());
             container.RegisterInstance<IServiceFactory>(new ServiceFactory());
             container.RegisterInstance<IPopupUIService>(new PopupUIService());

@@ -22,6 +22,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Interfaces.Services
         /// <param name="owner">Właściciel okna wyboru</param>
         /// <param name="contractorId">Kontrahent wskazany na starcie (0 - żaden)</param>
         /// <param name="chosen">Wywoływane z identyfikatorem wybranego kontrahenta</param>
-        void ChoseContractor(object owner, int contractorId, Action<int> chosen);
+        /// <param name="closed">Wywoływane, gdy zamknięto okno bez wyboru</param>
+        void ChoseContractor(object owner, int contractorId, Action<int> chosen, Action closed = null);
     }
 }

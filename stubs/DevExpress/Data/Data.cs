@@ -41,6 +41,17 @@ namespace DevExpress.Data.Filtering
             this.text = text;
         }
 
+        protected CriteriaOperator()
+        {
+        }
+
+        /// <summary>
+        /// A copy of the criterion and of all its operands; <c>null</c> for <c>null</c>.
+        /// </summary>
+        public static CriteriaOperator Clone(CriteriaOperator criteria) => criteria?.CloneCore();
+
+        protected virtual CriteriaOperator CloneCore() => new CriteriaOperator(this.text);
+
         /// <summary>
         /// The criterion of the text; <c>null</c> for an empty text.
         /// </summary>
@@ -63,7 +74,7 @@ namespace DevExpress.Data.Filtering
         public override string ToString() => this.text;
 
         private static string Group(CriteriaOperator criteria)
-            => criteria.text.Contains(" Or ") ? $"({criteria.text})" : criteria.text;
+            => criteria.ToString().Contains(" Or ") ? $"({criteria})" : criteria.ToString();
     }
 }
 

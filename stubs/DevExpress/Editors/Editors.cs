@@ -45,6 +45,15 @@ namespace DevExpress.Xpf.Editors
             set => this.SetValue(EditValueProperty, value);
         }
 
+        public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register(
+            nameof(IsReadOnly), typeof(bool), typeof(BaseEdit));
+
+        public bool IsReadOnly
+        {
+            get => (bool)this.GetValue(IsReadOnlyProperty);
+            set => this.SetValue(IsReadOnlyProperty, value);
+        }
+
         public event EditValueChangedEventHandler EditValueChanged;
     }
 
@@ -55,7 +64,18 @@ namespace DevExpress.Xpf.Editors
     {
         public event ClosePopupEventHandler PopupClosed;
 
-        public void ClosePopup() => this.PopupClosed?.Invoke(this, new ClosePopupEventArgs());
+        /// <summary>
+        /// The content of the drop-down.
+        /// </summary>
+        public ControlTemplate PopupContentTemplate { get; set; }
+
+        public bool IsPopupOpen { get; set; }
+
+        public void ClosePopup()
+        {
+            this.IsPopupOpen = false;
+            this.PopupClosed?.Invoke(this, new ClosePopupEventArgs());
+        }
     }
 
     /// <summary>
@@ -73,6 +93,11 @@ namespace DevExpress.Xpf.Editors
         }
 
         public string DisplayMember { get; set; }
+
+        /// <summary>
+        /// The field of the chosen item that is the editor's value; none: the item itself.
+        /// </summary>
+        public string ValueMember { get; set; }
 
         public ObservableCollection<object> SelectedItems { get; } = new ObservableCollection<object>();
 

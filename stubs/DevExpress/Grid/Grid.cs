@@ -133,9 +133,9 @@ namespace DevExpress.Xpf.Grid
     public delegate void FilterPopupEventHandler(object sender, FilterPopupEventArgs e);
 
     /// <summary>
-    /// The view of a grid: its options and the focused row.
+    /// The view of a grid: its options, the focused row and the search text.
     /// </summary>
-    public class TableView
+    public class DataViewBase : Control
     {
         internal GridControl Owner { get; set; }
 
@@ -155,11 +155,17 @@ namespace DevExpress.Xpf.Grid
 
         public int FocusedRowHandle { get; set; }
 
+        public string SearchString { get; set; }
+
         public event FilterPopupEventHandler ShowFilterPopup;
 
         public void MoveNextRow() => this.FocusedRowHandle = Math.Min(this.FocusedRowHandle + 1, this.Owner.VisibleRowCount - 1);
 
         public void RaiseShowFilterPopup(PopupBaseEdit edit) => this.ShowFilterPopup?.Invoke(this, new FilterPopupEventArgs(edit));
+    }
+
+    public class TableView : DataViewBase
+    {
     }
 
     /// <summary>
@@ -177,6 +183,11 @@ namespace DevExpress.Xpf.Grid
         public string FilterString
         {
             get => this.columnFilters.Values.Select(CriteriaOperator.Parse).Aggregate((CriteriaOperator)null, (all, next) => all & next)?.ToString() ?? string.Empty;
+            set
+            {
+                this.columnFilters.Clear();
+                this.SetColumnFilter(string.Empty, value);
+            }
         }
 
         public event RoutedEventHandler FilterChanged;
@@ -205,16 +216,45 @@ namespace DevExpress.Xpf.Grid
     public class GridControl : DataControlBase
     {
         private readonly List<GridColumn> sorted = new List<GridColumn>();
+        private object selectedItem;
+        private DataViewBase view;
 
         public GridControl()
         {
             this.Columns.CollectionChanged += (s, e) => this.Columns.ToList().ForEach(c => c.Owner = this);
-            this.View = new TableView { Owner = this };
+            this.View = new TableView();
         }
 
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
 
-        public TableView View { get; }
+        public DataViewBase View
+        {
+            get => this.view;
+            set
+            {
+                this.view = value;
+                if (value != null)
+                {
+                    value.Owner = this;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The chosen row; a change is raised as <see cref="SelectedItemChanged"/>.
+        /// </summary>
+        public object SelectedItem
+        {
+            get => this.selectedItem;
+            set
+            {
+                object old = this.selectedItem;
+                this.selectedItem = value;
+                this.SelectedItemChanged?.Invoke(this, new SelectedItemChangedEventArgs(old, value));
+            }
+        }
+
+        public event SelectedItemChangedEventHandler SelectedItemChanged;
 
         public MultiSelectMode SelectionMode { get; set; }
 

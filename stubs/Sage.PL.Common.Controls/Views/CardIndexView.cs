@@ -4,6 +4,9 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using DevExpress.Data;
+using Sage.PL.Common.Controls.Commands;
 using Sage.PL.App.Interfaces;
 using Sage.PL.App.Interfaces.Lists;
 using Sage.PL.Common.Application.ViewModels;
@@ -18,7 +21,7 @@ namespace Sage.PL.Common.Controls.Views
     /// <summary>
     /// A card index window.
     /// </summary>
-    public class CardIndexView : UserControl
+    public class CardIndexView : UserControl, IDisposable
     {
         private CardIndexControl cardIndexControl;
 
@@ -28,6 +31,33 @@ namespace Sage.PL.Common.Controls.Views
         }
 
         public ICardIndexGrid CardIndexGrid => this.cardIndexControl?.Grid;
+
+        /// <summary>
+        /// The id of the focused row; 0 without one.
+        /// </summary>
+        public int CurrentRowId => this.cardIndexControl?.Grid.CurrentRowId ?? 0;
+
+        /// <summary>
+        /// The id of the row the window that opened the card index was handed to link.
+        /// </summary>
+        public int? LinkedRowId { get; private set; }
+
+        /// <summary>
+        /// Hands the focused row to the window that opened the card index to link it.
+        /// </summary>
+        protected virtual void Server_UseLink()
+        {
+            this.LinkedRowId = this.CurrentRowId;
+        }
+
+        public void Dispose()
+        {
+            this.Dispose(true);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
 
         protected void Initialize(CardIndexControl control, IShowMessage showMessageService)
         {
@@ -50,6 +80,27 @@ namespace Sage.PL.Common.Controls.Views
         public CardIndexControl()
         {
             this.Content = this.Grid;
+            this.CommandBindings.Add(new CommandBinding(CardIndexGridControlCommands.Refresh,
+                (s, e) => (this.viewModel?.Source as CardIndexQueryableSource)?.Reload(this.viewModel.FilterString)));
+        }
+
+        private CardIndexViewModel viewModel;
+
+        /// <summary>
+        /// Raised with the grid's filter before it is applied; a handler may replace it.
+        /// </summary>
+        public event EventHandler<SubstituteFilterEventArgs> GridSubstituteFilter;
+
+        public bool EnableExportGridDataToExcelBySQL { get; set; }
+
+        /// <summary>
+        /// Applies the grid's filter, as a handler of <see cref="GridSubstituteFilter"/> left it.
+        /// </summary>
+        public void ApplyGridFilter(DevExpress.Data.Filtering.CriteriaOperator filter)
+        {
+            var args = new SubstituteFilterEventArgs(filter);
+            this.GridSubstituteFilter?.Invoke(this.Grid, args);
+            this.viewModel?.OnFilterStringChanged(args.Filter?.ToString());
         }
 
         public string UniqueId { get; set; } = Guid.NewGuid().ToString();
@@ -74,6 +125,8 @@ namespace Sage.PL.Common.Controls.Views
             ICardLastViewedRepository cardLastViewedRepository = null, ISearchColumnFilter searchColumnFilter = null,
             CardIndexClipboardCopier cardIndexClipboardCopier = null)
         {
+            this.viewModel = viewModel;
+            viewModel.SelectionViewModel = this.Grid;
             this.Resources.MergedDictionaries.Add(dataTemplates);
             this.Grid.QueryableSource = viewModel.Source;
             if (viewModel.Source is CardIndexQueryableSource source)

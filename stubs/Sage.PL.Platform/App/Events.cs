@@ -88,6 +88,7 @@ namespace Sage.PL.App.Interfaces.Enums
         RowsSelected,
         AllSelected,
         ExceptSelected,
+        ClearSelection,
         None = NoSelection
     }
 }

@@ -27,6 +27,10 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
         public string PrepareSqlSubqueryWithParameters(bool selection, string keyColumnAlias, string inputParameters)
             => $"SELECT {keyColumnAlias} FROM CardIndex({inputParameters}) WHERE {keyColumnAlias} IN ({string.Join(",", this.Ids)})";
 
+        public string PrepareSqlSubquery(bool selection, string keyColumnAlias) => this.PrepareSqlSubqueryWithParameters(selection, keyColumnAlias, string.Empty);
+
+        public void ClearSelection() => this.Raise(SelectionStatus.ClearSelection);
+
         public void SetFocus()
         {
         }

@@ -81,6 +81,13 @@ namespace Sage.PL.Common.Interfaces.CardIndex
         /// </summary>
         string PrepareSqlSubqueryWithParameters(bool selection, string keyColumnAlias, string inputParameters);
 
+        /// <summary>
+        /// A subquery of the key column of the selected rows (or of all rows) of the grid's source.
+        /// </summary>
+        string PrepareSqlSubquery(bool selection, string keyColumnAlias);
+
+        void ClearSelection();
+
         void SetFocus();
     }
 
@@ -161,15 +168,18 @@ namespace Sage.PL.Common.Interfaces.CardIndex
     /// </summary>
     public class SideBarFilterChangedEvent
     {
-        public SideBarFilterChangedEvent(ICardIndexPlugin plugin, string filterString)
+        public SideBarFilterChangedEvent(ICardIndexPlugin plugin, string text)
         {
             this.Plugin = plugin;
-            this.FilterString = filterString;
+            this.Text = text;
         }
 
         public ICardIndexPlugin Plugin { get; }
 
-        public string FilterString { get; }
+        /// <summary>
+        /// The side bar's filter; a subscriber may replace it for the subscribers after it.
+        /// </summary>
+        public string Text { get; set; }
     }
 }
 
@@ -186,6 +196,19 @@ namespace Sage.PL.Common.Application.ViewModels.CardIndex
         public ICardIndexQueryableSource Source { get; set; } = new CardIndexQueryableSource();
 
         public string FilterString { get; private set; }
+
+        /// <summary>
+        /// The card index's grid, handed by the card index control.
+        /// </summary>
+        public ICardIndexGrid SelectionViewModel { get; set; }
+
+        /// <summary>
+        /// The data of the card index changed: it reloads with its filter.
+        /// </summary>
+        public void OnQueryableDataChanged(bool localChange)
+        {
+            (this.Source as CardIndexQueryableSource)?.Reload(this.FilterString);
+        }
 
         /// <summary>
         /// Reloads the card index with the filter.

@@ -11,7 +11,8 @@ namespace Sage.PL.App.Interfaces.Services
         Global,
         Process,
         Local,
-        OnlyThisInstance
+        OnlyThisInstance,
+        Self
     }
 
     public class EventPubSubManager

@@ -5,5 +5,16 @@ namespace Sage.PL.FK.Api.BusinessLayer.Entities
     /// </summary>
     public class DeclarationsCardIndexDTO
     {
+        public int Id { get; set; }
+
+        /// <summary>
+        /// Nazwa wzoru deklaracji, np. "CIT-8"
+        /// </summary>
+        public string PatternDeclarationName { get; set; }
+
+        /// <summary>
+        /// Okres deklaracji, np. "2025-03"
+        /// </summary>
+        public string Period { get; set; }
     }
 }

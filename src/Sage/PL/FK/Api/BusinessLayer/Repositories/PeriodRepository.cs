@@ -47,6 +47,11 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             }
         }
 
+        public List<string> ReadAllPeriodsForDocuments(int yearId)
+        {
+            return this.ReadFinancialPeriods((short)yearId).Select(period => period.ToString("yyyy-MM")).ToList();
+        }
+
         public Tuple<DateTime, DateTime> ReadPeriodsBordersForYear(short yearId)
         {
             var year = this.ReadFinancialYear(yearId);

@@ -33,5 +33,10 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         /// Pierwszy i ostatni dzień roku obrachunkowego
         /// </summary>
         Tuple<DateTime, DateTime> ReadPeriodsBordersForYear(short yearId);
+
+        /// <summary>
+        /// Okresy roku obrachunkowego ("yyyy-MM"), na które można wystawiać dokumenty
+        /// </summary>
+        List<string> ReadAllPeriodsForDocuments(int yearId);
     }
 }

@@ -1,0 +1,15 @@
+using Sage.PL.FK.Api.Interfaces.Models;
+
+namespace Sage.PL.FK.Api.Interfaces.Repositories.Contractors
+{
+    /// <summary>
+    /// Kontrahenci FK
+    /// </summary>
+    public interface IContractorRepository
+    {
+        /// <summary>
+        /// Kontrahent; <c>null</c> gdy brak
+        /// </summary>
+        Contractor ReadContractor(int id);
+    }
+}

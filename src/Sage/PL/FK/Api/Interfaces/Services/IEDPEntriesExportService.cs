@@ -1,0 +1,15 @@
+using System.IO;
+
+namespace Sage.PL.FK.Api.Interfaces.Services
+{
+    /// <summary>
+    /// Eksport wpisów EDP
+    /// </summary>
+    public interface IEDPEntriesExportService
+    {
+        /// <summary>
+        /// Zestawienie podatkowych różnic kursowych (do JPK_KR_PD) okresów od - do ("yyyy-MM") w PDF
+        /// </summary>
+        void ExportExchangeRateDifferencesToPdf(string periodFrom, string periodTo, bool includeBuffer, Stream stream);
+    }
+}

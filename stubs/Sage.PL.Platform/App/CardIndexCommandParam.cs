@@ -1,0 +1,19 @@
+// Stand-in for the parameter of the host's card index commands (Sage.PL.App.Interfaces.DTO): the
+// sources the command works on.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Sage.PL.App.Interfaces.DTO
+{
+    public class CardIndexCommandParam
+    {
+        public List<object> Sources { get; } = new List<object>();
+
+        public void AddSources(List<object> sources) => this.Sources.AddRange(sources);
+
+        /// <summary>
+        /// The first source of the type.
+        /// </summary>
+        public T GetSource<T>() => this.Sources.OfType<T>().FirstOrDefault();
+    }
+}
