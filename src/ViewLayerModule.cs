@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Ioc;
 using Prism.Modularity;
 using Sage.PL.Common.Interfaces.CardIndex;
@@ -12,6 +14,7 @@ using Sage.PL.FK.Api.BusinessLayer.Services;
 using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.Interfaces.Repositories;
+using Sage.PL.FK.Api.Interfaces.Repositories.Contractors;
 using Sage.PL.FK.Api.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels;
@@ -19,6 +22,7 @@ using Sage.PL.FK.Api.ViewLayer.Manager;
 using Sage.PL.FK.Api.ViewLayer.Metadata.Services;
 using Sage.PL.FK.Api.ViewLayer.Plugins;
 using Sage.PL.FK.Api.ViewLayer.Services;
+using Sage.PL.FK.Api.ViewLayer.ViewModel;
 using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
 using Sage.PL.FK.Api.ViewLayer.Views;
 
@@ -108,6 +112,32 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterForms<IDataOperationsService, AccountNoteDataOperationsUIService>(containerRegistry, AccountNoteDataOperationsUIService.DataXPaths);
             RegisterForms<IDataOperationsService, DeclarationDataOperationsUIService>(containerRegistry, DeclarationDataOperationsUIService.DataXPaths);
             RegisterForms<IUIMetadataService, DeclarationParametersUIMetadataService>(containerRegistry, DeclarationParametersUIMetadataService.DataXPaths);
+
+            // Obszar 7: deklaracje i wpisy EDP
+            containerRegistry.Register(typeof(ILogger<>), typeof(NullLogger<>));
+            containerRegistry.RegisterSingleton<IDeclarationsService, DeclarationsService>();
+            containerRegistry.RegisterSingleton<IDeclarationPatternsRepository, DeclarationPatternsRepository>();
+            containerRegistry.RegisterSingleton<IEDPCategoriesRepository, EDPCategoriesRepository>();
+            containerRegistry.RegisterSingleton<IEDPEntriesRepository, EDPEntriesRepository>();
+            containerRegistry.RegisterSingleton<IEDPEntriesService, EDPEntriesService>();
+            containerRegistry.RegisterSingleton<IEDPEntriesFromAccountingRecordsService, EDPEntriesFromAccountingRecordsService>();
+            containerRegistry.RegisterSingleton<IEDPEntriesExportService, EDPEntriesExportService>();
+            containerRegistry.RegisterSingleton<IContractorRepository, ContractorRepository>();
+            containerRegistry.RegisterSingleton<IDocumentRepository, DocumentRepository>();
+            containerRegistry.RegisterSingleton<IDeclarationsUIService, DeclarationsUIService>();
+            containerRegistry.RegisterSingleton<IEDPEntriesExportUIService, EDPEntriesExportUIService>();
+            containerRegistry.RegisterSingleton(typeof(EDPEntriesUICommandsHandler), typeof(EDPEntriesUICommandsHandler));
+            containerRegistry.Register<ICardIndexPlugin<DeclarationsCardIndexDTO>, DeclarationsCardIndexTopPluginViewModel>(nameof(DeclarationsCardIndexTopPluginViewModel));
+            containerRegistry.Register<ICardIndexPlugin<EDPEntryCardIndexDTO>, EDPEntriesCardIndexBottomPluginViewModel>(nameof(EDPEntriesCardIndexBottomPluginViewModel));
+            RegisterView(containerRegistry, nameof(DeclarationsCardIndexView), c => c.Resolve<DeclarationsCardIndexView>());
+            RegisterView(containerRegistry, nameof(EDPEntriesCardIndexView), c =>
+            {
+                c.Resolve<EDPEntriesUICommandsHandler>().Register();
+                return c.Resolve<EDPEntriesCardIndexView>();
+            });
+            RegisterView(containerRegistry, nameof(EDPEntriesCardIndexBottomPluginView), c => c.Resolve<EDPEntriesCardIndexBottomPluginView>());
+            RegisterView(containerRegistry, nameof(EDPEntriesSetCategoryView), c => c.Resolve<EDPEntriesSetCategoryView>());
+            RegisterView(containerRegistry, nameof(EditEDPEntryView), c => c.Resolve<EditEDPEntryView>());
         }
 
         public void OnInitialized(IContainerProvider containerProvider)

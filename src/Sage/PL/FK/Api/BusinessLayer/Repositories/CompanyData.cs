@@ -8,7 +8,7 @@ using Sage.PL.FK.Api.Interfaces.Models;
 namespace Sage.PL.FK.Api.BusinessLayer.Repositories
 {
     /// <summary>
-    /// Dane firmy czytane przez repozytoria FK: lata obrachunkowe, waluty, bieżący rok, data księgowania, plan kont, zapisy i bilanse otwarcia
+    /// Dane firmy czytane przez repozytoria FK: lata obrachunkowe, waluty, bieżący rok, data księgowania, plan kont, zapisy, bilanse otwarcia, deklaracje, wpisy EDP i kontrahenci
     /// </summary>
     public class CompanyData
     {
@@ -43,6 +43,31 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         /// Bilanse otwarcia kont
         /// </summary>
         public List<OpeningBalance> OpeningBalances { get; set; } = new List<OpeningBalance>();
+
+        /// <summary>
+        /// Deklaracje firmy
+        /// </summary>
+        public List<DeclarationsCardIndexDTO> Declarations { get; set; } = new List<DeclarationsCardIndexDTO>();
+
+        /// <summary>
+        /// Wzory deklaracji z polami
+        /// </summary>
+        public List<DeclarationPattern> DeclarationPatterns { get; set; } = new List<DeclarationPattern>();
+
+        /// <summary>
+        /// Kategorie EDP i ich grupy (identyfikatory ujemne)
+        /// </summary>
+        public List<EDPCategoryDTO> EDPCategories { get; set; } = new List<EDPCategoryDTO>();
+
+        /// <summary>
+        /// Wpisy EDP
+        /// </summary>
+        public List<EDPEntryCardIndexDTO> EDPEntries { get; set; } = new List<EDPEntryCardIndexDTO>();
+
+        /// <summary>
+        /// Kontrahenci
+        /// </summary>
+        public List<Contractor> Contractors { get; set; } = new List<Contractor>();
 
         /// <summary>
         /// Numery kont planu kont roku; pusta lista gdy rok nie ma planu kont

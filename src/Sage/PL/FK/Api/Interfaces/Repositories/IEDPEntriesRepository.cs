@@ -16,5 +16,10 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         /// Liczba wpisów wskazanych podzapytaniem kartoteki
         /// </summary>
         int ReadRegistriesCountFor(string subquery);
+
+        /// <summary>
+        /// Wpis; <c>null</c> gdy brak
+        /// </summary>
+        EDPEntryCardIndexDTO ReadEntry(int id);
     }
 }

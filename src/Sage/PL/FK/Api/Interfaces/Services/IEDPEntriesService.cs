@@ -19,5 +19,7 @@ namespace Sage.PL.FK.Api.Interfaces.Services
         /// Zapis wpisu; wpis o identyfikatorze 0 jest dodawany
         /// </summary>
         void Update(EDPEntryDTO entry);
+
+        void Delete(int id);
     }
 }
