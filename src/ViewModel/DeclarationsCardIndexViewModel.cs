@@ -9,6 +9,11 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
 {
     public class DeclarationsCardIndexViewModel : CardIndexViewModel
     {
+        public DeclarationsCardIndexViewModel(IDeclarationsService declarationsService)
+        {
+            declarationsService.EDeclarationChanged += this.DeclarationsService_EDeclarationChanged;
+        }
+
         /// <summary>
         /// Only edits refresh the data; other change types are ignored. LocalChange is passed on so
         /// the base can tell local edits apart.

@@ -115,6 +115,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         private void GetCategoryData()
         {
             sourceCategoryHierarhically = _edpCategoryRepository.ReadAllEDPCategoriesHierarchically();
+            OnPropertyChanged(nameof(SourceCategoryHierarhically));
         }
 
         /// <summary>

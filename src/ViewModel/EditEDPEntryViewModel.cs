@@ -347,6 +347,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         private void GetCategoryData()
         {
             this.sourceCategoryHierarhically = _edpCategoryRepository.ReadAllEDPCategoriesHierarchically();
+            OnPropertyChanged(nameof(SourceCategoryHierarhically));
         }
 
         private void InitializeComponent()

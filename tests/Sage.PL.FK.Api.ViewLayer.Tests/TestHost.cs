@@ -7,6 +7,8 @@ using Sage.PL.App.Interfaces;
 using Sage.PL.App.Interfaces.BasUpdate;
 using Sage.PL.App.Interfaces.Services;
 using Sage.PL.Common.Application;
+using Sage.PL.Common.Business.Interfaces.Dictionaries.Services;
+using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Metadata.API.DTO;
 using Sage.PL.Common.Metadata.API.Repositories;
@@ -40,6 +42,9 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests
             container.RegisterInstance<IContractorsRepository>(new ContractorsRepository());
             container.RegisterInstance<IDataToValuesService>(new DataToValuesService());
             container.RegisterInstance<IMemoryElementsRepository>(new MemoryElementsRepository());
+            container.RegisterInstance<IAppBusyUIService>(new AppBusyUIService());
+            container.RegisterInstance<ICardIndexFormsNavigator>(new CardIndexFormsNavigator());
+            container.RegisterInstance<IJPKV7DocumentAttributesUIService>(new JPKV7DocumentAttributesUIService());
             var updates = new BasUpdateSubscription();
             container.RegisterInstance<IBasUpdateSubscription>(updates);
             container.RegisterInstance(updates);

@@ -28,15 +28,15 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
         }
 
         /// <summary>
-        /// Wpisy kategorii różnic kursowych z okresów od - do; wpisy z zapisów w buforze tylko z <paramref name="includeBuffer"/>
+        /// Wpisy kategorii różnic kursowych z okresu od - do; wpisy z zapisów w buforze tylko z <paramref name="includeBuffer"/>
         /// </summary>
         public void ExportExchangeRateDifferencesToPdf(string periodFrom, string periodTo, bool includeBuffer, Stream stream)
         {
-            var from = DateTime.ParseExact(periodFrom, "yyyy-MM", CultureInfo.InvariantCulture);
-            var to = DateTime.ParseExact(periodTo, "yyyy-MM", CultureInfo.InvariantCulture).AddMonths(1);
+            var from = DateTime.Parse(periodFrom, CultureInfo.InvariantCulture);
+            var to = DateTime.Parse(periodTo, CultureInfo.InvariantCulture);
             var buffered = this.companyData.AccountingRecords.Where(r => r.Buffer).Select(r => r.Id).ToList();
             var entries = this.companyData.EDPEntries.ToList()
-                .Where(e => e.CategoryId == (int)EDPCategory.TaxExchangeRateDifferences && e.PeriodDate >= from && e.PeriodDate < to)
+                .Where(e => e.CategoryId == (int)EDPCategory.TaxExchangeRateDifferences && e.PeriodDate >= from && e.PeriodDate <= to)
                 .Where(e => includeBuffer || !buffered.Contains(e.IdForSettlement ?? 0))
                 .OrderBy(e => e.PeriodDate).ThenBy(e => e.Id).ToList();
 

@@ -8,7 +8,7 @@ namespace Sage.PL.FK.Api.Interfaces.Services
     public interface IEDPEntriesExportService
     {
         /// <summary>
-        /// Zestawienie podatkowych różnic kursowych (do JPK_KR_PD) okresów od - do ("yyyy-MM") w PDF
+        /// Zestawienie podatkowych różnic kursowych (do JPK_KR_PD) z okresu od - do (daty "yyyy-MM-dd") w PDF
         /// </summary>
         void ExportExchangeRateDifferencesToPdf(string periodFrom, string periodTo, bool includeBuffer, Stream stream);
     }
