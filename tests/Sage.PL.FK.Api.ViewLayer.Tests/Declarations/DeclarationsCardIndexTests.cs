@@ -57,7 +57,6 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Declarations
             var signals = new EventPubSubManager(this.host.Resolve<Prism.Events.IEventAggregator>());
             ((ICardIndexPlugin)plugin).SignalManager = signals;
             var filters = this.host.Published<FilterAppliedEvent<DeclarationsCardIndexDTO>>();
-            var model = this.host.Resolve<IDeclarationsCardIndexFilterManager>().ActualFilterModel;
             Assert.Equal("---", plugin.ActualPeriodText);
 
             // The side bar's first filter starts the current year's period; later filters get it appended.
@@ -80,7 +79,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Declarations
             Assert.Equal(4, filters.Count);
 
             plugin.Dispose();
-            Assert.Null(model.FilterString);
+            Assert.Null(this.host.Resolve<IDeclarationsCardIndexFilterManager>().ActualFilterModel.FilterString);
         }
     }
 }
