@@ -133,5 +133,103 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Declarations
             dialog.AccountingRecordsID = new List<int> { 2, 9 };
             Assert.Equal(EDPDeclarationValidationResult.NoDeclaration, Check((int)EDPCategory.TaxAdvancePayment, 12));
         }
+
+        [Fact]
+        public void EditingAnEntryLoadsItValidatesSavesAndCloses()
+        {
+            var edit = this.host.Resolve<EditEDPEntryViewModel>();
+            TestHost.Eventually(() => edit.SourceCategoryHierarhically, v => v != null);
+            var notices = new List<string>();
+            edit.PropertyChanged += (s, e) => notices.Add(e.PropertyName);
+            var validations = new List<ValidationResultEventArgs>();
+            edit.ValidationDone += (s, e) => validations.Add(e);
+            bool closed = false;
+            edit.EditCancelled += (s, e) => closed = true;
+
+            // Entry 3 goes to field 20 of the pattern, which allows only categories 30 and 31.
+            edit.SetEDPContext(this.Entries[2]);
+            Assert.Equal(("2025-03", "2025", 1, 2), (edit.Period, edit.PeriodYear.Name, edit.DeclarationPatternId, edit.CategoryId));
+            Assert.Equal(new[] { 30, 31 }, edit.SourceCategoryHierarhically.Select(c => c.ID));
+            Assert.Equal((0, false), (edit.DeclarationField, edit.IsDeclarationCategory));
+            Assert.True(edit.IsReadOnlyContractor);
+            Assert.Contains(nameof(edit.IsReadOnlyContractor), notices);
+
+            edit.SaveCommand.Execute(null);
+            Assert.False(validations.Single().Result.HasErrors);
+            Assert.True(closed);
+            var saved = this.Entries.Single(e => e.Id == 3);
+            Assert.Equal(((int)EDPStatus.Oczekujacy, null, 500m, new DateTime(2025, 5, 20)), (saved.StatusId, saved.DeclarationField, saved.Amount, saved.CreationDate.Value));
+        }
+
+        [Fact]
+        public void ANewEntryWithErrorsIsNotSavedAndTakesTheChosenContractorAndAttributes()
+        {
+            var edit = this.host.Resolve<EditEDPEntryViewModel>();
+            edit.ValidationDone += (s, e) => e.Cancelled = e.Result.HasErrors;
+            bool closed = false;
+            edit.EditCancelled += (s, e) => closed = true;
+            edit.SetEDPContext(new EDPEntryCardIndexDTO());
+            Assert.Equal(("", "2025"), (edit.Period, edit.PeriodYear.Name));
+            Assert.Equal(new[] { "Nie wskazano kategorii wpisu.", "Nie wskazano okresu wpisu." }, edit.Validate().Errors);
+
+            edit.SaveCommand.Execute(null);
+            Assert.False(closed);
+            Assert.Equal(3, this.Entries.Count);
+
+            ((ShellNavigator)this.host.Resolve<IShellNavigator>()).Selections["Contractors"] = new List<object> { 2 };
+            edit.ChooseContractorCommand.Execute(null);
+            Assert.Equal((2, "Nordhandel GmbH", "DE123456789"), (edit.ContractorId.Value, edit.ContractorName, edit.ContractorNIP));
+            edit.ClearContractorCommand.Execute(null);
+            Assert.Null(edit.ContractorId);
+
+            ((JPKV7DocumentAttributesUIService)this.host.Resolve<IJPKV7DocumentAttributesUIService>()).Choice = "MPP;TP";
+            edit.SetJPK_V7AttributesCommand.Execute(null);
+            Assert.Equal("MPP;TP", edit.AttrJpkV7Doc);
+        }
+
+        [Fact]
+        public void TheCommandsCopyAndDeleteTheCurrentEntry()
+        {
+            var handler = this.host.Resolve<EDPEntriesUICommandsHandler>();
+            var cardIndex = this.host.Resolve<EDPEntriesCardIndexViewModel>();
+            int reloads = 0;
+            ((CardIndexQueryableSource)cardIndex.Source).Reloaded += (s, e) => reloads++;
+
+            var copy = handler.Copy(3);
+            Assert.Equal((0, 500m, "Północ"), (copy.Id, copy.Amount, copy.ContractorName));
+
+            this.Messages.Answer = MessageResult.No;
+            handler.Delete(1, cardIndex);
+            Assert.Equal((3, 0), (this.Entries.Count, reloads));
+            this.Messages.Answer = MessageResult.Yes;
+            handler.Delete(1, cardIndex);
+            Assert.Equal(new[] { 2, 3 }, this.Entries.Select(e => e.Id));
+            Assert.Equal(1, reloads);
+        }
+
+        [Fact]
+        public void TheExchangeRateDifferencesOfThePeriodAreExportedToPdf()
+        {
+            var popup = (PopupUIService)this.host.Resolve<IPopupUIService>();
+            popup.Answer = MessageResult.OK;
+            popup.AnswerData = "<ExportFinancialPeriodParams><PeriodFrom>2025-01-01</PeriodFrom><PeriodTo>2025-03-31</PeriodTo><IncludeBuffer>false</IncludeBuffer></ExportFinancialPeriodParams>";
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
+            ExportDataHelper.ChosenPath = path;
+            this.Messages.Answer = MessageResult.No;
+
+            this.host.Resolve<IEDPEntriesExportUIService>().ExportExchangeRateDifferencesForJpkKrPdToPDF();
+
+            Assert.Equal("Zakończono eksport danych do PDF.\nCzy chcesz otworzyć plik?", TestHost.Eventually(() => this.Messages.Messages.FirstOrDefault(), m => m != null));
+            Assert.False(((AppBusyUIService)this.host.Resolve<IAppBusyUIService>()).IsBusy);
+            using (var pdf = PdfDocument.Open(path))
+            {
+                string text = string.Join(" ", pdf.GetPages().Select(p => p.Text));
+                Assert.Contains("PK 3", text);
+                Assert.Contains("Razem40,00", text);
+                Assert.DoesNotContain("PK 5", text);
+            }
+
+            File.Delete(path);
+        }
     }
 }

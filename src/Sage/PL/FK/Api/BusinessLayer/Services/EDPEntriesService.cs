@@ -28,7 +28,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
         public ValidationResult Validate(EDPEntryDTO entry)
         {
             var result = new ValidationResult();
-            if (entry.CategoryId == null)
+            if ((int?)entry.CategoryId is null or 0)
             {
                 result.Errors.Add("Nie wskazano kategorii wpisu.");
             }
