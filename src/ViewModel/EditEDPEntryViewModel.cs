@@ -335,9 +335,8 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             InitializeComponent();
 
             // The hierarchical category list loads in the background, so
-            // SourceCategoryHierarhically can still be null right after construction, and a later
-            // assignment in SetEDPContext may be overwritten by this load if it finishes
-            // afterwards.
+            // SourceCategoryHierarhically can still be null right after construction; a list
+            // that SetEDPContext assigned first is kept.
             Task.Run(() =>
             {
                 GetCategoryData();
@@ -346,7 +345,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
 
         private void GetCategoryData()
         {
-            this.sourceCategoryHierarhically = _edpCategoryRepository.ReadAllEDPCategoriesHierarchically();
+            this.sourceCategoryHierarhically ??= _edpCategoryRepository.ReadAllEDPCategoriesHierarchically();
             OnPropertyChanged(nameof(SourceCategoryHierarhically));
         }
 

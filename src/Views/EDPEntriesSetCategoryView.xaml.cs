@@ -49,7 +49,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
         {
             var validationResult = ViewModel.ValidateAndSaveEDPEntries();
             // Starts as Cancel so that only an explicit Yes to the calculated-field warning lets a
-            // non-Success result through. Every other result shows an error and saves nothing.
+            // non-Correct result through. Every other result shows an error and saves nothing.
             MessageResult messageResult = MessageResult.Cancel;
 
             switch (validationResult)

@@ -6,13 +6,14 @@ namespace DevExpress.Xpf.Grid.LookUp
 {
     public class LookUpEdit : LookUpEditBase
     {
-        private readonly GridControl gridControl = new GridControl();
+        private GridControl gridControl;
 
         /// <summary>
-        /// The grid of the popup, over the editor's items.
+        /// The grid of the popup (the root of <see cref="PopupBaseEdit.PopupContentTemplate"/>, when it is one), over the editor's items.
         /// </summary>
         public GridControl GetGridControl()
         {
+            this.gridControl ??= this.PopupContentTemplate?.LoadContent() as GridControl ?? new GridControl();
             this.gridControl.ItemsSource = this.ItemsSource;
             return this.gridControl;
         }
