@@ -1,5 +1,4 @@
-// Plain stand-in for DevExpress.Data: the grid's filter that a handler may replace before it is
-// applied, and the proxy of a row read on another thread.
+// Stand-in for the DevExpress event that lets a handler replace a grid's filter.
 using System;
 using DevExpress.Data.Filtering;
 
@@ -13,21 +12,5 @@ namespace DevExpress.Data
         }
 
         public CriteriaOperator Filter { get; set; }
-    }
-}
-
-namespace DevExpress.Data.Async.Helpers
-{
-    /// <summary>
-    /// A row of an asynchronous source, shown on the grid's thread.
-    /// </summary>
-    public class ReadonlyThreadSafeProxyForObjectFromAnotherThread
-    {
-        public ReadonlyThreadSafeProxyForObjectFromAnotherThread(object originalRow)
-        {
-            this.OriginalRow = originalRow;
-        }
-
-        public object OriginalRow { get; }
     }
 }

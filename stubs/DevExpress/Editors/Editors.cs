@@ -60,20 +60,28 @@ namespace DevExpress.Xpf.Editors
     /// <summary>
     /// An editor with a drop-down.
     /// </summary>
+    public class OpenPopupEventArgs : RoutedEventArgs
+    {
+    }
+
+    public delegate void OpenPopupEventHandler(object sender, OpenPopupEventArgs e);
+
     public class PopupBaseEdit : BaseEdit
     {
+        public ControlTemplate PopupContentTemplate { get; set; }
+
         public event ClosePopupEventHandler PopupClosed;
 
-        /// <summary>
-        /// The content of the drop-down.
-        /// </summary>
-        public ControlTemplate PopupContentTemplate { get; set; }
+        public event OpenPopupEventHandler PopupOpening;
+
+        public event ClosePopupEventHandler PopupClosing;
 
         public bool IsPopupOpen { get; set; }
 
         public void ClosePopup()
         {
             this.IsPopupOpen = false;
+            this.PopupClosing?.Invoke(this, new ClosePopupEventArgs());
             this.PopupClosed?.Invoke(this, new ClosePopupEventArgs());
         }
     }
@@ -92,11 +100,17 @@ namespace DevExpress.Xpf.Editors
             set => this.SetValue(ItemsSourceProperty, value);
         }
 
+        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(
+            nameof(SelectedItem), typeof(object), typeof(LookUpEditBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public object SelectedItem
+        {
+            get => this.GetValue(SelectedItemProperty);
+            set => this.SetValue(SelectedItemProperty, value);
+        }
+
         public string DisplayMember { get; set; }
 
-        /// <summary>
-        /// The field of the chosen item that is the editor's value; none: the item itself.
-        /// </summary>
         public string ValueMember { get; set; }
 
         public ObservableCollection<object> SelectedItems { get; } = new ObservableCollection<object>();
@@ -120,5 +134,9 @@ namespace DevExpress.Xpf.Editors.Settings
         public CultureInfo MaskCulture { get; set; }
 
         public bool MaskUseAsDisplayFormat { get; set; }
+
+        public MaskType MaskType { get; set; }
+
+        public EditSettingsHorizontalAlignment HorizontalContentAlignment { get; set; }
     }
 }

@@ -4,9 +4,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Xml.Linq;
 using DevExpress.Data;
 using DevExpress.Data.Filtering;
 using DevExpress.Utils;
@@ -29,6 +32,21 @@ namespace DevExpress.Xpf.Grid
         Cell
     }
 
+    public enum ShowFilterPanelMode
+    {
+        Default,
+        ShowAlways,
+        Never
+    }
+
+    public enum AutoGenerateColumnsMode
+    {
+        None,
+        AddNew,
+        KeepOld,
+        RemoveOld
+    }
+
     public enum ShowSearchPanelMode
     {
         Default,
@@ -37,15 +55,42 @@ namespace DevExpress.Xpf.Grid
         Never
     }
 
-    public class GridColumn
+    public class GridColumn : ColumnBase
     {
         private int sortIndex = -1;
 
         internal GridControl Owner { get; set; }
 
-        public string FieldName { get; set; }
-
         public BaseEditSettings EditSettings { get; set; }
+
+        public object Header { get; set; }
+
+        public GridColumnWidth Width { get; set; }
+
+        public bool Visible { get; set; } = true;
+
+        public DefaultBoolean AllowEditing { get; set; }
+
+        public DefaultBoolean AllowColumnFiltering { get; set; }
+
+        public Style PrintCellStyle { get; set; }
+
+        public Style PrintColumnHeaderStyle { get; set; }
+
+        /// <summary>
+        /// The column's place among the grid's visible columns; -1 when hidden.
+        /// </summary>
+        public int ActualVisibleIndex => this.Visible ? this.Owner?.Columns.Where(c => c.Visible).ToList().IndexOf(this) ?? -1 : -1;
+
+        /// <summary>
+        /// The grid's total summaries of the column with their values.
+        /// </summary>
+        public IList<GridTotalSummaryData> TotalSummaries => this.Owner?.TotalSummary.Where(s => s.FieldName == this.FieldName)
+            .Select(s => new GridTotalSummaryData { Item = s, Value = this.Owner.GetTotalSummaryValue(s) }).ToList() ?? new List<GridTotalSummaryData>();
+
+        public ColumnSortMode SortMode { get; set; }
+
+        public DataTemplate CellTemplate { get; set; }
 
         public ColumnSortOrder SortOrder { get; set; }
 
@@ -135,9 +180,37 @@ namespace DevExpress.Xpf.Grid
     /// <summary>
     /// The view of a grid: its options, the focused row and the search text.
     /// </summary>
-    public class DataViewBase : Control
+    public class TableView : Control
     {
         internal GridControl Owner { get; set; }
+
+        public bool AllowPerPixelScrolling { get; set; }
+
+        public bool AutoWidth { get; set; }
+
+        public bool ShowGroupPanel { get; set; }
+
+        public bool ShowIndicator { get; set; }
+
+        public bool ShowHorizontalLines { get; set; }
+
+        public bool ShowVerticalLines { get; set; }
+
+        public bool PrintAutoWidth { get; set; }
+
+        public Style PrintCellStyle { get; set; }
+
+        public Style PrintColumnHeaderStyle { get; set; }
+
+        public bool AllowColumnFiltering { get; set; }
+
+        public bool ShowAutoFilterRow { get; set; }
+
+        public ShowFilterPanelMode ShowFilterPanelMode { get; set; }
+
+        public bool ShowSearchPanelCloseButton { get; set; }
+
+        public bool ShowCheckBoxSelectorColumn { get; set; }
 
         public DefaultBoolean AllowFilterEditor { get; set; }
 
@@ -162,10 +235,13 @@ namespace DevExpress.Xpf.Grid
         public void MoveNextRow() => this.FocusedRowHandle = Math.Min(this.FocusedRowHandle + 1, this.Owner.VisibleRowCount - 1);
 
         public void RaiseShowFilterPopup(PopupBaseEdit edit) => this.ShowFilterPopup?.Invoke(this, new FilterPopupEventArgs(edit));
-    }
 
-    public class TableView : DataViewBase
-    {
+        /// <summary>
+        /// Ends the cell edit; the edited value is already in the row.
+        /// </summary>
+        public void CloseEditor()
+        {
+        }
     }
 
     /// <summary>
@@ -175,7 +251,92 @@ namespace DevExpress.Xpf.Grid
     {
         private readonly Dictionary<string, string> columnFilters = new Dictionary<string, string>();
 
-        public IEnumerable ItemsSource { get; set; }
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
+            nameof(ItemsSource), typeof(IEnumerable), typeof(DataControlBase),
+            new PropertyMetadata(null, (d, e) => ((DataControlBase)d).ItemsSourceChanged?.Invoke(d, new ItemsSourceChangedEventArgs(e.OldValue, e.NewValue))));
+
+        public static readonly DependencyProperty SelectedItemsProperty = DependencyProperty.Register(
+            nameof(SelectedItems), typeof(IList), typeof(DataControlBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedItemsChanged));
+
+        public static readonly DependencyProperty CurrentItemProperty = DependencyProperty.Register(
+            nameof(CurrentItem), typeof(object), typeof(DataControlBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public IEnumerable ItemsSource
+        {
+            get => (IEnumerable)this.GetValue(ItemsSourceProperty);
+            set => this.SetValue(ItemsSourceProperty, value);
+        }
+
+        /// <summary>
+        /// The selected rows; a change to the list raises <see cref="SelectionChanged"/>.
+        /// </summary>
+        public IList SelectedItems
+        {
+            get => (IList)this.GetValue(SelectedItemsProperty);
+            set => this.SetValue(SelectedItemsProperty, value);
+        }
+
+        public object CurrentItem
+        {
+            get => this.GetValue(CurrentItemProperty);
+            set => this.SetValue(CurrentItemProperty, value);
+        }
+
+        /// <summary>
+        /// The value of the current row's cell in the current column, when it has been set.
+        /// </summary>
+        public object CurrentCellValue { get; set; }
+
+        public event ItemsSourceChangedEventHandler ItemsSourceChanged;
+
+        public event GridSelectionChangedEventHandler SelectionChanged;
+
+        public event CustomColumnSortEventHandler CustomColumnSort;
+
+        public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText;
+
+        /// <summary>
+        /// Writes the columns' field names in their order.
+        /// </summary>
+        public void SaveLayoutToStream(Stream stream)
+        {
+            new XElement("Layout", this.GetColumns().Select(c => new XElement("Column", new XAttribute("FieldName", c.FieldName ?? string.Empty)))).Save(stream);
+        }
+
+        /// <summary>
+        /// Puts the columns named in a saved layout in its order; other columns follow.
+        /// </summary>
+        public void RestoreLayoutFromStream(Stream stream)
+        {
+            List<string> order = XElement.Load(stream).Elements("Column").Select(c => (string)c.Attribute("FieldName")).ToList();
+            if (this.GetColumns() is ObservableCollection<GridColumn> columns)
+            {
+                foreach (GridColumn column in columns.Where(c => order.Contains(c.FieldName)).OrderBy(c => order.IndexOf(c.FieldName)).ToList())
+                {
+                    columns.Move(columns.IndexOf(column), columns.Count - 1);
+                }
+            }
+        }
+
+        protected virtual IList<GridColumn> GetColumns() => new List<GridColumn>();
+
+        private static void OnSelectedItemsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var control = (DataControlBase)d;
+            if (e.OldValue is INotifyCollectionChanged oldItems)
+            {
+                oldItems.CollectionChanged -= control.OnSelectionChanged;
+            }
+
+            if (e.NewValue is INotifyCollectionChanged newItems)
+            {
+                newItems.CollectionChanged += control.OnSelectionChanged;
+            }
+
+            control.OnSelectionChanged(control, null);
+        }
+
+        private void OnSelectionChanged(object sender, NotifyCollectionChangedEventArgs e) => this.SelectionChanged?.Invoke(this, new GridSelectionChangedEventArgs());
 
         /// <summary>
         /// The column filters joined into one criterion.
@@ -186,7 +347,10 @@ namespace DevExpress.Xpf.Grid
             set
             {
                 this.columnFilters.Clear();
-                this.SetColumnFilter(string.Empty, value);
+                if (!string.IsNullOrWhiteSpace(value))
+                {
+                    this.columnFilters[string.Empty] = value;
+                }
             }
         }
 
@@ -216,29 +380,31 @@ namespace DevExpress.Xpf.Grid
     public class GridControl : DataControlBase
     {
         private readonly List<GridColumn> sorted = new List<GridColumn>();
+
+        private TableView view;
         private object selectedItem;
-        private DataViewBase view;
 
         public GridControl()
         {
             this.Columns.CollectionChanged += (s, e) => this.Columns.ToList().ForEach(c => c.Owner = this);
-            this.View = new TableView();
+            this.view = new TableView { Owner = this };
         }
 
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
 
-        public DataViewBase View
+        public AutoGenerateColumnsMode AutoGenerateColumns { get; set; }
+
+        public TableView View
         {
             get => this.view;
             set
             {
                 this.view = value;
-                if (value != null)
-                {
-                    value.Owner = this;
-                }
+                this.view.Owner = this;
             }
         }
+
+        public MultiSelectMode SelectionMode { get; set; }
 
         /// <summary>
         /// The chosen row; a change is raised as <see cref="SelectedItemChanged"/>.
@@ -255,8 +421,6 @@ namespace DevExpress.Xpf.Grid
         }
 
         public event SelectedItemChangedEventHandler SelectedItemChanged;
-
-        public MultiSelectMode SelectionMode { get; set; }
 
         public GridSummaryItemCollection TotalSummary { get; } = new GridSummaryItemCollection();
 
@@ -283,6 +447,8 @@ namespace DevExpress.Xpf.Grid
         }
 
         public void RaiseStartSorting() => this.StartSorting?.Invoke(this, new RoutedEventArgs());
+
+        protected override IList<GridColumn> GetColumns() => this.Columns;
 
         internal void MoveSort(GridColumn column)
         {

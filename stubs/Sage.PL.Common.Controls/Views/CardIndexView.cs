@@ -1,11 +1,13 @@
 // Plain stand-in for the host's card index view and control (Sage.PL.Common.Controls.Views): they
 // keep what they are handed; the control's grid reads the rows of the view model's source.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using DevExpress.Data;
+using DevExpress.Data.Filtering;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using DevExpress.Data;
 using Sage.PL.Common.Controls.Commands;
 using Sage.PL.App.Interfaces;
 using Sage.PL.App.Interfaces.Lists;
@@ -59,6 +61,11 @@ namespace Sage.PL.Common.Controls.Views
         {
         }
 
+        /// <summary>
+        /// Hands the card index's view model the parameters of its query.
+        /// </summary>
+        public void SetParams(Dictionary<string, object> parameters) => ((CardIndexViewModel)this.DataContext).SetParams(parameters);
+
         protected void Initialize(CardIndexControl control, IShowMessage showMessageService)
         {
             this.cardIndexControl = control;
@@ -80,28 +87,12 @@ namespace Sage.PL.Common.Controls.Views
         public CardIndexControl()
         {
             this.Content = this.Grid;
+            this.Grid.FilterChanged += (sender, e) => this.GridSubstituteFilter?.Invoke(this.Grid, new SubstituteFilterEventArgs(CriteriaOperator.Parse(this.Grid.FilterString)));
             this.CommandBindings.Add(new CommandBinding(CardIndexGridControlCommands.Refresh,
                 (s, e) => (this.viewModel?.Source as CardIndexQueryableSource)?.Reload(this.viewModel.FilterString)));
         }
 
         private CardIndexViewModel viewModel;
-
-        /// <summary>
-        /// Raised with the grid's filter before it is applied; a handler may replace it.
-        /// </summary>
-        public event EventHandler<SubstituteFilterEventArgs> GridSubstituteFilter;
-
-        public bool EnableExportGridDataToExcelBySQL { get; set; }
-
-        /// <summary>
-        /// Applies the grid's filter, as a handler of <see cref="GridSubstituteFilter"/> left it.
-        /// </summary>
-        public void ApplyGridFilter(DevExpress.Data.Filtering.CriteriaOperator filter)
-        {
-            var args = new SubstituteFilterEventArgs(filter);
-            this.GridSubstituteFilter?.Invoke(this.Grid, args);
-            this.viewModel?.OnFilterStringChanged(args.Filter?.ToString());
-        }
 
         public string UniqueId { get; set; } = Guid.NewGuid().ToString();
 
@@ -119,6 +110,13 @@ namespace Sage.PL.Common.Controls.Views
 
         public bool ShowGridGroupPanelLikeInGridControl { get; set; }
 
+        public bool EnableExportGridDataToExcelBySQL { get; set; }
+
+        /// <summary>
+        /// Raised when the grid's filter is replaced.
+        /// </summary>
+        public event EventHandler<SubstituteFilterEventArgs> GridSubstituteFilter;
+
         public void Initialize(CardIndexViewModel viewModel, LayoutManagerViewModel layoutManagerViewModel, ISettingsService settingsService,
             ICardIndexIdentifiersRepository identifiersRepository, ICommonLayoutSettingsService layoutSettingsService, IShellNavigator shellNavigator,
             ResourceDictionary dataTemplates, IShowMessage messageService, IUserSettingsService userSettingsService = null,
@@ -132,6 +130,7 @@ namespace Sage.PL.Common.Controls.Views
             if (viewModel.Source is CardIndexQueryableSource source)
             {
                 source.Reloaded += (sender, e) => this.Grid.LoadCollection(source.Rows.Cast<object>());
+                this.Loaded += (sender, e) => this.Grid.LoadCollection(source.Rows.Cast<object>());
             }
             this.ClipboardCopier = cardIndexClipboardCopier;
         }

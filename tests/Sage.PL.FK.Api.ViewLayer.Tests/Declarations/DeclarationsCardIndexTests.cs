@@ -40,7 +40,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Declarations
         public void ADeclarationIsLinkedOnlyWhenItMeetsTheLinkCriteria()
         {
             var declarations = this.host.Resolve<IDeclarationsUIService>();
-            var messages = (ShowMessageService)this.host.Resolve<IShowMessage>();
+            var messages = (ShowMessage)this.host.Resolve<IShowMessage>();
 
             Assert.True(declarations.ValidateDeclarationUse(1, "[PatternDeclarationName] = 'CIT-8'"));
             Assert.True(declarations.ValidateDeclarationUse(2, null));

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
 using Sage.PL.FK.Api.Interfaces.Enums;
-using Sage.PL.FK.Api.Interfaces.Models;
+using Sage.PL.FK.Api.Interfaces.Repositories.Contractors;
 using Sage.PL.FK.Api.Interfaces.Repositories.Declarations;
 
 namespace Sage.PL.FK.Api.ViewLayer.Tests.Declarations

@@ -36,7 +36,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Declarations
 
         private List<EDPEntryCardIndexDTO> Entries => this.host.Resolve<CompanyData>().EDPEntries;
 
-        private ShowMessageService Messages => (ShowMessageService)this.host.Resolve<IShowMessage>();
+        private ShowMessage Messages => (ShowMessage)this.host.Resolve<IShowMessage>();
 
         [Fact]
         public void TheCurrentEntryIsTheContextUntilTheFilterChanges()
@@ -214,7 +214,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Declarations
             popup.Answer = MessageResult.OK;
             popup.AnswerData = "<ExportFinancialPeriodParams><PeriodFrom>2025-01-01</PeriodFrom><PeriodTo>2025-03-31</PeriodTo><IncludeBuffer>false</IncludeBuffer></ExportFinancialPeriodParams>";
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
-            ExportDataHelper.ChosenPath = path;
+            ExportDataHelper.SavePath = path;
             this.Messages.Answer = MessageResult.No;
 
             this.host.Resolve<IEDPEntriesExportUIService>().ExportExchangeRateDifferencesForJpkKrPdToPDF();

@@ -2,6 +2,7 @@
 // messages are kept, not shown; a question answers with the value its caller (a test, the example
 // host) set.
 using System.Collections.Generic;
+using System.Linq;
 using Sage.PL.Common.Interfaces.Validation;
 
 namespace Sage.PL.Common.Interfaces
@@ -32,60 +33,48 @@ namespace Sage.PL.Common.Interfaces
     }
 
     /// <summary>
-    /// The kind and buttons of a message.
-    /// </summary>
-    public enum MessageType
-    {
-        OK,
-        OKCancel,
-        Warning,
-        Error
-    }
-
-    /// <summary>
     /// Shows messages to the user.
     /// </summary>
     public interface IShowMessage
     {
-        void ShowError(string message, string title = null);
+        void ShowMessage(string message, string caption = null);
 
-        MessageResult ShowMessage(string message, string title, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult);
+        MessageResult ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner = null);
 
-        MessageResult ShowQuestion(string message);
+        void ShowWarning(string message, string caption = null);
+
+        void ShowError(string message, string caption = null);
+
+        MessageResult ShowQuestion(string message, string caption = null);
 
         MessageResult ShowValidationResultInfo(string title, ValidationResult validationResult, string caption, string okText, string cancelText, MessageType messageType, MessageResult defaultResult);
     }
 
-    public class ShowMessageService : IShowMessage
+    /// <summary>
+    /// Keeps the messages it was given; a question is answered with <see cref="Answer"/>.
+    /// </summary>
+    public class ShowMessage : IShowMessage
     {
-        /// <summary>
-        /// The texts of the messages shown.
-        /// </summary>
+        public MessageResult Answer { get; set; } = MessageResult.Yes;
+
         public List<string> Messages { get; } = new List<string>();
 
-        /// <summary>
-        /// The answer to every question.
-        /// </summary>
-        public MessageResult Answer { get; set; }
+        void IShowMessage.ShowMessage(string message, string caption) => this.Messages.Add(message);
 
-        public void ShowError(string message, string title = null) => this.Keep(message);
+        public MessageResult ShowQuestion(string message, string caption = null) => ((IShowMessage)this).ShowMessage(message, caption, PossibleResults.YesNo, default, MessageResult.No);
 
-        public MessageResult ShowMessage(string message, string title, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult) => this.Keep(message);
-
-        public MessageResult ShowQuestion(string message) => this.Keep(message);
-
-        public MessageResult ShowValidationResultInfo(string title, ValidationResult validationResult, string caption, string okText, string cancelText, MessageType messageType, MessageResult defaultResult)
-            => this.Keep(string.Join("\n", validationResult.Errors) + string.Join("\n", validationResult.Warnings));
-
-        private MessageResult Keep(string message)
+        MessageResult IShowMessage.ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner)
         {
-            lock (this.Messages)
-            {
-                this.Messages.Add(message);
-            }
-
+            this.Messages.Add(message);
             return this.Answer;
         }
+
+        public void ShowWarning(string message, string caption = null) => this.Messages.Add(message);
+
+        public void ShowError(string message, string caption = null) => this.Messages.Add(message);
+
+        public MessageResult ShowValidationResultInfo(string title, ValidationResult validationResult, string caption, string okText, string cancelText, MessageType messageType, MessageResult defaultResult)
+            => ((IShowMessage)this).ShowMessage(string.Join("\n", validationResult.Errors.Concat(validationResult.Warnings)), caption, PossibleResults.OkCancel, messageType, defaultResult);
     }
 
     /// <summary>

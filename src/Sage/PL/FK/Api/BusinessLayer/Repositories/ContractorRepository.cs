@@ -1,5 +1,5 @@
 using System.Linq;
-using Sage.PL.FK.Api.Interfaces.Models;
+using Sage.PL.FK.Api.Interfaces.Repositories.Contractors;
 using Sage.PL.FK.Api.Interfaces.Repositories.Contractors;
 
 namespace Sage.PL.FK.Api.BusinessLayer.Repositories

@@ -47,15 +47,25 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             }
         }
 
+        public Tuple<DateTime, DateTime> ReadPeriodsBordersForYear(short yearId)
+        {
+            var year = this.ReadFinancialYear(yearId);
+            return year == null ? null : new Tuple<DateTime, DateTime>(year.BeginDate, year.EndDate);
+        }
+
         public List<string> ReadAllPeriodsForDocuments(int yearId)
         {
             return this.ReadFinancialPeriods((short)yearId).Select(period => period.ToString("yyyy-MM")).ToList();
         }
 
-        public Tuple<DateTime, DateTime> ReadPeriodsBordersForYear(short yearId)
+        public FinancialYear ReadCurrentFinancialYear()
         {
-            var year = this.ReadFinancialYear(yearId);
-            return year == null ? null : new Tuple<DateTime, DateTime>(year.BeginDate, year.EndDate);
+            return this.ReadFinancialYear(this.companyData.CurrentYearId) ?? this.ReadFinancialYearByDate(this.companyData.PostingDate ?? DateTime.Today);
+        }
+
+        public List<DateTime> ReadMonthPeriodsForFinancialYear(short yearId)
+        {
+            return this.ReadFinancialPeriods(yearId).ToList();
         }
     }
 }

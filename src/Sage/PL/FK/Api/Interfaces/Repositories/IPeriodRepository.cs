@@ -35,8 +35,18 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         Tuple<DateTime, DateTime> ReadPeriodsBordersForYear(short yearId);
 
         /// <summary>
-        /// Okresy roku obrachunkowego ("yyyy-MM"), na które można wystawiać dokumenty
+        /// Okresy roku obrachunkowego, w których leżą dokumenty, jako "yyyy-MM" od najwcześniejszego
         /// </summary>
         List<string> ReadAllPeriodsForDocuments(int yearId);
+
+        /// <summary>
+        /// Bieżący rok obrachunkowy (wskazany w danych firmy albo ten, w którym leży data księgowania), <c>null</c> gdy żaden
+        /// </summary>
+        FinancialYear ReadCurrentFinancialYear();
+
+        /// <summary>
+        /// Pierwsze dni miesięcy roku obrachunkowego (lista)
+        /// </summary>
+        List<DateTime> ReadMonthPeriodsForFinancialYear(short yearId);
     }
 }

@@ -1,5 +1,3 @@
-using Sage.PL.FK.Api.Interfaces.Models;
-
 namespace Sage.PL.FK.Api.Interfaces.Repositories.Contractors
 {
     /// <summary>

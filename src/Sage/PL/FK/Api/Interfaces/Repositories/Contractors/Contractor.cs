@@ -1,4 +1,4 @@
-namespace Sage.PL.FK.Api.Interfaces.Models
+namespace Sage.PL.FK.Api.Interfaces.Repositories.Contractors
 {
     /// <summary>
     /// Kontrahent FK

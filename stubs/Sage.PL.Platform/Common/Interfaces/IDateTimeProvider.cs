@@ -1,8 +1,8 @@
-// Stand-in for the host's dates (Sage.PL.App.Interfaces): today and the range of dates the database
-// keeps (its smalldatetime range).
+// Stand-in for the host's clock (Sage.PL.Common.Interfaces); the host hands it in: today and the
+// range of dates the database keeps (its smalldatetime range).
 using System;
 
-namespace Sage.PL.App.Interfaces
+namespace Sage.PL.Common.Interfaces
 {
     public interface IDateTimeProvider
     {

@@ -1,0 +1,7 @@
+// Plain stand-in for the DevExpress date editor.
+namespace DevExpress.Xpf.Editors
+{
+    public class DateEdit : PopupBaseEdit
+    {
+    }
+}
