@@ -183,9 +183,9 @@ namespace DevExpress.Xpf.Grid
     public delegate void FilterPopupEventHandler(object sender, FilterPopupEventArgs e);
 
     /// <summary>
-    /// The view of a grid: its options and the focused row.
+    /// The view of a grid: its options, the focused row and the search text.
     /// </summary>
-    public class TableView : DependencyObject
+    public class TableView : Control
     {
         internal GridControl Owner { get; set; }
 
@@ -232,6 +232,8 @@ namespace DevExpress.Xpf.Grid
         public ShowSearchPanelMode ShowSearchPanelMode { get; set; }
 
         public int FocusedRowHandle { get; set; }
+
+        public string SearchString { get; set; }
 
         public event FilterPopupEventHandler ShowFilterPopup;
 
@@ -359,7 +361,7 @@ namespace DevExpress.Xpf.Grid
             set
             {
                 this.columnFilters.Clear();
-                if (!string.IsNullOrEmpty(value))
+                if (!string.IsNullOrWhiteSpace(value))
                 {
                     this.columnFilters[string.Empty] = value;
                 }
@@ -396,6 +398,7 @@ namespace DevExpress.Xpf.Grid
         private readonly List<GridColumn> sorted = new List<GridColumn>();
 
         private TableView view;
+        private object selectedItem;
 
         public GridControl()
         {
@@ -418,6 +421,22 @@ namespace DevExpress.Xpf.Grid
         }
 
         public MultiSelectMode SelectionMode { get; set; }
+
+        /// <summary>
+        /// The chosen row; a change is raised as <see cref="SelectedItemChanged"/>.
+        /// </summary>
+        public object SelectedItem
+        {
+            get => this.selectedItem;
+            set
+            {
+                object old = this.selectedItem;
+                this.selectedItem = value;
+                this.SelectedItemChanged?.Invoke(this, new SelectedItemChangedEventArgs(old, value));
+            }
+        }
+
+        public event SelectedItemChangedEventHandler SelectedItemChanged;
 
         public GridSummaryItemCollection TotalSummary { get; } = new GridSummaryItemCollection();
 
