@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Lorvomex.Business.Cloud.ViewLayer.Interfaces.Services;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Ioc;
 using Prism.Modularity;
 using Sage.PL.Common.Interfaces.CardIndex;
@@ -16,6 +18,7 @@ using Sage.PL.FK.Api.BusinessLayer.Services;
 using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.Interfaces.Repositories;
+using Sage.PL.FK.Api.Interfaces.Repositories.Contractors;
 using Sage.PL.FK.Api.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.Helpers;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
@@ -25,8 +28,8 @@ using Sage.PL.FK.Api.ViewLayer.Manager;
 using Sage.PL.FK.Api.ViewLayer.Metadata.Services;
 using Sage.PL.FK.Api.ViewLayer.Plugins;
 using Sage.PL.FK.Api.ViewLayer.Services;
-using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
 using Sage.PL.FK.Api.ViewLayer.ViewModel;
+using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
 using Sage.PL.FK.Api.ViewLayer.Views;
 using Sage.PL.FK.Api.Interfaces.Providers;
 using Sage.PL.FK.Api.ViewLayer.Helpers;
@@ -174,6 +177,32 @@ namespace Sage.PL.FK.Api.ViewLayer
             containerRegistry.Register<IRepSummaryBankTransferHelper, RepSummaryBankTransferHelper>();
             RegisterView(containerRegistry, nameof(NonTaxAccountsParamsView), c => c.Resolve<NonTaxAccountsParamsView>());
             RegisterView(containerRegistry, nameof(NonTaxAccountsChooseCostProfitView), c => c.Resolve<NonTaxAccountsChooseCostProfitView>());
+
+            // Obszar 7: deklaracje i wpisy EDP
+            containerRegistry.Register(typeof(ILogger<>), typeof(NullLogger<>));
+            containerRegistry.RegisterSingleton<IDeclarationsService, DeclarationsService>();
+            containerRegistry.RegisterSingleton<IDeclarationPatternsRepository, DeclarationPatternsRepository>();
+            containerRegistry.RegisterSingleton<IEDPCategoriesRepository, EDPCategoriesRepository>();
+            containerRegistry.RegisterSingleton<IEDPEntriesRepository, EDPEntriesRepository>();
+            containerRegistry.RegisterSingleton<IEDPEntriesService, EDPEntriesService>();
+            containerRegistry.RegisterSingleton<IEDPEntriesFromAccountingRecordsService, EDPEntriesFromAccountingRecordsService>();
+            containerRegistry.RegisterSingleton<IEDPEntriesExportService, EDPEntriesExportService>();
+            containerRegistry.RegisterSingleton<IContractorRepository, ContractorRepository>();
+            containerRegistry.RegisterSingleton<IDocumentRepository, DocumentRepository>();
+            containerRegistry.RegisterSingleton<IDeclarationsUIService, DeclarationsUIService>();
+            containerRegistry.RegisterSingleton<IEDPEntriesExportUIService, EDPEntriesExportUIService>();
+            containerRegistry.RegisterSingleton(typeof(EDPEntriesUICommandsHandler), typeof(EDPEntriesUICommandsHandler));
+            containerRegistry.Register<ICardIndexPlugin<DeclarationsCardIndexDTO>, DeclarationsCardIndexTopPluginViewModel>(nameof(DeclarationsCardIndexTopPluginViewModel));
+            containerRegistry.Register<ICardIndexPlugin<EDPEntryCardIndexDTO>, EDPEntriesCardIndexBottomPluginViewModel>(nameof(EDPEntriesCardIndexBottomPluginViewModel));
+            RegisterView(containerRegistry, nameof(DeclarationsCardIndexView), c => c.Resolve<DeclarationsCardIndexView>());
+            RegisterView(containerRegistry, "EdpEntriesCardIndexView", c =>
+            {
+                c.Resolve<EDPEntriesUICommandsHandler>().Register();
+                return c.Resolve<EDPEntriesCardIndexView>();
+            });
+            RegisterView(containerRegistry, nameof(EDPEntriesCardIndexBottomPluginView), c => c.Resolve<EDPEntriesCardIndexBottomPluginView>());
+            RegisterView(containerRegistry, nameof(EDPEntriesSetCategoryView), c => c.Resolve<EDPEntriesSetCategoryView>());
+            RegisterView(containerRegistry, nameof(EditEDPEntryView), c => c.Resolve<EditEDPEntryView>());
 
             // Obszar 12: faktury KSeF, kontrahenci, komunikaty walidacji, wylogowanie, plik XML, historia operacji
             containerRegistry.RegisterSingleton<IBookingTemplateRepository, BookingTemplateRepository>();

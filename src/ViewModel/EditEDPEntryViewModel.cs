@@ -281,7 +281,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             set
             {
                 isReadOnlyContractor = value;
-                OnPropertyChanged("isReadOnlyContractor");
+                OnPropertyChanged(nameof(IsReadOnlyContractor));
             }
         }
 
@@ -291,7 +291,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             set
             {
                 isEntryFromBOOR = value;
-                OnPropertyChanged("isEntryFromBOOR");
+                OnPropertyChanged(nameof(IsEntryFromBOOR));
             }
         }
 
@@ -335,9 +335,8 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             InitializeComponent();
 
             // The hierarchical category list loads in the background, so
-            // SourceCategoryHierarhically can still be null right after construction, and a later
-            // assignment in SetEDPContext may be overwritten by this load if it finishes
-            // afterwards.
+            // SourceCategoryHierarhically can still be null right after construction; a list
+            // that SetEDPContext assigned first is kept.
             Task.Run(() =>
             {
                 GetCategoryData();
@@ -346,7 +345,8 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
 
         private void GetCategoryData()
         {
-            this.sourceCategoryHierarhically = _edpCategoryRepository.ReadAllEDPCategoriesHierarchically();
+            this.sourceCategoryHierarhically ??= _edpCategoryRepository.ReadAllEDPCategoriesHierarchically();
+            OnPropertyChanged(nameof(SourceCategoryHierarhically));
         }
 
         private void InitializeComponent()
@@ -543,7 +543,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             else
             {
                 period = "";
-                PeriodYear = _periodRepository.ReadFinancialYear((int) _dateProvider.GetCurrentYearId());
+                PeriodYear = _periodRepository.ReadFinancialYear(_dateProvider.GetCurrentYearId());
             }
             // Period was set through its field above, so the view is notified once here after the
             // period and year are settled.

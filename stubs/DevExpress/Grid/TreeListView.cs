@@ -1,5 +1,5 @@
-// Plain stand-in for the DevExpress tree list view: builds its nodes from the tree list's rows and
-// their child lists (ChildNodesPath), expands, collapses and checks them and asks the unbound
+// Plain stand-in for the DevExpress tree list view: builds its nodes from the tree list's (or grid's)
+// rows and their child lists (ChildNodesPath) or their key and parent fields, expands, collapses and checks them and asks the unbound
 // column event for cell values; it raises the node filter event it is handed a node for; drawing
 // (and so the totals row) does nothing.
 using System.Collections;
@@ -25,6 +25,13 @@ namespace DevExpress.Xpf.Grid
         /// </summary>
         public string ChildNodesPath { get; set; }
 
+        /// <summary>
+        /// The row property of a row's key, which a child row holds in <see cref="ParentFieldName"/>.
+        /// </summary>
+        public string KeyFieldName { get; set; }
+
+        public string ParentFieldName { get; set; }
+
         public bool ShowCheckboxes { get; set; }
 
         public bool AutoWidth { get; set; }
@@ -44,7 +51,7 @@ namespace DevExpress.Xpf.Grid
         {
             get
             {
-                if (!ReferenceEquals(this.builtFrom, this.Control?.ItemsSource))
+                if (!ReferenceEquals(this.builtFrom, this.Source))
                 {
                     this.ResetNodes();
                 }
@@ -79,6 +86,20 @@ namespace DevExpress.Xpf.Grid
         public TreeListNode GetNodeByRowHandle(int rowHandle) => this.AllNodes().FirstOrDefault(n => n.RowHandle == rowHandle);
 
         public TreeListViewHitInfo CalcHitInfo(Point point) => new TreeListViewHitInfo();
+
+        /// <summary>
+        /// The row under the element: the node of the row the element shows.
+        /// </summary>
+        public TreeListViewHitInfo CalcHitInfo(DependencyObject element)
+        {
+            var node = this.AllNodes().FirstOrDefault(n => Equals(n.Content, (element as FrameworkElement)?.DataContext));
+            return new TreeListViewHitInfo { RowHandle = node?.RowHandle ?? -1, InRow = node != null, InRowCell = node != null };
+        }
+
+        /// <summary>
+        /// The focused node.
+        /// </summary>
+        public List<TreeListNode> GetSelectedRows() => new[] { this.FocusedNode ?? this.GetNodeByRowHandle(this.FocusedRowHandle) }.Where(n => n != null).ToList();
 
         /// <summary>
         /// The value of a node's cell: the row's property, or what the unbound column event gives.
@@ -122,9 +143,11 @@ namespace DevExpress.Xpf.Grid
 
         internal void ResetNodes()
         {
-            this.builtFrom = this.Control?.ItemsSource;
+            this.builtFrom = this.Source;
             int id = 0;
-            this.nodes = this.Build(this.builtFrom, null, ref id);
+            var rows = this.builtFrom?.Cast<object>().ToList() ?? new List<object>();
+            var keys = rows.Select(r => this.Field(r, this.KeyFieldName)).ToList();
+            this.nodes = this.Build(this.KeyFieldName == null ? rows : rows.Where(r => !keys.Contains(this.Field(r, this.ParentFieldName))), null, ref id);
         }
 
         internal void RaiseNodeCheckStateChanged(TreeListNode node) => this.NodeCheckStateChanged?.Invoke(this, new TreeListNodeEventArgs(node));
@@ -135,13 +158,21 @@ namespace DevExpress.Xpf.Grid
             foreach (object row in rows ?? Enumerable.Empty<object>())
             {
                 var node = new TreeListNode { Content = row, ParentNode = parent, CheckStateChanged = this.RaiseNodeCheckStateChanged, Id = id++ };
-                var children = this.ChildNodesPath == null ? null : row.GetType().GetProperty(this.ChildNodesPath)?.GetValue(row) as IEnumerable;
+                var children = this.ChildNodesPath != null ? row.GetType().GetProperty(this.ChildNodesPath)?.GetValue(row) as IEnumerable
+                    : this.KeyFieldName == null ? null : this.builtFrom.Cast<object>().Where(r => Equals(this.Field(r, this.ParentFieldName), this.Field(row, this.KeyFieldName))).ToList();
                 node.Nodes.AddRange(this.Build(children, node, ref id));
                 built.Add(node);
             }
 
             return built;
         }
+
+        /// <summary>
+        /// The rows of the tree list, or of the grid that shows the view.
+        /// </summary>
+        private IEnumerable Source => this.Control?.ItemsSource ?? this.Owner?.ItemsSource;
+
+        private object Field(object row, string name) => name == null ? null : row.GetType().GetProperty(name)?.GetValue(row);
 
         private void SetExpanded(int rowHandle, bool expanded)
         {

@@ -25,15 +25,20 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Services
 
         private ShowMessage Messages => (ShowMessage)this.host.Resolve<IShowMessage>();
 
+        private void GrantTheRightAsked()
+        {
+            var permissions = (PermissionsManager)this.host.Resolve<IPermissionsManager>();
+            permissions.Granted.Add(permissions.Asked.Single());
+        }
+
         [Fact]
         public void ContractorFormOpensWithTheRightToViewContractors()
         {
             var contractors = this.host.Resolve<IContractorsUIService>();
-            ((PermissionsManager)this.host.Resolve<IPermissionsManager>()).Allowed = false;
             Assert.False(contractors.ShowContractorForm(5, FormState.Edit));
             Assert.StartsWith("Nie masz nadanych praw do przeglądania kontrahentów.", this.Messages.Messages.Single());
 
-            ((PermissionsManager)this.host.Resolve<IPermissionsManager>()).Allowed = true;
+            this.GrantTheRightAsked();
             Assert.True(contractors.ShowContractorForm(5, FormState.Edit, null, new Dictionary<string, object> { { "Source", "KSeF" } }));
             Assert.False(contractors.ShowContractorForm(5, FormState.ViewOnly, null, new Dictionary<string, object> { { "DataName", "Inny" } }));
 
@@ -63,6 +68,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Services
         public void HistoryDetailsOpenTheDocumentOrTheContractor()
         {
             var details = this.host.Resolve<IUserOperationsHistoryObjectDetailsUIService>();
+            this.host.Resolve<IContractorsUIService>().ShowContractorForm(5, FormState.ViewOnly);
+            this.GrantTheRightAsked();
 
             details.ShowObjectView(new UserOperationsHistoryCardIndexDTO { Category = "Dokument", ObjectId = 12, RokId = 2 });
             details.ShowObjectView(new UserOperationsHistoryCardIndexDTO { Category = "Kontrahent", ObjectId = 5 });
@@ -71,7 +78,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Services
 
             Assert.Equal(new[] { ("Document", FormState.ViewOnly, 12), ("Contractor", FormState.ViewOnly, 5) }, this.Forms.Opened.Select(f => (f.FormName, f.FormState, f.Id)));
             Assert.Equal(new object[] { 2, -1, 0 }, this.Forms.Opened[0].OpenArgs);
-            Assert.Equal(new[] { "Podgląd nie jest możliwy.", "Podgląd nie jest możliwy." }, this.Messages.Messages);
+            Assert.Equal(new[] { "Podgląd nie jest możliwy.", "Podgląd nie jest możliwy." }, this.Messages.Messages.Skip(1));
         }
 
         [Fact]

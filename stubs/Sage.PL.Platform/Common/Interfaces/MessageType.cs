@@ -7,6 +7,8 @@ namespace Sage.PL.Common.Interfaces
         Warning,
         Error,
         Question,
+        OK,
+        OKCancel,
         Info = Information
     }
 }
