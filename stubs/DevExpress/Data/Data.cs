@@ -6,7 +6,8 @@ namespace DevExpress.Data
     {
         None,
         Sum,
-        Count
+        Count,
+        Custom
     }
 
     public enum ColumnSortOrder

@@ -167,6 +167,10 @@ namespace DevExpress.Xpf.Grid
     /// </summary>
     public class DataControlBase : Control
     {
+        public const int InvalidRowHandle = int.MinValue;
+
+        public const int AutoFilterRowHandle = int.MinValue + 1;
+
         private readonly Dictionary<string, string> columnFilters = new Dictionary<string, string>();
 
         public IEnumerable ItemsSource { get; set; }

@@ -1,0 +1,35 @@
+namespace Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels
+{
+    /// <summary>
+    /// Wiersz znaczników pozycji rachunku przepływów pieniężnych (RPD)
+    /// </summary>
+    public class AccountsMarkersRPDRow
+    {
+        public string Symbol { get; set; }
+
+        public string Field { get; set; }
+
+        public string Description { get; set; }
+
+        /// <summary>
+        /// Wiersz nagłówkowy grupy pozycji
+        /// </summary>
+        public bool IsMain { get; set; }
+
+        public string JpkMarkerPD { get; set; }
+
+        public string JpkMarkerPDPB { get; set; }
+
+        public decimal? CalculatedAmount { get; set; }
+
+        public decimal? CorrectionAmount { get; set; }
+
+        public decimal? FinalAmount { get; set; }
+
+        public string Note { get; set; }
+
+        public string NoteLabel { get; set; }
+
+        public bool IsImportantNote { get; set; }
+    }
+}

@@ -1,0 +1,63 @@
+namespace Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels
+{
+    /// <summary>
+    /// Wiersz drzewa znaczników kont
+    /// </summary>
+    public class AccountsMarkersTreeRow
+    {
+        public int Id { get; set; }
+
+        public int? ParentId { get; set; }
+
+        public short YearId { get; set; }
+
+        public int AccountId { get; set; }
+
+        public string Account { get; set; }
+
+        public string AccountName { get; set; }
+
+        public int AccountSubtype { get; set; }
+
+        public bool LastLevel { get; set; }
+
+        /// <summary>
+        /// Węzła nie można rozwinąć (brak kont podrzędnych do doczytania)
+        /// </summary>
+        public bool CantExpand { get; set; }
+
+        /// <summary>
+        /// 0 - konto zwykłe, 1 - konto słownikowe, 2 - konto słownikowe kontrahentów
+        /// </summary>
+        public int IsDictionary { get; set; }
+
+        public bool HasDictionaryAncestor { get; set; }
+
+        public bool IsLoading { get; set; }
+
+        public bool IsExpanded { get; set; }
+
+        public bool NonTaxAccount { get; set; }
+
+        public string JpkMarkerKR1 { get; set; }
+
+        public string JpkMarkerKR1Description { get; set; }
+
+        public string JpkMarkerKR2 { get; set; }
+
+        public string JpkMarkerKR2Description { get; set; }
+
+        public string JpkMarkerPD { get; set; }
+
+        public string JpkMarkerPDDescription { get; set; }
+
+        public string Note { get; set; }
+
+        /// <summary>
+        /// Etykieta notatki pokazywana w kolumnie
+        /// </summary>
+        public string NoteLabel { get; set; }
+
+        public bool IsImportantNote { get; set; }
+    }
+}

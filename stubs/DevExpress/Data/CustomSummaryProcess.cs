@@ -1,0 +1,10 @@
+// Stand-in for DevExpress.Data.CustomSummaryProcess: the stage of a custom summary computation.
+namespace DevExpress.Data
+{
+    public enum CustomSummaryProcess
+    {
+        Start,
+        Calculate,
+        Finalize
+    }
+}
