@@ -1,0 +1,22 @@
+// Stand-in for the DevExpress docking (DevExpress.Xpf.Docking): the layout manager, groups and
+// panels only hold their content; nothing docks.
+using System.Windows.Controls;
+using System.Windows.Markup;
+
+[assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/docking", "DevExpress.Xpf.Docking")]
+
+namespace DevExpress.Xpf.Docking
+{
+    public class DockLayoutManager : ContentControl
+    {
+    }
+
+    public class LayoutGroup : ContentControl
+    {
+    }
+
+    public class LayoutPanel : ContentControl
+    {
+        public bool ShowCaption { get; set; } = true;
+    }
+}
