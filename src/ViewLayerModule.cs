@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using AutoMapper;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Ioc;
 using Prism.Modularity;
+using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
@@ -10,15 +14,18 @@ using Sage.PL.FK.Api.BusinessLayer.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
 using Sage.PL.FK.Api.BusinessLayer.Services;
 using Sage.PL.FK.Api.Interfaces;
+using Sage.PL.FK.Api.Interfaces.Factories;
 using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.Interfaces.Services;
+using Sage.PL.FK.Api.ViewLayer.AutoMapper;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels;
 using Sage.PL.FK.Api.ViewLayer.Manager;
 using Sage.PL.FK.Api.ViewLayer.Metadata.Services;
 using Sage.PL.FK.Api.ViewLayer.Plugins;
 using Sage.PL.FK.Api.ViewLayer.Services;
+using Sage.PL.FK.Api.ViewLayer.ViewModel;
 using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
 using Sage.PL.FK.Api.ViewLayer.Views;
 
@@ -108,6 +115,14 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterForms<IDataOperationsService, AccountNoteDataOperationsUIService>(containerRegistry, AccountNoteDataOperationsUIService.DataXPaths);
             RegisterForms<IDataOperationsService, DeclarationDataOperationsUIService>(containerRegistry, DeclarationDataOperationsUIService.DataXPaths);
             RegisterForms<IUIMetadataService, DeclarationParametersUIMetadataService>(containerRegistry, DeclarationParametersUIMetadataService.DataXPaths);
+
+            // Obszar 5: drzewo obrotów (maper widoku, repozytorium drzewa, model widoku, widok i eksport)
+            containerRegistry.RegisterSingleton<IFactory<IMapper>, ViewMapperFactory>();
+            containerRegistry.RegisterSingleton<IAccountingTurnoversTreeCardIndexRepository, AccountingTurnoversTreeCardIndexRepository>();
+            containerRegistry.RegisterSingleton(typeof(ILogger<>), typeof(NullLogger<>));
+            // Model widoku tworzony wprost: kontener nie przegląda wtedy jego metod, których parametry (klawisze) należą do WPF
+            containerRegistry.Register(typeof(IAccountingTurnoversTreeViewModel), null, c => new AccountingTurnoversTreeViewModel(c.Resolve<IFactory<IMapper>>(),
+                c.Resolve<IAccountingTurnoversTreeCardIndexRepository>(), c.Resolve<IShowMessage>(), c.Resolve<ILogger<AccountingTurnoversTreeViewModel>>()));
         }
 
         public void OnInitialized(IContainerProvider containerProvider)

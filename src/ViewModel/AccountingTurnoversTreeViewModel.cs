@@ -9,6 +9,7 @@ using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Tools;
 using Sage.PL.Common.Wpf.ViewModels.Base;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.Interfaces.Factories;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Enums;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Events;
@@ -40,7 +41,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         private TreeViewLayoutManagerViewModel _layoutManager;
         private List<AccountingTurnoversTreeRow> treeListData;
         private IAccountingTurnoversTreeCardIndexRepository treeCardIndexRepository;
-        private Common.Interfaces.IShowMessage showMessage;
+        private Sage.PL.Common.Interfaces.IShowMessage showMessage;
         private readonly ILogger _logger;
         private CancellationTokenSource tokenSource;
         public bool IsDataLoading = false;
@@ -53,6 +54,18 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         public event EventHandler DataLoadingStarted;
         public event EventHandler DataLoadingCompleted;
         public event EventHandler BalancesChanged;
+        #endregion
+        #region Constructor
+        public AccountingTurnoversTreeViewModel(IFactory<IMapper> mapperFactory,
+            IAccountingTurnoversTreeCardIndexRepository treeCardIndexRepository,
+            Sage.PL.Common.Interfaces.IShowMessage showMessage,
+            ILogger<AccountingTurnoversTreeViewModel> logger)
+        {
+            this._mapper = mapperFactory.Get();
+            this.treeCardIndexRepository = treeCardIndexRepository;
+            this.showMessage = showMessage;
+            this._logger = logger;
+        }
         #endregion
         #region IAccountingTreeViewBaseViewModel Members
         public string UniqueId { get; set; }
@@ -240,6 +253,8 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         protected override void SubscribeSignals()
         {
             base.SubscribeSignals();
+            // The top plug-in opens the parameters form: it carries the tree's id, so the form's filter reaches this tree
+            if (TopPlugin is App.Interfaces.IUniqueElement topPlugin) topPlugin.UniqueId = UniqueId;
             // While UniqueId is empty, this tree accepts filter and balance events from every
             // screen.
             SignalManager.Subscribe<UniqueFilterAppliedEvent<AccountingTurnoversTreeRow>>(OnFilterApplied, arg => string.IsNullOrEmpty(UniqueId) || arg.UniqueId == UniqueId);

@@ -57,6 +57,14 @@ namespace Prism.Events
             return token;
         }
 
+        public void Unsubscribe(SubscriptionToken token)
+        {
+            lock (this.subscriptions)
+            {
+                this.subscriptions.RemoveAll(s => s.Token == token);
+            }
+        }
+
         public void Publish(TPayload payload)
         {
             List<(SubscriptionToken Token, Action<TPayload> Action, ThreadOption Thread, Predicate<TPayload> Filter)> current;

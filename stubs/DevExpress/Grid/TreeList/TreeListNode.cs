@@ -69,6 +69,19 @@ namespace DevExpress.Xpf.Grid
 
         internal bool IsFilteredOut { get; set; }
 
-        internal TreeListView View { get; set; }
+        /// <summary>
+        /// The view that shows the node (held by its contract, so a node is usable without WPF).
+        /// </summary>
+        internal ITreeListNodeOwner View { get; set; }
+    }
+
+    /// <summary>
+    /// What a node asks of the view that shows it.
+    /// </summary>
+    internal interface ITreeListNodeOwner
+    {
+        int GetRowHandle(TreeListNode node);
+
+        void RaiseNodeCheckStateChanged(TreeListNode node);
     }
 }

@@ -28,7 +28,7 @@ namespace DevExpress.Xpf.Grid
     /// The view of a tree list: its root nodes (built by the control from the rows' key and parent
     /// fields) and the shown rows, numbered by row handle in the order they are shown.
     /// </summary>
-    public class TreeListView : Control
+    public class TreeListView : Control, ITreeListNodeOwner
     {
         internal TreeListControl Owner { get; set; }
 
@@ -86,7 +86,7 @@ namespace DevExpress.Xpf.Grid
             }
         }
 
-        internal int GetRowHandle(TreeListNode node)
+        public int GetRowHandle(TreeListNode node)
         {
             int handle = 0;
             foreach (var shown in this.ShownNodes())
@@ -139,7 +139,7 @@ namespace DevExpress.Xpf.Grid
             return new TreeListViewHitInfo(node?.RowHandle ?? DataControlBase.InvalidRowHandle);
         }
 
-        internal void RaiseNodeCheckStateChanged(TreeListNode node) => this.NodeCheckStateChanged?.Invoke(this, new TreeListNodeEventArgs(node));
+        public void RaiseNodeCheckStateChanged(TreeListNode node) => this.NodeCheckStateChanged?.Invoke(this, new TreeListNodeEventArgs(node));
 
         internal void RaiseCustomSummary(TreeListCustomSummaryEventArgs args) => this.CustomSummary?.Invoke(this, args);
 

@@ -175,6 +175,7 @@ namespace Sage.PL.Common.Interfaces.CardIndex
 
 namespace Sage.PL.Common.Application.ViewModels.CardIndex
 {
+    using System.Collections.Generic;
     using Sage.PL.Common.Interfaces.CardIndex;
     using Sage.PL.Common.Wpf.ViewModel;
 
@@ -186,6 +187,18 @@ namespace Sage.PL.Common.Application.ViewModels.CardIndex
         public ICardIndexQueryableSource Source { get; set; } = new CardIndexQueryableSource();
 
         public string FilterString { get; private set; }
+
+        /// <summary>
+        /// The card index's top plug-in, handed in by the host.
+        /// </summary>
+        public ICardIndexPlugin TopPlugin { get; set; }
+
+        /// <summary>
+        /// The card index's commands and its context menu, handed in by the host.
+        /// </summary>
+        public IEnumerable<Sage.PL.App.Interfaces.Commands.ICommandPlugin> Commands { get; set; } = new List<Sage.PL.App.Interfaces.Commands.ICommandPlugin>();
+
+        public IEnumerable<CardIndexMenuOperation> ContextMenuItems { get; set; }
 
         /// <summary>
         /// Reloads the card index with the filter.

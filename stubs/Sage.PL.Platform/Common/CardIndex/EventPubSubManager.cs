@@ -2,6 +2,7 @@
 // and publishes through the events of the host's IEventAggregator, so every scope reaches the
 // same subscribers as a form that publishes on the aggregator.
 using System;
+using System.Collections.Generic;
 using Prism.Events;
 
 namespace Sage.PL.App.Interfaces.Services
@@ -17,6 +18,7 @@ namespace Sage.PL.App.Interfaces.Services
     public class EventPubSubManager
     {
         private readonly IEventAggregator eventAggregator;
+        private readonly List<Action> unsubscriptions = new List<Action>();
 
         public EventPubSubManager(IEventAggregator eventAggregator)
         {
@@ -28,7 +30,21 @@ namespace Sage.PL.App.Interfaces.Services
 
         public SubscriptionToken Subscribe<T>(Action<T> action, Predicate<T> filter, EventPubSubScope scope = EventPubSubScope.Global,
             ThreadOption threadOption = ThreadOption.PublisherThread, bool keepSubscriberReferenceAlive = false)
-            => this.eventAggregator.GetEvent<PubSubEvent<T>>().Subscribe(action, threadOption, keepSubscriberReferenceAlive, filter);
+        {
+            var pubSubEvent = this.eventAggregator.GetEvent<PubSubEvent<T>>();
+            var token = pubSubEvent.Subscribe(action, threadOption, keepSubscriberReferenceAlive, filter);
+            this.unsubscriptions.Add(() => pubSubEvent.Unsubscribe(token));
+            return token;
+        }
+
+        /// <summary>
+        /// Drops every subscription made through this manager.
+        /// </summary>
+        public void Unsubscribe()
+        {
+            this.unsubscriptions.ForEach(unsubscribe => unsubscribe());
+            this.unsubscriptions.Clear();
+        }
 
         public void Publish<T>(T payload, EventPubSubScope scope = EventPubSubScope.Global)
             => this.eventAggregator.GetEvent<PubSubEvent<T>>().Publish(payload);

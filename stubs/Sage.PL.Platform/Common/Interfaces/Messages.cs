@@ -33,10 +33,29 @@ namespace Sage.PL.Common.Interfaces
     /// </summary>
     public interface IShowMessage
     {
+        void ShowError(string message, object owner = null);
+
+        MessageResult ShowQuestion(string question);
     }
 
+    /// <summary>
+    /// Keeps the errors it shows; a question answers <see cref="Answer"/>.
+    /// </summary>
     public class ShowMessage : IShowMessage
     {
+        public List<string> Errors { get; } = new List<string>();
+
+        public MessageResult Answer { get; set; } = MessageResult.No;
+
+        public void ShowError(string message, object owner = null)
+        {
+            lock (this.Errors)
+            {
+                this.Errors.Add(message);
+            }
+        }
+
+        public MessageResult ShowQuestion(string question) => this.Answer;
     }
 
     /// <summary>
