@@ -13,6 +13,7 @@ using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
 using Sage.PL.FK.Api.BusinessLayer.Services;
+using Sage.PL.FK.Api.ApplicationLayer.Export;
 using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.Interfaces.Factories;
 using Sage.PL.FK.Api.Interfaces.CardIndex;
@@ -123,6 +124,8 @@ namespace Sage.PL.FK.Api.ViewLayer
             // Model widoku tworzony wprost: kontener nie przegląda wtedy jego metod, których parametry (klawisze) należą do WPF
             containerRegistry.Register(typeof(IAccountingTurnoversTreeViewModel), null, c => new AccountingTurnoversTreeViewModel(c.Resolve<IFactory<IMapper>>(),
                 c.Resolve<IAccountingTurnoversTreeCardIndexRepository>(), c.Resolve<IShowMessage>(), c.Resolve<ILogger<AccountingTurnoversTreeViewModel>>()));
+            RegisterView(containerRegistry, nameof(AccountingTurnoversTreeCardIndexView), c => c.Resolve<AccountingTurnoversTreeCardIndexView>());
+            RegisterView(containerRegistry, nameof(AccountingTurnoversTreeListCardIndexExport), c => c.Resolve<AccountingTurnoversTreeListCardIndexExport>());
         }
 
         public void OnInitialized(IContainerProvider containerProvider)

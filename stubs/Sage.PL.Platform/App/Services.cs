@@ -20,6 +20,9 @@ namespace Sage.PL.App.Interfaces
     /// </summary>
     public interface IApplicationInfo
     {
+        string ProductNameWithLineAndCompany { get; }
+
+        string ProductVersion { get; }
     }
 
     /// <summary>

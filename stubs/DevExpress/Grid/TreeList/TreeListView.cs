@@ -2,9 +2,14 @@
 // tree list, their check and expand state, the focused node and the events the code handles.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using DevExpress.Data;
+using DevExpress.Xpf.Grid.TreeList;
+using DevExpress.XtraExport.Helpers;
+using DevExpress.XtraPrinting;
 
 namespace DevExpress.Xpf.Grid
 {
@@ -53,6 +58,58 @@ namespace DevExpress.Xpf.Grid
         }
 
         public TreeListNode FocusedNode { get; set; }
+
+        #region Printing
+
+        public bool PrintAutoWidth { get; set; }
+
+        public bool PrintExpandButtons { get; set; }
+
+        public bool PrintFixedTotalSummary { get; set; }
+
+        public bool PrintTotalSummary { get; set; }
+
+        public bool PrintRootIndent { get; set; }
+
+        public Style PrintCellStyle { get; set; }
+
+        /// <summary>
+        /// Writes the shown rows, a line each with a tab between cells, after the options' handlers
+        /// reformat each cell (a numeric cell with a custom format shows that format's text).
+        /// </summary>
+        public void ExportToXlsx(string path, XlsxExportOptionsEx options)
+        {
+            var columns = this.Owner.Columns.Shown().ToList();
+            var lines = new List<string> { string.Join("\t", columns.Select(c => c.Header ?? c.FieldName)) };
+            foreach (var node in this.ShownNodes())
+            {
+                lines.Add(string.Join("\t", columns.Select(column =>
+                {
+                    object value = node.Content?.GetType().GetProperty(column.FieldName ?? string.Empty)?.GetValue(node.Content);
+                    var cell = new CustomizeCellEventArgsExtended(new ExportColumn(column, value), new TreeListNodeWrapper(node), value);
+                    options.RaiseCustomizeCell(cell);
+                    return cell.Formatting.FormatType == DevExpress.Utils.FormatType.Custom ? cell.Formatting.NumberFormat?.ToString() : cell.Value?.ToString();
+                })));
+            }
+
+            File.WriteAllLines(path, lines);
+        }
+
+        private class ExportColumn : IColumn
+        {
+            public ExportColumn(TreeListColumn column, object value)
+            {
+                this.FieldName = column.FieldName;
+                this.ColEditType = column.UnboundType == UnboundColumnType.Decimal || value is decimal ? ColumnEditTypes.Calc
+                    : value is bool ? ColumnEditTypes.Boolean : ColumnEditTypes.Text;
+            }
+
+            public string FieldName { get; }
+
+            public ColumnEditTypes ColEditType { get; }
+        }
+
+        #endregion
 
         public event TreeListNodeEventHandler NodeCheckStateChanged;
 

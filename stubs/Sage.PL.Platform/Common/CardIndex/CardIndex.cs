@@ -213,7 +213,9 @@ namespace Sage.PL.Common.Application.ViewModels.CardIndex
 
 namespace Sage.PL.Common.Application.ViewModels
 {
+    using System;
     using System.Collections.Generic;
+    using System.Linq;
     using Prism.Events;
     using Sage.PL.App.Interfaces;
     using Sage.PL.Common.Interfaces;
@@ -221,10 +223,13 @@ namespace Sage.PL.Common.Application.ViewModels
     using Sage.PL.Common.Interfaces.UserSettings;
 
     /// <summary>
-    /// The layout manager bar of a card index: it keeps the grid layouts it is given by name.
+    /// The layout manager bar of a card index: it keeps the grid layouts it is given by name,
+    /// restores the chosen one through the grid's callback and saves the grid's layout on closing.
     /// </summary>
     public class LayoutManagerViewModel
     {
+        private string selectedGridLayout;
+
         public LayoutManagerViewModel(ICommonLayoutSettingsService layoutSettingsService, IShowMessage showMessageService, IShellNavigator shellNavigator,
             IEventAggregator eventAggregator, ICardIndexFeaturesSwitch featuresSwitch, IUserSettingsService userSettingsService, IApplicationInfo applicationInfo)
         {
@@ -232,11 +237,130 @@ namespace Sage.PL.Common.Application.ViewModels
 
         public bool IsFilterToggleSwitchVisible { get; set; }
 
-        public Dictionary<string, string> GridLayouts { get; } = new Dictionary<string, string>();
+        public GridLayoutCollection GridLayouts { get; } = new GridLayoutCollection();
+
+        /// <summary>
+        /// The layout type the grid's layouts are kept under.
+        /// </summary>
+        public string LayoutTypeName { get; private set; }
+
+        /// <summary>
+        /// The grid's layout as last restored, to compare with the current one.
+        /// </summary>
+        public string RestoredLayout { get; set; }
+
+        public Func<string> GetCurrentGridLayout { get; set; }
+
+        public Func<bool> DoesLayoutsAreEqual { get; set; }
+
+        public Action<string> RestoreGridLayout { get; set; }
+
+        /// <summary>
+        /// The chosen layout's name; choosing one restores it on the grid.
+        /// </summary>
+        public string SelectedGridLayout
+        {
+            get => this.selectedGridLayout;
+            set
+            {
+                this.selectedGridLayout = value;
+                string layout = this.GridLayouts[value];
+                if (layout != null)
+                {
+                    this.RestoreGridLayout?.Invoke(layout);
+                }
+            }
+        }
+
+        public void InitializeGridControlLayouts(string layoutTypeName)
+        {
+            this.LayoutTypeName = layoutTypeName;
+            if (this.GridLayouts.Count > 0)
+            {
+                this.SelectedGridLayout = this.GridLayouts[0].SettingName;
+            }
+        }
 
         public virtual void AddGridLayout(string gridLayoutName, string gridLayout)
         {
-            this.GridLayouts[gridLayoutName] = gridLayout;
+            this.GridLayouts.Set(gridLayoutName, gridLayout);
+        }
+
+        /// <summary>
+        /// Asks the user to save the layout: the host's dialog is accepted.
+        /// </summary>
+        public void AddGridLayoutQuestion(Sage.PL.Common.Controls.Views.SaveGridLayoutSimpleView dialog) => dialog.Accept();
+
+        /// <summary>
+        /// Removes the chosen layout; the first one left is chosen.
+        /// </summary>
+        public void RemoveGridLayoutRequest()
+        {
+            this.GridLayouts.Remove(this.GridLayouts.FirstOrDefault(l => l.SettingName == this.selectedGridLayout));
+            this.selectedGridLayout = null;
+            if (this.GridLayouts.Count > 0)
+            {
+                this.SelectedGridLayout = this.GridLayouts[0].SettingName;
+            }
+        }
+
+        /// <summary>
+        /// The grid's layout changed: it is kept under the chosen name.
+        /// </summary>
+        public void UpdateLayoutOnClosing()
+        {
+            string layout = this.GetCurrentGridLayout?.Invoke();
+            if (layout != null)
+            {
+                this.AddGridLayout(this.selectedGridLayout ?? string.Empty, layout);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A grid layout kept under its name.
+    /// </summary>
+    public class GridLayoutSetting
+    {
+        public string SettingName { get; set; }
+
+        public string Layout { get; set; }
+    }
+
+    /// <summary>
+    /// The grid layouts; the indexer gives a layout by its name (<c>null</c> when there is none).
+    /// </summary>
+    public class GridLayoutCollection : System.Collections.ObjectModel.ObservableCollection<GridLayoutSetting>
+    {
+        public string this[string settingName] => this.FirstOrDefault(l => l.SettingName == settingName)?.Layout;
+
+        public void Set(string settingName, string layout)
+        {
+            var setting = this.FirstOrDefault(l => l.SettingName == settingName);
+            if (setting == null)
+            {
+                this.Add(new GridLayoutSetting { SettingName = settingName, Layout = layout });
+            }
+            else
+            {
+                setting.Layout = layout;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The "save layout" dialog's data: the name chosen and the names taken.
+    /// </summary>
+    public class SaveGridLayoutSimpleViewModel
+    {
+        public string GridLayoutName { get; set; }
+
+        public List<string> LayoutNames { get; set; } = new List<string>();
+
+        public void ModelInitialize()
+        {
+            this.GridLayoutName = null;
+            this.LayoutNames = new List<string>();
         }
     }
 }

@@ -16,6 +16,7 @@ using Sage.PL.FK.Api.Interfaces.Metadata.DTO;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.ViewLayer.Reports;
 using Sage.PL.FK.Api.ViewLayer.Views;
+using Sage.PL.Users.Interfaces.Services;
 using System;
 using System.Diagnostics;
 using System.Linq;

@@ -52,5 +52,10 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             var year = this.ReadFinancialYear(yearId);
             return year == null ? null : new Tuple<DateTime, DateTime>(year.BeginDate, year.EndDate);
         }
+
+        public FinancialYear ReadYearForTerm(int year, int month)
+        {
+            return this.ReadFinancialYearByDate(new DateTime(year, month, 1));
+        }
     }
 }

@@ -33,5 +33,10 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         /// Pierwszy i ostatni dzień roku obrachunkowego
         /// </summary>
         Tuple<DateTime, DateTime> ReadPeriodsBordersForYear(short yearId);
+
+        /// <summary>
+        /// Rok obrotowy, w którym leży okres (miesiąc roku kalendarzowego); <c>null</c> gdy żaden
+        /// </summary>
+        FinancialYear ReadYearForTerm(int year, int month);
     }
 }

@@ -1,0 +1,11 @@
+// Stand-in for DevExpress.Utils.FormatType: how a value is formatted.
+namespace DevExpress.Utils
+{
+    public enum FormatType
+    {
+        None,
+        Numeric,
+        DateTime,
+        Custom
+    }
+}

@@ -1,0 +1,55 @@
+// Stand-in for the host's company data (Sage.PL.Company.Interfaces): the company's name, tax number
+// and address, as the host (a test, the example) sets them.
+using System;
+using Sage.PL.Company.Interfaces.DTO;
+
+namespace Sage.PL.Company.Interfaces.DTO
+{
+    public class AddressDTO
+    {
+        public string PostCode { get; set; }
+
+        public string City { get; set; }
+
+        public string Street { get; set; }
+
+        public string HouseNo { get; set; }
+
+        public string ApartmentNo { get; set; }
+    }
+
+    public class CompanyDataDTO
+    {
+        public string Name { get; set; }
+
+        public string Nip { get; set; }
+
+        public AddressDTO Address { get; set; } = new AddressDTO();
+    }
+}
+
+namespace Sage.PL.Company.Interfaces.Repositories
+{
+    public interface ICompanyDataNavigator
+    {
+        /// <summary>
+        /// The company's data valid on the date.
+        /// </summary>
+        CompanyDataDTO GetCompanyData(DateTime date);
+    }
+
+    public class CompanyDataNavigator : ICompanyDataNavigator
+    {
+        public CompanyDataDTO CompanyData { get; set; } = new CompanyDataDTO();
+
+        public CompanyDataDTO GetCompanyData(DateTime date) => this.CompanyData;
+    }
+}
+
+namespace Sage.PL.Company.Interfaces.DependencyInjection
+{
+    // The company module's registrations; the turnovers tree takes none of its types.
+    internal static class CompanyRegistrations
+    {
+    }
+}
