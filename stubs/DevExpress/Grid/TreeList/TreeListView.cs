@@ -45,7 +45,24 @@ namespace DevExpress.Xpf.Grid
 
         public bool ShowTotalSummary { get; set; }
 
-        public bool ShowAutoFilterRow { get; set; }
+        public static readonly DependencyProperty ShowAutoFilterRowProperty = DependencyProperty.Register(nameof(ShowAutoFilterRow), typeof(bool), typeof(TreeListView));
+
+        public static readonly DependencyProperty RowIndentProperty = DependencyProperty.Register(nameof(RowIndent), typeof(int), typeof(TreeListView));
+
+        public bool ShowAutoFilterRow
+        {
+            get => (bool)this.GetValue(ShowAutoFilterRowProperty);
+            set => this.SetValue(ShowAutoFilterRowProperty, value);
+        }
+
+        /// <summary>
+        /// The indent of a child row under its parent.
+        /// </summary>
+        public int RowIndent
+        {
+            get => (int)this.GetValue(RowIndentProperty);
+            set => this.SetValue(RowIndentProperty, value);
+        }
 
         public TreeListFilteringMode FilteringMode { get; set; }
 
