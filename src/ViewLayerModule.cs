@@ -9,6 +9,8 @@ using Prism.Modularity;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Metadata.API.Services;
+using Sage.PL.FK.Api.ApplicationLayer.Services;
+using Sage.PL.FK.Api.BusinessLayer.Interfaces;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
@@ -21,6 +23,7 @@ using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.AutoMapper;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
+using Sage.PL.FK.Api.ViewLayer.Export;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels;
 using Sage.PL.FK.Api.ViewLayer.Manager;
 using Sage.PL.FK.Api.ViewLayer.Metadata.Services;
@@ -126,6 +129,49 @@ namespace Sage.PL.FK.Api.ViewLayer
                 c.Resolve<IAccountingTurnoversTreeCardIndexRepository>(), c.Resolve<IShowMessage>(), c.Resolve<ILogger<AccountingTurnoversTreeViewModel>>()));
             RegisterView(containerRegistry, nameof(AccountingTurnoversTreeCardIndexView), c => c.Resolve<AccountingTurnoversTreeCardIndexView>());
             RegisterView(containerRegistry, nameof(AccountingTurnoversTreeListCardIndexExport), c => c.Resolve<AccountingTurnoversTreeListCardIndexExport>());
+
+            // Obszar 8: procedura OSS, limity sprzedaży wysyłkowej do UE, sprawdzanie rachunków na białej liście VAT
+            containerRegistry.RegisterSingleton<IOSSProcedureDataService, OSSProcedureDataService>();
+            containerRegistry.RegisterSingleton<IECBCurrencyRatesRepository, ECBCurrencyRatesRepository>();
+            containerRegistry.RegisterSingleton<IEUExportLimitsRepository, EUExportLimitsRepository>();
+            containerRegistry.RegisterSingleton<IOssProcedureUIService, OssProcedureUIService>();
+            RegisterView(containerRegistry, nameof(OssProcedureView), c => c.Resolve<OssProcedureView>());
+            RegisterView(containerRegistry, nameof(EUExportLimitsView), c => c.Resolve<EUExportLimitsView>());
+            RegisterView(containerRegistry, nameof(WhiteListAccountsVerificationView), c => c.Resolve<WhiteListAccountsVerificationView>());
+            RegisterView(containerRegistry, nameof(WhiteListAccountsVerification2View), c => c.Resolve<WhiteListAccountsVerification2View>());
+
+            // Obszar 10: korespondencja kont, dokumenty bez rozrachunków, obroty rozpoczęcia; kartoteka czyta wiersze zapytania
+            // z repozytorium FK dla parametrów przekazanych pod kluczem "Parameters", a jej górnym panelem jest panel zarejestrowany niżej
+            containerRegistry.RegisterSingleton<IDocumentDefinitionRepository, DocumentDefinitionRepository>();
+            containerRegistry.RegisterSingleton<AccountsCorrespondenceCardIndexRepository, AccountsCorrespondenceCardIndexRepository>();
+            containerRegistry.RegisterSingleton<DocumentsWithoutSettlementCardIndexRepository, DocumentsWithoutSettlementCardIndexRepository>();
+            containerRegistry.RegisterSingleton<OpeningTurnoversCardIndexRepository, OpeningTurnoversCardIndexRepository>();
+            containerRegistry.RegisterSingleton<IOpeningTurnoversExportService, OpeningTurnoversExportService>();
+            containerRegistry.Register<ICardIndexPlugin<AccountsCorrespondenceCardIndexDTO>, AccountsCorrespondenceCardIndexTopPluginViewModel>(nameof(AccountsCorrespondenceCardIndexTopPluginViewModel));
+            containerRegistry.Register<ICardIndexPlugin<DocumentsWithoutSettlementCardIndexDTO>, DocumentsWithoutSettlementCardIndexTopPluginViewModel>(nameof(DocumentsWithoutSettlementCardIndexTopPluginViewModel));
+            containerRegistry.Register(typeof(AccountsCorrespondenceCardIndexViewModel), null, c => new AccountsCorrespondenceCardIndexViewModel
+            {
+                TopPlugin = c.Resolve<ICardIndexPlugin<AccountsCorrespondenceCardIndexDTO>>(nameof(AccountsCorrespondenceCardIndexTopPluginViewModel)),
+                Source = new CardIndexQueryableSource { Query = p => c.Resolve<AccountsCorrespondenceCardIndexRepository>().Read((AccountsCorrespondenceParameters)p["Parameters"]) },
+            });
+            containerRegistry.Register(typeof(DocumentsWithoutSettlementCardIndexViewModel), null, c => new DocumentsWithoutSettlementCardIndexViewModel
+            {
+                TopPlugin = c.Resolve<ICardIndexPlugin<DocumentsWithoutSettlementCardIndexDTO>>(nameof(DocumentsWithoutSettlementCardIndexTopPluginViewModel)),
+                Source = new CardIndexQueryableSource { Query = p => c.Resolve<DocumentsWithoutSettlementCardIndexRepository>().Read((DocumentsWithoutSettlementParameters)p["Parameters"]) },
+            });
+            RegisterView(containerRegistry, nameof(AccountsCorrespondenceCardIndexView), c => c.Resolve<AccountsCorrespondenceCardIndexView>());
+            RegisterView(containerRegistry, nameof(AccountsCorrespondenceCardIndexTopPluginView), c => c.Resolve<AccountsCorrespondenceCardIndexTopPluginView>());
+            RegisterView(containerRegistry, nameof(AccountsCorrespondenceParametersView), c => c.Resolve<AccountsCorrespondenceParametersView>());
+            RegisterView(containerRegistry, nameof(DocumentsWithoutSettlementCardIndexView), c => c.Resolve<DocumentsWithoutSettlementCardIndexView>());
+            RegisterView(containerRegistry, nameof(DocumentsWithoutSettlementParametersView), c => c.Resolve<DocumentsWithoutSettlementParametersView>());
+            RegisterView(containerRegistry, nameof(OpeningTurnoversCardIndexView), c => c.Resolve<OpeningTurnoversCardIndexView>());
+
+            // Obszar 9: sprawozdania finansowe (silnik sprawozdań osobny dla każdej kartoteki: pamięta układ i pozycję)
+            containerRegistry.Register<IBRWInfoInterface, BRWInfoService>();
+            containerRegistry.RegisterSingleton<IFinancialStatementsParametersService, FinancialStatementsParametersService>();
+            containerRegistry.RegisterSingleton<IFinancialStatementUnboundDataHandler, FinancialStatementUnboundDataHandler>();
+            containerRegistry.RegisterSingleton<IFinancialStatementParametersUIService, FinancialStatementParametersUIService>();
+            RegisterView(containerRegistry, nameof(FinancialStatementsCardIndexView), c => c.Resolve<FinancialStatementsCardIndexView>());
         }
 
         public void OnInitialized(IContainerProvider containerProvider)

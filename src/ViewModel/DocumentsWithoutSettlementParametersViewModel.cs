@@ -216,6 +216,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             DocumentTypesSelectionText = BuildDocumentTypesSelectionText(false).Replace(" ", "");
             DocumentTypesSelection = BuildDocumentTypesSelection();
             DialogResult = true;
+            CloseDialogAction?.Invoke(true);
         }
         private List<DataFieldMessage> Validate()
         {
@@ -246,6 +247,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         public void Cancel()
         {
             DialogResult = false;
+            CloseDialogAction?.Invoke(false);
         }
 
         #endregion
@@ -391,7 +393,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
 
         private DateTime GetCurrentFinancialPeriodTo()
         {
-            var yearSet = _periodRepository.ReadFinancialYear((int)_dateProvider.GetCurrentYearId());
+            var yearSet = _periodRepository.ReadFinancialYear(_dateProvider.GetCurrentYearId());
             var financialYearFromPostingDate = _periodRepository.ReadFinancialYearByDate(_dateProvider.GetCurrentPostingDate());
             DateTime currentMonth = _dateProvider.GetCurrentPostingDate();
             // Defaults to the last day of the posting date's month, e.g. 2024-02 gives 29

@@ -1,4 +1,4 @@
-// Stand-in for DevExpress.Data.CustomSummaryProcess: the stage of a custom summary computation.
+// Stand-in for DevExpress.Data's summary steps and unbound column kinds.
 namespace DevExpress.Data
 {
     public enum CustomSummaryProcess
@@ -6,5 +6,12 @@ namespace DevExpress.Data
         Start,
         Calculate,
         Finalize
+    }
+
+    public enum UnboundColumnType
+    {
+        Bound,
+        Decimal,
+        String
     }
 }

@@ -26,6 +26,16 @@ namespace Sage.PL.App.Interfaces
     }
 
     /// <summary>
+    /// The data the host application is started with.
+    /// </summary>
+    public class ApplicationInfo : IApplicationInfo
+    {
+        public string ProductNameWithLineAndCompany { get; set; }
+
+        public string ProductVersion { get; set; }
+    }
+
+    /// <summary>
     /// A frame that the host asks before it closes.
     /// </summary>
     public interface IClosingFrame

@@ -103,8 +103,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
                 .ReadChildrenPositions(mapper.Map<AccountingTurnoversCardIndexDTO>(rows[0]), this.plugin, CancellationToken.None).Result
                 .Select(mapper.Map<AccountingTurnoversTreeRow>).ToList();
             var account = new TreeListNode(rows[0]);
-            var child = new TreeListNode(children[1]);
-            account.Nodes.Add(child);
+            var child = new TreeListNode(children[1]) { ParentNode = account };
             var aggregate = new TreeAccountingTurnoversAggregate();
 
             Assert.True(aggregate.Arrange(new[] { child, account, new TreeListNode(rows[1]) }));
@@ -118,9 +117,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
         [Fact]
         public void TheExpandConditionsStopAtTheLevelAndAtDictionaries()
         {
-            var parent = new TreeListNode();
-            var node = new TreeListNode();
-            parent.Nodes.Add(node);
+            var node = new TreeListNode { ParentNode = new TreeListNode() };
             var contractors = new AccountingTurnoversTreeRow { IsDictionary = 2 };
             var dictionary = new AccountingTurnoversTreeRow { IsDictionary = 1 };
 

@@ -33,29 +33,39 @@ namespace Sage.PL.Common.Interfaces
     /// </summary>
     public interface IShowMessage
     {
-        void ShowError(string message, object owner = null);
+        void ShowMessage(string message, string caption = null);
 
-        MessageResult ShowQuestion(string question);
+        MessageResult ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner = null);
+
+        void ShowWarning(string message, string caption = null);
+
+        void ShowError(string message, string caption = null);
+
+        MessageResult ShowQuestion(string message, string caption = null);
     }
 
     /// <summary>
-    /// Keeps the errors it shows; a question answers <see cref="Answer"/>.
+    /// Keeps the messages it was given; a question is answered with <see cref="Answer"/>.
     /// </summary>
     public class ShowMessage : IShowMessage
     {
-        public List<string> Errors { get; } = new List<string>();
+        public MessageResult Answer { get; set; } = MessageResult.Yes;
 
-        public MessageResult Answer { get; set; } = MessageResult.No;
+        public List<string> Messages { get; } = new List<string>();
 
-        public void ShowError(string message, object owner = null)
+        void IShowMessage.ShowMessage(string message, string caption) => this.Messages.Add(message);
+
+        public MessageResult ShowQuestion(string message, string caption = null) => ((IShowMessage)this).ShowMessage(message, caption, PossibleResults.YesNo, default, MessageResult.No);
+
+        MessageResult IShowMessage.ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner)
         {
-            lock (this.Errors)
-            {
-                this.Errors.Add(message);
-            }
+            this.Messages.Add(message);
+            return this.Answer;
         }
 
-        public MessageResult ShowQuestion(string question) => this.Answer;
+        public void ShowWarning(string message, string caption = null) => this.Messages.Add(message);
+
+        public void ShowError(string message, string caption = null) => this.Messages.Add(message);
     }
 
     /// <summary>

@@ -127,7 +127,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         /// Obroty konta ostatniego poziomu: w okresie, od początku roku do końca okresu i saldo bilansu otwarcia (Wn - Ma)
         /// </summary>
         private (string Account, decimal OpeningBalance, decimal Debit, decimal Credit, decimal DebitYTD, decimal CreditYTD) ReadLeaf(
-            string account, Interfaces.Models.FinancialYear year, DateTime periodFrom, DateTime periodTo, bool buffer, string currency)
+            string account, Sage.PL.FK.Api.Interfaces.Models.FinancialYear year, DateTime periodFrom, DateTime periodTo, bool buffer, string currency)
         {
             var records = this.companyData.AccountingRecords
                 .Where(r => r.Account == account && r.PeriodDate >= year.BeginDate && r.PeriodDate <= periodTo && (buffer || !r.Buffer)

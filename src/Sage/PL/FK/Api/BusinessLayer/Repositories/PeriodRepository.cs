@@ -57,5 +57,20 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         {
             return this.ReadFinancialYearByDate(new DateTime(year, month, 1));
         }
+
+        public List<string> ReadAllPeriodsForDocuments(int yearId)
+        {
+            return this.ReadFinancialPeriods((short)yearId).Select(period => period.ToString("yyyy-MM")).ToList();
+        }
+
+        public FinancialYear ReadCurrentFinancialYear()
+        {
+            return this.ReadFinancialYear(this.companyData.CurrentYearId) ?? this.ReadFinancialYearByDate(this.companyData.PostingDate ?? DateTime.Today);
+        }
+
+        public List<DateTime> ReadMonthPeriodsForFinancialYear(short yearId)
+        {
+            return this.ReadFinancialPeriods(yearId).ToList();
+        }
     }
 }
