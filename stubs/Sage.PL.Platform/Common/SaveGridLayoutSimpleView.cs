@@ -15,7 +15,7 @@ namespace Sage.PL.Common.Controls.Views
             this.saveViewModel = saveViewModel;
             this.layoutManager = layoutManager;
             this.layout = layout;
-            this.saveViewModel.GridLayoutName = this.saveViewModel.GridLayoutName ?? selectedLayoutName;
+            this.saveViewModel.GridLayoutName = this.saveViewModel.GridLayoutName ?? selectedLayoutName ?? "Układ " + (this.saveViewModel.LayoutNames.Count + 1);
         }
 
         /// <summary>
