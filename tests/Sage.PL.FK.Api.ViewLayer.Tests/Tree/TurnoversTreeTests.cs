@@ -23,7 +23,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
     /// </summary>
     public class TurnoversTreeTests
     {
-        private readonly IContainerProvider host = TestHost.Start();
+        private readonly IContainerProvider host = TestHost.Start(Data());
         private readonly List<string> events = new List<string>();
         private AccountingTurnoversTreeViewModel tree;
         private AccountingTurnoversCardIndexTopPluginViewModel plugin;
@@ -32,7 +32,18 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
         /// Opens the tree as its view does (the view model with the tree's id and its top plug-in),
         /// then updates the turnovers form that the plug-in opens and waits for the rows.
         /// </summary>
-        private List<AccountingTurnoversTreeRow> Load(string account = "201;401")
+        /// <summary>
+        /// The test company, with 401 off the balance sheet and a name for 201.
+        /// </summary>
+        private static Sage.PL.FK.Api.BusinessLayer.Repositories.CompanyData Data()
+        {
+            var data = TestHost.Data();
+            data.OffBalanceAccounts.Add("401");
+            data.AccountNames["201"] = "Rozrachunki z odbiorcami";
+            return data;
+        }
+
+        private List<AccountingTurnoversTreeRow> Load(string account = "201;401", bool offBalanceAccounts = true)
         {
             this.plugin = (AccountingTurnoversCardIndexTopPluginViewModel)this.host.Resolve<ICardIndexPlugin<AccountingTurnoversTreeRow>>(nameof(AccountingTurnoversCardIndexTopPluginViewModel));
             this.tree = (AccountingTurnoversTreeViewModel)this.host.Resolve<IAccountingTurnoversTreeViewModel>();
@@ -48,7 +59,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
             this.plugin.OpenParametersDialogCommand.Execute(null);
             this.host.Execute("AccountingTurnoverParameters", "Update",
                 $"<AccountingTurnoverParameters><Uid>{this.plugin.UniqueId}</Uid><Account>{account}</Account><Kind>Aktywne</Kind><PeriodFrom>2025-02</PeriodFrom><PeriodTo>2025-03</PeriodTo>" +
-                "<Buffer>false</Buffer><IncludeBO>true</IncludeBO><OffBalanceAccounts>false</OffBalanceAccounts><YearEndTransfer>false</YearEndTransfer></AccountingTurnoverParameters>");
+                $"<Buffer>false</Buffer><IncludeBO>true</IncludeBO><OffBalanceAccounts>{offBalanceAccounts.ToString().ToLower()}</OffBalanceAccounts><YearEndTransfer>false</YearEndTransfer></AccountingTurnoverParameters>");
             return TestHost.Eventually(() => this.tree.TreeListData, rows => rows != null);
         }
 
@@ -65,6 +76,14 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
             Assert.False(account.LastLevel);
             Assert.Equal("TREE", this.plugin.UniqueId);
             Assert.Equal(new[] { "started", "data", "completed" }, TestHost.Eventually(() => this.events.ToArray(), e => e.Length == 3));
+        }
+
+        [Fact]
+        public void OffBalanceAccountsStayOutUnlessTheWindowAsksForThem()
+        {
+            var rows = this.Load(offBalanceAccounts: false);
+
+            Assert.Equal(new[] { ("201", "Rozrachunki z odbiorcami") }, rows.Select(r => (r.Account, r.AccountName)));
         }
 
         [Fact]

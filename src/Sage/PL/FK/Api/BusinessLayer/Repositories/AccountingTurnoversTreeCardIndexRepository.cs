@@ -67,12 +67,13 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         }
 
         /// <summary>
-        /// Plan kont roku obrotowego, w którym zaczyna się okres okna
+        /// Plan kont roku obrotowego, w którym zaczyna się okres okna; konta pozabilansowe tylko gdy parametry je obejmują
         /// </summary>
         private List<string> ReadPlan(AccountingTurnoverParameters parameters)
         {
             var year = this.periodRepository.ReadFinancialYearByDate(parameters.PeriodFrom.Value);
-            return year == null ? new List<string>() : this.companyData.ReadAccounts(year.Id);
+            return year == null ? new List<string>() : this.companyData.ReadAccounts(year.Id)
+                .Where(account => parameters.OffBalanceAccounts.Value || !this.companyData.OffBalanceAccounts.Contains(account.Split('-')[0])).ToList();
         }
 
         private IEnumerable<AccountingTurnoversCardIndexDTO> ReadRows(IEnumerable<string> accounts, List<string> plan, AccountingTurnoverParameters parameters, CancellationToken token)
@@ -99,6 +100,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
                 {
                     Id = Interlocked.Increment(ref this.lastId),
                     Account = account,
+                    AccountName = this.companyData.AccountNames.TryGetValue(account, out string name) ? name : null,
                     Sort0 = sorts[0], Sort1 = sorts[1], Sort2 = sorts[2], Sort3 = sorts[3], Sort4 = sorts[4], Sort5 = sorts[5],
                     LastLevel = !plan.Any(other => other.StartsWith(account + "-")),
                     DebitAmount = own.Sum(l => l.Debit),
