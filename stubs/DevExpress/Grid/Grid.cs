@@ -61,6 +61,11 @@ namespace DevExpress.Xpf.Grid
 
         internal GridControl Owner { get; set; }
 
+        /// <summary>
+        /// The value a column shows when it names no field.
+        /// </summary>
+        public System.Windows.Data.BindingBase Binding { get; set; }
+
         public BaseEditSettings EditSettings { get; set; }
 
         public object Header { get; set; }
@@ -230,6 +235,15 @@ namespace DevExpress.Xpf.Grid
 
         public event FilterPopupEventHandler ShowFilterPopup;
 
+        public event GridRowValidationEventHandler ValidateRow;
+
+        /// <summary>
+        /// Ends a cell edit; the stand-in opens no editor, so there is nothing to commit.
+        /// </summary>
+        public void CommitEditing()
+        {
+        }
+
         public void MoveNextRow() => this.FocusedRowHandle = Math.Min(this.FocusedRowHandle + 1, this.Owner.VisibleRowCount - 1);
 
         public void RaiseShowFilterPopup(PopupBaseEdit edit) => this.ShowFilterPopup?.Invoke(this, new FilterPopupEventArgs(edit));
@@ -341,11 +355,21 @@ namespace DevExpress.Xpf.Grid
         private void OnSelectionChanged(object sender, NotifyCollectionChangedEventArgs e) => this.SelectionChanged?.Invoke(this, new GridSelectionChangedEventArgs());
 
         /// <summary>
-        /// The column filters joined into one criterion.
+        /// The column filters joined into one criterion; setting it replaces them all.
         /// </summary>
         public string FilterString
         {
             get => this.columnFilters.Values.Select(CriteriaOperator.Parse).Aggregate((CriteriaOperator)null, (all, next) => all & next)?.ToString() ?? string.Empty;
+            set
+            {
+                this.columnFilters.Clear();
+                if (!string.IsNullOrEmpty(value))
+                {
+                    this.columnFilters[string.Empty] = value;
+                }
+
+                this.FilterChanged?.Invoke(this, new RoutedEventArgs());
+            }
         }
 
         public event RoutedEventHandler FilterChanged;
@@ -408,6 +432,13 @@ namespace DevExpress.Xpf.Grid
         public int TotalRowsCount => this.VisibleRowCount;
 
         public event RoutedEventHandler StartSorting;
+
+        /// <summary>
+        /// Reads the rows again; the stand-in keeps no copy of them, so it reads them when asked.
+        /// </summary>
+        public void RefreshData()
+        {
+        }
 
         /// <summary>
         /// The sum of the item's column over the rows; <c>null</c> when the item sums nothing.

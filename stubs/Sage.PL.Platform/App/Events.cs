@@ -71,7 +71,8 @@ namespace Sage.PL.App.Interfaces.Enums
         DockableWindow,
         MessageBoxWindow,
         Standard,
-        Modal
+        Modal,
+        Optimal
     }
 
     public enum WindowType

@@ -23,6 +23,8 @@ namespace Sage.PL.App.Interfaces
         string ProductNameWithLineAndCompany { get; }
 
         string ProductVersion { get; }
+
+        string ProductNameWithLineAndCompanyAndVersion { get; }
     }
 
     /// <summary>
@@ -33,6 +35,8 @@ namespace Sage.PL.App.Interfaces
         public string ProductNameWithLineAndCompany { get; set; }
 
         public string ProductVersion { get; set; }
+
+        public string ProductNameWithLineAndCompanyAndVersion { get; set; }
     }
 
     /// <summary>

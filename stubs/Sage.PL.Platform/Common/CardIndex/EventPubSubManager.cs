@@ -10,6 +10,7 @@ namespace Sage.PL.App.Interfaces.Services
     public enum EventPubSubScope
     {
         Global,
+        GlobalEvent,
         Process,
         Local,
         OnlyThisInstance

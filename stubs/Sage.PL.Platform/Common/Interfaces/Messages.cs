@@ -25,7 +25,10 @@ namespace Sage.PL.Common.Interfaces
         Ok,
         OkCancel,
         YesNo,
-        Accept
+        Accept,
+        Yes = 16,
+        No = 32,
+        Cancel = 64
     }
 
     /// <summary>

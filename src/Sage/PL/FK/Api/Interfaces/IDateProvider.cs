@@ -21,5 +21,6 @@ namespace Sage.PL.FK.Api.Interfaces
         /// Bieżąca data księgowania
         /// </summary>
         DateTime GetCurrentPostingDate();
+
     }
 }

@@ -9,7 +9,8 @@ using Sage.PL.FK.Api.Interfaces.Models;
 namespace Sage.PL.FK.Api.BusinessLayer.Repositories
 {
     /// <summary>
-    /// Dane firmy czytane przez repozytoria FK: lata obrachunkowe, waluty, bieżący rok, data księgowania, plan kont, zapisy i bilanse otwarcia
+    /// Dane firmy czytane przez repozytoria FK: lata obrachunkowe, waluty, bieżący rok, data księgowania, plan kont, zapisy i bilanse otwarcia,
+    /// nazwy kont, konta niepodatkowe i pola deklaracji
     /// </summary>
     public class CompanyData
     {
@@ -97,6 +98,16 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         {
             return this.AccountNames.TryGetValue(account, out string name) ? name : string.Empty;
         }
+
+        /// <summary>
+        /// Zapisane konta niepodatkowe (konto i rodzaj) wg identyfikatora roku obrachunkowego
+        /// </summary>
+        public Dictionary<short, List<NonTaxAccountDTO>> NonTaxAccounts { get; set; } = new Dictionary<short, List<NonTaxAccountDTO>>();
+
+        /// <summary>
+        /// Pola deklaracji (np. zaliczki CIT)
+        /// </summary>
+        public List<DeclarationDataFieldDTO> DeclarationFields { get; set; } = new List<DeclarationDataFieldDTO>();
 
         /// <summary>
         /// Numery kont planu kont roku; pusta lista gdy rok nie ma planu kont

@@ -10,6 +10,16 @@ namespace Sage.PL.FK.Api.Interfaces.Models
         public string ContractorName { get; set; }
 
         /// <summary>
+        /// Numer (pozycja) kontrahenta na liście kontrahentów
+        /// </summary>
+        public int ContractorPosition { get; set; }
+
+        /// <summary>
+        /// Kwota przelewu
+        /// </summary>
+        public decimal AmountOfTransaction { get; set; }
+
+        /// <summary>
         /// Kwota VAT przelewu
         /// </summary>
         public decimal AmountOfVatTax { get; set; }
