@@ -75,6 +75,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
             Assert.Equal((10m, 4m, 180m, 34m, 146m, 0m), (account.DebitOpeningBalance, account.CreditOpeningBalance, account.DebitAmountYTD, account.CreditAmountYTD, account.DebitBalance, account.CreditBalance));
             Assert.False(account.LastLevel);
             Assert.Equal("TREE", this.plugin.UniqueId);
+            Assert.Equal("Aktywne", this.host.Resolve<IAccountingTurnoversTreeCardIndexRepository>().GetCurrentWindowParams(new Sage.PL.App.Interfaces.UniqueElement("TREE")).Kind.Value);
             Assert.Equal(new[] { "started", "data", "completed" }, TestHost.Eventually(() => this.events.ToArray(), e => e.Length == 3));
         }
 
