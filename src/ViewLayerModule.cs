@@ -20,6 +20,7 @@ using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.Interfaces.Factories;
 using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.Interfaces.Repositories;
+using Sage.PL.FK.Api.Interfaces.Repositories.Contractors;
 using Sage.PL.FK.Api.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.AutoMapper;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
@@ -188,6 +189,32 @@ namespace Sage.PL.FK.Api.ViewLayer
             containerRegistry.Register<IRepSummaryBankTransferHelper, RepSummaryBankTransferHelper>();
             RegisterView(containerRegistry, nameof(NonTaxAccountsParamsView), c => c.Resolve<NonTaxAccountsParamsView>());
             RegisterView(containerRegistry, nameof(NonTaxAccountsChooseCostProfitView), c => c.Resolve<NonTaxAccountsChooseCostProfitView>());
+
+            // Obszar 7: deklaracje i wpisy EDP
+            containerRegistry.Register(typeof(ILogger<>), typeof(NullLogger<>));
+            containerRegistry.RegisterSingleton<IDeclarationsService, DeclarationsService>();
+            containerRegistry.RegisterSingleton<IDeclarationPatternsRepository, DeclarationPatternsRepository>();
+            containerRegistry.RegisterSingleton<IEDPCategoriesRepository, EDPCategoriesRepository>();
+            containerRegistry.RegisterSingleton<IEDPEntriesRepository, EDPEntriesRepository>();
+            containerRegistry.RegisterSingleton<IEDPEntriesService, EDPEntriesService>();
+            containerRegistry.RegisterSingleton<IEDPEntriesFromAccountingRecordsService, EDPEntriesFromAccountingRecordsService>();
+            containerRegistry.RegisterSingleton<IEDPEntriesExportService, EDPEntriesExportService>();
+            containerRegistry.RegisterSingleton<IContractorRepository, ContractorRepository>();
+            containerRegistry.RegisterSingleton<IDocumentRepository, DocumentRepository>();
+            containerRegistry.RegisterSingleton<IDeclarationsUIService, DeclarationsUIService>();
+            containerRegistry.RegisterSingleton<IEDPEntriesExportUIService, EDPEntriesExportUIService>();
+            containerRegistry.RegisterSingleton(typeof(EDPEntriesUICommandsHandler), typeof(EDPEntriesUICommandsHandler));
+            containerRegistry.Register<ICardIndexPlugin<DeclarationsCardIndexDTO>, DeclarationsCardIndexTopPluginViewModel>(nameof(DeclarationsCardIndexTopPluginViewModel));
+            containerRegistry.Register<ICardIndexPlugin<EDPEntryCardIndexDTO>, EDPEntriesCardIndexBottomPluginViewModel>(nameof(EDPEntriesCardIndexBottomPluginViewModel));
+            RegisterView(containerRegistry, nameof(DeclarationsCardIndexView), c => c.Resolve<DeclarationsCardIndexView>());
+            RegisterView(containerRegistry, "EdpEntriesCardIndexView", c =>
+            {
+                c.Resolve<EDPEntriesUICommandsHandler>().Register();
+                return c.Resolve<EDPEntriesCardIndexView>();
+            });
+            RegisterView(containerRegistry, nameof(EDPEntriesCardIndexBottomPluginView), c => c.Resolve<EDPEntriesCardIndexBottomPluginView>());
+            RegisterView(containerRegistry, nameof(EDPEntriesSetCategoryView), c => c.Resolve<EDPEntriesSetCategoryView>());
+            RegisterView(containerRegistry, nameof(EditEDPEntryView), c => c.Resolve<EditEDPEntryView>());
         }
 
         public void OnInitialized(IContainerProvider containerProvider)

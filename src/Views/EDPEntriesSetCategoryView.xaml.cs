@@ -49,12 +49,12 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
         {
             var validationResult = ViewModel.ValidateAndSaveEDPEntries();
             // Starts as Cancel so that only an explicit Yes to the calculated-field warning lets a
-            // non-Success result through. Every other result shows an error and saves nothing.
+            // non-Correct result through. Every other result shows an error and saves nothing.
             MessageResult messageResult = MessageResult.Cancel;
 
             switch (validationResult)
             {
-                case EDPDeclarationValidationResult.CategoryIsNotSelected:
+                case EDPDeclarationValidationResult.IncorrectCategory:
                     showMessageService.ShowError("Należy wskazać konkretną kategorię.", "Ustawienie kategorii");
                     break;
                 case EDPDeclarationValidationResult.NoViewFieldInSelectedDeclaration:
@@ -72,7 +72,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                     break;
             }
 
-            if (validationResult == EDPDeclarationValidationResult.Success || messageResult == MessageResult.Yes)
+            if (validationResult == EDPDeclarationValidationResult.Correct || messageResult == MessageResult.Yes)
             {
                 ViewModel.SaveEDPEntriesFromAccountingRecords();
                 ViewModel.SaveLastUsedCategorySettings(ViewModel.LastUsedCategory);

@@ -1,5 +1,5 @@
-// Plain stand-in for the DevExpress tree list view: builds its nodes from the tree list's rows and
-// their child lists (ChildNodesPath), expands, collapses and checks them and asks the unbound
+// Plain stand-in for the DevExpress tree list view: builds its nodes from the tree list's (or grid's)
+// rows and their child lists (ChildNodesPath) or their key and parent fields, expands, collapses and checks them and asks the unbound
 // column event for cell values; it raises the node filter event it is handed a node for; drawing
 // (and so the totals row) does nothing.
 using System.Collections;
@@ -95,8 +95,7 @@ namespace DevExpress.Xpf.Grid
         public TreeListNode FocusedNode { get; set; }
 
         /// <summary>
-        /// With <see cref="ParentFieldName"/>, builds the tree from a flat list of rows: a row whose
-        /// parent field holds another row's key field is that row's child.
+        /// The row property of a row's key, which a child row holds in <see cref="ParentFieldName"/>.
         /// </summary>
         public string KeyFieldName { get; set; }
 
@@ -138,7 +137,7 @@ namespace DevExpress.Xpf.Grid
         {
             get
             {
-                if (!ReferenceEquals(this.builtFrom, this.Control?.ItemsSource))
+                if (!ReferenceEquals(this.builtFrom, this.Source))
                 {
                     this.ResetNodes();
                 }
@@ -175,13 +174,18 @@ namespace DevExpress.Xpf.Grid
         public TreeListViewHitInfo CalcHitInfo(Point point) => new TreeListViewHitInfo();
 
         /// <summary>
-        /// Nothing is drawn: an element is in a row when its data context is a node's row.
+        /// The row under the element: the node of the row the element shows.
         /// </summary>
         public TreeListViewHitInfo CalcHitInfo(DependencyObject element)
         {
-            var node = (element as FrameworkElement)?.DataContext is object row ? this.GetNodeByContent(row) : null;
-            return node == null ? new TreeListViewHitInfo() : new TreeListViewHitInfo { InRow = true, RowHandle = node.RowHandle };
+            var node = this.AllNodes().FirstOrDefault(n => Equals(n.Content, (element as FrameworkElement)?.DataContext));
+            return new TreeListViewHitInfo { RowHandle = node?.RowHandle ?? -1, InRow = node != null, InRowCell = node != null };
         }
+
+        /// <summary>
+        /// The focused node.
+        /// </summary>
+        public List<TreeListNode> GetSelectedRows() => new[] { this.FocusedNode ?? this.GetNodeByRowHandle(this.FocusedRowHandle) }.Where(n => n != null).ToList();
 
         public TreeListNode GetNodeByContent(object content) => this.AllNodes().FirstOrDefault(n => Equals(n.Content, content));
 
@@ -280,22 +284,25 @@ namespace DevExpress.Xpf.Grid
         internal void ResetNodes()
         {
             var old = this.nodes;
-            this.builtFrom = this.Control?.ItemsSource;
+            this.builtFrom = this.Source;
             int id = 0;
+            var rows = this.builtFrom?.Cast<object>().ToList() ?? new List<object>();
+            var keys = rows.Select(r => this.Field(r, this.KeyFieldName)).ToList();
             this.nodes = new TreeListNodeCollection();
-            this.nodes.AddRange(this.ChildNodesPath == null && this.KeyFieldName != null && this.ParentFieldName != null
-                ? this.BuildFromKeys(this.builtFrom, old, ref id)
-                : this.Build(this.builtFrom, null, ref id));
+            this.nodes.AddRange(this.Build(this.KeyFieldName == null ? rows : rows.Where(r => !keys.Contains(this.Field(r, this.ParentFieldName))), null, ref id));
+            if (this.KeyFieldName != null)
+            {
+                this.KeepStates(old);
+            }
         }
 
         /// <summary>
-        /// The roots of a flat list of rows linked by their key and parent fields; a row that had a
-        /// node keeps its check and expand state.
+        /// A row that had a node keeps its check and expand state.
         /// </summary>
-        private List<TreeListNode> BuildFromKeys(IEnumerable rows, TreeListNodeCollection old, ref int id)
+        private void KeepStates(TreeListNodeCollection old)
         {
-            var previous = new TreeListNodeIterator(old, false);
             var states = new Dictionary<object, TreeListNode>();
+            var previous = new TreeListNodeIterator(old, false);
             while (previous.MoveNext())
             {
                 if (previous.Current.Content != null && !states.ContainsKey(previous.Current.Content))
@@ -304,43 +311,15 @@ namespace DevExpress.Xpf.Grid
                 }
             }
 
-            var nodes = new List<TreeListNode>();
-            var byKey = new Dictionary<object, TreeListNode>();
-            foreach (object row in rows ?? Enumerable.Empty<object>())
+            foreach (var node in this.AllNodes())
             {
-                var node = new TreeListNode(row) { CheckStateChanged = this.RaiseNodeCheckStateChanged, Id = id++ };
-                if (states.TryGetValue(row, out var state))
+                if (node.Content != null && states.TryGetValue(node.Content, out var state))
                 {
                     node.IsExpanded = state.IsExpanded;
                     node.IsChecked = state.IsChecked;
                     node.IsExpandButtonVisible = state.IsExpandButtonVisible;
                 }
-
-                object key = row.GetType().GetProperty(this.KeyFieldName)?.GetValue(row);
-                if (key != null && !byKey.ContainsKey(key))
-                {
-                    byKey.Add(key, node);
-                }
-
-                nodes.Add(node);
             }
-
-            var roots = new List<TreeListNode>();
-            foreach (var node in nodes)
-            {
-                object parentKey = node.Content.GetType().GetProperty(this.ParentFieldName)?.GetValue(node.Content);
-                if (parentKey != null && byKey.TryGetValue(parentKey, out var parent) && parent != node)
-                {
-                    node.ParentNode = parent;
-                    parent.Nodes.Add(node);
-                }
-                else
-                {
-                    roots.Add(node);
-                }
-            }
-
-            return roots;
         }
 
         internal void RaiseNodeCheckStateChanged(TreeListNode node) => this.NodeCheckStateChanged?.Invoke(this, new TreeListNodeEventArgs(node));
@@ -351,13 +330,21 @@ namespace DevExpress.Xpf.Grid
             foreach (object row in rows ?? Enumerable.Empty<object>())
             {
                 var node = new TreeListNode { Content = row, ParentNode = parent, CheckStateChanged = this.RaiseNodeCheckStateChanged, Id = id++ };
-                var children = this.ChildNodesPath == null ? null : row.GetType().GetProperty(this.ChildNodesPath)?.GetValue(row) as IEnumerable;
+                var children = this.ChildNodesPath != null ? row.GetType().GetProperty(this.ChildNodesPath)?.GetValue(row) as IEnumerable
+                    : this.KeyFieldName == null ? null : this.builtFrom.Cast<object>().Where(r => Equals(this.Field(r, this.ParentFieldName), this.Field(row, this.KeyFieldName))).ToList();
                 node.Nodes.AddRange(this.Build(children, node, ref id));
                 built.Add(node);
             }
 
             return built;
         }
+
+        /// <summary>
+        /// The rows of the tree list, or of the grid that shows the view.
+        /// </summary>
+        private IEnumerable Source => this.Control?.ItemsSource ?? this.Owner?.ItemsSource;
+
+        private object Field(object row, string name) => name == null ? null : row.GetType().GetProperty(name)?.GetValue(row);
 
         /// <summary>
         /// Expanding asks the NodeExpanding handlers first; a handler may refuse it.

@@ -7,6 +7,8 @@ using DevExpress.Data;
 using DevExpress.Data.Filtering;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using Sage.PL.Common.Controls.Commands;
 using Sage.PL.App.Interfaces;
 using Sage.PL.App.Interfaces.Lists;
 using Sage.PL.Common.Application.ViewModels;
@@ -21,7 +23,7 @@ namespace Sage.PL.Common.Controls.Views
     /// <summary>
     /// A card index window.
     /// </summary>
-    public class CardIndexView : UserControl
+    public class CardIndexView : UserControl, IDisposable
     {
         private CardIndexControl cardIndexControl;
 
@@ -31,6 +33,33 @@ namespace Sage.PL.Common.Controls.Views
         }
 
         public ICardIndexGrid CardIndexGrid => this.cardIndexControl?.Grid;
+
+        /// <summary>
+        /// The id of the focused row; 0 without one.
+        /// </summary>
+        public int CurrentRowId => this.cardIndexControl?.Grid.CurrentRowId ?? 0;
+
+        /// <summary>
+        /// The id of the row the window that opened the card index was handed to link.
+        /// </summary>
+        public int? LinkedRowId { get; private set; }
+
+        /// <summary>
+        /// Hands the focused row to the window that opened the card index to link it.
+        /// </summary>
+        protected virtual void Server_UseLink()
+        {
+            this.LinkedRowId = this.CurrentRowId;
+        }
+
+        public void Dispose()
+        {
+            this.Dispose(true);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
 
         /// <summary>
         /// Hands the card index's view model the parameters of its query.
@@ -58,8 +87,12 @@ namespace Sage.PL.Common.Controls.Views
         public CardIndexControl()
         {
             this.Content = this.Grid;
-            this.Grid.FilterChanged += (sender, e) => this.GridSubstituteFilter?.Invoke(this, new SubstituteFilterEventArgs(CriteriaOperator.Parse(this.Grid.FilterString)));
+            this.Grid.FilterChanged += (sender, e) => this.GridSubstituteFilter?.Invoke(this.Grid, new SubstituteFilterEventArgs(CriteriaOperator.Parse(this.Grid.FilterString)));
+            this.CommandBindings.Add(new CommandBinding(CardIndexGridControlCommands.Refresh,
+                (s, e) => (this.viewModel?.Source as CardIndexQueryableSource)?.Reload(this.viewModel.FilterString)));
         }
+
+        private CardIndexViewModel viewModel;
 
         public string UniqueId { get; set; } = Guid.NewGuid().ToString();
 
@@ -90,6 +123,8 @@ namespace Sage.PL.Common.Controls.Views
             ICardLastViewedRepository cardLastViewedRepository = null, ISearchColumnFilter searchColumnFilter = null,
             CardIndexClipboardCopier cardIndexClipboardCopier = null)
         {
+            this.viewModel = viewModel;
+            viewModel.SelectionViewModel = this.Grid;
             this.Resources.MergedDictionaries.Add(dataTemplates);
             this.Grid.QueryableSource = viewModel.Source;
             if (viewModel.Source is CardIndexQueryableSource source)

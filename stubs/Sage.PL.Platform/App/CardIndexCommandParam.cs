@@ -1,5 +1,5 @@
-// Stand-in for the host's card index command parameter (Sage.PL.App.Interfaces.DTO): the elements a
-// command of a card index runs on.
+// Stand-in for the parameter of the host's card index commands (Sage.PL.App.Interfaces.DTO): the
+// sources the command works on.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -7,11 +7,22 @@ namespace Sage.PL.App.Interfaces.DTO
 {
     public class CardIndexCommandParam
     {
-        public IList<object> Sources { get; private set; } = new List<object>();
+        public List<object> Sources { get; } = new List<object>();
 
+        public void AddSources(List<object> sources) => this.Sources.AddRange(sources);
+
+        /// <summary>
+        /// The sources, in place of those the parameter had.
+        /// </summary>
         public void SetSources(IEnumerable<object> sources)
         {
-            this.Sources = sources.ToList();
+            this.Sources.Clear();
+            this.Sources.AddRange(sources);
         }
+
+        /// <summary>
+        /// The first source of the type.
+        /// </summary>
+        public T GetSource<T>() => this.Sources.OfType<T>().FirstOrDefault();
     }
 }

@@ -91,6 +91,7 @@ namespace Sage.PL.App.Interfaces.Enums
         RowsSelected,
         AllSelected,
         ExceptSelected,
+        ClearSelection,
         None = NoSelection
     }
 }

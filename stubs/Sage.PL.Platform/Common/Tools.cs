@@ -11,3 +11,19 @@ namespace Sage.PL.Common.Tools
         public Guid SessionId { get; set; } = Guid.NewGuid();
     }
 }
+
+namespace Sage.PL.Common.Tools.Extensions
+{
+    // The host's extension methods; the view layer calls none of them.
+    internal static class ToolsExtensions
+    {
+    }
+}
+
+namespace Sage.PL.Common.Types.Globalization
+{
+    // The host's globalization types; the view layer names none of them.
+    internal static class GlobalizationTypes
+    {
+    }
+}

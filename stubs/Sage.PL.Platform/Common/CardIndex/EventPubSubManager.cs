@@ -13,7 +13,8 @@ namespace Sage.PL.App.Interfaces.Services
         GlobalEvent,
         Process,
         Local,
-        OnlyThisInstance
+        OnlyThisInstance,
+        Self
     }
 
     public class EventPubSubManager

@@ -6,6 +6,8 @@ namespace Sage.PL.Common.Interfaces
         Information,
         Warning,
         Error,
-        Question
+        Question,
+        OK,
+        OKCancel
     }
 }

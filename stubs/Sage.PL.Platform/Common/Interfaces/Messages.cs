@@ -1,5 +1,9 @@
-// Stand-in for the host platform's messages, results and telemetry (Sage.PL.Common.Interfaces).
+// Stand-in for the host platform's messages, results and telemetry (Sage.PL.Common.Interfaces):
+// messages are kept, not shown; a question answers with the value its caller (a test, the example
+// host) set.
 using System.Collections.Generic;
+using System.Linq;
+using Sage.PL.Common.Interfaces.Validation;
 
 namespace Sage.PL.Common.Interfaces
 {
@@ -45,6 +49,8 @@ namespace Sage.PL.Common.Interfaces
         void ShowError(string message, string caption = null);
 
         MessageResult ShowQuestion(string message, string caption = null);
+
+        MessageResult ShowValidationResultInfo(string title, ValidationResult validationResult, string caption, string okText, string cancelText, MessageType messageType, MessageResult defaultResult);
     }
 
     /// <summary>
@@ -69,6 +75,31 @@ namespace Sage.PL.Common.Interfaces
         public void ShowWarning(string message, string caption = null) => this.Messages.Add(message);
 
         public void ShowError(string message, string caption = null) => this.Messages.Add(message);
+
+        public MessageResult ShowValidationResultInfo(string title, ValidationResult validationResult, string caption, string okText, string cancelText, MessageType messageType, MessageResult defaultResult)
+            => ((IShowMessage)this).ShowMessage(string.Join("\n", validationResult.Errors.Concat(validationResult.Warnings)), caption, PossibleResults.OkCancel, messageType, defaultResult);
+    }
+
+    /// <summary>
+    /// Shows that the application is busy.
+    /// </summary>
+    public interface IAppBusyUIService
+    {
+        void ShowAppBusy(string message);
+
+        void HideAppBusy();
+    }
+
+    /// <summary>
+    /// Keeps whether the application is shown busy.
+    /// </summary>
+    public class AppBusyUIService : IAppBusyUIService
+    {
+        public bool IsBusy { get; private set; }
+
+        public void ShowAppBusy(string message) => this.IsBusy = true;
+
+        public void HideAppBusy() => this.IsBusy = false;
     }
 
     /// <summary>

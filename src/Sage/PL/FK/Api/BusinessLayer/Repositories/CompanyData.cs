@@ -5,12 +5,13 @@ using Newtonsoft.Json;
 using Sage.PL.FK.Api.BusinessLayer.DTO;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.Interfaces.Models;
+using Sage.PL.FK.Api.Interfaces.Repositories.Contractors;
 
 namespace Sage.PL.FK.Api.BusinessLayer.Repositories
 {
     /// <summary>
     /// Dane firmy czytane przez repozytoria FK: lata obrachunkowe, waluty, bieżący rok, data księgowania, plan kont, zapisy i bilanse otwarcia,
-    /// nazwy kont, konta niepodatkowe i pola deklaracji
+    /// nazwy kont, konta niepodatkowe, pola deklaracji, deklaracje, wpisy EDP i kontrahenci
     /// </summary>
     public class CompanyData
     {
@@ -108,6 +109,31 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         /// Pola deklaracji (np. zaliczki CIT)
         /// </summary>
         public List<DeclarationDataFieldDTO> DeclarationFields { get; set; } = new List<DeclarationDataFieldDTO>();
+
+        /// <summary>
+        /// Deklaracje firmy
+        /// </summary>
+        public List<DeclarationsCardIndexDTO> Declarations { get; set; } = new List<DeclarationsCardIndexDTO>();
+
+        /// <summary>
+        /// Wzory deklaracji z polami
+        /// </summary>
+        public List<DeclarationPattern> DeclarationPatterns { get; set; } = new List<DeclarationPattern>();
+
+        /// <summary>
+        /// Kategorie EDP i ich grupy (identyfikatory ujemne)
+        /// </summary>
+        public List<EDPCategoryDTO> EDPCategories { get; set; } = new List<EDPCategoryDTO>();
+
+        /// <summary>
+        /// Wpisy EDP
+        /// </summary>
+        public List<EDPEntryCardIndexDTO> EDPEntries { get; set; } = new List<EDPEntryCardIndexDTO>();
+
+        /// <summary>
+        /// Kontrahenci
+        /// </summary>
+        public List<Contractor> Contractors { get; set; } = new List<Contractor>();
 
         /// <summary>
         /// Numery kont planu kont roku; pusta lista gdy rok nie ma planu kont
