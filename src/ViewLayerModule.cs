@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using AutoMapper;
 using Lorvomex.Business.Cloud.ViewLayer.Interfaces.Services;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Ioc;
 using Prism.Modularity;
+using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Interfaces.UserOperationsHistory;
 using Sage.PL.Common.Metadata.API.Services;
@@ -15,12 +17,14 @@ using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
 using Sage.PL.FK.Api.BusinessLayer.Services;
+using Sage.PL.FK.Api.ApplicationLayer.Export;
 using Sage.PL.FK.Api.Interfaces;
+using Sage.PL.FK.Api.Interfaces.Factories;
 using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.Interfaces.Repositories.Contractors;
 using Sage.PL.FK.Api.Interfaces.Services;
-using Sage.PL.FK.Api.ViewLayer.Helpers;
+using Sage.PL.FK.Api.ViewLayer.AutoMapper;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.Export;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels;
@@ -123,6 +127,16 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterForms<IDataOperationsService, AccountNoteDataOperationsUIService>(containerRegistry, AccountNoteDataOperationsUIService.DataXPaths);
             RegisterForms<IDataOperationsService, DeclarationDataOperationsUIService>(containerRegistry, DeclarationDataOperationsUIService.DataXPaths);
             RegisterForms<IUIMetadataService, DeclarationParametersUIMetadataService>(containerRegistry, DeclarationParametersUIMetadataService.DataXPaths);
+
+            // Obszar 5: drzewo obrotów (maper widoku, repozytorium drzewa, model widoku, widok i eksport)
+            containerRegistry.RegisterSingleton<IFactory<IMapper>, ViewMapperFactory>();
+            containerRegistry.RegisterSingleton<IAccountingTurnoversTreeCardIndexRepository, AccountingTurnoversTreeCardIndexRepository>();
+            containerRegistry.RegisterSingleton(typeof(ILogger<>), typeof(NullLogger<>));
+            // Model widoku tworzony wprost: kontener nie przegląda wtedy jego metod, których parametry (klawisze) należą do WPF
+            containerRegistry.Register(typeof(IAccountingTurnoversTreeViewModel), null, c => new AccountingTurnoversTreeViewModel(c.Resolve<IFactory<IMapper>>(),
+                c.Resolve<IAccountingTurnoversTreeCardIndexRepository>(), c.Resolve<IShowMessage>(), c.Resolve<ILogger<AccountingTurnoversTreeViewModel>>()));
+            RegisterView(containerRegistry, nameof(AccountingTurnoversTreeCardIndexView), c => c.Resolve<AccountingTurnoversTreeCardIndexView>());
+            RegisterView(containerRegistry, nameof(AccountingTurnoversTreeListCardIndexExport), c => c.Resolve<AccountingTurnoversTreeListCardIndexExport>());
 
             // Obszar 8: procedura OSS, limity sprzedaży wysyłkowej do UE, sprawdzanie rachunków na białej liście VAT
             containerRegistry.RegisterSingleton<IOSSProcedureDataService, OSSProcedureDataService>();

@@ -1,6 +1,7 @@
 // Plain stand-in for the DevExpress tree list column: the field it shows and its options.
 using DevExpress.Data;
 using DevExpress.Utils;
+using System.Linq;
 using System.Windows;
 
 namespace DevExpress.Xpf.Grid
@@ -15,7 +16,26 @@ namespace DevExpress.Xpf.Grid
 
         public double Width { get; set; }
 
-        public bool Visible { get; set; } = true;
+        public new bool Visible { get; set; } = true;
+
+        public string Name { get; set; }
+
+        public FilterPopupMode FilterPopupMode { get; set; }
+
+        /// <summary>
+        /// The column's wanted place among the shown ones; -1 keeps its place in the tree list's columns.
+        /// </summary>
+        public int VisibleIndex { get; set; } = -1;
+
+        internal TreeListControl TreeOwner { get; set; }
+
+        /// <summary>
+        /// The column's place among the tree list's shown columns; -1 when hidden.
+        /// </summary>
+        public new int ActualVisibleIndex => this.Visible && this.TreeOwner != null ? Shown(this.TreeOwner).IndexOf(this) : -1;
+
+        internal static System.Collections.Generic.List<TreeListColumn> Shown(TreeListControl control)
+            => control.Columns.Where(c => c.Visible).Select((c, i) => (c, i)).OrderBy(p => p.c.VisibleIndex < 0 ? p.i : p.c.VisibleIndex).Select(p => p.c).ToList();
 
         public FixedStyle Fixed { get; set; }
 
@@ -26,5 +46,13 @@ namespace DevExpress.Xpf.Grid
         public HorizontalAlignment HorizontalHeaderContentAlignment { get; set; }
 
         public bool IsSmart { get; set; }
+    }
+
+    public enum FilterPopupMode
+    {
+        Default,
+        List,
+        CheckedList,
+        Disabled
     }
 }

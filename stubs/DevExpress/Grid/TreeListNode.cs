@@ -2,6 +2,7 @@
 // check box and expansion.
 using System;
 using System.Collections.Generic;
+using DevExpress.Utils;
 
 namespace DevExpress.Xpf.Grid
 {
@@ -14,11 +15,20 @@ namespace DevExpress.Xpf.Grid
         /// </summary>
         internal Action<TreeListNode> CheckStateChanged { get; set; }
 
+        public TreeListNode()
+        {
+        }
+
+        public TreeListNode(object content)
+        {
+            this.Content = content;
+        }
+
         public object Content { get; set; }
 
         public TreeListNode ParentNode { get; set; }
 
-        public List<TreeListNode> Nodes { get; } = new List<TreeListNode>();
+        public TreeListNodeCollection Nodes { get; } = new TreeListNodeCollection();
 
         public bool HasChildren => this.Nodes.Count > 0;
 
@@ -37,6 +47,8 @@ namespace DevExpress.Xpf.Grid
         public bool IsExpanded { get; set; }
 
         public bool IsCheckBoxEnabled { get; set; } = true;
+
+        public DefaultBoolean IsExpandButtonVisible { get; set; } = DefaultBoolean.Default;
 
         /// <summary>
         /// Shown when every parent is expanded.
@@ -58,5 +70,12 @@ namespace DevExpress.Xpf.Grid
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// The child nodes of a node or the root nodes of a view.
+    /// </summary>
+    public class TreeListNodeCollection : List<TreeListNode>
+    {
     }
 }

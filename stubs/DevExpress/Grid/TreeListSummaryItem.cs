@@ -9,4 +9,15 @@ namespace DevExpress.Xpf.Grid
 
         public object Tag { get; set; }
     }
+
+    public class TreeListSummaryItemCollection : System.Collections.ObjectModel.ObservableCollection<TreeListSummaryItem>
+    {
+        public void BeginUpdate()
+        {
+        }
+
+        public void EndUpdate()
+        {
+        }
+    }
 }

@@ -9,13 +9,70 @@ using System.Linq;
 using System.Windows;
 using DevExpress.Data;
 using DevExpress.Xpf.Grid.TreeList;
+using DevExpress.XtraExport.Helpers;
 using DevExpress.XtraPrinting;
 
 namespace DevExpress.Xpf.Grid
 {
+    public delegate void TreeListNodeAllowEventHandler(object sender, TreeListNodeAllowEventArgs e);
+
+    public delegate void TreeListCustomColumnDisplayTextEventHandler(object sender, TreeListCustomColumnDisplayTextEventArgs e);
+
+    public delegate void TreeListSelectionChangedEventHandler(object sender, TreeListSelectionChangedEventArgs e);
+
+    public enum TreeListFilteringMode
+    {
+        Default,
+        Nodes,
+        ParentBranch,
+        EntireBranch
+    }
+
+    /// <summary>
+    /// A node is about to expand; setting <see cref="Allow"/> to false stops it.
+    /// </summary>
+    public class TreeListNodeAllowEventArgs : TreeListNodeEventArgs
+    {
+        public TreeListNodeAllowEventArgs(TreeListNode node) : base(node)
+        {
+        }
+
+        public bool Allow { get; set; } = true;
+    }
+
+    /// <summary>
+    /// The text of a cell, by default its value's; a handler may set another.
+    /// </summary>
+    public class TreeListCustomColumnDisplayTextEventArgs
+    {
+        public TreeListCustomColumnDisplayTextEventArgs(TreeListNode node, TreeListColumn column, object value)
+        {
+            this.Node = node;
+            this.Column = column;
+            this.Value = value;
+            this.DisplayText = value?.ToString() ?? string.Empty;
+        }
+
+        public TreeListNode Node { get; }
+
+        public TreeListColumn Column { get; }
+
+        public object Value { get; }
+
+        public string DisplayText { get; set; }
+    }
+
+    public class TreeListSelectionChangedEventArgs
+    {
+    }
+
     public class TreeListView : TableView
     {
-        private List<TreeListNode> nodes = new List<TreeListNode>();
+        public static new readonly DependencyProperty ShowAutoFilterRowProperty = DependencyProperty.Register(nameof(ShowAutoFilterRow), typeof(bool), typeof(TreeListView));
+
+        public static readonly DependencyProperty RowIndentProperty = DependencyProperty.Register(nameof(RowIndent), typeof(int), typeof(TreeListView));
+
+        private TreeListNodeCollection nodes = new TreeListNodeCollection();
         private IEnumerable builtFrom;
 
         internal TreeListControl Control { get; set; }
@@ -24,13 +81,6 @@ namespace DevExpress.Xpf.Grid
         /// The row property that holds a row's child rows.
         /// </summary>
         public string ChildNodesPath { get; set; }
-
-        /// <summary>
-        /// The row property of a row's key, which a child row holds in <see cref="ParentFieldName"/>.
-        /// </summary>
-        public string KeyFieldName { get; set; }
-
-        public string ParentFieldName { get; set; }
 
         public bool ShowCheckboxes { get; set; }
 
@@ -45,9 +95,45 @@ namespace DevExpress.Xpf.Grid
         public TreeListNode FocusedNode { get; set; }
 
         /// <summary>
+        /// The row property of a row's key, which a child row holds in <see cref="ParentFieldName"/>.
+        /// </summary>
+        public string KeyFieldName { get; set; }
+
+        public string ParentFieldName { get; set; }
+
+        public TreeListFilteringMode FilteringMode { get; set; }
+
+        public new bool ShowAutoFilterRow
+        {
+            get => (bool)this.GetValue(ShowAutoFilterRowProperty);
+            set => this.SetValue(ShowAutoFilterRowProperty, value);
+        }
+
+        /// <summary>
+        /// The indent of a child row under its parent.
+        /// </summary>
+        public int RowIndent
+        {
+            get => (int)this.GetValue(RowIndentProperty);
+            set => this.SetValue(RowIndentProperty, value);
+        }
+
+        public bool PrintExpandButtons { get; set; }
+
+        public bool PrintFixedTotalSummary { get; set; }
+
+        public bool PrintTotalSummary { get; set; }
+
+        public bool PrintRootIndent { get; set; }
+
+        public event TreeListNodeAllowEventHandler NodeExpanding;
+
+        public event TreeListCustomColumnDisplayTextEventHandler CustomColumnDisplayText;
+
+        /// <summary>
         /// The root nodes of the tree list's rows.
         /// </summary>
-        public List<TreeListNode> Nodes
+        public TreeListNodeCollection Nodes
         {
             get
             {
@@ -101,6 +187,60 @@ namespace DevExpress.Xpf.Grid
         /// </summary>
         public List<TreeListNode> GetSelectedRows() => new[] { this.FocusedNode ?? this.GetNodeByRowHandle(this.FocusedRowHandle) }.Where(n => n != null).ToList();
 
+        public TreeListNode GetNodeByContent(object content) => this.AllNodes().FirstOrDefault(n => Equals(n.Content, content));
+
+        public void CheckAllNodes() => this.AllNodes().ForEach(n => n.IsChecked = true);
+
+        internal void RaiseCustomSummary(TreeListCustomSummaryEventArgs e) => this.CustomSummary?.Invoke(this, e);
+
+        /// <summary>
+        /// The text of a node's cell, as the CustomColumnDisplayText handlers give it.
+        /// </summary>
+        public string GetDisplayText(TreeListNode node, TreeListColumn column)
+        {
+            var e = new TreeListCustomColumnDisplayTextEventArgs(node, column, this.GetNodeValue(node, column));
+            this.CustomColumnDisplayText?.Invoke(this, e);
+            return e.DisplayText;
+        }
+
+        /// <summary>
+        /// Writes the shown columns' headers and the shown nodes' cells, a row a line, tab-separated,
+        /// after the options' handlers reformat each cell (a custom format gives the cell's text).
+        /// </summary>
+        public void ExportToXlsx(string filePath, XlsxExportOptionsEx options)
+        {
+            var columns = TreeListColumn.Shown(this.Control);
+            var lines = new List<string> { string.Join("\t", columns.Select(c => c.Header ?? c.FieldName)) };
+            var iterator = new TreeListNodeIterator(this.Nodes, true);
+            while (iterator.MoveNext())
+            {
+                var node = iterator.Current;
+                lines.Add(string.Join("\t", columns.Select(column =>
+                {
+                    object value = this.GetNodeValue(node, column);
+                    var cell = new CustomizeCellEventArgsExtended(new ExportColumn(column, value), new TreeListNodeWrapper(node), value);
+                    options.RaiseCustomizeCell(cell);
+                    return cell.Formatting.FormatType == DevExpress.Utils.FormatType.Custom ? cell.Formatting.NumberFormat?.ToString() : cell.Value?.ToString();
+                })));
+            }
+
+            File.WriteAllLines(filePath, lines);
+        }
+
+        private class ExportColumn : IColumn
+        {
+            public ExportColumn(TreeListColumn column, object value)
+            {
+                this.FieldName = column.FieldName;
+                this.ColEditType = column.UnboundType == UnboundColumnType.Decimal || value is decimal ? ColumnEditTypes.Calc
+                    : value is bool ? ColumnEditTypes.Boolean : ColumnEditTypes.Text;
+            }
+
+            public string FieldName { get; }
+
+            public ColumnEditTypes ColEditType { get; }
+        }
+
         /// <summary>
         /// The value of a node's cell: the row's property, or what the unbound column event gives.
         /// </summary>
@@ -143,11 +283,43 @@ namespace DevExpress.Xpf.Grid
 
         internal void ResetNodes()
         {
+            var old = this.nodes;
             this.builtFrom = this.Source;
             int id = 0;
             var rows = this.builtFrom?.Cast<object>().ToList() ?? new List<object>();
             var keys = rows.Select(r => this.Field(r, this.KeyFieldName)).ToList();
-            this.nodes = this.Build(this.KeyFieldName == null ? rows : rows.Where(r => !keys.Contains(this.Field(r, this.ParentFieldName))), null, ref id);
+            this.nodes = new TreeListNodeCollection();
+            this.nodes.AddRange(this.Build(this.KeyFieldName == null ? rows : rows.Where(r => !keys.Contains(this.Field(r, this.ParentFieldName))), null, ref id));
+            if (this.KeyFieldName != null)
+            {
+                this.KeepStates(old);
+            }
+        }
+
+        /// <summary>
+        /// A row that had a node keeps its check and expand state.
+        /// </summary>
+        private void KeepStates(TreeListNodeCollection old)
+        {
+            var states = new Dictionary<object, TreeListNode>();
+            var previous = new TreeListNodeIterator(old, false);
+            while (previous.MoveNext())
+            {
+                if (previous.Current.Content != null && !states.ContainsKey(previous.Current.Content))
+                {
+                    states.Add(previous.Current.Content, previous.Current);
+                }
+            }
+
+            foreach (var node in this.AllNodes())
+            {
+                if (node.Content != null && states.TryGetValue(node.Content, out var state))
+                {
+                    node.IsExpanded = state.IsExpanded;
+                    node.IsChecked = state.IsChecked;
+                    node.IsExpandButtonVisible = state.IsExpandButtonVisible;
+                }
+            }
         }
 
         internal void RaiseNodeCheckStateChanged(TreeListNode node) => this.NodeCheckStateChanged?.Invoke(this, new TreeListNodeEventArgs(node));
@@ -174,9 +346,19 @@ namespace DevExpress.Xpf.Grid
 
         private object Field(object row, string name) => name == null ? null : row.GetType().GetProperty(name)?.GetValue(row);
 
+        /// <summary>
+        /// Expanding asks the NodeExpanding handlers first; a handler may refuse it.
+        /// </summary>
         private void SetExpanded(int rowHandle, bool expanded)
         {
             var node = this.GetNodeByRowHandle(rowHandle);
+            if (node != null && expanded && !node.IsExpanded)
+            {
+                var e = new TreeListNodeAllowEventArgs(node);
+                this.NodeExpanding?.Invoke(this, e);
+                expanded = e.Allow;
+            }
+
             if (node != null)
             {
                 node.IsExpanded = expanded;

@@ -55,6 +55,10 @@ namespace DevExpress.Mvvm.UI.Interactivity
         protected virtual void OnAttached()
         {
         }
+
+        protected virtual void OnDetaching()
+        {
+        }
     }
 
     public abstract class Behavior<T> : Behavior where T : DependencyObject

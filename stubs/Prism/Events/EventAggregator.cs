@@ -57,6 +57,14 @@ namespace Prism.Events
             return token;
         }
 
+        public void Unsubscribe(SubscriptionToken token)
+        {
+            lock (this.subscriptions)
+            {
+                this.subscriptions.RemoveAll(s => s.Token == token);
+            }
+        }
+
         public void Unsubscribe(Action<TPayload> subscriber)
         {
             lock (this.subscriptions)

@@ -12,6 +12,15 @@ namespace Sage.PL.App.Interfaces.DTO
         public void AddSources(List<object> sources) => this.Sources.AddRange(sources);
 
         /// <summary>
+        /// The sources, in place of those the parameter had.
+        /// </summary>
+        public void SetSources(IEnumerable<object> sources)
+        {
+            this.Sources.Clear();
+            this.Sources.AddRange(sources);
+        }
+
+        /// <summary>
         /// The first source of the type.
         /// </summary>
         public T GetSource<T>() => this.Sources.OfType<T>().FirstOrDefault();

@@ -4,6 +4,11 @@ using System.Windows.Input;
 
 namespace Sage.PL.App.Interfaces.Commands
 {
+    public interface ICommandPlugin
+    {
+        string HeaderInfo { get; }
+    }
+
     public interface ICommandPlugin<T> : ICommand
     {
     }

@@ -53,6 +53,11 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             return year == null ? null : new Tuple<DateTime, DateTime>(year.BeginDate, year.EndDate);
         }
 
+        public FinancialYear ReadYearForTerm(int year, int month)
+        {
+            return this.ReadFinancialYearByDate(new DateTime(year, month, 1));
+        }
+
         public List<string> ReadAllPeriodsForDocuments(int yearId)
         {
             return this.ReadFinancialPeriods((short)yearId).Select(period => period.ToString("yyyy-MM")).ToList();

@@ -35,6 +35,11 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         Tuple<DateTime, DateTime> ReadPeriodsBordersForYear(short yearId);
 
         /// <summary>
+        /// Rok obrotowy, w którym leży okres (miesiąc roku kalendarzowego); <c>null</c> gdy żaden
+        /// </summary>
+        FinancialYear ReadYearForTerm(int year, int month);
+
+        /// <summary>
         /// Okresy roku obrachunkowego, w których leżą dokumenty, jako "yyyy-MM" od najwcześniejszego
         /// </summary>
         List<string> ReadAllPeriodsForDocuments(int yearId);
