@@ -8,7 +8,7 @@ namespace Sage.PL.Users.Interfaces.Services
     public interface IPermissionsManager
     {
         /// <summary>
-        /// Whether the user has the right, e.g. "{'Symfonia':'DEK_KWT','SymfoniaERP':'DEK_KWT'}".
+        /// Whether the user has the right (the right's text as the caller names it).
         /// </summary>
         bool VerifyAccess(User user, string right);
 

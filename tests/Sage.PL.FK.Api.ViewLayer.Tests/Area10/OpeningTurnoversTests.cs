@@ -16,6 +16,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Area10
     /// <summary>
     /// The opening turnovers card index, its totals and its export to Excel.
     /// </summary>
+    [Collection("ExportDataHelper.SavePath")]
     public class OpeningTurnoversTests
     {
         private readonly IContainerProvider host = TestHost.Start(Area10Data.Data());

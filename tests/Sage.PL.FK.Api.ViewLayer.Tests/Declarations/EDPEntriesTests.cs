@@ -30,6 +30,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Declarations
     /// <summary>
     /// The EDP entries card index, its bottom plug-in and commands, the set category and edit entry windows and the export.
     /// </summary>
+    [Collection("ExportDataHelper.SavePath")]
     public class EDPEntriesTests
     {
         private readonly IContainerProvider host = TestHost.Start(EDPData.Data());
