@@ -7,6 +7,8 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Xml.Linq;
+using DevExpress.Xpf.Core.Serialization;
 using DevExpress.Data;
 using DevExpress.Data.Filtering;
 using DevExpress.Utils;
@@ -44,6 +46,8 @@ namespace DevExpress.Xpf.Grid
         internal GridControl Owner { get; set; }
 
         public string FieldName { get; set; }
+
+        public object Header { get; set; }
 
         public BaseEditSettings EditSettings { get; set; }
 
@@ -135,9 +139,11 @@ namespace DevExpress.Xpf.Grid
     /// <summary>
     /// The view of a grid: its options and the focused row.
     /// </summary>
-    public class TableView
+    public class TableView : Control
     {
         internal GridControl Owner { get; set; }
+
+        public string SearchString { get; set; }
 
         public DefaultBoolean AllowFilterEditor { get; set; }
 
@@ -167,6 +173,11 @@ namespace DevExpress.Xpf.Grid
     /// </summary>
     public class DataControlBase : Control
     {
+        /// <summary>
+        /// The handle of no row.
+        /// </summary>
+        public const int InvalidRowHandle = int.MinValue;
+
         private readonly Dictionary<string, string> columnFilters = new Dictionary<string, string>();
 
         public IEnumerable ItemsSource { get; set; }
@@ -209,12 +220,20 @@ namespace DevExpress.Xpf.Grid
         public GridControl()
         {
             this.Columns.CollectionChanged += (s, e) => this.Columns.ToList().ForEach(c => c.Owner = this);
-            this.View = new TableView { Owner = this };
+            this.View = new TableView();
         }
 
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
 
-        public TableView View { get; }
+        public TableView View
+        {
+            get => field;
+            set
+            {
+                field = value;
+                value.Owner = this;
+            }
+        }
 
         public MultiSelectMode SelectionMode { get; set; }
 
@@ -240,6 +259,89 @@ namespace DevExpress.Xpf.Grid
 
             return (this.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>())
                 .Sum(row => Convert.ToDecimal(row.GetType().GetProperty(item.FieldName)?.GetValue(row) ?? 0m));
+        }
+
+        public event BeforeLoadLayoutEventHandler BeforeLoadLayout;
+
+        public event CurrentItemChangedEventHandler CurrentItemChanged;
+
+        /// <summary>
+        /// The row under the view's focused row.
+        /// </summary>
+        public object CurrentItem => this.GetRow(this.View.FocusedRowHandle);
+
+        /// <summary>
+        /// The handles of the selected rows.
+        /// </summary>
+        public List<int> SelectedRowHandles { get; } = new List<int>();
+
+        public object GetRow(int rowHandle) => rowHandle >= 0 && rowHandle < this.VisibleRowCount ? this.ItemsSource.Cast<object>().ElementAt(rowHandle) : null;
+
+        /// <summary>
+        /// The handle of the first row whose field holds the value; <see cref="DataControlBase.InvalidRowHandle"/> when there is none.
+        /// </summary>
+        public int FindRowByValue(string fieldName, object value)
+        {
+            int handle = (this.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>()).ToList()
+                .FindIndex(row => Equals(row.GetType().GetProperty(fieldName)?.GetValue(row), value));
+            return handle < 0 ? InvalidRowHandle : handle;
+        }
+
+        public void BeginDataUpdate()
+        {
+        }
+
+        public void EndDataUpdate()
+        {
+        }
+
+        public void UnselectAll() => this.SelectedRowHandles.Clear();
+
+        public void SelectItem(int rowHandle)
+        {
+            if (!this.SelectedRowHandles.Contains(rowHandle))
+            {
+                this.SelectedRowHandles.Add(rowHandle);
+            }
+        }
+
+        /// <summary>
+        /// Moves the focus to the row and raises <see cref="CurrentItemChanged"/>.
+        /// </summary>
+        public void FocusRow(int rowHandle)
+        {
+            object oldItem = this.CurrentItem;
+            this.View.FocusedRowHandle = rowHandle;
+            this.CurrentItemChanged?.Invoke(this, new CurrentItemChangedEventArgs(oldItem, this.CurrentItem));
+        }
+
+        /// <summary>
+        /// Writes the layout version and the columns in their order.
+        /// </summary>
+        public void SaveLayoutToXml(string path)
+        {
+            new XElement("Layout", new XAttribute("Version", DXSerializer.GetLayoutVersion(this) ?? string.Empty),
+                this.Columns.Select(c => new XElement("Column", new XAttribute("FieldName", c.FieldName)))).Save(path);
+        }
+
+        /// <summary>
+        /// Puts the columns in the saved order, unless a <see cref="BeforeLoadLayout"/> handler refuses the saved version.
+        /// </summary>
+        public void RestoreLayoutFromXml(string path)
+        {
+            XElement layout = XElement.Load(path);
+            var args = new BeforeLoadLayoutEventArgs((string)layout.Attribute("Version"));
+            this.BeforeLoadLayout?.Invoke(this, args);
+            if (!args.Allow)
+            {
+                return;
+            }
+
+            var order = layout.Elements("Column").Select(c => (string)c.Attribute("FieldName")).ToList();
+            foreach (GridColumn column in this.Columns.Where(c => order.Contains(c.FieldName)).OrderBy(c => order.IndexOf(c.FieldName)).ToList())
+            {
+                this.Columns.Move(this.Columns.IndexOf(column), this.Columns.Count - 1);
+            }
         }
 
         public void RaiseStartSorting() => this.StartSorting?.Invoke(this, new RoutedEventArgs());

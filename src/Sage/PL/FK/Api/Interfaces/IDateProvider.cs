@@ -16,5 +16,10 @@ namespace Sage.PL.FK.Api.Interfaces
         /// Bieżąca data księgowania
         /// </summary>
         DateTime GetCurrentPostingDate();
+
+        /// <summary>
+        /// Nazwa bieżącego roku obrachunkowego, np. "2025"
+        /// </summary>
+        string GetCurrentYear();
     }
 }

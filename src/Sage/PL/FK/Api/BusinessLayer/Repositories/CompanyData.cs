@@ -45,6 +45,16 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         public List<OpeningBalance> OpeningBalances { get; set; } = new List<OpeningBalance>();
 
         /// <summary>
+        /// Katalog znaczników JPK_KR_PD typów jednostek
+        /// </summary>
+        public List<JpkMarker> JpkMarkers { get; set; } = new List<JpkMarker>();
+
+        /// <summary>
+        /// Słowniki FK wg nazwy (np. "Układy Bilansów", "Typy jednostek JPK_KR_PD")
+        /// </summary>
+        public Dictionary<string, List<DictionaryElement>> DictionaryElements { get; set; } = new Dictionary<string, List<DictionaryElement>>();
+
+        /// <summary>
         /// Numery kont planu kont roku; pusta lista gdy rok nie ma planu kont
         /// </summary>
         public List<string> ReadAccounts(int yearId)

@@ -34,5 +34,10 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
 
             return this.periodRepository.ReadFinancialYearByDate(this.GetCurrentPostingDate())?.Id ?? 0;
         }
+
+        public string GetCurrentYear()
+        {
+            return this.periodRepository.ReadFinancialYear(this.GetCurrentYearId())?.Name;
+        }
     }
 }

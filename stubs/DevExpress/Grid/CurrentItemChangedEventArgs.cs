@@ -1,0 +1,23 @@
+// Stand-in for the DevExpress grid's current item event (DevExpress.Xpf.Grid).
+using System;
+
+namespace DevExpress.Xpf.Grid
+{
+    /// <summary>
+    /// The focused row moved from one item to another.
+    /// </summary>
+    public class CurrentItemChangedEventArgs : EventArgs
+    {
+        public CurrentItemChangedEventArgs(object oldItem, object newItem)
+        {
+            this.OldItem = oldItem;
+            this.NewItem = newItem;
+        }
+
+        public object OldItem { get; }
+
+        public object NewItem { get; }
+    }
+
+    public delegate void CurrentItemChangedEventHandler(object sender, CurrentItemChangedEventArgs e);
+}
