@@ -1,6 +1,7 @@
 // Stand-in for the host platform's application services (Sage.PL.Common.Application,
 // Sage.PL.Database.Interfaces).
 using System;
+using System.IO;
 
 namespace Sage.PL.Common.Application
 {
@@ -24,6 +25,15 @@ namespace Sage.PL.Common.Application
     public class ServiceFactory : IServiceFactory
     {
     }
+
+    /// <summary>
+    /// The folders of the host application; the user's data folder is the host's folder under the user's application data.
+    /// </summary>
+    public class ApplicationFolders : Sage.PL.Common.Interfaces.IApplicationFolders
+    {
+        public string WindowsUserApplicationDataFolder { get; set; } =
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Lorvomex");
+    }
 }
 
 namespace Sage.PL.Database.Interfaces
@@ -33,5 +43,16 @@ namespace Sage.PL.Database.Interfaces
     /// </summary>
     public interface IJoinedCompaniesManager
     {
+    }
+}
+
+namespace Sage.PL.Common.Interfaces
+{
+    /// <summary>
+    /// The folders of the host application.
+    /// </summary>
+    public interface IApplicationFolders
+    {
+        string WindowsUserApplicationDataFolder { get; }
     }
 }

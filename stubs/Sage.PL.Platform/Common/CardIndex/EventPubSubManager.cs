@@ -11,7 +11,9 @@ namespace Sage.PL.App.Interfaces.Services
         Global,
         Process,
         Local,
-        OnlyThisInstance
+        OnlyThisInstance,
+        GlobalEvent,
+        Application
     }
 
     public class EventPubSubManager

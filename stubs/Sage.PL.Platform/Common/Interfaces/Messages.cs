@@ -1,5 +1,6 @@
 // Stand-in for the host platform's messages, results and telemetry (Sage.PL.Common.Interfaces).
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Sage.PL.Common.Interfaces
 {
@@ -14,7 +15,11 @@ namespace Sage.PL.Common.Interfaces
         Yes,
         No,
         Accept,
-        Ok = OK
+        Ok = OK,
+        MBResultOK = OK,
+        MBResultCancel = Cancel,
+        MBResultYes = Yes,
+        MBResultNo = No
     }
 
     /// <summary>
@@ -25,7 +30,21 @@ namespace Sage.PL.Common.Interfaces
         Ok,
         OkCancel,
         YesNo,
-        Accept
+        Accept,
+        YesNoCancel,
+        MBResultYesNoCancel = YesNoCancel
+    }
+
+    /// <summary>
+    /// The kind of a message (its icon).
+    /// </summary>
+    public enum MessageType
+    {
+        Information,
+        Question,
+        Warning,
+        Error,
+        MBQuestion = Question
     }
 
     /// <summary>
@@ -33,10 +52,46 @@ namespace Sage.PL.Common.Interfaces
     /// </summary>
     public interface IShowMessage
     {
+        void ShowError(string message, string caption = null);
+
+        void ShowError(string message, object owner);
+
+        MessageResult ShowQuestion(string message, string caption = null);
+
+        MessageResult ShowQuestion(string message, string caption, object owner);
+
+        MessageResult ShowMessage(string message, string caption, PossibleResults buttons, MessageType type, MessageResult defaultResult, object owner = null);
     }
 
+    /// <summary>
+    /// Keeps the messages it is given; a question or message is answered with <see cref="Answer"/>.
+    /// </summary>
     public class ShowMessage : IShowMessage
     {
+        public MessageResult Answer { get; set; } = MessageResult.No;
+
+        public List<string> Messages { get; } = new List<string>();
+
+        public void ShowError(string message, string caption = null) => this.Keep(message);
+
+        public void ShowError(string message, object owner) => this.Keep(message);
+
+        public MessageResult ShowQuestion(string message, string caption = null) => this.Keep(message);
+
+        public MessageResult ShowQuestion(string message, string caption, object owner) => this.Keep(message);
+
+        MessageResult IShowMessage.ShowMessage(string message, string caption, PossibleResults buttons, MessageType type, MessageResult defaultResult, object owner)
+            => this.Keep(message);
+
+        private MessageResult Keep(string message)
+        {
+            lock (this.Messages)
+            {
+                this.Messages.Add(message);
+            }
+
+            return this.Answer;
+        }
     }
 
     /// <summary>
@@ -48,9 +103,17 @@ namespace Sage.PL.Common.Interfaces
     }
 
     /// <summary>
+    /// Records what the user did, at most a given number of times for a page name.
+    /// </summary>
+    public interface ITelemetryLimitedService
+    {
+        void TrackLimitedQuantityPageView(string pageName, int limit, Dictionary<string, string> properties);
+    }
+
+    /// <summary>
     /// Keeps the views it was told of.
     /// </summary>
-    public class TelemetryService : ITelemetryService
+    public class TelemetryService : ITelemetryService, ITelemetryLimitedService
     {
         public List<KeyValuePair<string, Dictionary<string, string>>> PageViews { get; } = new List<KeyValuePair<string, Dictionary<string, string>>>();
 
@@ -59,6 +122,17 @@ namespace Sage.PL.Common.Interfaces
             lock (this.PageViews)
             {
                 this.PageViews.Add(new KeyValuePair<string, Dictionary<string, string>>(pageName, properties));
+            }
+        }
+
+        public void TrackLimitedQuantityPageView(string pageName, int limit, Dictionary<string, string> properties)
+        {
+            lock (this.PageViews)
+            {
+                if (this.PageViews.Count(v => v.Key == pageName) < limit)
+                {
+                    this.PageViews.Add(new KeyValuePair<string, Dictionary<string, string>>(pageName, properties));
+                }
             }
         }
     }

@@ -25,6 +25,8 @@ namespace Sage.PL.Common.Metadata.API.Services
     public interface ISimpleTypeWrapper<T> : ITypeWrapper
     {
         T Value { get; set; }
+
+        T GetValue();
     }
 
     public interface IDictionaryTypeWrapper<T> : ISimpleTypeWrapper<T>
@@ -64,6 +66,8 @@ namespace Sage.PL.Common.Metadata.ApplicationLayer.Server.Tools
     public class SimpleTypeWrapper<T> : ISimpleTypeWrapper<T>
     {
         public T Value { get; set; }
+
+        public T GetValue() => this.Value;
 
         public IList<string> Errors { get; } = new List<string>();
 
