@@ -173,10 +173,9 @@ namespace DevExpress.Xpf.Grid
     /// </summary>
     public class DataControlBase : Control
     {
-        /// <summary>
-        /// The handle of no row.
-        /// </summary>
         public const int InvalidRowHandle = int.MinValue;
+
+        public const int AutoFilterRowHandle = int.MinValue + 1;
 
         private readonly Dictionary<string, string> columnFilters = new Dictionary<string, string>();
 
