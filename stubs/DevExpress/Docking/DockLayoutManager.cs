@@ -1,10 +1,27 @@
-// Stand-in for the DevExpress docking manager (DevExpress.Xpf.Docking): a content control that
-// shows its layout group.
+// Stand-in for the DevExpress docking (DevExpress.Xpf.Docking): the layout manager, groups and
+// panels only hold their content; nothing docks.
 using System.Windows.Controls;
+using System.Windows.Markup;
+
+[assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/docking", "DevExpress.Xpf.Docking")]
 
 namespace DevExpress.Xpf.Docking
 {
     public class DockLayoutManager : ContentControl
     {
+    }
+
+    /// <summary>
+    /// A group stacks its groups and panels.
+    /// </summary>
+    public class LayoutGroup : StackPanel
+    {
+    }
+
+    public class LayoutPanel : ContentControl
+    {
+        public bool ShowCaption { get; set; } = true;
+
+        public bool AllowClose { get; set; } = true;
     }
 }
