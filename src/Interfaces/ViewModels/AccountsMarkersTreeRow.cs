@@ -15,7 +15,12 @@ namespace Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels
 
         public string Account { get; set; }
 
-        public string AccountName { get; set; }
+        public string AccountShortcut { get; set; }
+
+        /// <summary>
+        /// BILANSOWE, WYNIKOWE albo POZABILANSOWE
+        /// </summary>
+        public string AccountType { get; set; }
 
         public int AccountSubtype { get; set; }
 
@@ -51,12 +56,22 @@ namespace Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels
 
         public string JpkMarkerPDDescription { get; set; }
 
+        /// <summary>
+        /// Znacznik1 z opisem
+        /// </summary>
+        public string Position1DescriptionExt => string.IsNullOrEmpty(this.JpkMarkerKR1) ? null : this.JpkMarkerKR1 + " - " + this.JpkMarkerKR1Description;
+
+        /// <summary>
+        /// Znacznik2 z opisem
+        /// </summary>
+        public string Position2DescriptionExt => string.IsNullOrEmpty(this.JpkMarkerKR2) ? null : this.JpkMarkerKR2 + " - " + this.JpkMarkerKR2Description;
+
         public string Note { get; set; }
 
         /// <summary>
         /// Etykieta notatki pokazywana w kolumnie
         /// </summary>
-        public string NoteLabel { get; set; }
+        public string NoteLabel => string.IsNullOrEmpty(this.Note) ? null : this.IsImportantNote ? "Notatka WAŻNA" : "Notatka";
 
         public bool IsImportantNote { get; set; }
     }

@@ -15,7 +15,12 @@ namespace Sage.PL.FK.Api.BusinessLayer.Entities
 
         public string Account { get; set; }
 
-        public string AccountName { get; set; }
+        public string AccountShortcut { get; set; }
+
+        /// <summary>
+        /// BILANSOWE, WYNIKOWE albo POZABILANSOWE
+        /// </summary>
+        public string AccountType { get; set; }
 
         public int AccountSubtype { get; set; }
 

@@ -55,6 +55,16 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         public Dictionary<string, List<DictionaryElement>> DictionaryElements { get; set; } = new Dictionary<string, List<DictionaryElement>>();
 
         /// <summary>
+        /// Dane kont do znaczników JPK_KR_PD (nazwa, typ, podtyp, słownik, znaczniki) wg roku i numeru konta
+        /// </summary>
+        public List<AccountMarkers> AccountsMarkers { get; set; } = new List<AccountMarkers>();
+
+        /// <summary>
+        /// Pozycje rozliczenia podatku dochodowego (RPD)
+        /// </summary>
+        public List<RPDPosition> RPDPositions { get; set; } = new List<RPDPosition>();
+
+        /// <summary>
         /// Numery kont planu kont roku; pusta lista gdy rok nie ma planu kont
         /// </summary>
         public List<string> ReadAccounts(int yearId)

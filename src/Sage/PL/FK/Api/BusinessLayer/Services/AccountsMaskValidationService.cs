@@ -19,8 +19,16 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
 
         public bool CheckIfMaskTargetsAnyAccountInSpecificYear(int yearId, string mask)
         {
-            var pattern = new Regex("^" + Regex.Escape(mask).Replace(@"\*", ".*").Replace(@"\?", ".") + "$");
+            var pattern = MaskPattern(mask);
             return this.companyData.ReadAccounts(yearId).Any(account => pattern.IsMatch(account));
+        }
+
+        /// <summary>
+        /// Wzorzec maski: '*' to dowolny ciąg znaków, '?' jeden znak
+        /// </summary>
+        public static Regex MaskPattern(string mask)
+        {
+            return new Regex("^" + Regex.Escape(mask).Replace(@"\*", ".*").Replace(@"\?", ".") + "$");
         }
     }
 }

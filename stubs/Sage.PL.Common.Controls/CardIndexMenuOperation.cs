@@ -1,0 +1,27 @@
+// Stand-in for the host platform's card index menu item (Sage.PL.Common.Interfaces.CardIndex): a
+// command with its text, shortcut and sub-items.
+using System.Collections.Generic;
+using System.Windows.Input;
+
+namespace Sage.PL.Common.Interfaces.CardIndex
+{
+    public class CardIndexMenuOperation
+    {
+        public string HeaderInfo { get; set; }
+
+        public string InputGestureText { get; set; }
+
+        public KeyGesture HotKey { get; set; }
+
+        public ICommand Command { get; set; }
+
+        public int Order { get; set; }
+
+        /// <summary>
+        /// 0 for an item of the menu, 1 for an item of a sub-menu.
+        /// </summary>
+        public int SecondLevel { get; set; }
+
+        public List<CardIndexMenuOperation> CardIndexMenuOperations { get; set; }
+    }
+}
