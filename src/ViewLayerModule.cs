@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using AutoMapper;
 using Prism.Ioc;
 using Prism.Modularity;
 using Sage.PL.Common.Interfaces.CardIndex;
@@ -11,8 +12,10 @@ using Sage.PL.FK.Api.BusinessLayer.Repositories;
 using Sage.PL.FK.Api.BusinessLayer.Services;
 using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.Interfaces.CardIndex;
+using Sage.PL.FK.Api.Interfaces.Factories;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.Interfaces.Services;
+using Sage.PL.FK.Api.ViewLayer.AutoMapper;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels;
 using Sage.PL.FK.Api.ViewLayer.Manager;
@@ -108,6 +111,15 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterForms<IDataOperationsService, AccountNoteDataOperationsUIService>(containerRegistry, AccountNoteDataOperationsUIService.DataXPaths);
             RegisterForms<IDataOperationsService, DeclarationDataOperationsUIService>(containerRegistry, DeclarationDataOperationsUIService.DataXPaths);
             RegisterForms<IUIMetadataService, DeclarationParametersUIMetadataService>(containerRegistry, DeclarationParametersUIMetadataService.DataXPaths);
+
+            // Obszar 6: znaczniki kont, znaczniki JPK_KR_PD i rozliczenie podatku dochodowego (RPD)
+            containerRegistry.RegisterSingleton<IFactory<IMapper>, ViewMapperFactory>();
+            containerRegistry.RegisterSingleton<IAccountJpkMarkersRepository, AccountJpkMarkersRepository>();
+            containerRegistry.RegisterSingleton<IFKDictionaryElementsService, FKDictionaryElementsService>();
+            containerRegistry.RegisterSingleton<IAccountsMarkersTreeCardIndexRepository, AccountsMarkersTreeCardIndexRepository>();
+            containerRegistry.RegisterSingleton<IAccountsMarkersRPDService, AccountsMarkersRPDService>();
+            containerRegistry.RegisterSingleton<IAccountsMarkersRPDUIService, AccountsMarkersRPDUIService>();
+            containerRegistry.Register<ICardIndexPlugin<AccountsMarkersTreeRow>, AccountsMarkersCardIndexTopPluginViewModel>(nameof(AccountsMarkersCardIndexTopPluginViewModel));
         }
 
         public void OnInitialized(IContainerProvider containerProvider)

@@ -12,6 +12,10 @@ public class ViewAutoMapperProfile: Profile
         CreateMap<AccountsMarkersCardIndexDTO, AccountsMarkersTreeRow>()
             .ForMember(dest => dest.NoteLabel, opt => opt.Ignore());
 
+        CreateMap<AccountsMarkersTreeRow, AccountsMarkersCardIndexDTO>();
+
+        CreateMap<AccountsMarkersTreeRow, Sage.PL.FK.Api.Interfaces.Args.AccountMarkersAvailabilityArgs>();
+
         CreateMap<AccountsMarkersTreeRow, AccountWithArrangementsDTO>()
             .ForMember(dest => dest.MarkersExist, opt => opt.Ignore());
 

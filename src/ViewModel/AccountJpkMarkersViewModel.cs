@@ -500,7 +500,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
                     SelectedKRMarker2 = initialAccountMarkerKR2;
                 }
 
-                if (SelectedKRMarker2 is not null && !AccountJpkMarkers2Collection.Any(item => item.Shortcut == SelectedKRMarker2))
+                if (SelectedKRMarker2 is not null && AccountJpkMarkers2Collection?.Any(item => item.Shortcut == SelectedKRMarker2) != true)
                 {
                     SelectedKRMarker2 = string.Empty;
                 }

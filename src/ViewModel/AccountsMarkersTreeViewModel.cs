@@ -106,6 +106,35 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         public event EventHandler DataLoadingCompleted;
         public event EventHandler<MessageEventArgs> ErrorOccured;
 
+        public AccountsMarkersTreeViewModel(IAccountsMarkersTreeCardIndexRepository treeCardIndexRepository, Sage.PL.FK.Api.Interfaces.Factories.IFactory<IMapper> mapperFactory,
+            IFKDictionaryElementsService fKDictionaryElementsService, IDateProvider dateProvider, IMetadataDTOGenericService metadataDTOService,
+            ILogger<AccountsMarkersTreeViewModel> logger, ITelemetryLimitedService telemetryService, IAccountJpkMarkersRepository jpkMarkersRepository,
+            IEventsDispatcher eventsDispatcher)
+        {
+            _treeCardIndexRepository = treeCardIndexRepository;
+            _treeListData = new List<AccountsMarkersTreeRow>();
+            _mapper = mapperFactory.Get();
+            _fKDictionaryElementsService = fKDictionaryElementsService;
+            _dateProvider = dateProvider;
+            _metadataDTOService = metadataDTOService;
+            _logger = logger;
+            _telemetryService = telemetryService;
+            _jpkMarkersRepository = jpkMarkersRepository;
+            _eventsDispatcher = eventsDispatcher;
+            TelemetryTrackPageView();
+        }
+
+        /// <summary>
+        /// Polecenie kartoteki o skrócie klawiszowym zdarzenia; null, gdy żadne go nie ma
+        /// </summary>
+        public ICommand FindCommand(KeyEventArgs e)
+        {
+            Key key = e.Key == Key.System ? e.SystemKey : e.Key;
+            var command = Commands?.FirstOrDefault(c => (c.GetType().GetProperty("InputBindings")?.GetValue(c) as IEnumerable<InputBinding>)?
+                .OfType<KeyBinding>().Any(b => b.Gesture is KeyGesture gesture && gesture.Key == key && gesture.Modifiers == e.KeyboardDevice.Modifiers) == true);
+            return command?.GetType().GetProperty("WrappedCommand")?.GetValue(command) as ICommand;
+        }
+
         public void SetLayoutManager(TreeViewLayoutManagerViewModel layoutManager)
         {
             _layoutManager = layoutManager;
@@ -115,6 +144,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         {
             base.SubscribeSignals();
             SignalManager.Subscribe<ParametersChangedEvent<AccountsMarkersParameters>>(OnFilterApplied);
+            SignalManager.Subscribe<JpkKrPdSettingsChangedEvent>(OnJpkKrPdSettingsChanged);
         }
 
         public async Task PopulateTreeViewWithParametersAsync(AccountsMarkersParameters accountsMarkersParameters)

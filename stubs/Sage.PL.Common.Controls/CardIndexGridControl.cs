@@ -135,5 +135,10 @@ namespace Sage.PL.Common.Controls
     public static class CommonHostControl
     {
         public static readonly RoutedCommand HideInfoMessageCommand = new RoutedCommand();
+
+        /// <summary>
+        /// Shows the number of the selected rows (the parameter) in the host window's info bar.
+        /// </summary>
+        public static readonly RoutedCommand ShowSelectedRowsInfoMessageCommand = new RoutedCommand();
     }
 }

@@ -69,7 +69,8 @@ namespace Sage.PL.App.Interfaces.Enums
     {
         LocationByX,
         DockableWindow,
-        MessageBoxWindow
+        MessageBoxWindow,
+        Optimal
     }
 
     public enum WindowType

@@ -20,6 +20,10 @@ namespace Sage.PL.App.Interfaces
     /// </summary>
     public interface IApplicationInfo
     {
+        /// <summary>
+        /// The product's name with its line, the caption of the host's messages.
+        /// </summary>
+        string ProductNameWithLine { get; }
     }
 
     /// <summary>

@@ -185,6 +185,11 @@ namespace Sage.PL.Common.Application.ViewModels.CardIndex
     {
         public ICardIndexQueryableSource Source { get; set; } = new CardIndexQueryableSource();
 
+        /// <summary>
+        /// The commands the host hands the card index (menu items and shortcuts).
+        /// </summary>
+        public IEnumerable<Sage.PL.App.Interfaces.Commands.ICommandPlugin> Commands { get; set; } = new List<Sage.PL.App.Interfaces.Commands.ICommandPlugin>();
+
         public string FilterString { get; private set; }
 
         /// <summary>

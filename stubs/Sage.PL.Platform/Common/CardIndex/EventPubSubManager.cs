@@ -28,6 +28,9 @@ namespace Sage.PL.App.Interfaces.Services
         public SubscriptionToken Subscribe<T>(Action<T> action, EventPubSubScope scope = EventPubSubScope.Global)
             => this.Subscribe(action, null, scope);
 
+        public SubscriptionToken Subscribe<T>(Action<T> action, EventPubSubScope scope, ThreadOption threadOption, bool keepSubscriberReferenceAlive)
+            => this.Subscribe(action, null, scope, threadOption, keepSubscriberReferenceAlive);
+
         public SubscriptionToken Subscribe<T>(Action<T> action, Predicate<T> filter, EventPubSubScope scope = EventPubSubScope.Global,
             ThreadOption threadOption = ThreadOption.PublisherThread, bool keepSubscriberReferenceAlive = false)
             => this.eventAggregator.GetEvent<PubSubEvent<T>>().Subscribe(action, threadOption, keepSubscriberReferenceAlive, filter);

@@ -76,6 +76,11 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             }
         }
 
+        public (string note, bool isImportant) ReadNote(short yearId, int accountId)
+        {
+            return this.notes.TryGetValue((yearId, accountId), out var note) ? note : (null, false);
+        }
+
         public void SaveNote(short yearId, int accountId, string note, bool isImportant)
         {
             if (string.IsNullOrWhiteSpace(note))
@@ -99,7 +104,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             List<string> plan = this.companyData.ReadAccounts(yearId);
             AccountMarkers markers = this.Markers(yearId, account) ?? new AccountMarkers();
             int accountId = plan.IndexOf(account) + 1;
-            this.notes.TryGetValue((yearId, accountId), out var note);
+            var note = this.ReadNote(yearId, accountId);
             return new AccountsMarkersCardIndexDTO
             {
                 Id = id,
@@ -116,8 +121,8 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
                 JpkMarkerKR1 = markers.JpkMarkerKR1,
                 JpkMarkerKR2 = markers.JpkMarkerKR2,
                 JpkMarkerPD = markers.JpkMarkerPD,
-                Note = note.Note,
-                IsImportantNote = note.IsImportant
+                Note = note.note,
+                IsImportantNote = note.isImportant
             };
         }
 

@@ -31,6 +31,11 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         void AssignMarkers(IEnumerable<AccountWithArrangementsDTO> accounts, string jpkMarkerKR1, string jpkMarkerKR2, string jpkMarkerPD, bool withChildAccounts);
 
         /// <summary>
+        /// Notatka konta; pusta, gdy jej nie ma
+        /// </summary>
+        (string note, bool isImportant) ReadNote(short yearId, int accountId);
+
+        /// <summary>
         /// Zapis notatki konta; pusta notatka jest usuwana
         /// </summary>
         void SaveNote(short yearId, int accountId, string note, bool isImportant);
