@@ -2,17 +2,21 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using AutoMapper;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Ioc;
 using Prism.Modularity;
+using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
 using Sage.PL.FK.Api.BusinessLayer.Services;
+using Sage.PL.FK.Api.ApplicationLayer.Export;
 using Sage.PL.FK.Api.Interfaces;
-using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.Interfaces.Factories;
+using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.AutoMapper;
@@ -22,6 +26,7 @@ using Sage.PL.FK.Api.ViewLayer.Manager;
 using Sage.PL.FK.Api.ViewLayer.Metadata.Services;
 using Sage.PL.FK.Api.ViewLayer.Plugins;
 using Sage.PL.FK.Api.ViewLayer.Services;
+using Sage.PL.FK.Api.ViewLayer.ViewModel;
 using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
 using Sage.PL.FK.Api.ViewLayer.Views;
 
@@ -112,8 +117,17 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterForms<IDataOperationsService, DeclarationDataOperationsUIService>(containerRegistry, DeclarationDataOperationsUIService.DataXPaths);
             RegisterForms<IUIMetadataService, DeclarationParametersUIMetadataService>(containerRegistry, DeclarationParametersUIMetadataService.DataXPaths);
 
-            // Obszar 6: znaczniki kont, znaczniki JPK_KR_PD i rozliczenie podatku dochodowego (RPD)
+            // Obszar 5: drzewo obrotów (maper widoku, repozytorium drzewa, model widoku, widok i eksport)
             containerRegistry.RegisterSingleton<IFactory<IMapper>, ViewMapperFactory>();
+            containerRegistry.RegisterSingleton<IAccountingTurnoversTreeCardIndexRepository, AccountingTurnoversTreeCardIndexRepository>();
+            containerRegistry.RegisterSingleton(typeof(ILogger<>), typeof(NullLogger<>));
+            // Model widoku tworzony wprost: kontener nie przegląda wtedy jego metod, których parametry (klawisze) należą do WPF
+            containerRegistry.Register(typeof(IAccountingTurnoversTreeViewModel), null, c => new AccountingTurnoversTreeViewModel(c.Resolve<IFactory<IMapper>>(),
+                c.Resolve<IAccountingTurnoversTreeCardIndexRepository>(), c.Resolve<IShowMessage>(), c.Resolve<ILogger<AccountingTurnoversTreeViewModel>>()));
+            RegisterView(containerRegistry, nameof(AccountingTurnoversTreeCardIndexView), c => c.Resolve<AccountingTurnoversTreeCardIndexView>());
+            RegisterView(containerRegistry, nameof(AccountingTurnoversTreeListCardIndexExport), c => c.Resolve<AccountingTurnoversTreeListCardIndexExport>());
+
+            // Obszar 6: znaczniki kont, znaczniki JPK_KR_PD i rozliczenie podatku dochodowego (RPD)
             containerRegistry.RegisterSingleton<IAccountJpkMarkersRepository, AccountJpkMarkersRepository>();
             containerRegistry.RegisterSingleton<IFKDictionaryElementsService, FKDictionaryElementsService>();
             containerRegistry.RegisterSingleton<IAccountsMarkersTreeCardIndexRepository, AccountsMarkersTreeCardIndexRepository>();

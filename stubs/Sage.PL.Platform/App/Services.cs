@@ -24,6 +24,10 @@ namespace Sage.PL.App.Interfaces
         /// The product's name with its line, the caption of the host's messages.
         /// </summary>
         string ProductNameWithLine { get; }
+
+        string ProductNameWithLineAndCompany { get; }
+
+        string ProductVersion { get; }
     }
 
     /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the host platform's exception helpers (Sage.PL.Common.Tools).
+// Stand-in for the host's exception tool (Sage.PL.Common.Tools): the message of an exception for the user.
 using System;
 
 namespace Sage.PL.Common.Tools
@@ -6,12 +6,12 @@ namespace Sage.PL.Common.Tools
     public static class ExceptionExtensionsMethods
     {
         /// <summary>
-        /// The messages of the exception and its inner exceptions, one a line, cut to the length.
+        /// The messages of the exception and its inner exceptions, at most <paramref name="maxLength"/> characters.
         /// </summary>
         public static string GetMessage(this Exception exception, int maxLength = int.MaxValue)
         {
             string message = exception.Message;
-            for (Exception inner = exception.InnerException; inner != null; inner = inner.InnerException)
+            for (var inner = exception.InnerException; inner != null; inner = inner.InnerException)
             {
                 message += Environment.NewLine + inner.Message;
             }

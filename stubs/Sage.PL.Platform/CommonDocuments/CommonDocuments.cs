@@ -1,12 +1,4 @@
-// Stand-in for the host platform's common documents namespaces (Sage.PL.CommonDocuments.*).
-namespace Sage.PL.CommonDocuments.Client
-{
-    // The common documents client; the markers tree takes none of its types.
-    internal static class CommonDocumentsClient
-    {
-    }
-}
-
+// Stand-in for the host platform's common documents models namespace (Sage.PL.CommonDocuments.Shared.Models).
 namespace Sage.PL.CommonDocuments.Shared.Models
 {
     // The common documents models; the markers tree takes none of them.

@@ -52,46 +52,46 @@ namespace Sage.PL.Common.Interfaces
     /// </summary>
     public interface IShowMessage
     {
-        void ShowError(string message, string caption = null);
+        void ShowError(string message, object owner = null);
 
-        void ShowError(string message, object owner);
+        void ShowError(string message, string caption);
 
-        MessageResult ShowQuestion(string message, string caption = null);
+        MessageResult ShowQuestion(string question);
 
-        MessageResult ShowQuestion(string message, string caption, object owner);
+        MessageResult ShowQuestion(string question, string caption);
+
+        MessageResult ShowQuestion(string question, string caption, object owner);
 
         MessageResult ShowMessage(string message, string caption, PossibleResults buttons, MessageType type, MessageResult defaultResult, object owner = null);
     }
 
     /// <summary>
-    /// Keeps the messages it is given; a question or message is answered with <see cref="Answer"/>.
+    /// Keeps the errors it shows; a question or message answers <see cref="Answer"/>.
     /// </summary>
     public class ShowMessage : IShowMessage
     {
+        public List<string> Errors { get; } = new List<string>();
+
         public MessageResult Answer { get; set; } = MessageResult.No;
 
-        public List<string> Messages { get; } = new List<string>();
+        public void ShowError(string message, object owner = null)
+        {
+            lock (this.Errors)
+            {
+                this.Errors.Add(message);
+            }
+        }
 
-        public void ShowError(string message, string caption = null) => this.Keep(message);
+        public void ShowError(string message, string caption) => this.ShowError(message, (object)null);
 
-        public void ShowError(string message, object owner) => this.Keep(message);
+        public MessageResult ShowQuestion(string question) => this.Answer;
 
-        public MessageResult ShowQuestion(string message, string caption = null) => this.Keep(message);
+        public MessageResult ShowQuestion(string question, string caption) => this.Answer;
 
-        public MessageResult ShowQuestion(string message, string caption, object owner) => this.Keep(message);
+        public MessageResult ShowQuestion(string question, string caption, object owner) => this.Answer;
 
         MessageResult IShowMessage.ShowMessage(string message, string caption, PossibleResults buttons, MessageType type, MessageResult defaultResult, object owner)
-            => this.Keep(message);
-
-        private MessageResult Keep(string message)
-        {
-            lock (this.Messages)
-            {
-                this.Messages.Add(message);
-            }
-
-            return this.Answer;
-        }
+            => this.Answer;
     }
 
     /// <summary>

@@ -1,11 +1,9 @@
 namespace Sage.PL.FK.Api.Interfaces.Export
 {
     /// <summary>
-    /// Eksport drzewa kartoteki do Excela i PDF
+    /// Eksport drzewa kartoteki do Excela i PDF z parametrami okna
     /// </summary>
-    /// <typeparam name="TView">Widok drzewa</typeparam>
-    /// <typeparam name="TParameters">Parametry okna, opisane w nagłówku wydruku</typeparam>
-    public interface ITreeListCardIndexExport<in TView, in TParameters>
+    public interface ITreeListCardIndexExport<TView, TParameters>
     {
         void ExportToExcel(TView treeListView, TParameters parameters);
 

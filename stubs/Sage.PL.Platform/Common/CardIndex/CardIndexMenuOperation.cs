@@ -1,19 +1,13 @@
-// Stand-in for the host platform's card index menu item (Sage.PL.Common.Interfaces.CardIndex): a
-// command with its text, shortcut and sub-items.
+// Stand-in for the host's card index menu operation (Sage.PL.Common.Application.ViewModels.CardIndex):
+// an item of a card index's context menu with its command, hot key and sub-items.
 using System.Collections.Generic;
 using System.Windows.Input;
 
-namespace Sage.PL.Common.Interfaces.CardIndex
+namespace Sage.PL.Common.Application.ViewModels.CardIndex
 {
     public class CardIndexMenuOperation
     {
         public string HeaderInfo { get; set; }
-
-        public string InputGestureText { get; set; }
-
-        public KeyGesture HotKey { get; set; }
-
-        public ICommand Command { get; set; }
 
         public int Order { get; set; }
 
@@ -23,5 +17,11 @@ namespace Sage.PL.Common.Interfaces.CardIndex
         public int SecondLevel { get; set; }
 
         public List<CardIndexMenuOperation> CardIndexMenuOperations { get; set; }
+
+        public string InputGestureText { get; set; }
+
+        public KeyGesture HotKey { get; set; }
+
+        public ICommand Command { get; set; }
     }
 }
