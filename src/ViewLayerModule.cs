@@ -4,8 +4,10 @@ using System.IO;
 using AutoMapper;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
+using Prism.Events;
 using Prism.Ioc;
 using Prism.Modularity;
+using Sage.PL.App.Interfaces;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Metadata.API.Services;
@@ -134,6 +136,15 @@ namespace Sage.PL.FK.Api.ViewLayer
             containerRegistry.RegisterSingleton<IAccountsMarkersRPDService, AccountsMarkersRPDService>();
             containerRegistry.RegisterSingleton<IAccountsMarkersRPDUIService, AccountsMarkersRPDUIService>();
             containerRegistry.Register<ICardIndexPlugin<AccountsMarkersTreeRow>, AccountsMarkersCardIndexTopPluginViewModel>(nameof(AccountsMarkersCardIndexTopPluginViewModel));
+            // Model widoku drzewa tworzony wprost: kontener nie przegląda wtedy jego metod, których parametry (klawisze) należą do WPF
+            containerRegistry.Register(typeof(AccountsMarkersTreeViewModel), null, c => new AccountsMarkersTreeViewModel(c.Resolve<IAccountsMarkersTreeCardIndexRepository>(),
+                c.Resolve<IFactory<IMapper>>(), c.Resolve<IFKDictionaryElementsService>(), c.Resolve<IDateProvider>(), c.Resolve<IMetadataDTOGenericService>(),
+                c.Resolve<ILogger<AccountsMarkersTreeViewModel>>(), c.Resolve<ITelemetryLimitedService>(), c.Resolve<IAccountJpkMarkersRepository>(), c.Resolve<IEventsDispatcher>()));
+            RegisterView(containerRegistry, nameof(AccountsMarkersTreeCardIndexView), c => new AccountsMarkersTreeCardIndexView(c.Resolve<AccountsMarkersTreeViewModel>(),
+                c.Resolve<IAccountsMarkersTreeCardIndexRepository>(), c.Resolve<IEventAggregator>(), c.Resolve<IFactory<IMapper>>(), c.Resolve<TreeViewLayoutManagerViewModel>(),
+                c.Resolve<IAccountsMarkersViewUIService>(), c.Resolve<ILogger<AccountsMarkersTreeCardIndexView>>(), c.Resolve<IShowMessage>(), c.Resolve<IApplicationInfo>(),
+                c.Resolve<JpkMarkersTreeListCardIndexExport>()));
+            RegisterView(containerRegistry, nameof(AccountsMarkersRPDView), c => c.Resolve<AccountsMarkersRPDView>());
         }
 
         public void OnInitialized(IContainerProvider containerProvider)

@@ -400,6 +400,31 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
             }
         }
 
+        /// <summary>
+        /// Wpisuje nadane znaczniki (Znacznik1 i Znacznik2 albo PD; null - bez zmian) do wierszy węzłów, odświeża ich opisy i wiersze
+        /// </summary>
+        private void UpdateAndRefreshNodes(((string jpkMarkerKR1, string jpkMarkerKR2, string jpkMarkerPD) markers, JpkMarkersType jpkMarkersType) assigned, List<TreeListNode> nodes)
+        {
+            foreach (TreeListNode node in nodes)
+            {
+                if (node.Content is AccountsMarkersTreeRow row)
+                {
+                    if (assigned.jpkMarkersType == JpkMarkersType.PD)
+                    {
+                        row.JpkMarkerPD = assigned.markers.jpkMarkerPD ?? row.JpkMarkerPD;
+                    }
+                    else
+                    {
+                        row.JpkMarkerKR1 = assigned.markers.jpkMarkerKR1 ?? row.JpkMarkerKR1;
+                        row.JpkMarkerKR2 = assigned.markers.jpkMarkerKR2 ?? row.JpkMarkerKR2;
+                    }
+
+                    _treeViewModel.SetMarkersDescriptions(row);
+                    GetTreeListControl().RefreshRow(node.RowHandle);
+                }
+            }
+        }
+
         private void TreeViewModel_ErrorOccured(object sender, MessageEventArgs e)
         {
             _showMessage.ShowError(e.Message, _applicationInfo.ProductNameWithLine);
@@ -407,6 +432,12 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
         private void AccountsMarkersTreeCardIndexView_Loaded(object sender, RoutedEventArgs e)
         {
             _treeViewModel.LoadSettingsJPK_KR_PD(false);
+            cancelAllManualExpandingProcessTokenSource ??= new CancellationTokenSource();
+            if (Sage.PL.Common.Styles.Generic.Commons.VisualTreeExtensions.WalkDown(this.FindAncestor<CardIndexView>() ?? (DependencyObject)this, false, d => d is TreeLayoutManager) is TreeLayoutManager layoutManager)
+            {
+                layoutManager.LayoutChanged -= OnLayoutChanged;
+                layoutManager.LayoutChanged += OnLayoutChanged;
+            }
         }
 
         private void AccountsMarkersTreeCardIndexView_Unloaded(object sender, RoutedEventArgs e)

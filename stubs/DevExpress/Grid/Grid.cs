@@ -49,6 +49,10 @@ namespace DevExpress.Xpf.Grid
 
         public object Header { get; set; }
 
+        public bool ReadOnly { get; set; }
+
+        public bool Visible { get; set; } = true;
+
         public BaseEditSettings EditSettings { get; set; }
 
         public ColumnSortOrder SortOrder { get; set; }
@@ -141,9 +145,95 @@ namespace DevExpress.Xpf.Grid
     /// </summary>
     public class TableView : Control
     {
+        public static readonly DependencyProperty AllowEditingProperty = DependencyProperty.Register(nameof(AllowEditing), typeof(bool), typeof(TableView));
+
         internal GridControl Owner { get; set; }
 
         public string SearchString { get; set; }
+
+        public bool AllowEditing
+        {
+            get => (bool)this.GetValue(AllowEditingProperty);
+            set => this.SetValue(AllowEditingProperty, value);
+        }
+
+        public bool ShowGroupPanel { get; set; }
+
+        public Style PrintCellStyle { get; set; }
+
+        /// <summary>
+        /// The editor open in the focused cell; null when none is.
+        /// </summary>
+        public BaseEdit ActiveEditor { get; private set; }
+
+        public event CellValueChangedEventHandler CellValueChanging;
+
+        public event RowDoubleClickEventHandler RowDoubleClick;
+
+        public event ShowingEditorEventHandler ShowingEditor;
+
+        /// <summary>
+        /// Opens the editor of the current column's settings in the focused cell, unless a handler cancels it or editing is off.
+        /// </summary>
+        public void ShowEditor()
+        {
+            var args = new ShowingEditorEventArgs();
+            this.ShowingEditor?.Invoke(this, args);
+            GridColumn column = this.Owner.CurrentColumn;
+            if (args.Cancel || !this.AllowEditing || column == null || column.ReadOnly)
+            {
+                return;
+            }
+
+            this.ActiveEditor = column.EditSettings is SpinEditSettings ? new SpinEdit() : new BaseEdit();
+            this.ActiveEditor.EditValue = this.Owner.GetCellValue(this.FocusedRowHandle, column.FieldName);
+        }
+
+        /// <summary>
+        /// Writes the editor's value to the focused row's field of the current column.
+        /// </summary>
+        public void PostEditor()
+        {
+            object row = this.Owner.GetRow(this.FocusedRowHandle);
+            var property = row?.GetType().GetProperty(this.Owner.CurrentColumn?.FieldName ?? string.Empty);
+            if (this.ActiveEditor != null && property != null)
+            {
+                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                property.SetValue(row, this.ActiveEditor.EditValue == null ? null : Convert.ChangeType(this.ActiveEditor.EditValue, type));
+            }
+        }
+
+        /// <summary>
+        /// The user typed a value in the cell: raises <see cref="CellValueChanging"/>.
+        /// </summary>
+        public void RaiseCellValueChanging(object value)
+        {
+            object oldValue = this.ActiveEditor?.EditValue;
+            if (this.ActiveEditor != null)
+            {
+                this.ActiveEditor.EditValue = value;
+            }
+
+            this.CellValueChanging?.Invoke(this, new CellValueChangedEventArgs(this.FocusedRowHandle, this.Owner.CurrentColumn, value, oldValue));
+        }
+
+        public void RaiseRowDoubleClick(GridViewHitInfoBase hitInfo) => this.RowDoubleClick?.Invoke(this, new RowDoubleClickEventArgs(hitInfo));
+
+        /// <summary>
+        /// Writes the shown columns' headers and the rows' values, a line each with a tab between cells.
+        /// </summary>
+        public void ExportToXlsx(System.IO.Stream stream, DevExpress.XtraPrinting.XlsxExportOptionsEx options)
+        {
+            var columns = this.Owner.Columns.Where(c => c.Visible).ToList();
+            var writer = new System.IO.StreamWriter(stream);
+            writer.WriteLine(string.Join("\t", columns.Select(c => c.Header ?? c.FieldName)));
+            for (int handle = 0; handle < this.Owner.VisibleRowCount; handle++)
+            {
+                writer.WriteLine(string.Join("\t", columns.Select(c => this.Owner.GetCellValue(handle, c.FieldName))));
+            }
+
+            writer.Flush();
+        }
 
         public DefaultBoolean AllowFilterEditor { get; set; }
 
@@ -262,6 +352,43 @@ namespace DevExpress.Xpf.Grid
 
         public event BeforeLoadLayoutEventHandler BeforeLoadLayout;
 
+        public event CopyingToClipboardEventHandler CopyingToClipboard;
+
+        public event SelectedItemChangedEventHandler SelectedItemChanged;
+
+        public GridColumn CurrentColumn { get; set; }
+
+        /// <summary>
+        /// The selected rows.
+        /// </summary>
+        public List<object> SelectedItems => this.SelectedRowHandles.Select(this.GetRow).ToList();
+
+        public object GetFocusedRow() => this.CurrentItem;
+
+        public object GetCellValue(int rowHandle, string fieldName)
+        {
+            object row = this.GetRow(rowHandle);
+            return row?.GetType().GetProperty(fieldName ?? string.Empty)?.GetValue(row);
+        }
+
+        public void RefreshData()
+        {
+        }
+
+        /// <summary>
+        /// Copies the selected rows; a <see cref="CopyingToClipboard"/> handler that marks the copy handled does it itself.
+        /// </summary>
+        public void CopyToClipboard()
+        {
+            var args = new CopyingToClipboardEventArgs();
+            this.CopyingToClipboard?.Invoke(this, args);
+            if (!args.Handled)
+            {
+                Clipboard.SetText(string.Join(Environment.NewLine, this.SelectedRowHandles.Select(h => string.Join("\t",
+                    this.Columns.Where(c => c.Visible).Select(c => this.GetCellValue(h, c.FieldName))))));
+            }
+        }
+
         public event CurrentItemChangedEventHandler CurrentItemChanged;
 
         /// <summary>
@@ -300,7 +427,9 @@ namespace DevExpress.Xpf.Grid
         {
             if (!this.SelectedRowHandles.Contains(rowHandle))
             {
+                object oldItem = this.SelectedItems.FirstOrDefault();
                 this.SelectedRowHandles.Add(rowHandle);
+                this.SelectedItemChanged?.Invoke(this, new SelectedItemChangedEventArgs(oldItem, this.GetRow(rowHandle)));
             }
         }
 

@@ -15,19 +15,46 @@ using DevExpress.XtraPrinting.Native;
 namespace DevExpress.Xpf.Printing
 {
     /// <summary>
-    /// Prints a tree list: its shown rows as the columns show them, and its total summaries.
+    /// A part of a printed document.
     /// </summary>
-    public class PrintableControlLink
+    public abstract class TemplatedLink
     {
+        internal abstract IEnumerable<string> Lines();
+    }
+
+    /// <summary>
+    /// Prints a tree list (its shown rows as the columns show them, and its total summaries) or a grid (its rows).
+    /// </summary>
+    public class PrintableControlLink : TemplatedLink
+    {
+        private readonly TableView tableView;
+
         public PrintableControlLink(TreeListView view)
         {
             this.View = view;
         }
 
+        public PrintableControlLink(TableView view)
+        {
+            this.tableView = view;
+        }
+
         public TreeListView View { get; }
 
-        internal IEnumerable<string> Lines()
+        internal override IEnumerable<string> Lines()
         {
+            if (this.tableView != null)
+            {
+                var stream = new MemoryStream();
+                this.tableView.ExportToXlsx(stream, null);
+                foreach (string line in System.Text.Encoding.UTF8.GetString(stream.ToArray()).Split(new[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries))
+                {
+                    yield return line;
+                }
+
+                yield break;
+            }
+
             var control = this.View.Owner;
             var columns = control.Columns.Shown().ToList();
             yield return string.Join("\t", columns.Select(c => c.Header ?? c.FieldName));
@@ -49,9 +76,9 @@ namespace DevExpress.Xpf.Printing
 
     public class CompositeLink
     {
-        private readonly List<PrintableControlLink> links;
+        private readonly List<TemplatedLink> links;
 
-        public CompositeLink(IEnumerable<PrintableControlLink> links)
+        public CompositeLink(IEnumerable<TemplatedLink> links)
         {
             this.links = links.ToList();
         }

@@ -7,16 +7,6 @@ using DevExpress.XtraReports.UI;
 
 namespace DevExpress.XtraPrinting
 {
-    public enum DocumentBandKind
-    {
-        PageHeader,
-        ReportHeader,
-        Detail,
-        DetailReport,
-        ReportFooter,
-        PageFooter
-    }
-
     public class PrintingSystemBase
     {
         public PrintingDocument PrintingDocument { get; } = new PrintingDocument();
@@ -33,6 +23,16 @@ namespace DevExpress.XtraPrinting
 namespace DevExpress.XtraPrinting.Native
 {
     using DevExpress.XtraPrinting;
+
+    public enum DocumentBandKind
+    {
+        PageHeader,
+        ReportHeader,
+        Detail,
+        DetailReport,
+        ReportFooter,
+        PageFooter
+    }
 
     public class PrintingDocument
     {

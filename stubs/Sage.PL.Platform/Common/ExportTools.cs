@@ -54,7 +54,7 @@ namespace Sage.PL.Common.Tools
         /// <summary>
         /// The version as "major.minor.build" (e.g. "2025.1.3" for "2025.1.3.0").
         /// </summary>
-        public static string GetReadableVersion(string version)
+        public static string GetReadableVersion(this string version)
             => Version.TryParse(version, out Version parsed) ? parsed.ToString(parsed.Build < 0 ? 2 : 3) : version;
     }
 }

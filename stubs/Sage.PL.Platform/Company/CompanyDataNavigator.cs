@@ -18,7 +18,7 @@ namespace Sage.PL.Company.Interfaces.DTO
         public string ApartmentNo { get; set; }
     }
 
-    public class CompanyDataDTO
+    public class CompanyData
     {
         public string Name { get; set; }
 
@@ -35,14 +35,14 @@ namespace Sage.PL.Company.Interfaces.Repositories
         /// <summary>
         /// The company's data valid on the date.
         /// </summary>
-        CompanyDataDTO GetCompanyData(DateTime date);
+        CompanyData GetCompanyData(DateTime date);
     }
 
     public class CompanyDataNavigator : ICompanyDataNavigator
     {
-        public CompanyDataDTO CompanyData { get; set; } = new CompanyDataDTO();
+        public CompanyData CompanyData { get; set; } = new CompanyData();
 
-        public CompanyDataDTO GetCompanyData(DateTime date) => this.CompanyData;
+        public CompanyData GetCompanyData(DateTime date) => this.CompanyData;
     }
 }
 

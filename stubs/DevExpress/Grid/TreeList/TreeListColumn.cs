@@ -21,6 +21,8 @@ namespace DevExpress.Xpf.Grid
 
         public object Header { get; set; }
 
+        public object HeaderCaption => this.Header;
+
         public UnboundColumnType UnboundType { get; set; }
 
         public FilterPopupMode FilterPopupMode { get; set; }

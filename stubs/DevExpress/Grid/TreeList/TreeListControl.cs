@@ -113,6 +113,26 @@ namespace DevExpress.Xpf.Grid
 
         public int FindRow(object row) => this.view.GetNodeByContent(row)?.RowHandle ?? InvalidRowHandle;
 
+        /// <summary>
+        /// The handle of the first shown row whose field holds the value; <see cref="DataControlBase.InvalidRowHandle"/> when none does.
+        /// </summary>
+        public int FindRowByValue(string fieldName, object value)
+            => this.view.ShownNodes().FirstOrDefault(n => Equals(n.Content?.GetType().GetProperty(fieldName)?.GetValue(n.Content), value))?.RowHandle ?? InvalidRowHandle;
+
+        /// <summary>
+        /// The focused node's row.
+        /// </summary>
+        public object CurrentItem => this.view.FocusedNode?.Content;
+
+        public int VisibleRowCount => this.view.ShownNodes().Count();
+
+        /// <summary>
+        /// Nothing is drawn: a row shows its values as they are.
+        /// </summary>
+        public void RefreshRow(int rowHandle)
+        {
+        }
+
         public void ClearColumnFilter(TreeListColumn column) => this.ClearColumnFilter(column.FieldName);
 
         #region Selection

@@ -71,25 +71,4 @@ namespace DevExpress.Xpf.Grid
     }
 
     public delegate void TreeListSelectionChangedEventHandler(object sender, TreeListSelectionChangedEventArgs e);
-
-    /// <summary>
-    /// Where a point of the view lies; nothing is drawn, so only the row is known.
-    /// </summary>
-    public class TreeListViewHitInfo
-    {
-        public TreeListViewHitInfo(int rowHandle)
-        {
-            this.RowHandle = rowHandle;
-        }
-
-        public int RowHandle { get; }
-
-        public bool InRow => this.RowHandle >= 0;
-
-        public bool InNodeExpandButton { get; set; }
-
-        public bool InNodeIndent { get; set; }
-
-        public bool InNodeCheckbox { get; set; }
-    }
 }

@@ -45,7 +45,13 @@ namespace DevExpress.Xpf.Grid
 
         public bool ShowTotalSummary { get; set; }
 
-        public bool ShowAutoFilterRow { get; set; }
+        public static readonly DependencyProperty ShowAutoFilterRowProperty = DependencyProperty.Register(nameof(ShowAutoFilterRow), typeof(bool), typeof(TreeListView));
+
+        public bool ShowAutoFilterRow
+        {
+            get => (bool)this.GetValue(ShowAutoFilterRowProperty);
+            set => this.SetValue(ShowAutoFilterRowProperty, value);
+        }
 
         public TreeListFilteringMode FilteringMode { get; set; }
 
@@ -194,6 +200,25 @@ namespace DevExpress.Xpf.Grid
         {
             var node = (element as FrameworkElement)?.DataContext is object row ? this.GetNodeByContent(row) : null;
             return new TreeListViewHitInfo(node?.RowHandle ?? DataControlBase.InvalidRowHandle);
+        }
+
+        /// <summary>
+        /// Nothing is drawn, so no point lies on a row.
+        /// </summary>
+        public TreeListViewHitInfo CalcHitInfo(Point point) => new TreeListViewHitInfo(DataControlBase.InvalidRowHandle);
+
+        /// <summary>
+        /// Nothing is drawn: no row needs scrolling to.
+        /// </summary>
+        public void ScrollIntoView(int rowHandle)
+        {
+        }
+
+        /// <summary>
+        /// There is no printer: nothing is printed.
+        /// </summary>
+        public void Print()
+        {
         }
 
         public void RaiseNodeCheckStateChanged(TreeListNode node) => this.NodeCheckStateChanged?.Invoke(this, new TreeListNodeEventArgs(node));

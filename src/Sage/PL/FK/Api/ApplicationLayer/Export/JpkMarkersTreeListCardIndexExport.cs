@@ -22,6 +22,7 @@ using Sage.PL.FK.Api.Interfaces.Metadata.DTO;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.ViewLayer.Reports;
 using Sage.PL.FK.Api.ViewLayer.Views;
+using Sage.PL.Users.Interfaces.Services;
 
 namespace Sage.PL.FK.Api.ApplicationLayer.Export
 {
