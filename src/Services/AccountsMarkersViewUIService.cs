@@ -158,7 +158,13 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
 
         private static Window ParametersWindow()
         {
-            return Application.Current?.Windows.OfType<Window>().FirstOrDefault(x => x.Name == ParametersWindowName);
+            foreach (Window window in Application.Current?.Windows ?? new WindowCollection())
+            {
+                if (window.Name == ParametersWindowName)
+                    return window;
+            }
+
+            return null;
         }
     }
 }

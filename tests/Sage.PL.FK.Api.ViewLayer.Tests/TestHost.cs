@@ -38,6 +38,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests
             container.RegisterInstance<ITelemetryLimitedService>(telemetry);
             container.RegisterInstance<IMetadataDTOGenericService>(new MetadataDTOGenericService());
             container.RegisterInstance<IEventsDispatcher>(new EventsDispatcher());
+            container.RegisterInstance<IApplicationInfo>(new HostApplicationInfo());
+            container.RegisterInstance<IApplicationFolders>(new ApplicationFolders());
             container.RegisterInstance<IServiceFactory>(new ServiceFactory());
             container.RegisterInstance<IPopupUIService>(new PopupUIService());
             container.RegisterInstance<IShellNavigator>(new ShellNavigator());

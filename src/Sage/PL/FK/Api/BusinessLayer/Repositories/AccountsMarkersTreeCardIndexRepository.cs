@@ -35,7 +35,8 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         {
             short yearId = this.dateProvider.GetCurrentYearId();
             int id = 1;
-            return this.companyData.ReadAccounts(yearId).Where(a => IsParent(parentRow.Account, a)).Select(a => this.Row(yearId, a, id++, parentRow.Id)).ToList();
+            List<string> plan = this.companyData.ReadAccounts(yearId);
+            return plan.Where(a => IsParent(plan, parentRow.Account, a)).Select(a => this.Row(yearId, a, id++, parentRow.Id)).ToList();
         }
 
         public List<AccountsMarkersCardIndexDTO> ReadMainAndChildRowsWithAssignedPositionAsList(AccountsMarkersParameters parameters, bool isOverrideKRMarkersEnabled)
@@ -50,7 +51,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             var rows = new List<AccountsMarkersCardIndexDTO>();
             foreach (string account in shown)
             {
-                AccountsMarkersCardIndexDTO parent = rows.LastOrDefault(r => IsParent(r.Account, account));
+                AccountsMarkersCardIndexDTO parent = rows.LastOrDefault(r => IsUnder(r.Account, account));
                 rows.Add(this.Row(yearId, account, rows.Count + 1, parent?.Id));
             }
 
@@ -116,7 +117,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
                 AccountType = markers.AccountType,
                 AccountSubtype = markers.AccountSubtype,
                 IsDictionary = markers.IsDictionary,
-                LastLevel = !plan.Any(a => IsParent(account, a)),
+                LastLevel = !plan.Any(a => IsUnder(account, a)),
                 NonTaxAccount = markers.NonTaxAccount,
                 JpkMarkerKR1 = markers.JpkMarkerKR1,
                 JpkMarkerKR2 = markers.JpkMarkerKR2,
@@ -150,11 +151,11 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         }
 
         /// <summary>
-        /// Czy konto jest kontem podrzędnym pierwszego poziomu konta nadrzędnego (np. 201-1 dla 201)
+        /// Czy konto jest najbliższym w planie kont kontem podrzędnym konta nadrzędnego (np. 201-1 dla 201, 401-1-1 dla 401 bez konta 401-1)
         /// </summary>
-        private static bool IsParent(string parent, string account)
+        private static bool IsParent(List<string> plan, string parent, string account)
         {
-            return IsUnder(parent, account) && account.IndexOf('-', parent.Length + 1) < 0;
+            return IsUnder(parent, account) && !plan.Any(between => IsUnder(parent, between) && IsUnder(between, account));
         }
     }
 }

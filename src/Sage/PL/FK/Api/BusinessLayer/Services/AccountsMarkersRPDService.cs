@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
@@ -59,7 +60,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
                 yield return new RPDCalculatedAmountDTO
                 {
                     Symbol = position.Symbol,
-                    CalculatedAmount = records.Where(r => accounts.Any(a => r.Account == a || r.Account.StartsWith(a + "-"))).Sum(r => r.DebitAmount - r.CreditAmount)
+                    CalculatedAmount = Math.Abs(records.Where(r => accounts.Any(a => r.Account == a || r.Account.StartsWith(a + "-"))).Sum(r => r.DebitAmount - r.CreditAmount))
                 };
             }
         }

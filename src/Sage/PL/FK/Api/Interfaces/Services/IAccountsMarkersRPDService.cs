@@ -24,7 +24,7 @@ namespace Sage.PL.FK.Api.Interfaces.Services
         void SaveRPDNote(short yearId, string symbol, string note, bool isImportant);
 
         /// <summary>
-        /// Kwoty pozycji RPD: saldo obrotów roku (Wn - Ma) kont oznaczonych znacznikiem PD pozycji i ich kont podrzędnych
+        /// Kwoty pozycji RPD: wartość salda obrotów roku (Wn - Ma) kont oznaczonych znacznikiem PD pozycji i ich kont podrzędnych
         /// </summary>
         /// <param name="includeBufferData">Z zapisami w buforze</param>
         IEnumerable<RPDCalculatedAmountDTO> GetRPDCalculatedAmounts(int yearId, bool includeBufferData);
