@@ -8,6 +8,7 @@ using Prism.Events;
 using Prism.Ioc;
 using Prism.Modularity;
 using Sage.PL.App.Interfaces;
+using Sage.PL.App.Interfaces.Services;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Metadata.API.Services;
@@ -136,10 +137,14 @@ namespace Sage.PL.FK.Api.ViewLayer
             containerRegistry.RegisterSingleton<IAccountsMarkersRPDService, AccountsMarkersRPDService>();
             containerRegistry.RegisterSingleton<IAccountsMarkersRPDUIService, AccountsMarkersRPDUIService>();
             containerRegistry.Register<ICardIndexPlugin<AccountsMarkersTreeRow>, AccountsMarkersCardIndexTopPluginViewModel>(nameof(AccountsMarkersCardIndexTopPluginViewModel));
-            // Model widoku drzewa tworzony wprost: kontener nie przegląda wtedy jego metod, których parametry (klawisze) należą do WPF
+            // Model widoku drzewa tworzony wprost (kontener nie przegląda wtedy jego metod, których parametry (klawisze) należą do WPF), z menedżerem zdarzeń
             containerRegistry.Register(typeof(AccountsMarkersTreeViewModel), null, c => new AccountsMarkersTreeViewModel(c.Resolve<IAccountsMarkersTreeCardIndexRepository>(),
                 c.Resolve<IFactory<IMapper>>(), c.Resolve<IFKDictionaryElementsService>(), c.Resolve<IDateProvider>(), c.Resolve<IMetadataDTOGenericService>(),
-                c.Resolve<ILogger<AccountsMarkersTreeViewModel>>(), c.Resolve<ITelemetryLimitedService>(), c.Resolve<IAccountJpkMarkersRepository>(), c.Resolve<IEventsDispatcher>()));
+                c.Resolve<ILogger<AccountsMarkersTreeViewModel>>(), c.Resolve<ITelemetryLimitedService>(), c.Resolve<IAccountJpkMarkersRepository>(), c.Resolve<IEventsDispatcher>())
+                {
+                    // Widok subskrybuje zdarzenia modelu już w konstruktorze
+                    SignalManager = new EventPubSubManager(c.Resolve<IEventAggregator>())
+                });
             RegisterView(containerRegistry, nameof(AccountsMarkersTreeCardIndexView), c => new AccountsMarkersTreeCardIndexView(c.Resolve<AccountsMarkersTreeViewModel>(),
                 c.Resolve<IAccountsMarkersTreeCardIndexRepository>(), c.Resolve<IEventAggregator>(), c.Resolve<IFactory<IMapper>>(), c.Resolve<TreeViewLayoutManagerViewModel>(),
                 c.Resolve<IAccountsMarkersViewUIService>(), c.Resolve<ILogger<AccountsMarkersTreeCardIndexView>>(), c.Resolve<IShowMessage>(), c.Resolve<IApplicationInfo>(),

@@ -69,7 +69,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Markers
             settings.UnitType.Value = "KR_FULL";
             settings.OverrideKRMarkers.Value = overrideKRMarkers;
             ((MetadataDTOGenericService)this.host.Resolve<IMetadataDTOGenericService>()).Write(settings, 2);
-            var tree = this.host.Attach(this.host.Resolve<AccountsMarkersTreeViewModel>());
+            var tree = this.host.Resolve<AccountsMarkersTreeViewModel>();
             tree.LoadSettingsJPK_KR_PD(false);
             return tree;
         }
