@@ -132,7 +132,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
         internal AccountJpkMarkersViewModel CreateAccountJpkMarkersViewModel(bool isPD, AccountsArgs accountsArgs)
         {
             this.metadataDTOService.Read(out JPK_KR_PD_Settings settings, this.dateProvider.GetCurrentYearId(),
-                new Dictionary<string, object> { ["ModuleCode"] = ApplicationInfo.ModuleCode });
+                new Dictionary<string, object> { ["ModuleCode"] = Api.Interfaces.ApplicationInfo.ModuleCode });
             var viewModel = this.container.Resolve<AccountJpkMarkersViewModel>();
             viewModel.MarkerType = isPD ? JpkMarkerType.PD : accountsArgs.AccountSubtype != 0 ? JpkMarkerType.Position2 : JpkMarkerType.Position1;
             viewModel.UnitType = accountsArgs.UnitType;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Sage.PL.FK.Api.ViewLayer.Interfaces.Events
 {
     /// <summary>
-    /// Zapisano konta nieujmowane w podatku: numery kont dodanych i usuniętych
+    /// Zapisano listę kont niepodatkowych: numery kont dodanych i usuniętych
     /// </summary>
     public class NonTaxAccountsChangedEvent
     {

@@ -1,9 +1,6 @@
 // Stand-in for the DevExpress docking (DevExpress.Xpf.Docking): the layout manager, groups and
 // panels only hold their content; nothing docks.
 using System.Windows.Controls;
-using System.Windows.Markup;
-
-[assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/docking", "DevExpress.Xpf.Docking")]
 
 namespace DevExpress.Xpf.Docking
 {

@@ -4,11 +4,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
-using DevExpress.Xpf.Core.Serialization;
 using DevExpress.Data;
 using DevExpress.Data.Filtering;
 using DevExpress.Utils;
@@ -31,6 +32,21 @@ namespace DevExpress.Xpf.Grid
         Cell
     }
 
+    public enum ShowFilterPanelMode
+    {
+        Default,
+        ShowAlways,
+        Never
+    }
+
+    public enum AutoGenerateColumnsMode
+    {
+        None,
+        AddNew,
+        KeepOld,
+        RemoveOld
+    }
+
     public enum ShowSearchPanelMode
     {
         Default,
@@ -39,21 +55,51 @@ namespace DevExpress.Xpf.Grid
         Never
     }
 
-    public class GridColumn
+    public class GridColumn : ColumnBase
     {
         private int sortIndex = -1;
 
         internal GridControl Owner { get; set; }
 
-        public string FieldName { get; set; }
+        /// <summary>
+        /// The value a column shows when it names no field.
+        /// </summary>
+        public System.Windows.Data.BindingBase Binding { get; set; }
+
+        public BaseEditSettings EditSettings { get; set; }
 
         public object Header { get; set; }
 
         public bool ReadOnly { get; set; }
 
+        public override object HeaderCaption => this.Header;
+
+        public GridColumnWidth Width { get; set; }
+
         public bool Visible { get; set; } = true;
 
-        public BaseEditSettings EditSettings { get; set; }
+        public DefaultBoolean AllowEditing { get; set; }
+
+        public DefaultBoolean AllowColumnFiltering { get; set; }
+
+        public Style PrintCellStyle { get; set; }
+
+        public Style PrintColumnHeaderStyle { get; set; }
+
+        /// <summary>
+        /// The column's place among the grid's visible columns; -1 when hidden.
+        /// </summary>
+        public int ActualVisibleIndex => this.Visible ? this.Owner?.Columns.Where(c => c.Visible).ToList().IndexOf(this) ?? -1 : -1;
+
+        /// <summary>
+        /// The grid's total summaries of the column with their values.
+        /// </summary>
+        public IList<GridTotalSummaryData> TotalSummaries => this.Owner?.TotalSummary.Where(s => s.FieldName == this.FieldName)
+            .Select(s => new GridTotalSummaryData { Item = s, Value = this.Owner.GetTotalSummaryValue(s) }).ToList() ?? new List<GridTotalSummaryData>();
+
+        public ColumnSortMode SortMode { get; set; }
+
+        public DataTemplate CellTemplate { get; set; }
 
         public ColumnSortOrder SortOrder { get; set; }
 
@@ -157,10 +203,6 @@ namespace DevExpress.Xpf.Grid
             set => this.SetValue(AllowEditingProperty, value);
         }
 
-        public bool ShowGroupPanel { get; set; }
-
-        public Style PrintCellStyle { get; set; }
-
         /// <summary>
         /// The editor open in the focused cell; null when none is.
         /// </summary>
@@ -222,10 +264,10 @@ namespace DevExpress.Xpf.Grid
         /// <summary>
         /// Writes the shown columns' headers and the rows' values, a line each with a tab between cells.
         /// </summary>
-        public void ExportToXlsx(System.IO.Stream stream, DevExpress.XtraPrinting.XlsxExportOptionsEx options)
+        public void ExportToXlsx(Stream stream, DevExpress.XtraPrinting.XlsxExportOptionsEx options)
         {
             var columns = this.Owner.Columns.Where(c => c.Visible).ToList();
-            var writer = new System.IO.StreamWriter(stream);
+            var writer = new StreamWriter(stream);
             writer.WriteLine(string.Join("\t", columns.Select(c => c.Header ?? c.FieldName)));
             for (int handle = 0; handle < this.Owner.VisibleRowCount; handle++)
             {
@@ -234,6 +276,34 @@ namespace DevExpress.Xpf.Grid
 
             writer.Flush();
         }
+
+        public bool AllowPerPixelScrolling { get; set; }
+
+        public bool AutoWidth { get; set; }
+
+        public bool ShowGroupPanel { get; set; }
+
+        public bool ShowIndicator { get; set; }
+
+        public bool ShowHorizontalLines { get; set; }
+
+        public bool ShowVerticalLines { get; set; }
+
+        public bool PrintAutoWidth { get; set; }
+
+        public Style PrintCellStyle { get; set; }
+
+        public Style PrintColumnHeaderStyle { get; set; }
+
+        public bool AllowColumnFiltering { get; set; }
+
+        public bool ShowAutoFilterRow { get; set; }
+
+        public ShowFilterPanelMode ShowFilterPanelMode { get; set; }
+
+        public bool ShowSearchPanelCloseButton { get; set; }
+
+        public bool ShowCheckBoxSelectorColumn { get; set; }
 
         public DefaultBoolean AllowFilterEditor { get; set; }
 
@@ -253,9 +323,25 @@ namespace DevExpress.Xpf.Grid
 
         public event FilterPopupEventHandler ShowFilterPopup;
 
+        public event GridRowValidationEventHandler ValidateRow;
+
+        /// <summary>
+        /// Ends a cell edit; the stand-in opens no editor, so there is nothing to commit.
+        /// </summary>
+        public void CommitEditing()
+        {
+        }
+
         public void MoveNextRow() => this.FocusedRowHandle = Math.Min(this.FocusedRowHandle + 1, this.Owner.VisibleRowCount - 1);
 
         public void RaiseShowFilterPopup(PopupBaseEdit edit) => this.ShowFilterPopup?.Invoke(this, new FilterPopupEventArgs(edit));
+
+        /// <summary>
+        /// Ends the cell edit; the edited value is already in the row.
+        /// </summary>
+        public void CloseEditor()
+        {
+        }
     }
 
     /// <summary>
@@ -269,14 +355,109 @@ namespace DevExpress.Xpf.Grid
 
         private readonly Dictionary<string, string> columnFilters = new Dictionary<string, string>();
 
-        public IEnumerable ItemsSource { get; set; }
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
+            nameof(ItemsSource), typeof(IEnumerable), typeof(DataControlBase),
+            new PropertyMetadata(null, (d, e) => ((DataControlBase)d).ItemsSourceChanged?.Invoke(d, new ItemsSourceChangedEventArgs(e.OldValue, e.NewValue))));
+
+        public static readonly DependencyProperty SelectedItemsProperty = DependencyProperty.Register(
+            nameof(SelectedItems), typeof(IList), typeof(DataControlBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedItemsChanged));
+
+        public static readonly DependencyProperty CurrentItemProperty = DependencyProperty.Register(
+            nameof(CurrentItem), typeof(object), typeof(DataControlBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        public IEnumerable ItemsSource
+        {
+            get => (IEnumerable)this.GetValue(ItemsSourceProperty);
+            set => this.SetValue(ItemsSourceProperty, value);
+        }
 
         /// <summary>
-        /// The column filters joined into one criterion.
+        /// The selected rows; a change to the list raises <see cref="SelectionChanged"/>.
+        /// </summary>
+        public IList SelectedItems
+        {
+            get => (IList)this.GetValue(SelectedItemsProperty);
+            set => this.SetValue(SelectedItemsProperty, value);
+        }
+
+        public object CurrentItem
+        {
+            get => this.GetValue(CurrentItemProperty);
+            set => this.SetValue(CurrentItemProperty, value);
+        }
+
+        /// <summary>
+        /// The value of the current row's cell in the current column, when it has been set.
+        /// </summary>
+        public object CurrentCellValue { get; set; }
+
+        public event ItemsSourceChangedEventHandler ItemsSourceChanged;
+
+        public event GridSelectionChangedEventHandler SelectionChanged;
+
+        public event CustomColumnSortEventHandler CustomColumnSort;
+
+        public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText;
+
+        /// <summary>
+        /// Writes the columns' field names in their order.
+        /// </summary>
+        public void SaveLayoutToStream(Stream stream)
+        {
+            new XElement("Layout", this.GetColumns().Select(c => new XElement("Column", new XAttribute("FieldName", c.FieldName ?? string.Empty)))).Save(stream);
+        }
+
+        /// <summary>
+        /// Puts the columns named in a saved layout in its order; other columns follow.
+        /// </summary>
+        public void RestoreLayoutFromStream(Stream stream)
+        {
+            List<string> order = XElement.Load(stream).Elements("Column").Select(c => (string)c.Attribute("FieldName")).ToList();
+            if (this.GetColumns() is ObservableCollection<GridColumn> columns)
+            {
+                foreach (GridColumn column in columns.Where(c => order.Contains(c.FieldName)).OrderBy(c => order.IndexOf(c.FieldName)).ToList())
+                {
+                    columns.Move(columns.IndexOf(column), columns.Count - 1);
+                }
+            }
+        }
+
+        protected virtual IList<GridColumn> GetColumns() => new List<GridColumn>();
+
+        private static void OnSelectedItemsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var control = (DataControlBase)d;
+            if (e.OldValue is INotifyCollectionChanged oldItems)
+            {
+                oldItems.CollectionChanged -= control.OnSelectionChanged;
+            }
+
+            if (e.NewValue is INotifyCollectionChanged newItems)
+            {
+                newItems.CollectionChanged += control.OnSelectionChanged;
+            }
+
+            control.OnSelectionChanged(control, null);
+        }
+
+        private void OnSelectionChanged(object sender, NotifyCollectionChangedEventArgs e) => this.SelectionChanged?.Invoke(this, new GridSelectionChangedEventArgs());
+
+        /// <summary>
+        /// The column filters joined into one criterion; setting it replaces them all.
         /// </summary>
         public string FilterString
         {
             get => this.columnFilters.Values.Select(CriteriaOperator.Parse).Aggregate((CriteriaOperator)null, (all, next) => all & next)?.ToString() ?? string.Empty;
+            set
+            {
+                this.columnFilters.Clear();
+                if (!string.IsNullOrEmpty(value))
+                {
+                    this.columnFilters[string.Empty] = value;
+                }
+
+                this.FilterChanged?.Invoke(this, new RoutedEventArgs());
+            }
         }
 
         public event RoutedEventHandler FilterChanged;
@@ -306,21 +487,25 @@ namespace DevExpress.Xpf.Grid
     {
         private readonly List<GridColumn> sorted = new List<GridColumn>();
 
+        private TableView view;
+
         public GridControl()
         {
             this.Columns.CollectionChanged += (s, e) => this.Columns.ToList().ForEach(c => c.Owner = this);
-            this.View = new TableView();
+            this.view = new TableView { Owner = this };
         }
 
         public GridColumnCollection Columns { get; } = new GridColumnCollection();
 
+        public AutoGenerateColumnsMode AutoGenerateColumns { get; set; }
+
         public TableView View
         {
-            get => field;
+            get => this.view;
             set
             {
-                field = value;
-                value.Owner = this;
+                this.view = value;
+                this.view.Owner = this;
             }
         }
 
@@ -335,6 +520,13 @@ namespace DevExpress.Xpf.Grid
         public int TotalRowsCount => this.VisibleRowCount;
 
         public event RoutedEventHandler StartSorting;
+
+        /// <summary>
+        /// Reads the rows again; the stand-in keeps no copy of them, so it reads them when asked.
+        /// </summary>
+        public void RefreshData()
+        {
+        }
 
         /// <summary>
         /// The sum of the item's column over the rows; <c>null</c> when the item sums nothing.
@@ -352,18 +544,15 @@ namespace DevExpress.Xpf.Grid
 
         public event BeforeLoadLayoutEventHandler BeforeLoadLayout;
 
+        public event CurrentItemChangedEventHandler CurrentItemChanged;
+
         public event CopyingToClipboardEventHandler CopyingToClipboard;
 
         public event SelectedItemChangedEventHandler SelectedItemChanged;
 
         public GridColumn CurrentColumn { get; set; }
 
-        /// <summary>
-        /// The selected rows.
-        /// </summary>
-        public List<object> SelectedItems => this.SelectedRowHandles.Select(this.GetRow).ToList();
-
-        public object GetFocusedRow() => this.CurrentItem;
+        public object GetRow(int rowHandle) => rowHandle >= 0 && rowHandle < this.VisibleRowCount ? this.ItemsSource.Cast<object>().ElementAt(rowHandle) : null;
 
         public object GetCellValue(int rowHandle, string fieldName)
         {
@@ -371,37 +560,10 @@ namespace DevExpress.Xpf.Grid
             return row?.GetType().GetProperty(fieldName ?? string.Empty)?.GetValue(row);
         }
 
-        public void RefreshData()
-        {
-        }
-
-        /// <summary>
-        /// Copies the selected rows; a <see cref="CopyingToClipboard"/> handler that marks the copy handled does it itself.
-        /// </summary>
-        public void CopyToClipboard()
-        {
-            var args = new CopyingToClipboardEventArgs();
-            this.CopyingToClipboard?.Invoke(this, args);
-            if (!args.Handled)
-            {
-                Clipboard.SetText(string.Join(Environment.NewLine, this.SelectedRowHandles.Select(h => string.Join("\t",
-                    this.Columns.Where(c => c.Visible).Select(c => this.GetCellValue(h, c.FieldName))))));
-            }
-        }
-
-        public event CurrentItemChangedEventHandler CurrentItemChanged;
-
         /// <summary>
         /// The row under the view's focused row.
         /// </summary>
-        public object CurrentItem => this.GetRow(this.View.FocusedRowHandle);
-
-        /// <summary>
-        /// The handles of the selected rows.
-        /// </summary>
-        public List<int> SelectedRowHandles { get; } = new List<int>();
-
-        public object GetRow(int rowHandle) => rowHandle >= 0 && rowHandle < this.VisibleRowCount ? this.ItemsSource.Cast<object>().ElementAt(rowHandle) : null;
+        public object GetFocusedRow() => this.GetRow(this.View.FocusedRowHandle);
 
         /// <summary>
         /// The handle of the first row whose field holds the value; <see cref="DataControlBase.InvalidRowHandle"/> when there is none.
@@ -421,15 +583,24 @@ namespace DevExpress.Xpf.Grid
         {
         }
 
-        public void UnselectAll() => this.SelectedRowHandles.Clear();
+        public void UnselectAll() => this.SelectedItems?.Clear();
 
+        /// <summary>
+        /// Adds the row to the selected rows and raises <see cref="SelectedItemChanged"/>.
+        /// </summary>
         public void SelectItem(int rowHandle)
         {
-            if (!this.SelectedRowHandles.Contains(rowHandle))
+            object row = this.GetRow(rowHandle);
+            if (this.SelectedItems == null)
             {
-                object oldItem = this.SelectedItems.FirstOrDefault();
-                this.SelectedRowHandles.Add(rowHandle);
-                this.SelectedItemChanged?.Invoke(this, new SelectedItemChangedEventArgs(oldItem, this.GetRow(rowHandle)));
+                this.SelectedItems = new List<object>();
+            }
+
+            if (row != null && !this.SelectedItems.Contains(row))
+            {
+                object oldItem = this.SelectedItems.Count > 0 ? this.SelectedItems[0] : null;
+                this.SelectedItems.Add(row);
+                this.SelectedItemChanged?.Invoke(this, new SelectedItemChangedEventArgs(oldItem, row));
             }
         }
 
@@ -438,9 +609,23 @@ namespace DevExpress.Xpf.Grid
         /// </summary>
         public void FocusRow(int rowHandle)
         {
-            object oldItem = this.CurrentItem;
+            object oldItem = this.GetFocusedRow();
             this.View.FocusedRowHandle = rowHandle;
-            this.CurrentItemChanged?.Invoke(this, new CurrentItemChangedEventArgs(oldItem, this.CurrentItem));
+            this.CurrentItemChanged?.Invoke(this, new CurrentItemChangedEventArgs(oldItem, this.GetFocusedRow()));
+        }
+
+        /// <summary>
+        /// Copies the selected rows; a <see cref="CopyingToClipboard"/> handler that marks the copy handled does it itself.
+        /// </summary>
+        public void CopyToClipboard()
+        {
+            var args = new CopyingToClipboardEventArgs();
+            this.CopyingToClipboard?.Invoke(this, args);
+            if (!args.Handled)
+            {
+                Clipboard.SetText(string.Join(Environment.NewLine, (this.SelectedItems ?? new List<object>()).Cast<object>().Select(row => string.Join("\t",
+                    this.Columns.Where(c => c.Visible).Select(c => row.GetType().GetProperty(c.FieldName ?? string.Empty)?.GetValue(row))))));
+            }
         }
 
         /// <summary>
@@ -448,8 +633,8 @@ namespace DevExpress.Xpf.Grid
         /// </summary>
         public void SaveLayoutToXml(string path)
         {
-            new XElement("Layout", new XAttribute("Version", DXSerializer.GetLayoutVersion(this) ?? string.Empty),
-                this.Columns.Select(c => new XElement("Column", new XAttribute("FieldName", c.FieldName)))).Save(path);
+            new XElement("Layout", new XAttribute("Version", DevExpress.Xpf.Core.Serialization.DXSerializer.GetLayoutVersion(this) ?? string.Empty),
+                this.Columns.Select(c => new XElement("Column", new XAttribute("FieldName", c.FieldName ?? string.Empty)))).Save(path);
         }
 
         /// <summary>
@@ -457,22 +642,20 @@ namespace DevExpress.Xpf.Grid
         /// </summary>
         public void RestoreLayoutFromXml(string path)
         {
-            XElement layout = XElement.Load(path);
-            var args = new BeforeLoadLayoutEventArgs((string)layout.Attribute("Version"));
+            var args = new BeforeLoadLayoutEventArgs((string)XElement.Load(path).Attribute("Version"));
             this.BeforeLoadLayout?.Invoke(this, args);
-            if (!args.Allow)
+            if (args.Allow)
             {
-                return;
-            }
-
-            var order = layout.Elements("Column").Select(c => (string)c.Attribute("FieldName")).ToList();
-            foreach (GridColumn column in this.Columns.Where(c => order.Contains(c.FieldName)).OrderBy(c => order.IndexOf(c.FieldName)).ToList())
-            {
-                this.Columns.Move(this.Columns.IndexOf(column), this.Columns.Count - 1);
+                using (Stream stream = File.OpenRead(path))
+                {
+                    this.RestoreLayoutFromStream(stream);
+                }
             }
         }
 
         public void RaiseStartSorting() => this.StartSorting?.Invoke(this, new RoutedEventArgs());
+
+        protected override IList<GridColumn> GetColumns() => this.Columns;
 
         internal void MoveSort(GridColumn column)
         {

@@ -65,6 +65,14 @@ namespace Prism.Events
             }
         }
 
+        public void Unsubscribe(Action<TPayload> subscriber)
+        {
+            lock (this.subscriptions)
+            {
+                this.subscriptions.RemoveAll(s => s.Action == subscriber);
+            }
+        }
+
         public void Publish(TPayload payload)
         {
             List<(SubscriptionToken Token, Action<TPayload> Action, ThreadOption Thread, Predicate<TPayload> Filter)> current;

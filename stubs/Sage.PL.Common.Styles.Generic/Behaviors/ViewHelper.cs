@@ -1,14 +1,14 @@
 // Stand-in for the host's view helpers (Sage.PL.Common.Styles.Generic.Behaviors): closing the
 // window that shows a view.
+using System;
 using System.Windows;
-using System.Windows.Interop;
 
 namespace Sage.PL.Common.Styles.Generic.Behaviors
 {
     public static class ViewHelper
     {
         /// <summary>
-        /// Closes the window of the view; a window shown as a dialog gets the result.
+        /// A dialog closes with the result; another window just closes.
         /// </summary>
         public static void CloseView(FrameworkElement view, bool dialogResult)
         {
@@ -18,12 +18,14 @@ namespace Sage.PL.Common.Styles.Generic.Behaviors
                 return;
             }
 
-            if (ComponentDispatcher.IsThreadModal)
+            try
             {
                 window.DialogResult = dialogResult;
             }
-
-            window.Close();
+            catch (InvalidOperationException)
+            {
+                window.Close();
+            }
         }
     }
 }

@@ -70,6 +70,8 @@ namespace Sage.PL.App.Interfaces.Enums
         LocationByX,
         DockableWindow,
         MessageBoxWindow,
+        Standard,
+        Modal,
         Optimal
     }
 

@@ -28,6 +28,22 @@ namespace Sage.PL.App.Interfaces
         string ProductNameWithLineAndCompany { get; }
 
         string ProductVersion { get; }
+
+        string ProductNameWithLineAndCompanyAndVersion { get; }
+    }
+
+    /// <summary>
+    /// The data the host application is started with.
+    /// </summary>
+    public class ApplicationInfo : IApplicationInfo
+    {
+        public string ProductNameWithLine { get; set; }
+
+        public string ProductNameWithLineAndCompany { get; set; }
+
+        public string ProductVersion { get; set; }
+
+        public string ProductNameWithLineAndCompanyAndVersion { get; set; }
     }
 
     /// <summary>

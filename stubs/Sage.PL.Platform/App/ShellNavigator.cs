@@ -15,10 +15,17 @@ namespace Sage.PL.App.Interfaces
         /// </summary>
         void Choose(string listName, object owner, Action<IList<object>> chosen, Action closed);
 
+        void ShowError(string message);
+
         /// <summary>
-        /// Shows the view in a modal window; the window's dialog result.
+        /// Shows the view in a dialog window; the result the window was closed with.
         /// </summary>
-        bool? ShowDialog(object view, string title, Sage.PL.App.Interfaces.Enums.WindowLayoutType layoutType);
+        bool? ShowDialog(object view, string title, Enums.WindowLayoutType layoutType);
+
+        /// <summary>
+        /// Opens the view registered under the name for the window's parameters.
+        /// </summary>
+        void OpenView(string viewName, IUniqueElement uniqueElement);
     }
 
     public class ShellNavigator : IShellNavigator
@@ -28,13 +35,23 @@ namespace Sage.PL.App.Interfaces
         /// </summary>
         public Dictionary<string, IList<object>> Selections { get; } = new Dictionary<string, IList<object>>();
 
-        /// <summary>
-        /// Answers a dialog in place of the user: acts on the view and gives the dialog result; no answer closes the dialog with false.
-        /// </summary>
-        public Func<object, bool?> DialogAnswer { get; set; }
+        public List<string> Errors { get; } = new List<string>();
 
-        public bool? ShowDialog(object view, string title, Sage.PL.App.Interfaces.Enums.WindowLayoutType layoutType)
-            => this.DialogAnswer?.Invoke(view) ?? false;
+        /// <summary>
+        /// The result every dialog closes with; cancelled unless its caller set another.
+        /// </summary>
+        public bool? DialogResult { get; set; } = false;
+
+        /// <summary>
+        /// The views opened, with their windows.
+        /// </summary>
+        public List<KeyValuePair<string, IUniqueElement>> Opened { get; } = new List<KeyValuePair<string, IUniqueElement>>();
+
+        public void ShowError(string message) => this.Errors.Add(message);
+
+        public bool? ShowDialog(object view, string title, Enums.WindowLayoutType layoutType) => this.DialogResult;
+
+        public void OpenView(string viewName, IUniqueElement uniqueElement) => this.Opened.Add(new KeyValuePair<string, IUniqueElement>(viewName, uniqueElement));
 
         public void Choose(string listName, object owner, Action<IList<object>> chosen, Action closed)
         {

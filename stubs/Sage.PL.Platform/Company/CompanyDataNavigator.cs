@@ -1,32 +1,7 @@
 // Stand-in for the host's company data (Sage.PL.Company.Interfaces): the company's name, tax number
-// and address, as the host (a test, the example) sets them.
+// and address (Sage.PL.Company.Interfaces.DTO), as the host (a test, the example) sets them.
 using System;
 using Sage.PL.Company.Interfaces.DTO;
-
-namespace Sage.PL.Company.Interfaces.DTO
-{
-    public class AddressDTO
-    {
-        public string PostCode { get; set; }
-
-        public string City { get; set; }
-
-        public string Street { get; set; }
-
-        public string HouseNo { get; set; }
-
-        public string ApartmentNo { get; set; }
-    }
-
-    public class CompanyData
-    {
-        public string Name { get; set; }
-
-        public string Nip { get; set; }
-
-        public AddressDTO Address { get; set; } = new AddressDTO();
-    }
-}
 
 namespace Sage.PL.Company.Interfaces.Repositories
 {

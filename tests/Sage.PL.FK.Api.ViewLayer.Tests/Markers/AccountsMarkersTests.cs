@@ -39,7 +39,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Markers
             CompanyData data = TestHost.Data();
             data.AccountsMarkers = new List<AccountMarkers>
             {
-                new AccountMarkers { YearId = 2, Account = "201", AccountShortcut = "Odbiorcy", AccountType = "BILANSOWE", AccountSubtype = 1, IsDictionary = 2, JpkMarkerKR1 = "A1" },
+                new AccountMarkers { YearId = 2, Account = "201", AccountType = "BILANSOWE", AccountSubtype = 1, IsDictionary = 2, JpkMarkerKR1 = "A1" },
                 new AccountMarkers { YearId = 2, Account = "201-2", JpkMarkerPD = "PD_P" },
                 new AccountMarkers { YearId = 2, Account = "401", AccountType = "WYNIKOWE", JpkMarkerKR1 = "R1", JpkMarkerPD = "PD_K" }
             };
@@ -134,8 +134,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Markers
         public void GroupExpansionOpensNodesToTheLevelOrAllButContractorsOrToDictionaries()
         {
             var root = new TreeListNode();
-            var child = new TreeListNode();
-            root.Nodes.Add(child);
+            var child = new TreeListNode { ParentNode = root };
             var contractors = new AccountsMarkersTreeRow { IsDictionary = 2 };
 
             Assert.Equal((true, false), (AccountsMarkersExpandNodesCondition.ExpandToLevel(1)(contractors, root), AccountsMarkersExpandNodesCondition.ExpandToLevel(1)(contractors, child)));
@@ -154,7 +153,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Markers
             Assert.True(service.CheckCanAssignMarkersToAccountsAndShowMessages(new List<AccountMarkersAvailabilityArgs> { nonTax }, JpkMarkersType.OC));
             Assert.False(service.CheckCanAssignMarkersToAccountsAndShowMessages(new List<AccountMarkersAvailabilityArgs> { element }, JpkMarkersType.OC));
             Assert.False(service.CheckCanAssignMarkersToAccountsAndShowMessages(new List<AccountMarkersAvailabilityArgs> { element, nonTax }, JpkMarkersType.PD));
-            Assert.Equal(new[] { "201-1", "401" }, messages.Errors.Select(m => m.Split(' ').Last()));
+            Assert.Equal(new[] { "201-1", "401" }, messages.Messages.Select(m => m.Split(' ').Last()));
         }
 
         [Fact]

@@ -24,7 +24,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
     /// </summary>
     public class TurnoversTreeTests
     {
-        private readonly IContainerProvider host = TestHost.Start();
+        private readonly IContainerProvider host = TestHost.Start(Data());
         private readonly List<string> events = new List<string>();
         private AccountingTurnoversTreeViewModel tree;
         private AccountingTurnoversCardIndexTopPluginViewModel plugin;
@@ -33,7 +33,18 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
         /// Opens the tree as its view does (the view model with the tree's id and its top plug-in),
         /// then updates the turnovers form that the plug-in opens and waits for the rows.
         /// </summary>
-        private List<AccountingTurnoversTreeRow> Load(string account = "201;401")
+        /// <summary>
+        /// The test company, with 401 off the balance sheet and a name for 201.
+        /// </summary>
+        private static Sage.PL.FK.Api.BusinessLayer.Repositories.CompanyData Data()
+        {
+            var data = TestHost.Data();
+            data.OffBalanceAccounts.Add("401");
+            data.AccountNames["201"] = "Rozrachunki z odbiorcami";
+            return data;
+        }
+
+        private List<AccountingTurnoversTreeRow> Load(string account = "201;401", bool offBalanceAccounts = true)
         {
             this.plugin = (AccountingTurnoversCardIndexTopPluginViewModel)this.host.Resolve<ICardIndexPlugin<AccountingTurnoversTreeRow>>(nameof(AccountingTurnoversCardIndexTopPluginViewModel));
             this.tree = (AccountingTurnoversTreeViewModel)this.host.Resolve<IAccountingTurnoversTreeViewModel>();
@@ -49,7 +60,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
             this.plugin.OpenParametersDialogCommand.Execute(null);
             this.host.Execute("AccountingTurnoverParameters", "Update",
                 $"<AccountingTurnoverParameters><Uid>{this.plugin.UniqueId}</Uid><Account>{account}</Account><Kind>Aktywne</Kind><PeriodFrom>2025-02</PeriodFrom><PeriodTo>2025-03</PeriodTo>" +
-                "<Buffer>false</Buffer><IncludeBO>true</IncludeBO><OffBalanceAccounts>false</OffBalanceAccounts><YearEndTransfer>false</YearEndTransfer></AccountingTurnoverParameters>");
+                $"<Buffer>false</Buffer><IncludeBO>true</IncludeBO><OffBalanceAccounts>{offBalanceAccounts.ToString().ToLower()}</OffBalanceAccounts><YearEndTransfer>false</YearEndTransfer></AccountingTurnoverParameters>");
             return TestHost.Eventually(() => this.tree.TreeListData, rows => rows != null);
         }
 
@@ -66,6 +77,14 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
             Assert.False(account.LastLevel);
             Assert.Equal("TREE", this.plugin.UniqueId);
             Assert.Equal(new[] { "started", "data", "completed" }, TestHost.Eventually(() => this.events.ToArray(), e => e.Length == 3));
+        }
+
+        [Fact]
+        public void OffBalanceAccountsStayOutUnlessTheWindowAsksForThem()
+        {
+            var rows = this.Load(offBalanceAccounts: false);
+
+            Assert.Equal(new[] { ("201", "Rozrachunki z odbiorcami") }, rows.Select(r => (r.Account, r.AccountName)));
         }
 
         [Fact]
@@ -104,8 +123,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
                 .ReadChildrenPositions(mapper.Map<AccountingTurnoversCardIndexDTO>(rows[0]), this.plugin, CancellationToken.None).Result
                 .Select(mapper.Map<AccountingTurnoversTreeRow>).ToList();
             var account = new TreeListNode(rows[0]);
-            var child = new TreeListNode(children[1]);
-            account.Nodes.Add(child);
+            var child = new TreeListNode(children[1]) { ParentNode = account };
             var aggregate = new TreeAccountingTurnoversAggregate();
 
             Assert.True(aggregate.Arrange(new[] { child, account, new TreeListNode(rows[1]) }));
@@ -119,9 +137,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
         [Fact]
         public void TheExpandConditionsStopAtTheLevelAndAtDictionaries()
         {
-            var parent = new TreeListNode();
-            var node = new TreeListNode();
-            parent.Nodes.Add(node);
+            var node = new TreeListNode { ParentNode = new TreeListNode() };
             var contractors = new AccountingTurnoversTreeRow { IsDictionary = 2 };
             var dictionary = new AccountingTurnoversTreeRow { IsDictionary = 1 };
 

@@ -10,10 +10,10 @@ namespace Sage.PL.App.Interfaces.Services
     public enum EventPubSubScope
     {
         Global,
+        GlobalEvent,
         Process,
         Local,
         OnlyThisInstance,
-        GlobalEvent,
         Application
     }
 

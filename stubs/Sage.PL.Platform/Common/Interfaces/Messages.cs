@@ -31,20 +31,11 @@ namespace Sage.PL.Common.Interfaces
         OkCancel,
         YesNo,
         Accept,
-        YesNoCancel,
+        Yes = 16,
+        No = 32,
+        Cancel = 64,
+        YesNoCancel = Yes | No | Cancel,
         MBResultYesNoCancel = YesNoCancel
-    }
-
-    /// <summary>
-    /// The kind of a message (its icon).
-    /// </summary>
-    public enum MessageType
-    {
-        Information,
-        Question,
-        Warning,
-        Error,
-        MBQuestion = Question
     }
 
     /// <summary>
@@ -52,46 +43,47 @@ namespace Sage.PL.Common.Interfaces
     /// </summary>
     public interface IShowMessage
     {
-        void ShowError(string message, object owner = null);
+        void ShowMessage(string message, string caption = null);
 
-        void ShowError(string message, string caption);
+        MessageResult ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner = null);
 
-        MessageResult ShowQuestion(string question);
+        void ShowWarning(string message, string caption = null);
 
-        MessageResult ShowQuestion(string question, string caption);
+        void ShowError(string message, string caption = null);
 
-        MessageResult ShowQuestion(string question, string caption, object owner);
+        void ShowError(string message, object owner);
 
-        MessageResult ShowMessage(string message, string caption, PossibleResults buttons, MessageType type, MessageResult defaultResult, object owner = null);
+        MessageResult ShowQuestion(string message, string caption = null);
+
+        MessageResult ShowQuestion(string message, string caption, object owner);
     }
 
     /// <summary>
-    /// Keeps the errors it shows; a question or message answers <see cref="Answer"/>.
+    /// Keeps the messages it was given; a question is answered with <see cref="Answer"/>.
     /// </summary>
     public class ShowMessage : IShowMessage
     {
-        public List<string> Errors { get; } = new List<string>();
+        public MessageResult Answer { get; set; } = MessageResult.Yes;
 
-        public MessageResult Answer { get; set; } = MessageResult.No;
+        public List<string> Messages { get; } = new List<string>();
 
-        public void ShowError(string message, object owner = null)
+        void IShowMessage.ShowMessage(string message, string caption) => this.Messages.Add(message);
+
+        public MessageResult ShowQuestion(string message, string caption = null) => ((IShowMessage)this).ShowMessage(message, caption, PossibleResults.YesNo, default, MessageResult.No);
+
+        MessageResult IShowMessage.ShowMessage(string message, string caption, PossibleResults possibleResults, MessageType messageType, MessageResult defaultResult, object owner)
         {
-            lock (this.Errors)
-            {
-                this.Errors.Add(message);
-            }
+            this.Messages.Add(message);
+            return this.Answer;
         }
 
-        public void ShowError(string message, string caption) => this.ShowError(message, (object)null);
+        public void ShowWarning(string message, string caption = null) => this.Messages.Add(message);
 
-        public MessageResult ShowQuestion(string question) => this.Answer;
+        public void ShowError(string message, string caption = null) => this.Messages.Add(message);
 
-        public MessageResult ShowQuestion(string question, string caption) => this.Answer;
+        public void ShowError(string message, object owner) => this.Messages.Add(message);
 
-        public MessageResult ShowQuestion(string question, string caption, object owner) => this.Answer;
-
-        MessageResult IShowMessage.ShowMessage(string message, string caption, PossibleResults buttons, MessageType type, MessageResult defaultResult, object owner)
-            => this.Answer;
+        public MessageResult ShowQuestion(string message, string caption, object owner) => this.ShowQuestion(message, caption);
     }
 
     /// <summary>

@@ -1,15 +1,13 @@
 namespace Sage.PL.FK.Api.BusinessLayer.Entities
 {
     /// <summary>
-    /// Dane konta roku obrachunkowego do znaczników JPK_KR_PD: nazwa, typ, podtyp, słownik, znaczniki i konto nieujmowane w podatku
+    /// Dane konta roku obrachunkowego do znaczników JPK_KR_PD: typ, podtyp, słownik i znaczniki
     /// </summary>
     public class AccountMarkers
     {
         public short YearId { get; set; }
 
         public string Account { get; set; }
-
-        public string AccountShortcut { get; set; }
 
         /// <summary>
         /// BILANSOWE, WYNIKOWE albo POZABILANSOWE
@@ -31,7 +29,5 @@ namespace Sage.PL.FK.Api.BusinessLayer.Entities
         public string JpkMarkerKR2 { get; set; }
 
         public string JpkMarkerPD { get; set; }
-
-        public bool NonTaxAccount { get; set; }
     }
 }
