@@ -45,6 +45,15 @@ namespace DevExpress.Xpf.Editors
             set => this.SetValue(EditValueProperty, value);
         }
 
+        public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register(
+            nameof(IsReadOnly), typeof(bool), typeof(BaseEdit));
+
+        public bool IsReadOnly
+        {
+            get => (bool)this.GetValue(IsReadOnlyProperty);
+            set => this.SetValue(IsReadOnlyProperty, value);
+        }
+
         public event EditValueChangedEventHandler EditValueChanged;
     }
 
@@ -67,8 +76,11 @@ namespace DevExpress.Xpf.Editors
 
         public event ClosePopupEventHandler PopupClosing;
 
+        public bool IsPopupOpen { get; set; }
+
         public void ClosePopup()
         {
+            this.IsPopupOpen = false;
             this.PopupClosing?.Invoke(this, new ClosePopupEventArgs());
             this.PopupClosed?.Invoke(this, new ClosePopupEventArgs());
         }

@@ -187,7 +187,7 @@ namespace DevExpress.Xpf.Grid
     public delegate void FilterPopupEventHandler(object sender, FilterPopupEventArgs e);
 
     /// <summary>
-    /// The view of a grid: its options and the focused row.
+    /// The view of a grid: its options, the focused row and the search text.
     /// </summary>
     public class TableView : Control
     {
@@ -451,7 +451,7 @@ namespace DevExpress.Xpf.Grid
             set
             {
                 this.columnFilters.Clear();
-                if (!string.IsNullOrEmpty(value))
+                if (!string.IsNullOrWhiteSpace(value))
                 {
                     this.columnFilters[string.Empty] = value;
                 }
@@ -488,6 +488,7 @@ namespace DevExpress.Xpf.Grid
         private readonly List<GridColumn> sorted = new List<GridColumn>();
 
         private TableView view;
+        private object selectedItem;
 
         public GridControl()
         {
@@ -510,6 +511,22 @@ namespace DevExpress.Xpf.Grid
         }
 
         public MultiSelectMode SelectionMode { get; set; }
+
+        /// <summary>
+        /// The chosen row; a change is raised as <see cref="SelectedItemChanged"/>.
+        /// </summary>
+        public object SelectedItem
+        {
+            get => this.selectedItem;
+            set
+            {
+                object old = this.selectedItem;
+                this.selectedItem = value;
+                this.SelectedItemChanged?.Invoke(this, new SelectedItemChangedEventArgs(old, value));
+            }
+        }
+
+        public event SelectedItemChangedEventHandler SelectedItemChanged;
 
         public GridSummaryItemCollection TotalSummary { get; } = new GridSummaryItemCollection();
 
@@ -547,8 +564,6 @@ namespace DevExpress.Xpf.Grid
         public event CurrentItemChangedEventHandler CurrentItemChanged;
 
         public event CopyingToClipboardEventHandler CopyingToClipboard;
-
-        public event SelectedItemChangedEventHandler SelectedItemChanged;
 
         public GridColumn CurrentColumn { get; set; }
 

@@ -1,9 +1,9 @@
-// Stand-in for the DevExpress grid's selected item event (DevExpress.Xpf.Grid).
-using System;
+// Plain stand-in for the DevExpress grid's selected item change (DevExpress.Xpf.Grid).
+using System.Windows;
 
 namespace DevExpress.Xpf.Grid
 {
-    public class SelectedItemChangedEventArgs : EventArgs
+    public class SelectedItemChangedEventArgs : RoutedEventArgs
     {
         public SelectedItemChangedEventArgs(object oldItem, object newItem)
         {

@@ -8,6 +8,8 @@ namespace DevExpress.Xpf.Grid.TreeList
 
         public bool InRow { get; internal set; }
 
+        public bool InRowCell { get; internal set; }
+
         public bool InNodeCheckbox { get; internal set; }
 
         public bool InNodeExpandButton { get; internal set; }

@@ -1,5 +1,6 @@
 // Stand-in for the host's card index forms (Sage.PL.Common.Interfaces.CardIndex): no form is shown;
-// a form answers with the object its caller (a test, the example host) set for it.
+// it keeps the forms it was asked to open, and a form answers with the object its caller (a test,
+// the example host) set for it.
 using System.Collections.Generic;
 
 namespace Sage.PL.Common.Interfaces.CardIndex
@@ -8,15 +9,16 @@ namespace Sage.PL.Common.Interfaces.CardIndex
     {
         ViewOnly,
         Edit,
-        New
+        New,
+        EditForm
     }
 
     /// <summary>
-    /// The form to open, its state and the id of its object.
+    /// The form to open, its state, the id of its object and the filter of its card index.
     /// </summary>
     public class OpenEditFormArgs
     {
-        public OpenEditFormArgs(string formName, FormState formState, int id)
+        public OpenEditFormArgs(string formName, FormState formState, int id = 0)
         {
             this.FormName = formName;
             this.FormState = formState;
@@ -28,6 +30,8 @@ namespace Sage.PL.Common.Interfaces.CardIndex
         public FormState FormState { get; }
 
         public int Id { get; }
+
+        public string FilterString { get; set; }
     }
 
     /// <summary>
@@ -60,8 +64,14 @@ namespace Sage.PL.Common.Interfaces.CardIndex
         /// </summary>
         public Dictionary<string, object> Answers { get; } = new Dictionary<string, object>();
 
+        /// <summary>
+        /// The forms opened.
+        /// </summary>
+        public List<OpenEditFormArgs> Opened { get; } = new List<OpenEditFormArgs>();
+
         public OpenFormResult OpenForm(OpenEditFormArgs args)
         {
+            this.Opened.Add(args);
             return new OpenFormResult(this.Answers.TryGetValue(args.FormName, out object answer) ? answer : null);
         }
     }

@@ -14,7 +14,8 @@ namespace Sage.PL.App.Interfaces.Services
         Process,
         Local,
         OnlyThisInstance,
-        Application
+        Application,
+        Self
     }
 
     public class EventPubSubManager

@@ -7,6 +7,8 @@ namespace Sage.PL.Common.Interfaces
         Warning,
         Error,
         Question,
-        MBQuestion = Question
+        MBQuestion = Question,
+        OK,
+        OKCancel
     }
 }

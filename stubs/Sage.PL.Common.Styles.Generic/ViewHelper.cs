@@ -1,5 +1,5 @@
-// Stand-in for the host's view helpers (Sage.PL.Common.Styles.Generic.Behaviors): closing the
-// window that shows a view.
+// Plain stand-in for the host's view helper (Sage.PL.Common.Styles.Generic.Behaviors): closing a view
+// closes the window that shows it; a dialog closes with the result.
 using System;
 using System.Windows;
 
@@ -8,9 +8,9 @@ namespace Sage.PL.Common.Styles.Generic.Behaviors
     public static class ViewHelper
     {
         /// <summary>
-        /// A dialog closes with the result; another window just closes.
+        /// Closes the window of the view: a dialog with the result, another window plainly.
         /// </summary>
-        public static void CloseView(FrameworkElement view, bool dialogResult)
+        public static void CloseView(this FrameworkElement view, bool dialogResult)
         {
             Window window = Window.GetWindow(view);
             if (window == null)
