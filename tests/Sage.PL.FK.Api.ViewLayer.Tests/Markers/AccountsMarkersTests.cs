@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using AutoMapper;
 using DevExpress.Xpf.Grid;
 using Prism.Events;
 using Prism.Ioc;
@@ -12,6 +13,7 @@ using Sage.PL.FK.Api.BusinessLayer.Repositories;
 using Sage.PL.FK.Api.Interfaces.Args;
 using Sage.PL.FK.Api.Interfaces.Enums;
 using Sage.PL.FK.Api.Interfaces.Events;
+using Sage.PL.FK.Api.Interfaces.Factories;
 using Sage.PL.FK.Api.Interfaces.Metadata.DTO;
 using Sage.PL.FK.Api.Interfaces.Models;
 using Sage.PL.FK.Api.ViewLayer.Helpers;
@@ -147,7 +149,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Markers
         {
             var service = this.host.Resolve<IAccountsMarkersViewUIService>();
             var messages = (ShowMessage)this.host.Resolve<IShowMessage>();
-            var element = new AccountMarkersAvailabilityArgs { Account = "201-1", HasDictionaryAncestor = true };
+            var element = this.host.Resolve<IFactory<IMapper>>().Get().Map<AccountMarkersAvailabilityArgs>(new AccountsMarkersTreeRow { Account = "201-1", HasDictionaryAncestor = true });
             var nonTax = new AccountMarkersAvailabilityArgs { Account = "401", NonTaxAccount = true };
 
             Assert.True(service.CheckCanAssignMarkersToAccountsAndShowMessages(new List<AccountMarkersAvailabilityArgs> { nonTax }, JpkMarkersType.OC));
