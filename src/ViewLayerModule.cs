@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using AutoMapper;
+using Lorvomex.Business.Cloud.ViewLayer.Interfaces.Services;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Prism.Events;
@@ -11,6 +12,7 @@ using Sage.PL.App.Interfaces;
 using Sage.PL.App.Interfaces.Services;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Interfaces.CardIndex;
+using Sage.PL.Common.Interfaces.UserOperationsHistory;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.ApplicationLayer.Services;
 using Sage.PL.FK.Api.BusinessLayer.Interfaces;
@@ -219,6 +221,19 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterView(containerRegistry, nameof(EDPEntriesSetCategoryView), c => c.Resolve<EDPEntriesSetCategoryView>());
             RegisterView(containerRegistry, nameof(EditEDPEntryView), c => c.Resolve<EditEDPEntryView>());
 
+            // Obszar 12: faktury KSeF, kontrahenci, komunikaty walidacji, wylogowanie, plik XML, historia operacji
+            containerRegistry.RegisterSingleton<IBookingTemplateRepository, BookingTemplateRepository>();
+            containerRegistry.RegisterSingleton<IMarkerRepository, MarkerRepository>();
+            containerRegistry.RegisterSingleton<IKSeFBookingTemplateService, KSeFBookingTemplateService>();
+            containerRegistry.RegisterSingleton<IKSeFInvoiceBookingTemplateAssignmentService, KSeFInvoiceBookingTemplateAssignmentService>();
+            containerRegistry.RegisterSingleton<IKSeFInvoicesImportUIService, FKKSeFInvoicesImportUIService>();
+            containerRegistry.RegisterSingleton<IKSeFInvoiceBookingTemplateAssignmentUIService, KSeFInvoiceBookingTemplateAssignmentUIService>();
+            containerRegistry.RegisterSingleton<IContractorsUIService, ContractorsUIService>();
+            containerRegistry.RegisterSingleton<IFkApiValidationInfoUIService, FkApiValidationInfoUIService>();
+            containerRegistry.RegisterSingleton<ILogoutService, LogoutService>();
+            containerRegistry.RegisterSingleton<IPickXmlFileDialogUIService, PickXmlFileDialogUIService>();
+            containerRegistry.RegisterSingleton<IUserOperationsHistoryObjectDetailsUIService, UserOperationsHistoryDetailsUIService>();
+
             // Obszar 6: znaczniki kont, znaczniki JPK_KR_PD i rozliczenie podatku dochodowego (RPD)
             containerRegistry.RegisterSingleton<IAccountJpkMarkersRepository, AccountJpkMarkersRepository>();
             containerRegistry.RegisterSingleton<IFKDictionaryElementsService, FKDictionaryElementsService>();
@@ -243,6 +258,8 @@ namespace Sage.PL.FK.Api.ViewLayer
 
         public void OnInitialized(IContainerProvider containerProvider)
         {
+            // Funkcja filtrów CurrentProgramDate() podaje datę księgowania programu
+            CurrentProgramDateOperator.Register(containerProvider.Resolve<IDateProvider>());
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using Sage.PL.App.Interfaces;
+using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
@@ -10,18 +11,22 @@ using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
 namespace Sage.PL.FK.Api.ViewLayer.Services
 {
     /// <summary>
-    /// Nawigacja FK przez okna wyboru hosta: listy "AccountsPlan" (plan kont) i "Contractors" (kontrahenci)
+    /// Nawigacja FK przez okna wyboru hosta: listy "AccountsPlan" (plan kont) i "Contractors" (kontrahenci), oraz przez formularze kartotek hosta
     /// </summary>
     public class FkNavigator : IFkNavigator
     {
         private readonly IShellNavigator shellNavigator;
         private readonly IDateProvider dateProvider;
+        private readonly ICardIndexFormsNavigator cardIndexFormsNavigator;
+        private readonly IContractorsUIService contractorsUIService;
         private readonly IAccountingRecordsCardIndexFilterManager accountingRecordsFilterManager;
 
-        public FkNavigator(IShellNavigator shellNavigator, IDateProvider dateProvider, IAccountingRecordsCardIndexFilterManager accountingRecordsFilterManager)
+        public FkNavigator(IShellNavigator shellNavigator, IDateProvider dateProvider, ICardIndexFormsNavigator cardIndexFormsNavigator, IContractorsUIService contractorsUIService, IAccountingRecordsCardIndexFilterManager accountingRecordsFilterManager)
         {
             this.shellNavigator = shellNavigator;
             this.dateProvider = dateProvider;
+            this.cardIndexFormsNavigator = cardIndexFormsNavigator;
+            this.contractorsUIService = contractorsUIService;
             this.accountingRecordsFilterManager = accountingRecordsFilterManager;
         }
 
@@ -33,6 +38,24 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
         public void ChoseContractor(object owner, int contractorId, Action<int> chosen, Action closed = null)
         {
             this.shellNavigator.Choose("Contractors", owner, items => chosen(Convert.ToInt32(items.First())), closed);
+        }
+
+        /// <summary>
+        /// Formularz dokumentu "Document" do podglądu; rok, rejestr i pozycja idą w argumentach otwarcia
+        /// </summary>
+        public void OpenDocument(int yearId, int registerId, int documentId, int position)
+        {
+            this.cardIndexFormsNavigator.OpenForm(new OpenEditFormArgs("Document", FormState.ViewOnly, documentId, new object[] { yearId, registerId, position }));
+        }
+
+        public void OpenContractor(int contractorId, bool edit)
+        {
+            this.contractorsUIService.ShowContractorForm(contractorId, edit ? FormState.Edit : FormState.ViewOnly);
+        }
+
+        public void CloseCompany()
+        {
+            this.shellNavigator.CloseCompany();
         }
 
         /// <summary>

@@ -26,6 +26,27 @@ namespace Sage.PL.FK.Api.ViewLayer.Interfaces.Services
         void ChoseContractor(object owner, int contractorId, Action<int> chosen, Action closed = null);
 
         /// <summary>
+        /// Otwiera dokument
+        /// </summary>
+        /// <param name="yearId">Identyfikator roku obrachunkowego</param>
+        /// <param name="registerId">Identyfikator rejestru (-1 - dowolny)</param>
+        /// <param name="documentId">Identyfikator dokumentu</param>
+        /// <param name="position">Pozycja dokumentu do wskazania</param>
+        void OpenDocument(int yearId, int registerId, int documentId, int position);
+
+        /// <summary>
+        /// Otwiera formularz kontrahenta
+        /// </summary>
+        /// <param name="contractorId">Identyfikator kontrahenta</param>
+        /// <param name="edit">Do edycji (inaczej do podglądu)</param>
+        void OpenContractor(int contractorId, bool edit);
+
+        /// <summary>
+        /// Zamyka otwartą firmę
+        /// </summary>
+        void CloseCompany();
+
+        /// <summary>
         /// Otwarcie zapisów konta (kartoteka zapisów na kontach)
         /// </summary>
         /// <param name="account">Konto, z kontami analitycznymi</param>

@@ -30,6 +30,8 @@ namespace Sage.PL.App.Interfaces
         string ProductVersion { get; }
 
         string ProductNameWithLineAndCompanyAndVersion { get; }
+
+        Sage.PL.Common.Interfaces.KindOfProductLine ProductLine { get; }
     }
 
     /// <summary>
@@ -44,6 +46,19 @@ namespace Sage.PL.App.Interfaces
         public string ProductVersion { get; set; }
 
         public string ProductNameWithLineAndCompanyAndVersion { get; set; }
+
+        public Sage.PL.Common.Interfaces.KindOfProductLine ProductLine { get; set; }
+    }
+
+    /// <summary>
+    /// The state of the host application.
+    /// </summary>
+    public interface IAppStateManager
+    {
+    }
+
+    public class AppStateManager : IAppStateManager
+    {
     }
 
     /// <summary>

@@ -15,6 +15,11 @@ namespace Sage.PL.App.Interfaces
         /// </summary>
         void Choose(string listName, object owner, Action<IList<object>> chosen, Action closed);
 
+        /// <summary>
+        /// Closes the open company.
+        /// </summary>
+        void CloseCompany();
+
         void ShowError(string message);
 
         /// <summary>
@@ -60,6 +65,10 @@ namespace Sage.PL.App.Interfaces
             else
                 closed?.Invoke();
         }
+
+        public bool CompanyClosed { get; private set; }
+
+        public void CloseCompany() => this.CompanyClosed = true;
     }
 }
 

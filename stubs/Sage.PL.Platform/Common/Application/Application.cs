@@ -44,6 +44,10 @@ namespace Sage.PL.Database.Interfaces
     public interface IJoinedCompaniesManager
     {
     }
+
+    public class JoinedCompaniesManager : IJoinedCompaniesManager
+    {
+    }
 }
 
 namespace Sage.PL.Common.Interfaces

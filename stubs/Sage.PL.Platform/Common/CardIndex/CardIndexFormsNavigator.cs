@@ -18,11 +18,12 @@ namespace Sage.PL.Common.Interfaces.CardIndex
     /// </summary>
     public class OpenEditFormArgs
     {
-        public OpenEditFormArgs(string formName, FormState formState, int id = 0)
+        public OpenEditFormArgs(string formName, FormState formState, int id = 0, IEnumerable<object> openArgs = null)
         {
             this.FormName = formName;
             this.FormState = formState;
             this.Id = id;
+            this.OpenArgs = openArgs;
         }
 
         public string FormName { get; }
@@ -30,6 +31,10 @@ namespace Sage.PL.Common.Interfaces.CardIndex
         public FormState FormState { get; }
 
         public int Id { get; }
+
+        public IEnumerable<object> OpenArgs { get; }
+
+        public Dictionary<string, object> NamedParams { get; } = new Dictionary<string, object>();
 
         public string FilterString { get; set; }
     }

@@ -9,6 +9,7 @@ namespace Sage.PL.Common.Interfaces
         Question,
         MBQuestion = Question,
         OK,
-        OKCancel
+        OKCancel,
+        Info = Information
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Sage.PL.FK.Api.BusinessLayer.Enums;
 
 namespace Sage.PL.FK.Api.BusinessLayer.DTO
 {
@@ -18,6 +19,11 @@ namespace Sage.PL.FK.Api.BusinessLayer.DTO
         /// Skrót typu dokumentu, np. "FZ"
         /// </summary>
         public string DocumentShortcut { get; set; }
+
+        /// <summary>
+        /// Wzorzec dokumentu
+        /// </summary>
+        public DocumentPattern DocumentPattern { get; set; }
 
         /// <summary>
         /// Czy definicja jest aktywna

@@ -4,6 +4,7 @@ using System.IO;
 using Newtonsoft.Json;
 using Sage.PL.FK.Api.BusinessLayer.DTO;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.Interfaces.Models;
 using Sage.PL.FK.Api.Interfaces.Repositories.Contractors;
 
@@ -134,6 +135,21 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         /// Kontrahenci
         /// </summary>
         public List<Contractor> Contractors { get; set; } = new List<Contractor>();
+
+        /// <summary>
+        /// Wzorce księgowania
+        /// </summary>
+        public List<BookingTemplateShortDTO> BookingTemplates { get; set; } = new List<BookingTemplateShortDTO>();
+
+        /// <summary>
+        /// Znaczniki dokumentów
+        /// </summary>
+        public List<Marker> DocumentMarkers { get; set; } = new List<Marker>();
+
+        /// <summary>
+        /// Wzorce księgowania faktur KSeF przypisane kontrahentom: identyfikator wzorca wg NIP kontrahenta
+        /// </summary>
+        public Dictionary<string, int> ContractorBookingTemplates { get; set; } = new Dictionary<string, int>();
 
         /// <summary>
         /// Katalog znaczników JPK_KR_PD typów jednostek

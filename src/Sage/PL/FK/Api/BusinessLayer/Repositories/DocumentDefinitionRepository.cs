@@ -22,7 +22,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             return this.companyData.DocumentDefinitions.Where(d => d.UserIds.Contains(userId)).Select(d => d.DocumentShortcut).Distinct().ToList();
         }
 
-        public IEnumerable<DocumentDefinitionDTO> ReadActiveDocumentDefinitions(short yearId)
+        public IList<DocumentDefinitionDTO> ReadActiveDocumentDefinitions(short yearId)
         {
             return this.companyData.DocumentDefinitions.Where(d => d.YearId == yearId && d.Active).ToList();
         }

@@ -16,6 +16,6 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         /// <summary>
         /// Aktywne definicje dokumentów roku obrachunkowego
         /// </summary>
-        IEnumerable<DocumentDefinitionDTO> ReadActiveDocumentDefinitions(short yearId);
+        IList<DocumentDefinitionDTO> ReadActiveDocumentDefinitions(short yearId);
     }
 }
