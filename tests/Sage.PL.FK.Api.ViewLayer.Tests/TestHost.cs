@@ -43,7 +43,12 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests
             container.RegisterInstance<IMetadataDTOFactory>(new MetadataDTOFactory());
             container.RegisterInstance<IEventAggregator>(new EventAggregator());
             container.RegisterInstance<IShowMessage>(new ShowMessage());
-            container.RegisterInstance<ITelemetryService>(new TelemetryService());
+            var telemetry = new TelemetryService();
+            container.RegisterInstance<ITelemetryService>(telemetry);
+            container.RegisterInstance<ITelemetryLimitedService>(telemetry);
+            container.RegisterInstance<IMetadataDTOGenericService>(new MetadataDTOGenericService());
+            container.RegisterInstance<IEventsDispatcher>(new EventsDispatcher());
+            container.RegisterInstance<IApplicationFolders>(new ApplicationFolders());
             container.RegisterInstance<IServiceFactory>(new ServiceFactory());
             container.RegisterInstance<IPopupUIService>(new PopupUIService());
             container.RegisterInstance<IShellNavigator>(new ShellNavigator());

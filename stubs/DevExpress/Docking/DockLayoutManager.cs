@@ -8,12 +8,17 @@ namespace DevExpress.Xpf.Docking
     {
     }
 
-    public class LayoutGroup : ContentControl
+    /// <summary>
+    /// A group stacks its groups and panels.
+    /// </summary>
+    public class LayoutGroup : StackPanel
     {
     }
 
     public class LayoutPanel : ContentControl
     {
         public bool ShowCaption { get; set; } = true;
+
+        public bool AllowClose { get; set; } = true;
     }
 }

@@ -4,5 +4,10 @@ namespace DevExpress.Xpf.Grid
     public class ColumnBase
     {
         public string FieldName { get; set; }
+
+        /// <summary>
+        /// The caption the column's header shows.
+        /// </summary>
+        public virtual object HeaderCaption => null;
     }
 }

@@ -70,6 +70,10 @@ namespace DevExpress.Xpf.Grid
 
         public object Header { get; set; }
 
+        public bool ReadOnly { get; set; }
+
+        public override object HeaderCaption => this.Header;
+
         public GridColumnWidth Width { get; set; }
 
         public bool Visible { get; set; } = true;
@@ -187,7 +191,91 @@ namespace DevExpress.Xpf.Grid
     /// </summary>
     public class TableView : Control
     {
+        public static readonly DependencyProperty AllowEditingProperty = DependencyProperty.Register(nameof(AllowEditing), typeof(bool), typeof(TableView));
+
         internal GridControl Owner { get; set; }
+
+        public string SearchString { get; set; }
+
+        public bool AllowEditing
+        {
+            get => (bool)this.GetValue(AllowEditingProperty);
+            set => this.SetValue(AllowEditingProperty, value);
+        }
+
+        /// <summary>
+        /// The editor open in the focused cell; null when none is.
+        /// </summary>
+        public BaseEdit ActiveEditor { get; private set; }
+
+        public event CellValueChangedEventHandler CellValueChanging;
+
+        public event RowDoubleClickEventHandler RowDoubleClick;
+
+        public event ShowingEditorEventHandler ShowingEditor;
+
+        /// <summary>
+        /// Opens the editor of the current column's settings in the focused cell, unless a handler cancels it or editing is off.
+        /// </summary>
+        public void ShowEditor()
+        {
+            var args = new ShowingEditorEventArgs();
+            this.ShowingEditor?.Invoke(this, args);
+            GridColumn column = this.Owner.CurrentColumn;
+            if (args.Cancel || !this.AllowEditing || column == null || column.ReadOnly)
+            {
+                return;
+            }
+
+            this.ActiveEditor = column.EditSettings is SpinEditSettings ? new SpinEdit() : new BaseEdit();
+            this.ActiveEditor.EditValue = this.Owner.GetCellValue(this.FocusedRowHandle, column.FieldName);
+        }
+
+        /// <summary>
+        /// Writes the editor's value to the focused row's field of the current column.
+        /// </summary>
+        public void PostEditor()
+        {
+            object row = this.Owner.GetRow(this.FocusedRowHandle);
+            var property = row?.GetType().GetProperty(this.Owner.CurrentColumn?.FieldName ?? string.Empty);
+            if (this.ActiveEditor != null && property != null)
+            {
+                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                property.SetValue(row, this.ActiveEditor.EditValue == null ? null : Convert.ChangeType(this.ActiveEditor.EditValue, type));
+            }
+        }
+
+        /// <summary>
+        /// The user typed a value in the cell: raises <see cref="CellValueChanging"/>.
+        /// </summary>
+        public void RaiseCellValueChanging(object value)
+        {
+            object oldValue = this.ActiveEditor?.EditValue;
+            if (this.ActiveEditor != null)
+            {
+                this.ActiveEditor.EditValue = value;
+            }
+
+            this.CellValueChanging?.Invoke(this, new CellValueChangedEventArgs(this.FocusedRowHandle, this.Owner.CurrentColumn, value, oldValue));
+        }
+
+        public void RaiseRowDoubleClick(GridViewHitInfoBase hitInfo) => this.RowDoubleClick?.Invoke(this, new RowDoubleClickEventArgs(hitInfo));
+
+        /// <summary>
+        /// Writes the shown columns' headers and the rows' values, a line each with a tab between cells.
+        /// </summary>
+        public void ExportToXlsx(Stream stream, DevExpress.XtraPrinting.XlsxExportOptionsEx options)
+        {
+            var columns = this.Owner.Columns.Where(c => c.Visible).ToList();
+            var writer = new StreamWriter(stream);
+            writer.WriteLine(string.Join("\t", columns.Select(c => c.Header ?? c.FieldName)));
+            for (int handle = 0; handle < this.Owner.VisibleRowCount; handle++)
+            {
+                writer.WriteLine(string.Join("\t", columns.Select(c => this.Owner.GetCellValue(handle, c.FieldName))));
+            }
+
+            writer.Flush();
+        }
 
         public bool AllowPerPixelScrolling { get; set; }
 
@@ -232,8 +320,6 @@ namespace DevExpress.Xpf.Grid
         public ShowSearchPanelMode ShowSearchPanelMode { get; set; }
 
         public int FocusedRowHandle { get; set; }
-
-        public string SearchString { get; set; }
 
         public event FilterPopupEventHandler ShowFilterPopup;
 
@@ -471,6 +557,115 @@ namespace DevExpress.Xpf.Grid
 
             return (this.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>())
                 .Sum(row => Convert.ToDecimal(row.GetType().GetProperty(item.FieldName)?.GetValue(row) ?? 0m));
+        }
+
+        public event BeforeLoadLayoutEventHandler BeforeLoadLayout;
+
+        public event CurrentItemChangedEventHandler CurrentItemChanged;
+
+        public event CopyingToClipboardEventHandler CopyingToClipboard;
+
+        public GridColumn CurrentColumn { get; set; }
+
+        public object GetRow(int rowHandle) => rowHandle >= 0 && rowHandle < this.VisibleRowCount ? this.ItemsSource.Cast<object>().ElementAt(rowHandle) : null;
+
+        public object GetCellValue(int rowHandle, string fieldName)
+        {
+            object row = this.GetRow(rowHandle);
+            return row?.GetType().GetProperty(fieldName ?? string.Empty)?.GetValue(row);
+        }
+
+        /// <summary>
+        /// The row under the view's focused row.
+        /// </summary>
+        public object GetFocusedRow() => this.GetRow(this.View.FocusedRowHandle);
+
+        /// <summary>
+        /// The handle of the first row whose field holds the value; <see cref="DataControlBase.InvalidRowHandle"/> when there is none.
+        /// </summary>
+        public int FindRowByValue(string fieldName, object value)
+        {
+            int handle = (this.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>()).ToList()
+                .FindIndex(row => Equals(row.GetType().GetProperty(fieldName)?.GetValue(row), value));
+            return handle < 0 ? InvalidRowHandle : handle;
+        }
+
+        public void BeginDataUpdate()
+        {
+        }
+
+        public void EndDataUpdate()
+        {
+        }
+
+        public void UnselectAll() => this.SelectedItems?.Clear();
+
+        /// <summary>
+        /// Adds the row to the selected rows and raises <see cref="SelectedItemChanged"/>.
+        /// </summary>
+        public void SelectItem(int rowHandle)
+        {
+            object row = this.GetRow(rowHandle);
+            if (this.SelectedItems == null)
+            {
+                this.SelectedItems = new List<object>();
+            }
+
+            if (row != null && !this.SelectedItems.Contains(row))
+            {
+                object oldItem = this.SelectedItems.Count > 0 ? this.SelectedItems[0] : null;
+                this.SelectedItems.Add(row);
+                this.SelectedItemChanged?.Invoke(this, new SelectedItemChangedEventArgs(oldItem, row));
+            }
+        }
+
+        /// <summary>
+        /// Moves the focus to the row and raises <see cref="CurrentItemChanged"/>.
+        /// </summary>
+        public void FocusRow(int rowHandle)
+        {
+            object oldItem = this.GetFocusedRow();
+            this.View.FocusedRowHandle = rowHandle;
+            this.CurrentItemChanged?.Invoke(this, new CurrentItemChangedEventArgs(oldItem, this.GetFocusedRow()));
+        }
+
+        /// <summary>
+        /// Copies the selected rows; a <see cref="CopyingToClipboard"/> handler that marks the copy handled does it itself.
+        /// </summary>
+        public void CopyToClipboard()
+        {
+            var args = new CopyingToClipboardEventArgs();
+            this.CopyingToClipboard?.Invoke(this, args);
+            if (!args.Handled)
+            {
+                Clipboard.SetText(string.Join(Environment.NewLine, (this.SelectedItems ?? new List<object>()).Cast<object>().Select(row => string.Join("\t",
+                    this.Columns.Where(c => c.Visible).Select(c => row.GetType().GetProperty(c.FieldName ?? string.Empty)?.GetValue(row))))));
+            }
+        }
+
+        /// <summary>
+        /// Writes the layout version and the columns in their order.
+        /// </summary>
+        public void SaveLayoutToXml(string path)
+        {
+            new XElement("Layout", new XAttribute("Version", DevExpress.Xpf.Core.Serialization.DXSerializer.GetLayoutVersion(this) ?? string.Empty),
+                this.Columns.Select(c => new XElement("Column", new XAttribute("FieldName", c.FieldName ?? string.Empty)))).Save(path);
+        }
+
+        /// <summary>
+        /// Puts the columns in the saved order, unless a <see cref="BeforeLoadLayout"/> handler refuses the saved version.
+        /// </summary>
+        public void RestoreLayoutFromXml(string path)
+        {
+            var args = new BeforeLoadLayoutEventArgs((string)XElement.Load(path).Attribute("Version"));
+            this.BeforeLoadLayout?.Invoke(this, args);
+            if (args.Allow)
+            {
+                using (Stream stream = File.OpenRead(path))
+                {
+                    this.RestoreLayoutFromStream(stream);
+                }
+            }
         }
 
         public void RaiseStartSorting() => this.StartSorting?.Invoke(this, new RoutedEventArgs());

@@ -10,6 +10,8 @@ namespace DevExpress.Xpf.Grid
     {
         public object Header { get; set; }
 
+        public override object HeaderCaption => this.Header;
+
         public UnboundColumnType UnboundType { get; set; }
 
         public bool AllowUnboundExpressionEditor { get; set; }

@@ -66,6 +66,21 @@ namespace DevExpress.Xpf.Grid
 
         public int FindRow(object row) => this.View.GetNodeByContent(row)?.RowHandle ?? InvalidRowHandle;
 
+        /// <summary>
+        /// The handle of the first row whose field holds the value; <see cref="DataControlBase.InvalidRowHandle"/> when none does.
+        /// </summary>
+        public int FindRowByValue(string fieldName, object value)
+            => this.View.AllNodes().FirstOrDefault(n => Equals(n.Content?.GetType().GetProperty(fieldName)?.GetValue(n.Content), value))?.RowHandle ?? InvalidRowHandle;
+
+        public int VisibleRowCount => this.View.AllNodes().Count(n => n.IsVisible);
+
+        /// <summary>
+        /// Nothing is drawn: a row shows its values as they are.
+        /// </summary>
+        public void RefreshRow(int rowHandle)
+        {
+        }
+
         public void ClearColumnFilter(TreeListColumn column) => this.ClearColumnFilter(column.FieldName);
 
         /// <summary>

@@ -174,6 +174,20 @@ namespace DevExpress.Xpf.Grid
         public TreeListViewHitInfo CalcHitInfo(Point point) => new TreeListViewHitInfo();
 
         /// <summary>
+        /// Nothing is drawn: no row needs scrolling to.
+        /// </summary>
+        public void ScrollIntoView(int rowHandle)
+        {
+        }
+
+        /// <summary>
+        /// There is no printer: nothing is printed.
+        /// </summary>
+        public void Print()
+        {
+        }
+
+        /// <summary>
         /// The row under the element: the node of the row the element shows.
         /// </summary>
         public TreeListViewHitInfo CalcHitInfo(DependencyObject element)

@@ -1,6 +1,6 @@
 // Plain stand-in for the DevExpress tree list hit information; nothing is drawn, so a point hits
-// no row.
-namespace DevExpress.Xpf.Grid
+// no row (DevExpress.Xpf.Grid.TreeList).
+namespace DevExpress.Xpf.Grid.TreeList
 {
     public class TreeListViewHitInfo
     {

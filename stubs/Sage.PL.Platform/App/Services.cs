@@ -20,6 +20,11 @@ namespace Sage.PL.App.Interfaces
     /// </summary>
     public interface IApplicationInfo
     {
+        /// <summary>
+        /// The product's name with its line, the caption of the host's messages.
+        /// </summary>
+        string ProductNameWithLine { get; }
+
         string ProductNameWithLineAndCompany { get; }
 
         string ProductVersion { get; }
@@ -34,6 +39,8 @@ namespace Sage.PL.App.Interfaces
     /// </summary>
     public class ApplicationInfo : IApplicationInfo
     {
+        public string ProductNameWithLine { get; set; }
+
         public string ProductNameWithLineAndCompany { get; set; }
 
         public string ProductVersion { get; set; }

@@ -15,7 +15,7 @@ namespace Sage.PL.Company.Interfaces.DTO
         public string ApartmentNo { get; set; }
     }
 
-    public class CompanyDataDTO
+    public class CompanyData
     {
         public string Name { get; set; }
 
@@ -31,13 +31,13 @@ namespace Sage.PL.Company.Interfaces.Services
 
     public interface ICompanyDataService
     {
-        CompanyDataDTO GetCompanyData();
+        CompanyData GetCompanyData();
     }
 
     public class CompanyDataService : ICompanyDataService
     {
-        public CompanyDataDTO CompanyData { get; set; } = new CompanyDataDTO();
+        public CompanyData CompanyData { get; set; } = new CompanyData();
 
-        public CompanyDataDTO GetCompanyData() => this.CompanyData;
+        public CompanyData GetCompanyData() => this.CompanyData;
     }
 }

@@ -42,8 +42,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Metadata
             Assert.Single(closed);
             Assert.True(this.host.Execute("AccountsMarkersParameters", "AfterLoad", Markers).BreakOperationsSequence);
 
-            Assert.Equal("<AccountsMarkersRPDParameters><Year>2025</Year></AccountsMarkersRPDParameters>",
-                XDocument.Parse(this.host.Execute("AccountsMarkersRPDParameters", "Update", "<AccountsMarkersRPDParameters><Year>2025</Year></AccountsMarkersRPDParameters>").ResultData).ToString(SaveOptions.DisableFormatting));
+            Assert.Equal("<AccountsMarkersRPDParameters><Year>2025</Year><IncludeBufferData>true</IncludeBufferData></AccountsMarkersRPDParameters>",
+                XDocument.Parse(this.host.Execute("AccountsMarkersRPDParameters", "Update", "<AccountsMarkersRPDParameters><Year>2025</Year><IncludeBufferData>true</IncludeBufferData></AccountsMarkersRPDParameters>").ResultData).ToString(SaveOptions.DisableFormatting));
         }
 
         [Fact]

@@ -14,6 +14,7 @@ using Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels;
 using Sage.PL.FK.Api.ViewLayer.ViewModel;
 using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
 using Sage.PL.FK.Api.ViewLayer.Views;
+using ExpansionData = Sage.PL.FK.Api.ViewLayer.Views.ExpansionData;
 using Xunit;
 
 namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree

@@ -9,7 +9,7 @@ namespace Sage.PL.App.Interfaces.Commands
         string HeaderInfo { get; }
     }
 
-    public interface ICommandPlugin<T> : ICommand
+    public interface ICommandPlugin<T> : ICommandPlugin, ICommand
     {
     }
 }

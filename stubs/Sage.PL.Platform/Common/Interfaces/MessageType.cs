@@ -7,6 +7,7 @@ namespace Sage.PL.Common.Interfaces
         Warning,
         Error,
         Question,
+        MBQuestion = Question,
         OK,
         OKCancel,
         Info = Information

@@ -18,7 +18,11 @@ namespace Sage.PL.Common.Interfaces
         Yes,
         No,
         Accept,
-        Ok = OK
+        Ok = OK,
+        MBResultOK = OK,
+        MBResultCancel = Cancel,
+        MBResultYes = Yes,
+        MBResultNo = No
     }
 
     /// <summary>
@@ -32,7 +36,9 @@ namespace Sage.PL.Common.Interfaces
         Accept,
         Yes = 16,
         No = 32,
-        Cancel = 64
+        Cancel = 64,
+        YesNoCancel = Yes | No | Cancel,
+        MBResultYesNoCancel = YesNoCancel
     }
 
     /// <summary>
@@ -48,7 +54,11 @@ namespace Sage.PL.Common.Interfaces
 
         void ShowError(string message, string caption = null);
 
+        void ShowError(string message, object owner);
+
         MessageResult ShowQuestion(string message, string caption = null);
+
+        MessageResult ShowQuestion(string message, string caption, object owner);
 
         MessageResult ShowValidationResultInfo(string title, ValidationResult validationResult, string caption, string okText, string cancelText, MessageType messageType, MessageResult defaultResult);
     }
@@ -75,6 +85,10 @@ namespace Sage.PL.Common.Interfaces
         public void ShowWarning(string message, string caption = null) => this.Messages.Add(message);
 
         public void ShowError(string message, string caption = null) => this.Messages.Add(message);
+
+        public void ShowError(string message, object owner) => this.Messages.Add(message);
+
+        public MessageResult ShowQuestion(string message, string caption, object owner) => this.ShowQuestion(message, caption);
 
         public MessageResult ShowValidationResultInfo(string title, ValidationResult validationResult, string caption, string okText, string cancelText, MessageType messageType, MessageResult defaultResult)
             => ((IShowMessage)this).ShowMessage(string.Join("\n", validationResult.Errors.Concat(validationResult.Warnings)), caption, PossibleResults.OkCancel, messageType, defaultResult);
@@ -111,9 +125,17 @@ namespace Sage.PL.Common.Interfaces
     }
 
     /// <summary>
+    /// Records what the user did, at most a given number of times for a page name.
+    /// </summary>
+    public interface ITelemetryLimitedService
+    {
+        void TrackLimitedQuantityPageView(string pageName, int limit, Dictionary<string, string> properties);
+    }
+
+    /// <summary>
     /// Keeps the views it was told of.
     /// </summary>
-    public class TelemetryService : ITelemetryService
+    public class TelemetryService : ITelemetryService, ITelemetryLimitedService
     {
         public List<KeyValuePair<string, Dictionary<string, string>>> PageViews { get; } = new List<KeyValuePair<string, Dictionary<string, string>>>();
 
@@ -122,6 +144,17 @@ namespace Sage.PL.Common.Interfaces
             lock (this.PageViews)
             {
                 this.PageViews.Add(new KeyValuePair<string, Dictionary<string, string>>(pageName, properties));
+            }
+        }
+
+        public void TrackLimitedQuantityPageView(string pageName, int limit, Dictionary<string, string> properties)
+        {
+            lock (this.PageViews)
+            {
+                if (this.PageViews.Count(v => v.Key == pageName) < limit)
+                {
+                    this.PageViews.Add(new KeyValuePair<string, Dictionary<string, string>>(pageName, properties));
+                }
             }
         }
     }

@@ -5,7 +5,7 @@ namespace Sage.PL.Common.Tools
 {
     public static class VersionHelpers
     {
-        public static string GetReadableVersion(string version)
+        public static string GetReadableVersion(this string version)
             => Version.TryParse(version, out Version parsed) ? parsed.ToString(Math.Min(3, version.Split('.').Length)) : version ?? string.Empty;
     }
 }

@@ -152,6 +152,26 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         public Dictionary<string, int> ContractorBookingTemplates { get; set; } = new Dictionary<string, int>();
 
         /// <summary>
+        /// Katalog znaczników JPK_KR_PD typów jednostek
+        /// </summary>
+        public List<JpkMarker> JpkMarkers { get; set; } = new List<JpkMarker>();
+
+        /// <summary>
+        /// Słowniki FK wg nazwy (np. "Układy Bilansów", "Typy jednostek JPK_KR_PD")
+        /// </summary>
+        public Dictionary<string, List<DictionaryElement>> DictionaryElements { get; set; } = new Dictionary<string, List<DictionaryElement>>();
+
+        /// <summary>
+        /// Dane kont do znaczników JPK_KR_PD (typ, podtyp, słownik, znaczniki) wg roku i numeru konta
+        /// </summary>
+        public List<AccountMarkers> AccountsMarkers { get; set; } = new List<AccountMarkers>();
+
+        /// <summary>
+        /// Pozycje rozliczenia podatku dochodowego (RPD)
+        /// </summary>
+        public List<RPDPosition> RPDPositions { get; set; } = new List<RPDPosition>();
+
+        /// <summary>
         /// Numery kont planu kont roku; pusta lista gdy rok nie ma planu kont
         /// </summary>
         public List<string> ReadAccounts(int yearId)
