@@ -11,7 +11,7 @@ using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.ViewModel;
 using Xunit;
 
-namespace Sage.PL.FK.Api.ViewLayer.Tests.Area10
+namespace Sage.PL.FK.Api.ViewLayer.Tests.Documents
 {
     /// <summary>
     /// The opening turnovers card index, its totals and its export to Excel.
@@ -19,7 +19,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Area10
     [Collection("ExportDataHelper.SavePath")]
     public class OpeningTurnoversTests
     {
-        private readonly IContainerProvider host = TestHost.Start(Area10Data.Data());
+        private readonly IContainerProvider host = TestHost.Start(DocumentsData.Data());
 
         private List<OpeningTurnoversCardIndexDTO> Rows() => this.host.Resolve<OpeningTurnoversCardIndexViewModel>().Queryable.Cast<OpeningTurnoversCardIndexDTO>().ToList();
 

@@ -3,12 +3,12 @@ using Sage.PL.FK.Api.BusinessLayer.DTO;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
 
-namespace Sage.PL.FK.Api.ViewLayer.Tests.Area10
+namespace Sage.PL.FK.Api.ViewLayer.Tests.Documents
 {
     /// <summary>
     /// The test company with cost accounts, document types, documents with their postings and an off-balance account.
     /// </summary>
-    internal static class Area10Data
+    internal static class DocumentsData
     {
         public static CompanyData Data(short currentYearId = 2)
         {

@@ -8,14 +8,14 @@ using Sage.PL.FK.Api.ViewLayer.ViewModel;
 using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
 using Xunit;
 
-namespace Sage.PL.FK.Api.ViewLayer.Tests.Area10
+namespace Sage.PL.FK.Api.ViewLayer.Tests.Documents
 {
     /// <summary>
     /// The accounts correspondence: its parameters dialog, card index and top plug-in.
     /// </summary>
     public class AccountsCorrespondenceTests
     {
-        private readonly IContainerProvider host = TestHost.Start(Area10Data.Data());
+        private readonly IContainerProvider host = TestHost.Start(DocumentsData.Data());
 
         [Fact]
         public void TheDialogValidatesAndSavesAndTheCardIndexReadsTheDocumentsOfItsParameters()

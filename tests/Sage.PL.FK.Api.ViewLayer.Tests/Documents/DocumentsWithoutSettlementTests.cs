@@ -8,14 +8,14 @@ using Sage.PL.FK.Api.ViewLayer.ViewModel;
 using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
 using Xunit;
 
-namespace Sage.PL.FK.Api.ViewLayer.Tests.Area10
+namespace Sage.PL.FK.Api.ViewLayer.Tests.Documents
 {
     /// <summary>
     /// The documents without settlement: their parameters dialog, card index and top plug-in.
     /// </summary>
     public class DocumentsWithoutSettlementTests
     {
-        private readonly IContainerProvider host = TestHost.Start(Area10Data.Data());
+        private readonly IContainerProvider host = TestHost.Start(DocumentsData.Data());
 
         [Fact]
         public void TheDialogValidatesAndSavesAndTheCardIndexListsTheUnsettledPostings()
@@ -61,7 +61,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Area10
         [Fact]
         public void InAnEarlierYearThePeriodEndsWithTheYear()
         {
-            var dialog = TestHost.Start(Area10Data.Data(currentYearId: 1)).Resolve<DocumentsWithoutSettlementParametersViewModel>();
+            var dialog = TestHost.Start(DocumentsData.Data(currentYearId: 1)).Resolve<DocumentsWithoutSettlementParametersViewModel>();
 
             Assert.Equal(("2024-01", "2024-12"), (dialog.PeriodFrom, dialog.PeriodTo));
         }
