@@ -67,14 +67,6 @@ namespace DevExpress.Mvvm.UI.Interactivity
     }
 }
 
-namespace DevExpress.Mvvm.Native
-{
-    // The MVVM helpers' namespace; the OSS procedure view model takes none of its types.
-    internal static class MvvmNative
-    {
-    }
-}
-
 namespace DevExpress.Mvvm.POCO
 {
     // The POCO view models' namespace; the white list view model takes none of its types.

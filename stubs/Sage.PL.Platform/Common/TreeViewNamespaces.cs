@@ -12,10 +12,3 @@ namespace Sage.PL.Common.Interfaces.OutsideElements
     {
     }
 }
-
-namespace Sage.PL.CommonDocuments.Client
-{
-    internal static class CommonDocumentsClient
-    {
-    }
-}

@@ -1,7 +1,0 @@
-// Stand-in for the DevExpress.Xpf.Docking namespace; the view layer names it without using its types.
-namespace DevExpress.Xpf.Docking
-{
-    internal static class DockingNamespace
-    {
-    }
-}
