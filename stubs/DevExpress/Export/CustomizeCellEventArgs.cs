@@ -69,8 +69,6 @@ namespace DevExpress.XtraExport.Helpers
 
     public interface IColumn
     {
-        string FieldName { get; }
-
         ColumnEditTypes ColEditType { get; }
     }
 

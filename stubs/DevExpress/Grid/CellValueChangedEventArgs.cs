@@ -5,18 +5,6 @@ namespace DevExpress.Xpf.Grid
 {
     public class CellValueChangedEventArgs : EventArgs
     {
-        public CellValueChangedEventArgs(int rowHandle, GridColumn column, object value, object oldValue)
-        {
-            this.RowHandle = rowHandle;
-            this.Column = column;
-            this.Value = value;
-            this.OldValue = oldValue;
-        }
-
-        public int RowHandle { get; }
-
-        public GridColumn Column { get; }
-
         public object Value { get; }
 
         public object OldValue { get; }

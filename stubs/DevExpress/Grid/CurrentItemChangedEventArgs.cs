@@ -8,12 +8,6 @@ namespace DevExpress.Xpf.Grid
     /// </summary>
     public class CurrentItemChangedEventArgs : EventArgs
     {
-        public CurrentItemChangedEventArgs(object oldItem, object newItem)
-        {
-            this.OldItem = oldItem;
-            this.NewItem = newItem;
-        }
-
         public object OldItem { get; }
 
         public object NewItem { get; }

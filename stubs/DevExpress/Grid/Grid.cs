@@ -176,11 +176,6 @@ namespace DevExpress.Xpf.Grid
 
     public class FilterPopupEventArgs : RoutedEventArgs
     {
-        public FilterPopupEventArgs(PopupBaseEdit popupBaseEdit)
-        {
-            this.PopupBaseEdit = popupBaseEdit;
-        }
-
         public PopupBaseEdit PopupBaseEdit { get; }
     }
 
@@ -244,22 +239,6 @@ namespace DevExpress.Xpf.Grid
                 property.SetValue(row, this.ActiveEditor.EditValue == null ? null : Convert.ChangeType(this.ActiveEditor.EditValue, type));
             }
         }
-
-        /// <summary>
-        /// The user typed a value in the cell: raises <see cref="CellValueChanging"/>.
-        /// </summary>
-        public void RaiseCellValueChanging(object value)
-        {
-            object oldValue = this.ActiveEditor?.EditValue;
-            if (this.ActiveEditor != null)
-            {
-                this.ActiveEditor.EditValue = value;
-            }
-
-            this.CellValueChanging?.Invoke(this, new CellValueChangedEventArgs(this.FocusedRowHandle, this.Owner.CurrentColumn, value, oldValue));
-        }
-
-        public void RaiseRowDoubleClick(GridViewHitInfoBase hitInfo) => this.RowDoubleClick?.Invoke(this, new RowDoubleClickEventArgs(hitInfo));
 
         /// <summary>
         /// Writes the shown columns' headers and the rows' values, a line each with a tab between cells.
@@ -333,8 +312,6 @@ namespace DevExpress.Xpf.Grid
         }
 
         public void MoveNextRow() => this.FocusedRowHandle = Math.Min(this.FocusedRowHandle + 1, this.Owner.VisibleRowCount - 1);
-
-        public void RaiseShowFilterPopup(PopupBaseEdit edit) => this.ShowFilterPopup?.Invoke(this, new FilterPopupEventArgs(edit));
 
         /// <summary>
         /// Ends the cell edit; the edited value is already in the row.
@@ -462,12 +439,6 @@ namespace DevExpress.Xpf.Grid
 
         public event RoutedEventHandler FilterChanged;
 
-        public void SetColumnFilter(string fieldName, string criteria)
-        {
-            this.columnFilters[fieldName] = criteria;
-            this.FilterChanged?.Invoke(this, new RoutedEventArgs());
-        }
-
         public CriteriaOperator GetColumnFilterCriteria(string fieldName)
             => this.columnFilters.TryGetValue(fieldName, out string criteria) ? CriteriaOperator.Parse(criteria) : null;
 
@@ -488,7 +459,6 @@ namespace DevExpress.Xpf.Grid
         private readonly List<GridColumn> sorted = new List<GridColumn>();
 
         private TableView view;
-        private object selectedItem;
 
         public GridControl()
         {
@@ -511,20 +481,6 @@ namespace DevExpress.Xpf.Grid
         }
 
         public MultiSelectMode SelectionMode { get; set; }
-
-        /// <summary>
-        /// The chosen row; a change is raised as <see cref="SelectedItemChanged"/>.
-        /// </summary>
-        public object SelectedItem
-        {
-            get => this.selectedItem;
-            set
-            {
-                object old = this.selectedItem;
-                this.selectedItem = value;
-                this.SelectedItemChanged?.Invoke(this, new SelectedItemChangedEventArgs(old, value));
-            }
-        }
 
         public event SelectedItemChangedEventHandler SelectedItemChanged;
 
@@ -620,30 +576,6 @@ namespace DevExpress.Xpf.Grid
         }
 
         /// <summary>
-        /// Moves the focus to the row and raises <see cref="CurrentItemChanged"/>.
-        /// </summary>
-        public void FocusRow(int rowHandle)
-        {
-            object oldItem = this.GetFocusedRow();
-            this.View.FocusedRowHandle = rowHandle;
-            this.CurrentItemChanged?.Invoke(this, new CurrentItemChangedEventArgs(oldItem, this.GetFocusedRow()));
-        }
-
-        /// <summary>
-        /// Copies the selected rows; a <see cref="CopyingToClipboard"/> handler that marks the copy handled does it itself.
-        /// </summary>
-        public void CopyToClipboard()
-        {
-            var args = new CopyingToClipboardEventArgs();
-            this.CopyingToClipboard?.Invoke(this, args);
-            if (!args.Handled)
-            {
-                Clipboard.SetText(string.Join(Environment.NewLine, (this.SelectedItems ?? new List<object>()).Cast<object>().Select(row => string.Join("\t",
-                    this.Columns.Where(c => c.Visible).Select(c => row.GetType().GetProperty(c.FieldName ?? string.Empty)?.GetValue(row))))));
-            }
-        }
-
-        /// <summary>
         /// Writes the layout version and the columns in their order.
         /// </summary>
         public void SaveLayoutToXml(string path)
@@ -667,8 +599,6 @@ namespace DevExpress.Xpf.Grid
                 }
             }
         }
-
-        public void RaiseStartSorting() => this.StartSorting?.Invoke(this, new RoutedEventArgs());
 
         protected override IList<GridColumn> GetColumns() => this.Columns;
 

@@ -7,11 +7,6 @@ namespace DevExpress.Xpf.Grid
 {
     public class GridRowValidationEventArgs : EventArgs
     {
-        public GridRowValidationEventArgs(object row)
-        {
-            this.Row = row;
-        }
-
         public object Row { get; }
 
         public bool IsValid { get; set; } = true;

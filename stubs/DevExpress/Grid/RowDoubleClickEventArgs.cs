@@ -8,12 +8,6 @@ namespace DevExpress.Xpf.Grid
     /// </summary>
     public class GridViewHitInfoBase
     {
-        public GridViewHitInfoBase(int rowHandle, GridColumn column)
-        {
-            this.RowHandle = rowHandle;
-            this.Column = column;
-        }
-
         public int RowHandle { get; }
 
         public GridColumn Column { get; }
@@ -21,11 +15,6 @@ namespace DevExpress.Xpf.Grid
 
     public class RowDoubleClickEventArgs : EventArgs
     {
-        public RowDoubleClickEventArgs(GridViewHitInfoBase hitInfo)
-        {
-            this.HitInfo = hitInfo;
-        }
-
         public GridViewHitInfoBase HitInfo { get; }
     }
 

@@ -157,8 +157,6 @@ namespace DevExpress.Xpf.Grid
         /// </summary>
         public event TreeListNodeFilterEventHandler CustomNodeFilter;
 
-        public void RaiseCustomNodeFilter(TreeListNodeFilterEventArgs e) => this.CustomNodeFilter?.Invoke(this, e);
-
         public void ExpandAllNodes() => this.AllNodes().ForEach(n => n.IsExpanded = true);
 
         public void CollapseAllNodes() => this.AllNodes().ForEach(n => n.IsExpanded = false);

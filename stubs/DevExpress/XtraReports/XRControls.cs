@@ -49,8 +49,6 @@ namespace DevExpress.XtraReports.UI
         /// The control of that name; <c>null</c> when there is none.
         /// </summary>
         public XRControl this[string name] => this.FirstOrDefault(c => c.Name == name);
-
-        public void AddRange(IEnumerable<XRControl> controls) => controls.ToList().ForEach(this.Add);
     }
 
     public class XRControl
@@ -83,10 +81,6 @@ namespace DevExpress.XtraReports.UI
         /// The format of the shown value, e.g. "{0:N2}".
         /// </summary>
         public string TextFormatString { get; set; }
-
-        public bool CanGrow { get; set; }
-
-        public bool WordWrap { get; set; }
 
         public XRSummary Summary { get; set; }
 

@@ -78,7 +78,5 @@ namespace Prism.Commands
         public bool CanExecute(object parameter) => this.canExecuteMethod?.Invoke((T)parameter) ?? true;
 
         public void Execute(object parameter) => this.executeMethod((T)parameter);
-
-        public void RaiseCanExecuteChanged() => this.CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 }

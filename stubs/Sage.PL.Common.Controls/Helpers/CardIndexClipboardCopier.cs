@@ -1,10 +1,9 @@
 // Plain stand-in for the host's card index clipboard copier (Sage.PL.Common.Controls.Helpers): it
-// reads the rows of the source and copies them as tab-separated text.
+// reads the rows of the source and gives them as tab-separated text.
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
-using System.Windows;
 using Sage.PL.Common.Interfaces.CardIndex;
 
 namespace Sage.PL.Common.Controls.Helpers
@@ -49,8 +48,6 @@ namespace Sage.PL.Common.Controls.Helpers
 
             return text.ToString();
         }
-
-        public void Copy(RawDataUseParameters rawDataUseParameters) => Clipboard.SetText(this.GetText(rawDataUseParameters));
 
         protected virtual DataTable ReadDataTable(RawDataUseParameters rawDataUseParameters)
             => this.queryableSource.GetDataTable(rawDataUseParameters.Columns, rawDataUseParameters.Where,

@@ -3,11 +3,6 @@ namespace DevExpress.Xpf.Grid.TreeList
 {
     public class TreeListNodeFilterEventArgs
     {
-        public TreeListNodeFilterEventArgs(TreeListNode node)
-        {
-            this.Node = node;
-        }
-
         public TreeListNode Node { get; }
 
         public bool Handled { get; set; }

@@ -5,8 +5,4 @@ namespace Sage.PL.Common.Interfaces
     public interface ILayoutSettingsService
     {
     }
-
-    public class LayoutSettingsService : ILayoutSettingsService
-    {
-    }
 }

@@ -31,7 +31,6 @@ namespace Sage.PL.Common.Metadata.API.Services
 
     public interface IDictionaryTypeWrapper<T> : ISimpleTypeWrapper<T>
     {
-        string DataRelation { get; }
     }
 
     /// <summary>
