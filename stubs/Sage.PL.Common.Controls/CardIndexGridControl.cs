@@ -111,11 +111,6 @@ namespace Sage.PL.Common.Controls
         public event GridSelectionChangedEventHandler SelectionChanged;
 
         /// <summary>
-        /// Raised for two values of a column while the rows are sorted.
-        /// </summary>
-        public event CustomColumnSortEventHandler CustomColumnSort;
-
-        /// <summary>
         /// The handles (indexes among the rows) of the selected rows.
         /// </summary>
         public int[] GetSelectedRowHandles()

@@ -4,8 +4,6 @@ namespace DevExpress.Xpf.Editors
 {
     public class ComboBoxEdit : LookUpEditBase
     {
-        public string ValueMember { get; set; }
-
         /// <summary>
         /// The length of the selected text of the editor.
         /// </summary>

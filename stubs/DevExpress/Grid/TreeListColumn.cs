@@ -8,17 +8,11 @@ namespace DevExpress.Xpf.Grid
 {
     public class TreeListColumn : GridColumn
     {
-        public object Header { get; set; }
-
-        public override object HeaderCaption => this.Header;
-
         public UnboundColumnType UnboundType { get; set; }
 
         public bool AllowUnboundExpressionEditor { get; set; }
 
         public double Width { get; set; }
-
-        public new bool Visible { get; set; } = true;
 
         public string Name { get; set; }
 

@@ -84,13 +84,7 @@ namespace DevExpress.Xpf.Grid
 
         public bool ShowCheckboxes { get; set; }
 
-        public bool AutoWidth { get; set; }
-
-        public bool ShowIndicator { get; set; }
-
         public bool ShowColumnHeaders { get; set; }
-
-        public bool AllowPerPixelScrolling { get; set; }
 
         public TreeListNode FocusedNode { get; set; }
 
