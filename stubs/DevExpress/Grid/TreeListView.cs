@@ -237,12 +237,9 @@ namespace DevExpress.Xpf.Grid
         {
             public ExportColumn(TreeListColumn column, object value)
             {
-                this.FieldName = column.FieldName;
                 this.ColEditType = column.UnboundType == UnboundColumnType.Decimal || value is decimal ? ColumnEditTypes.Calc
                     : value is bool ? ColumnEditTypes.Boolean : ColumnEditTypes.Text;
             }
-
-            public string FieldName { get; }
 
             public ColumnEditTypes ColEditType { get; }
         }

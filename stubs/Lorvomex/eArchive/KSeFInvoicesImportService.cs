@@ -45,8 +45,6 @@ namespace Lorvomex.PL.Common.eArchive.API.Interfaces
 
         public List<InvoiceToGet> InBuffer { get; } = new List<InvoiceToGet>();
 
-        public KSeFInvoicesImportArgs LastArgs { get; private set; }
-
         /// <summary>
         /// The error the processing calls fail with; none when null.
         /// </summary>
@@ -59,7 +57,6 @@ namespace Lorvomex.PL.Common.eArchive.API.Interfaces
             this.IsInvoicesImportInProgress = true;
             try
             {
-                this.LastArgs = args;
                 var result = new KSeFInvoicesImportResult();
                 for (int i = 0; i < invoices.Count; i++)
                 {

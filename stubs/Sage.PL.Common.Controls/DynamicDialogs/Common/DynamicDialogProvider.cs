@@ -49,7 +49,7 @@ namespace Sage.PL.Common.Controls.DynamicDialogs.Common
 
             public IDynamicDialogBuilder AddProgressBar(IProgressChangeRequested progress, Func<ProgressBarConfiguration, ProgressBarConfiguration> configure)
             {
-                this.dialog.ProgressBar = configure(new ProgressBarConfiguration());
+                configure(new ProgressBarConfiguration());
                 progress.ProgressChangeRequested += (sender, e) => { lock (this.dialog.Progress) this.dialog.Progress.Add(e.Progress); };
                 return this;
             }
@@ -78,8 +78,6 @@ namespace Sage.PL.Common.Controls.DynamicDialogs.Common
         public List<SummaryInformation> Informations { get; } = new List<SummaryInformation>();
 
         public List<DialogButton> Buttons { get; } = new List<DialogButton>();
-
-        public ProgressBarConfiguration ProgressBar { get; set; }
 
         /// <summary>
         /// The values reported to the progress bar.
