@@ -10,7 +10,6 @@ namespace DevExpress.Data.Filtering
     public enum BinaryOperatorType
     {
         Equal,
-        NotEqual,
         Greater,
         Less,
         LessOrEqual,
@@ -19,14 +18,12 @@ namespace DevExpress.Data.Filtering
 
     public enum GroupOperatorType
     {
-        And,
-        Or
+        And
     }
 
     public enum UnaryOperatorType
     {
-        Not,
-        IsNull
+        Not
     }
 
     public class CriteriaOperatorCollection : List<CriteriaOperator>

@@ -13,8 +13,7 @@ namespace DevExpress.Data
     public enum ColumnSortOrder
     {
         None,
-        Ascending,
-        Descending
+        Ascending
     }
 }
 

@@ -6,8 +6,7 @@ namespace DevExpress.XtraPrinting
 {
     public enum TextExportMode
     {
-        Value,
-        Text
+        Value
     }
 
     public class XlsxExportOptionsEx

@@ -21,37 +21,30 @@ namespace DevExpress.Xpf.Grid
     public enum GridViewNavigationStyle
     {
         Row,
-        Cell,
-        None
+        Cell
     }
 
     public enum MultiSelectMode
     {
         None,
-        Row,
-        Cell
+        Row
     }
 
     public enum ShowFilterPanelMode
     {
         Default,
-        ShowAlways,
         Never
     }
 
     public enum AutoGenerateColumnsMode
     {
-        None,
-        AddNew,
-        KeepOld,
-        RemoveOld
+        None
     }
 
     public enum ShowSearchPanelMode
     {
         Default,
         HotKey,
-        Always,
         Never
     }
 

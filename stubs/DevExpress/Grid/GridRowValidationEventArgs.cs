@@ -24,9 +24,6 @@ namespace DevExpress.XtraEditors.DXErrorProvider
     public enum ErrorType
     {
         None,
-        Default,
-        Information,
-        Warning,
         Critical
     }
 }

@@ -47,8 +47,6 @@ namespace DevExpress.Xpf.Grid
     public enum FilterPopupMode
     {
         Default,
-        List,
-        CheckedList,
         Disabled
     }
 }

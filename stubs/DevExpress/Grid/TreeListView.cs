@@ -23,9 +23,7 @@ namespace DevExpress.Xpf.Grid
     public enum TreeListFilteringMode
     {
         Default,
-        Nodes,
-        ParentBranch,
-        EntireBranch
+        Nodes
     }
 
     /// <summary>

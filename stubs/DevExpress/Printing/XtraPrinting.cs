@@ -6,15 +6,12 @@ namespace DevExpress.XtraPrinting
     public enum TextAlignment
     {
         TopLeft,
-        TopCenter,
         TopRight,
         MiddleLeft,
         MiddleCenter,
         MiddleRight,
         MiddleJustify,
-        BottomLeft,
-        BottomCenter,
-        BottomRight
+        BottomCenter
     }
 }
 

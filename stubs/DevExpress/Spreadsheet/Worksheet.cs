@@ -11,7 +11,6 @@ namespace DevExpress.Spreadsheet
     public enum PageOrientation
     {
         Default,
-        Portrait,
         Landscape
     }
 
@@ -19,7 +18,6 @@ namespace DevExpress.Spreadsheet
     {
         General,
         Left,
-        Center,
         Right
     }
 

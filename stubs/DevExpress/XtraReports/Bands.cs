@@ -21,22 +21,18 @@ namespace DevExpress.XtraReports.UI
     public enum XRColumnSortOrder
     {
         None,
-        Ascending,
-        Descending
+        Ascending
     }
 
     public enum GroupUnion
     {
         None,
-        WholePage,
         WithFirstDetail
     }
 
     public enum PageBreak
     {
-        None,
-        BeforeBand,
-        AfterBand
+        None
     }
 
     public class GroupField

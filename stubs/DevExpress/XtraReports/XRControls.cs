@@ -14,8 +14,6 @@ namespace DevExpress.XtraReports.UI
     public enum SummaryRunning
     {
         None,
-        Group,
-        Page,
         Report
     }
 

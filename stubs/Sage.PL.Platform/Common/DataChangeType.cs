@@ -4,7 +4,6 @@ namespace Sage.PL.Common.Business.Interfaces.Common
     public enum DataChangeType
     {
         Adding,
-        Editing,
-        Deleting
+        Editing
     }
 }

@@ -9,7 +9,6 @@ namespace Sage.PL.Common.Interfaces.CardIndex
     {
         ViewOnly,
         Edit,
-        New,
         EditForm
     }
 

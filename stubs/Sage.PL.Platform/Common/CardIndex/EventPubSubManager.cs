@@ -14,7 +14,6 @@ namespace Sage.PL.App.Interfaces.Services
         Process,
         Local,
         OnlyThisInstance,
-        Application,
         Self
     }
 
