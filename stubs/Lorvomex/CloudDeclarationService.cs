@@ -5,8 +5,4 @@ namespace Lorvomex.Business.Cloud.Interfaces.Services
     public interface ICloudDeclarationService
     {
     }
-
-    public class CloudDeclarationService : ICloudDeclarationService
-    {
-    }
 }
