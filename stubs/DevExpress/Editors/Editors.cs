@@ -10,15 +10,6 @@ namespace DevExpress.Xpf.Editors
 {
     public class EditValueChangedEventArgs : RoutedEventArgs
     {
-        public EditValueChangedEventArgs(object oldValue, object newValue)
-        {
-            this.OldValue = oldValue;
-            this.NewValue = newValue;
-        }
-
-        public object OldValue { get; }
-
-        public object NewValue { get; }
     }
 
     public delegate void EditValueChangedEventHandler(object sender, EditValueChangedEventArgs e);
@@ -37,7 +28,7 @@ namespace DevExpress.Xpf.Editors
         public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register(
             nameof(EditValue), typeof(object), typeof(BaseEdit),
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
-                (d, e) => ((BaseEdit)d).EditValueChanged?.Invoke(d, new EditValueChangedEventArgs(e.OldValue, e.NewValue))));
+                (d, e) => ((BaseEdit)d).EditValueChanged?.Invoke(d, new EditValueChangedEventArgs())));
 
         public object EditValue
         {

@@ -88,7 +88,7 @@ namespace DevExpress.Xpf.Grid
         /// The grid's total summaries of the column with their values.
         /// </summary>
         public IList<GridTotalSummaryData> TotalSummaries => this.Owner?.TotalSummary.Where(s => s.FieldName == this.FieldName)
-            .Select(s => new GridTotalSummaryData { Item = s, Value = this.Owner.GetTotalSummaryValue(s) }).ToList() ?? new List<GridTotalSummaryData>();
+            .Select(s => new GridTotalSummaryData { Value = this.Owner.GetTotalSummaryValue(s) }).ToList() ?? new List<GridTotalSummaryData>();
 
         public ColumnSortMode SortMode { get; set; }
 
@@ -327,7 +327,7 @@ namespace DevExpress.Xpf.Grid
 
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
             nameof(ItemsSource), typeof(IEnumerable), typeof(DataControlBase),
-            new PropertyMetadata(null, (d, e) => ((DataControlBase)d).ItemsSourceChanged?.Invoke(d, new ItemsSourceChangedEventArgs(e.OldValue, e.NewValue))));
+            new PropertyMetadata(null, (d, e) => ((DataControlBase)d).ItemsSourceChanged?.Invoke(d, new ItemsSourceChangedEventArgs())));
 
         public static readonly DependencyProperty SelectedItemsProperty = DependencyProperty.Register(
             nameof(SelectedItems), typeof(IList), typeof(DataControlBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedItemsChanged));
@@ -562,9 +562,8 @@ namespace DevExpress.Xpf.Grid
 
             if (row != null && !this.SelectedItems.Contains(row))
             {
-                object oldItem = this.SelectedItems.Count > 0 ? this.SelectedItems[0] : null;
                 this.SelectedItems.Add(row);
-                this.SelectedItemChanged?.Invoke(this, new SelectedItemChangedEventArgs(oldItem, row));
+                this.SelectedItemChanged?.Invoke(this, new SelectedItemChangedEventArgs(row));
             }
         }
 

@@ -5,13 +5,10 @@ namespace DevExpress.Xpf.Grid
 {
     public class SelectedItemChangedEventArgs : RoutedEventArgs
     {
-        public SelectedItemChangedEventArgs(object oldItem, object newItem)
+        public SelectedItemChangedEventArgs(object newItem)
         {
-            this.OldItem = oldItem;
             this.NewItem = newItem;
         }
-
-        public object OldItem { get; }
 
         public object NewItem { get; }
     }

@@ -1,6 +1,5 @@
 // Stand-in for the maker's KSeF e-archive (Lorvomex.PL.Common.eArchive.API.DTO): the arguments and
 // results of an import of KSeF invoices.
-using System;
 using System.Collections.Generic;
 
 namespace Lorvomex.PL.Common.eArchive.API.DTO
@@ -15,8 +14,6 @@ namespace Lorvomex.PL.Common.eArchive.API.DTO
 
     public class InvoiceImportResult
     {
-        public Guid InvoiceId { get; set; }
-
         /// <summary>
         /// Why the invoice was not imported; empty when it was.
         /// </summary>

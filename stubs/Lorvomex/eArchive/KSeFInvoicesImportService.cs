@@ -64,7 +64,7 @@ namespace Lorvomex.PL.Common.eArchive.API.Interfaces
                     this.Errors.TryGetValue(invoices[i].Id, out string error);
                     if (error == null)
                         this.Imported.Add(invoices[i]);
-                    result.ImportResults.Add(new InvoiceImportResult { InvoiceId = invoices[i].Id, Error = error });
+                    result.ImportResults.Add(new InvoiceImportResult { Error = error });
                     progress?.Report((i + 1) * 100 / invoices.Count);
                 }
 
