@@ -140,7 +140,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             // Runs after Initialize so the snapshot has one entry per item in
             // DocumentsTypesSource. Cancel and Apply pair the two by index, so they must keep the
             // same length and order.
-            _originalDocumentsTypeSelections = Enumerable.Repeat<bool?>(false, DocumentsTypesSource.Count).ToArray();
+            _originalDocumentsTypeSelections = Enumerable.Repeat<bool?>(true, DocumentsTypesSource.Count).ToArray();
         }
 
         #endregion

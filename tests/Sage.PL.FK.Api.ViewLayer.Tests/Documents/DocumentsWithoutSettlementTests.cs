@@ -28,6 +28,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Documents
             dialog.ClosePopupAction = () => { };
             Assert.Equal(("2025-01", "2025-05", "Wszystkie"), (dialog.PeriodFrom, dialog.PeriodTo, dialog.DocumentTypesSelectionText));
             Assert.Equal(new[] { "Wszystkie", "PK", "FZ" }, dialog.DocumentsTypesSource.Select(t => t.Name));
+            dialog.CancelDropCommand.Execute("DocumentTypesSelectionText");
+            Assert.Equal("Wszystkie", dialog.DocumentTypesSelectionText);
 
             dialog.DocumentsTypesSource.ToList().ForEach(t => t.IsSelected = false);
             dialog.ApplyDropCommand.Execute("DocumentTypesSelectionText");
