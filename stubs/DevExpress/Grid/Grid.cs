@@ -95,7 +95,7 @@ namespace DevExpress.Xpf.Grid
         /// The grid's total summaries of the column with their values.
         /// </summary>
         public IList<GridTotalSummaryData> TotalSummaries => this.Owner?.TotalSummary.Where(s => s.FieldName == this.FieldName)
-            .Select(s => new GridTotalSummaryData { Item = s, Value = this.Owner.GetTotalSummaryValue(s) }).ToList() ?? new List<GridTotalSummaryData>();
+            .Select(s => new GridTotalSummaryData { Value = this.Owner.GetTotalSummaryValue(s) }).ToList() ?? new List<GridTotalSummaryData>();
 
         public ColumnSortMode SortMode { get; set; }
 

@@ -3,8 +3,6 @@ namespace DevExpress.Xpf.Grid
 {
     public class GridTotalSummaryData
     {
-        public GridSummaryItem Item { get; set; }
-
         public object Value { get; set; }
     }
 }

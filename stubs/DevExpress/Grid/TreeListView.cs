@@ -1,6 +1,6 @@
 // Plain stand-in for the DevExpress tree list view: builds its nodes from the tree list's (or grid's)
 // rows and their child lists (ChildNodesPath) or their key and parent fields, expands, collapses and checks them and asks the unbound
-// column event for cell values; it raises the node filter event it is handed a node for; drawing
+// column event for cell values; drawing
 // (and so the totals row) does nothing.
 using System.Collections;
 using System.Collections.Generic;
@@ -156,8 +156,6 @@ namespace DevExpress.Xpf.Grid
         /// Raised for each node while the tree is filtered; a handler that sets Handled decides the node.
         /// </summary>
         public event TreeListNodeFilterEventHandler CustomNodeFilter;
-
-        public void RaiseCustomNodeFilter(TreeListNodeFilterEventArgs e) => this.CustomNodeFilter?.Invoke(this, e);
 
         public void ExpandAllNodes() => this.AllNodes().ForEach(n => n.IsExpanded = true);
 

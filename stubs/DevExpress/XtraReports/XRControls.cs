@@ -84,10 +84,6 @@ namespace DevExpress.XtraReports.UI
         /// </summary>
         public string TextFormatString { get; set; }
 
-        public bool CanGrow { get; set; }
-
-        public bool WordWrap { get; set; }
-
         public XRSummary Summary { get; set; }
 
         public List<ExpressionBinding> ExpressionBindings { get; } = new List<ExpressionBinding>();
