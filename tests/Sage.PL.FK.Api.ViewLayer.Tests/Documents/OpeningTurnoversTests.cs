@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Prism.Ioc;
-using Sage.PL.App.Interfaces;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Tools;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
@@ -37,7 +36,6 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Documents
         [Fact]
         public void TheExcelExportWritesTheRowsAndATotalsTable()
         {
-            ((IContainerRegistry)this.host).RegisterInstance<IApplicationInfo>(new ApplicationInfo());
             ((IContainerRegistry)this.host).RegisterInstance<IPrintContextDataSource>(new PrintContextDataSource());
             var export = this.host.Resolve<IOpeningTurnoversExportService>();
             var messages = (ShowMessage)this.host.Resolve<IShowMessage>();
