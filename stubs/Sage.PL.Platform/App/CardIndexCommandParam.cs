@@ -1,7 +1,6 @@
 // Stand-in for the parameter of the host's card index commands (Sage.PL.App.Interfaces.DTO): the
 // sources the command works on.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Sage.PL.App.Interfaces.DTO
 {
@@ -19,10 +18,5 @@ namespace Sage.PL.App.Interfaces.DTO
             this.Sources.Clear();
             this.Sources.AddRange(sources);
         }
-
-        /// <summary>
-        /// The first source of the type.
-        /// </summary>
-        public T GetSource<T>() => this.Sources.OfType<T>().FirstOrDefault();
     }
 }
