@@ -91,7 +91,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
         private static int RowId(object parameter) => (parameter as CardIndexCommandParam)?.Sources.OfType<int>().FirstOrDefault() ?? 0;
 
         /// <summary>
-        /// Wpis staje się kontekstem EDP kartoteki i otwiera się w oknie wpisu; po zamknięciu okna kartoteka się odświeża
+        /// Wpis staje się kontekstem EDP kartoteki i otwiera się w oknie wpisu (Ctrl+S zapisuje wpis); po zamknięciu okna kartoteka się odświeża
         /// </summary>
         private void OpenEntry(FrameworkElement cardIndexView, EDPEntryCardIndexDTO entry)
         {
@@ -106,7 +106,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
                 Content = view,
                 SizeToContent = SizeToContent.WidthAndHeight,
                 WindowStartupLocation = WindowStartupLocation.CenterOwner,
-                Owner = Window.GetWindow(cardIndexView)
+                Owner = Window.GetWindow(cardIndexView),
+                InputBindings = { new KeyBinding(view.ViewModel.SaveCommand, Key.S, ModifierKeys.Control) }
             }.ShowDialog();
             cardIndex.OnQueryableDataChanged(true);
         }
