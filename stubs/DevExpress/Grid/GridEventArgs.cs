@@ -15,15 +15,6 @@ namespace DevExpress.Xpf.Grid
 
     public class ItemsSourceChangedEventArgs : EventArgs
     {
-        public ItemsSourceChangedEventArgs(object oldItemsSource, object newItemsSource)
-        {
-            this.OldItemsSource = oldItemsSource;
-            this.NewItemsSource = newItemsSource;
-        }
-
-        public object OldItemsSource { get; }
-
-        public object NewItemsSource { get; }
     }
 
     public delegate void ItemsSourceChangedEventHandler(object sender, ItemsSourceChangedEventArgs e);
