@@ -433,11 +433,6 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
         {
             _treeViewModel.LoadSettingsJPK_KR_PD(false);
             cancelAllManualExpandingProcessTokenSource ??= new CancellationTokenSource();
-            if (Sage.PL.Common.Styles.Generic.Commons.VisualTreeExtensions.WalkDown(this.FindAncestor<CardIndexView>() ?? (DependencyObject)this, false, d => d is TreeLayoutManager) is TreeLayoutManager layoutManager)
-            {
-                layoutManager.LayoutChanged -= OnLayoutChanged;
-                layoutManager.LayoutChanged += OnLayoutChanged;
-            }
         }
 
         private void AccountsMarkersTreeCardIndexView_Unloaded(object sender, RoutedEventArgs e)
