@@ -288,8 +288,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
         {
             OpenFromTurnovers = false;
 
-            // Publishes a filter event with an empty id, which the subscription filter only lets
-            // through while uidSensivity is empty.
+            // Publishes the window's filter (with the chosen currency) under this panel's id.
             this.eventAggregator.GetEvent<PubSubEvent<UniqueFilterAppliedEvent<BusinessLayer.Entities.AccountingTurnoversPerMonthCardIndexDTO>>>()
                 .Publish(new UniqueFilterAppliedEvent<BusinessLayer.Entities.AccountingTurnoversPerMonthCardIndexDTO>(this, accountingTurnoversPerMonthCardIndexFilterManager.CreateFilterStringFor(this)));
         }
