@@ -109,6 +109,22 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
         }
 
         [Fact]
+        public void ThePerMonthTopPluginOpenedFromTurnoversPreselectsTheirCurrency()
+        {
+            var plugin = this.host.Attach((AccountingTurnoversPerMonthCardIndexTopPluginViewModel)this.host.Resolve<ICardIndexPlugin<AccountingTurnoversPerMonthCardIndexDTO>>(nameof(AccountingTurnoversPerMonthCardIndexTopPluginViewModel)));
+            plugin.UniqueId = "M3";
+            string turnovers = Parameters("AccountingTurnoverParameters", "T3").Replace("</Buffer>", "</Buffer><EXTCurrency>USD</EXTCurrency>");
+            this.host.Execute("AccountingTurnoverParameters", "Update", turnovers);
+            var manager = this.host.Resolve<IAccountingTurnoversPerMonthCardIndexFilterManager>();
+            manager.CreateParametersFromTurnoversFor(plugin, XDocument.Parse(turnovers), "201");
+
+            this.host.Resolve<IEventAggregator>().GetEvent<PubSubEvent<UniqueFilterAppliedEvent<AccountingTurnoversPerMonthCardIndexDTO>>>()
+                .Publish(new UniqueFilterAppliedEvent<AccountingTurnoversPerMonthCardIndexDTO>(plugin, manager.CreateFilterStringFor(plugin)));
+
+            Assert.Equal("USD", plugin.AccountingTurnoversCurrency.Shortcut);
+        }
+
+        [Fact]
         public void ThePerMonthClipboardCopiesTheRowsOfTheWindowsQuery()
         {
             this.host.Execute("AccountingTurnoverPerMonthParameters", "Update", Parameters("AccountingTurnoverPerMonthParameters", "M1"));
