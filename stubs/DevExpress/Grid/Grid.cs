@@ -246,22 +246,6 @@ namespace DevExpress.Xpf.Grid
         }
 
         /// <summary>
-        /// The user typed a value in the cell: raises <see cref="CellValueChanging"/>.
-        /// </summary>
-        public void RaiseCellValueChanging(object value)
-        {
-            object oldValue = this.ActiveEditor?.EditValue;
-            if (this.ActiveEditor != null)
-            {
-                this.ActiveEditor.EditValue = value;
-            }
-
-            this.CellValueChanging?.Invoke(this, new CellValueChangedEventArgs(this.FocusedRowHandle, this.Owner.CurrentColumn, value, oldValue));
-        }
-
-        public void RaiseRowDoubleClick(GridViewHitInfoBase hitInfo) => this.RowDoubleClick?.Invoke(this, new RowDoubleClickEventArgs(hitInfo));
-
-        /// <summary>
         /// Writes the shown columns' headers and the rows' values, a line each with a tab between cells.
         /// </summary>
         public void ExportToXlsx(Stream stream, DevExpress.XtraPrinting.XlsxExportOptionsEx options)
@@ -617,16 +601,6 @@ namespace DevExpress.Xpf.Grid
                 this.SelectedItems.Add(row);
                 this.SelectedItemChanged?.Invoke(this, new SelectedItemChangedEventArgs(oldItem, row));
             }
-        }
-
-        /// <summary>
-        /// Moves the focus to the row and raises <see cref="CurrentItemChanged"/>.
-        /// </summary>
-        public void FocusRow(int rowHandle)
-        {
-            object oldItem = this.GetFocusedRow();
-            this.View.FocusedRowHandle = rowHandle;
-            this.CurrentItemChanged?.Invoke(this, new CurrentItemChangedEventArgs(oldItem, this.GetFocusedRow()));
         }
 
         /// <summary>

@@ -10,7 +10,5 @@ namespace DevExpress.Xpf.Core.Serialization
             DependencyProperty.RegisterAttached("LayoutVersion", typeof(string), typeof(DXSerializer));
 
         public static string GetLayoutVersion(DependencyObject obj) => (string)obj.GetValue(LayoutVersionProperty);
-
-        public static void SetLayoutVersion(DependencyObject obj, string value) => obj.SetValue(LayoutVersionProperty, value);
     }
 }
