@@ -1,7 +1,7 @@
 namespace Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels
 {
     /// <summary>
-    /// Wiersz znaczników pozycji rachunku przepływów pieniężnych (RPD)
+    /// Wiersz pozycji rozliczenia podatku dochodowego (RPD) z jej znacznikami PD
     /// </summary>
     public class AccountsMarkersRPDRow
     {
