@@ -30,10 +30,6 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
         private AccountingTurnoversCardIndexTopPluginViewModel plugin;
 
         /// <summary>
-        /// Opens the tree as its view does (the view model with the tree's id and its top plug-in),
-        /// then updates the turnovers form that the plug-in opens and waits for the rows.
-        /// </summary>
-        /// <summary>
         /// The test company, with 401 off the balance sheet and a name for 201.
         /// </summary>
         private static Sage.PL.FK.Api.BusinessLayer.Repositories.CompanyData Data()
@@ -44,6 +40,10 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
             return data;
         }
 
+        /// <summary>
+        /// Opens the tree as its view does (the view model with the tree's id and its top plug-in),
+        /// then updates the turnovers form that the plug-in opens and waits for the rows.
+        /// </summary>
         private List<AccountingTurnoversTreeRow> Load(string account = "201;401", bool offBalanceAccounts = true)
         {
             this.plugin = (AccountingTurnoversCardIndexTopPluginViewModel)this.host.Resolve<ICardIndexPlugin<AccountingTurnoversTreeRow>>(nameof(AccountingTurnoversCardIndexTopPluginViewModel));
