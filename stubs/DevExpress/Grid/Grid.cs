@@ -27,7 +27,8 @@ namespace DevExpress.Xpf.Grid
     public enum MultiSelectMode
     {
         None,
-        Row
+        Row,
+        MultipleRow
     }
 
     public enum ShowFilterPanelMode
