@@ -3,10 +3,10 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Sage.PL.App.Interfaces;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.BusinessLayer.Services;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 
 namespace Sage.PL.FK.Api.BusinessLayer.Repositories
@@ -103,8 +103,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         /// </summary>
         private static bool Matches(string account, string filter)
         {
-            return account == filter || account.StartsWith(filter + "-")
-                || Regex.IsMatch(account, "^" + Regex.Escape(filter).Replace(@"\*", ".*").Replace(@"\?", ".") + "$");
+            return CompanyData.IsAccountOrAnalytic(account, filter) || AccountsMaskValidationService.MaskPattern(filter).IsMatch(account);
         }
     }
 }

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Sage.PL.App.Interfaces;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.BusinessLayer.Services;
 using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.Interfaces.Metadata.DTO;
 using Sage.PL.FK.Api.Interfaces.Repositories;
@@ -89,7 +89,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             foreach (string account in accounts.OrderBy(a => a, StringComparer.Ordinal))
             {
                 token.ThrowIfCancellationRequested();
-                var own = leaves.Where(leaf => leaf.Account == account || leaf.Account.StartsWith(account + "-")).ToList();
+                var own = leaves.Where(leaf => CompanyData.IsAccountOrAnalytic(leaf.Account, account)).ToList();
                 int[] sorts = Sorts(account);
                 decimal openingBalance = own.Sum(l => l.OpeningBalance);
                 decimal balance = own.Sum(l => l.OpeningBalance + l.DebitYTD - l.CreditYTD);
@@ -160,7 +160,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         /// </summary>
         private static bool Matches(string account, string filter)
         {
-            return account == filter || Regex.IsMatch(account, "^" + Regex.Escape(filter).Replace(@"\*", ".*").Replace(@"\?", ".") + "$");
+            return account == filter || AccountsMaskValidationService.MaskPattern(filter).IsMatch(account);
         }
     }
 }

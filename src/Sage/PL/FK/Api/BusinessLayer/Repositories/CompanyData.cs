@@ -102,6 +102,14 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         }
 
         /// <summary>
+        /// Czy konto to wskazane konto albo jego konto analityczne (dalsze segmenty po '-')
+        /// </summary>
+        public static bool IsAccountOrAnalytic(string account, string synthetic)
+        {
+            return account == synthetic || account.StartsWith(synthetic + "-");
+        }
+
+        /// <summary>
         /// Zapisane konta niepodatkowe (konto i rodzaj) wg identyfikatora roku obrachunkowego
         /// </summary>
         public Dictionary<short, List<NonTaxAccountDTO>> NonTaxAccounts { get; set; } = new Dictionary<short, List<NonTaxAccountDTO>>();

@@ -104,7 +104,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             var periodTo = new DateTime(periodDate.Year, periodDate.Month, 1).AddMonths(1);
             var periodFrom = accumulated ? DateTime.MinValue : new DateTime(periodDate.Year, periodDate.Month, 1);
             return this.companyData.AccountingRecords.Where(r => r.YearId == yearId
-                && (r.Account == account || r.Account.StartsWith(account + "-"))
+                && CompanyData.IsAccountOrAnalytic(r.Account, account)
                 && r.PeriodDate >= periodFrom && r.PeriodDate < periodTo
                 && (includeBuffer || !r.Buffer)
                 && (includeFinancialResults || r.IncludeFinancialResult == 0));

@@ -60,7 +60,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
                 yield return new RPDCalculatedAmountDTO
                 {
                     Symbol = position.Symbol,
-                    CalculatedAmount = Math.Abs(records.Where(r => accounts.Any(a => r.Account == a || r.Account.StartsWith(a + "-"))).Sum(r => r.DebitAmount - r.CreditAmount))
+                    CalculatedAmount = Math.Abs(records.Where(r => accounts.Any(a => CompanyData.IsAccountOrAnalytic(r.Account, a))).Sum(r => r.DebitAmount - r.CreditAmount))
                 };
             }
         }

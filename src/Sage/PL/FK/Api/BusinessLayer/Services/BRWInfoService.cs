@@ -187,7 +187,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
 
         private static bool IsOnAccounts(string account, FinancialStatementLine line)
         {
-            return line.Accounts.Any(a => account == a || account.StartsWith(a + "-"));
+            return line.Accounts.Any(a => CompanyData.IsAccountOrAnalytic(account, a));
         }
 
         #endregion Private Methods
