@@ -196,7 +196,6 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterView(containerRegistry, nameof(NonTaxAccountsChooseCostProfitView), c => c.Resolve<NonTaxAccountsChooseCostProfitView>());
 
             // Obszar 7: deklaracje i wpisy EDP
-            containerRegistry.Register(typeof(ILogger<>), typeof(NullLogger<>));
             containerRegistry.RegisterSingleton<IDeclarationsService, DeclarationsService>();
             containerRegistry.RegisterSingleton<IDeclarationPatternsRepository, DeclarationPatternsRepository>();
             containerRegistry.RegisterSingleton<IEDPCategoriesRepository, EDPCategoriesRepository>();
