@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using AutoMapper;
 using Lorvomex.Business.Cloud.ViewLayer.Interfaces.Services;
 using Microsoft.Extensions.Logging;
@@ -108,6 +109,21 @@ namespace Sage.PL.FK.Api.ViewLayer
             containerRegistry.Register<ICardIndexPlugin<AccountingTurnoversPerMonthCardIndexDTO>, AccountingTurnoversPerMonthCardIndexTopPluginViewModel>(nameof(AccountingTurnoversPerMonthCardIndexTopPluginViewModel));
             containerRegistry.Register<ICardIndexPlugin<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>, AccountingTurnoversLastAnalyticalLevelCardIndexTopPluginViewModel>(nameof(AccountingTurnoversLastAnalyticalLevelCardIndexTopPluginViewModel));
             containerRegistry.Register<ICardIndexPlugin<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>, AccountingTurnoversLastAnalyticalLevelCardIndexBottomPluginViewModel>(nameof(AccountingTurnoversLastAnalyticalLevelCardIndexBottomPluginViewModel));
+
+            // Kartoteki obrotów i obrotów miesięcznych: źródło okna czyta wiersze funkcji kartoteki FK dla parametrów funkcji tego okna z jego menadżera filtra
+            containerRegistry.Register(typeof(AccountingTurnoversCardIndexViewModel), null, c =>
+            {
+                var source = new CardIndexQueryableSource();
+                source.Query = _ => c.Resolve<IAccountingTurnoversTreeCardIndexRepository>().ReadTurnovers(c.Resolve<IAccountingTurnoversCardIndexFilterManager>().GetSqlFunctionParameters(source))
+                    .Select(c.Resolve<IFactory<IMapper>>().Get().Map<AccountingTurnoversTreeRow>).ToList();
+                return new AccountingTurnoversCardIndexViewModel { Source = source };
+            });
+            containerRegistry.Register(typeof(AccountingTurnoversPerMonthCardIndexViewModel), null, c =>
+            {
+                var source = new CardIndexQueryableSource();
+                source.Query = _ => c.Resolve<IAccountingTurnoversPerMonthCardIndexRepository>().ReadTurnoversPerMonth(c.Resolve<IAccountingTurnoversPerMonthCardIndexFilterManager>().GetSqlFunctionParameters(source)).ToList();
+                return new AccountingTurnoversPerMonthCardIndexViewModel { Source = source };
+            });
 
             // Widoki (WPF): nazwane wg klasy, tworzone dopiero przy otwarciu przez hosta
             RegisterView(containerRegistry, nameof(AccountingRecordsCardIndexView), c => c.Resolve<AccountingRecordsCardIndexView>());

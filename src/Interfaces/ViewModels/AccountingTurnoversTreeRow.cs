@@ -42,6 +42,11 @@ namespace Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels
         /// </summary>
         public int? ParentId { get; set; }
 
+        /// <summary>
+        /// Rok obrotowy obrotów (kolumna filtra kartoteki obrotów)
+        /// </summary>
+        public short YearId { get; set; }
+
         public string Account { get; set; }
 
         public string AccountName { get; set; }

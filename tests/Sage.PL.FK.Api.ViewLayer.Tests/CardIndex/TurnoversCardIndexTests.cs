@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using Prism.Events;
 using Prism.Ioc;
 using Sage.PL.App.Interfaces.Events;
+using Sage.PL.Common.Application.ViewModels.CardIndex;
 using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
@@ -46,6 +48,40 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
             this.host.Execute("AccountingTurnoverPerMonthParameters", "Update", Parameters("AccountingTurnoverPerMonthParameters", "M1"));
             Assert.NotNull(perMonth.CurrentFilter);
             Assert.Equal(perMonth.CurrentFilter, ((CardIndexQueryableSource)perMonth.Source).FilterString);
+        }
+
+        /// <summary>
+        /// The rows the card index shows for its window.
+        /// </summary>
+        internal static List<T> Rows<T>(CardIndexViewModel cardIndex) => ((CardIndexQueryableSource)cardIndex.Source).Query(new Dictionary<string, object>()).Cast<T>().ToList();
+
+        [Fact]
+        public void TheTurnoversCardIndexShowsTheTurnoversOfItsWindowsAccounts()
+        {
+            var cardIndex = this.host.Attach(this.host.Resolve<AccountingTurnoversCardIndexViewModel>());
+            cardIndex.UniqueId = "T1";
+
+            this.host.Execute("AccountingTurnoverParameters", "Update", Parameters("AccountingTurnoverParameters", "T1"));
+
+            // 201-1: BO 10 Wn, styczeń 100 Wn, luty 30 Ma; 201-2: BO 4 Ma, luty 50 Wn, marzec 20 Wn (zapis z bufora pominięty); obroty narastająco z BO
+            Assert.Equal(new[] { ("201", 170m, 30m, 10m, 4m, 180m, 34m, 146m, 0m), ("201-1", 100m, 30m, 10m, 0m, 110m, 30m, 80m, 0m), ("201-2", 70m, 0m, 0m, 4m, 70m, 4m, 66m, 0m) },
+                Rows<AccountingTurnoversTreeRow>(cardIndex).Select(r => (r.Account, r.DebitAmount, r.CreditAmount, r.DebitOpeningBalance, r.CreditOpeningBalance,
+                    r.DebitAmountYTD, r.CreditAmountYTD, r.DebitBalance, r.CreditBalance)));
+        }
+
+        [Fact]
+        public void ThePerMonthCardIndexShowsTheMonthsOfItsWindowsAccount()
+        {
+            var cardIndex = this.host.Attach(this.host.Resolve<AccountingTurnoversPerMonthCardIndexViewModel>());
+            cardIndex.UniqueId = "M1";
+
+            this.host.Execute("AccountingTurnoverPerMonthParameters", "Update", Parameters("AccountingTurnoverPerMonthParameters", "M1"));
+
+            // 201 z analitykami: BO 10 Wn i 4 Ma; styczeń 100 Wn, luty 50 Wn i 30 Ma, marzec 20 Wn (zapis z bufora pominięty)
+            var rows = Rows<AccountingTurnoversPerMonthCardIndexDTO>(cardIndex);
+            Assert.Equal(new[] { (1, 1, 100m, 0m, 110m, 4m, 106m, 0m), (2, 2, 50m, 30m, 160m, 34m, 126m, 0m), (3, 3, 20m, 0m, 180m, 34m, 146m, 0m) },
+                rows.Select(r => (r.Id, r.Period.Month, r.DebitAmount, r.CreditAmount, r.DebitAmountYTD, r.CreditAmountYTD, r.DebitBalance, r.CreditBalance)));
+            Assert.All(rows, r => Assert.Equal((10m, 4m), (r.DebitOpeningBalance, r.CreditOpeningBalance)));
         }
 
         [Fact]

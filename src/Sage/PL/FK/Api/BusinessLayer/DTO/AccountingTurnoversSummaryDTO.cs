@@ -1,7 +1,7 @@
 namespace Sage.PL.FK.Api.BusinessLayer.DTO
 {
     /// <summary>
-    /// Sumy obrotów wierszy drzewa obrotów
+    /// Kwoty obrotów: bilans otwarcia, obroty okresu, obroty narastająco i salda (sumy wierszy drzewa obrotów, wiersz obrotów miesięcznych)
     /// </summary>
     public class AccountingTurnoversSummaryDTO
     {

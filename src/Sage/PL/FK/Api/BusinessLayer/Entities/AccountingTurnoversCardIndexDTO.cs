@@ -11,6 +11,11 @@ namespace Sage.PL.FK.Api.BusinessLayer.Entities
         public int Id { get; set; }
 
         /// <summary>
+        /// Rok obrotowy obrotów (kolumna filtra kartoteki)
+        /// </summary>
+        public short YearId { get; set; }
+
+        /// <summary>
         /// Numer konta
         /// </summary>
         public string Account { get; set; }

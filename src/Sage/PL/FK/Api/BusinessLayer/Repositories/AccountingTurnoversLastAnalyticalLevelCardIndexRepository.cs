@@ -50,7 +50,8 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         }
 
         /// <summary>
-        /// Wiersze okna: konta ostatniego poziomu analityki objęte filtrem kont, w kolejności kont, numerowane od 1
+        /// Wiersze okna: konta ostatniego poziomu analityki objęte filtrem kont, rodzajem kont (aktywne, nieaktywne) i kontami pozabilansowymi okna,
+        /// w kolejności kont, numerowane od 1
         /// </summary>
         private IEnumerable<AccountingTurnoversLastAnalyticalLevelCardIndexDTO> ReadRows(XElement windowParameters)
         {
@@ -61,6 +62,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             periodTo = new DateTime(periodTo.Year, periodTo.Month, 1).AddMonths(1).AddDays(-1);
             bool buffer = bool.TryParse((string)windowParameters.Element("Buffer"), out bool withBuffer) && withBuffer;
             bool includeBO = bool.TryParse((string)windowParameters.Element("IncludeBO"), out bool withBO) && withBO;
+            bool offBalanceAccounts = bool.TryParse((string)windowParameters.Element("OffBalanceAccounts"), out bool withOffBalance) && withOffBalance;
             var year = this.periodRepository.ReadFinancialYearByDate(periodFrom);
             if (year == null)
             {
@@ -72,6 +74,8 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             var accounts = plan
                 .Where(account => !plan.Any(other => other.StartsWith(account + "-")))
                 .Where(account => filters.Count == 0 || filters.Any(filter => Matches(account, filter)))
+                .Where(account => offBalanceAccounts || !this.companyData.OffBalanceAccounts.Contains(account.Split('-')[0]))
+                .Where(account => CompanyData.IsOfKind((string)windowParameters.Element("Kind"), new[] { this.companyData.IsActive(account, year, buffer) }))
                 .OrderBy(account => account, StringComparer.Ordinal);
 
             int id = 0;

@@ -5,10 +5,12 @@ using System.Threading;
 using System.Threading.Tasks;
 using Sage.PL.App.Interfaces;
 using Sage.PL.Common.Metadata.API.Services;
+using Sage.PL.FK.Api.BusinessLayer.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.Services;
 using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.Interfaces.Metadata.DTO;
+using Sage.PL.FK.Api.Interfaces.Models;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 
 namespace Sage.PL.FK.Api.BusinessLayer.Repositories
@@ -43,13 +45,12 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         {
             return Task.Run(() =>
             {
-                var parameters = this.GetCurrentWindowParams(uniqueElement);
-                var plan = this.ReadPlan(parameters);
-                var filters = (parameters.Account.Value ?? string.Empty).Split(';').Select(f => f.Trim()).Where(f => f.Length > 0).ToList();
-                var matching = plan.Where(account => filters.Count == 0 || filters.Any(filter => Matches(account, filter))).ToList();
+                var window = this.ReadWindow(this.GetCurrentWindowParams(uniqueElement));
+                var plan = this.ReadPlan(window);
+                var matching = MatchingAccounts(plan, window);
                 // Tylko konta najwyższego poziomu: konto, którego konto nadrzędne też pasuje, jest jego dzieckiem
                 var accounts = matching.Where(account => !matching.Any(other => account.StartsWith(other + "-")));
-                return this.ReadRows(accounts, plan, parameters, token);
+                return this.ReadRows(accounts, plan, window, token);
             }, token);
         }
 
@@ -57,52 +58,91 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         {
             return Task.Run(() =>
             {
-                var parameters = this.GetCurrentWindowParams(uniqueElement);
-                var plan = this.ReadPlan(parameters);
+                var window = this.ReadWindow(this.GetCurrentWindowParams(uniqueElement));
+                var plan = this.ReadPlan(window);
                 string parentAccount = plan.FirstOrDefault(account => Sorts(account).SequenceEqual(new[] { parent.Sort0, parent.Sort1, parent.Sort2, parent.Sort3, parent.Sort4, parent.Sort5 }));
                 var children = parentAccount == null ? Enumerable.Empty<string>()
                     : plan.Where(account => account.StartsWith(parentAccount + "-") && account.IndexOf('-', parentAccount.Length + 1) < 0);
-                return this.ReadRows(children, plan, parameters, token);
+                return this.ReadRows(children, plan, window, token);
             }, token);
         }
 
-        /// <summary>
-        /// Plan kont roku obrotowego, w którym zaczyna się okres okna; konta pozabilansowe tylko gdy parametry je obejmują
-        /// </summary>
-        private List<string> ReadPlan(AccountingTurnoverParameters parameters)
+        public IEnumerable<AccountingTurnoversCardIndexDTO> ReadTurnovers(object[] functionParameters)
         {
-            var year = this.periodRepository.ReadFinancialYearByDate(parameters.PeriodFrom.Value);
-            return year == null ? new List<string>() : this.companyData.ReadAccounts(year.Id)
-                .Where(account => parameters.OffBalanceAccounts.Value || !this.companyData.OffBalanceAccounts.Contains(account.Split('-')[0])).ToList();
+            if (functionParameters == null)
+            {
+                return Enumerable.Empty<AccountingTurnoversCardIndexDTO>();
+            }
+
+            // Parametry funkcji: rok, konto, rodzaj, okres od i do, bufor, BO, konta pozabilansowe, przeksięgowania, waluta
+            var window = new Window(this.periodRepository.ReadFinancialYear(Convert.ToInt16(functionParameters[0])), (DateTime)functionParameters[3], (DateTime)functionParameters[4],
+                (string)functionParameters[1], (string)functionParameters[2], Convert.ToInt32(functionParameters[5]) == 1, Convert.ToInt32(functionParameters[6]) == 1,
+                Convert.ToInt32(functionParameters[7]) == 1, (string)functionParameters[9]);
+            var plan = this.ReadPlan(window);
+            var matching = MatchingAccounts(plan, window);
+            return this.ReadRows(plan.Where(account => matching.Any(other => CompanyData.IsAccountOrAnalytic(account, other))), plan, window, CancellationToken.None).ToList();
         }
 
-        private IEnumerable<AccountingTurnoversCardIndexDTO> ReadRows(IEnumerable<string> accounts, List<string> plan, AccountingTurnoverParameters parameters, CancellationToken token)
+        /// <summary>
+        /// Okno parametrów drzewa: rok obrotowy, w którym zaczyna się okres okna
+        /// </summary>
+        private Window ReadWindow(AccountingTurnoverParameters parameters)
         {
-            var year = this.periodRepository.ReadFinancialYearByDate(parameters.PeriodFrom.Value);
-            DateTime periodFrom = new DateTime(parameters.PeriodFrom.Value.Year, parameters.PeriodFrom.Value.Month, 1);
-            DateTime periodTo = new DateTime(parameters.PeriodTo.Value.Year, parameters.PeriodTo.Value.Month, 1).AddMonths(1).AddDays(-1);
-            string currency = parameters.EXTCurrency.Value;
+            return new Window(this.periodRepository.ReadFinancialYearByDate(parameters.PeriodFrom.Value), parameters.PeriodFrom.Value, parameters.PeriodTo.Value,
+                parameters.Account.Value, parameters.Kind.Value, parameters.Buffer.Value, parameters.IncludeBO.Value, parameters.OffBalanceAccounts.Value, parameters.EXTCurrency.Value);
+        }
+
+        /// <summary>
+        /// Plan kont roku obrotowego okna; konta pozabilansowe tylko gdy parametry je obejmują
+        /// </summary>
+        private List<string> ReadPlan(Window window)
+        {
+            return window.Year == null ? new List<string>() : this.companyData.ReadAccounts(window.Year.Id)
+                .Where(account => window.OffBalanceAccounts || !this.companyData.OffBalanceAccounts.Contains(account.Split('-')[0])).ToList();
+        }
+
+        /// <summary>
+        /// Konta planu objęte filtrem kont okna (konta i maski oddzielone ';'; brak filtra - wszystkie konta)
+        /// </summary>
+        private static List<string> MatchingAccounts(List<string> plan, Window window)
+        {
+            var filters = (window.Account ?? string.Empty).Split(';').Select(f => f.Trim()).Where(f => f.Length > 0).ToList();
+            return plan.Where(account => filters.Count == 0 || filters.Any(filter => Matches(account, filter))).ToList();
+        }
+
+        /// <summary>
+        /// Wiersze kont: obroty ich kont ostatniego poziomu; konta spoza rodzaju kont okna (aktywne, nieaktywne) pominięte
+        /// </summary>
+        private IEnumerable<AccountingTurnoversCardIndexDTO> ReadRows(IEnumerable<string> accounts, List<string> plan, Window window, CancellationToken token)
+        {
             var leaves = plan.Where(account => !plan.Any(other => other.StartsWith(account + "-")))
-                .Select(account => this.ReadLeaf(account, year, periodFrom, periodTo, parameters.Buffer.Value, currency)).ToList();
+                .Select(account => this.ReadLeaf(account, window)).ToList();
 
             var rows = new List<AccountingTurnoversCardIndexDTO>();
             foreach (string account in accounts.OrderBy(a => a, StringComparer.Ordinal))
             {
                 token.ThrowIfCancellationRequested();
                 var own = leaves.Where(leaf => CompanyData.IsAccountOrAnalytic(leaf.Account, account)).ToList();
+                if (!CompanyData.IsOfKind(window.Kind, own.Select(l => l.Active)))
+                {
+                    continue;
+                }
+
                 int[] sorts = Sorts(account);
                 decimal openingBalance = own.Sum(l => l.OpeningBalance);
                 decimal balance = own.Sum(l => l.OpeningBalance + l.DebitYTD - l.CreditYTD);
                 decimal debitOpeningBalanceTwoSided = own.Sum(l => Math.Max(l.OpeningBalance, 0m));
                 decimal creditOpeningBalanceTwoSided = own.Sum(l => Math.Max(-l.OpeningBalance, 0m));
-                decimal includedBO = parameters.IncludeBO.Value ? 1m : 0m;
+                decimal includedBO = window.IncludeBO ? 1m : 0m;
                 var row = new AccountingTurnoversCardIndexDTO
                 {
                     Id = Interlocked.Increment(ref this.lastId),
+                    YearId = window.Year.Id,
                     Account = account,
                     AccountName = this.companyData.AccountNames.TryGetValue(account, out string name) ? name : null,
                     Sort0 = sorts[0], Sort1 = sorts[1], Sort2 = sorts[2], Sort3 = sorts[3], Sort4 = sorts[4], Sort5 = sorts[5],
                     LastLevel = !plan.Any(other => other.StartsWith(account + "-")),
+                    IsDictionary = this.companyData.AccountsMarkers.FirstOrDefault(m => m.YearId == window.Year.Id && m.Account == account)?.IsDictionary ?? 0,
                     DebitAmount = own.Sum(l => l.Debit),
                     CreditAmount = own.Sum(l => l.Credit),
                     DebitOpeningBalance_OneSided = Math.Max(openingBalance, 0m),
@@ -118,7 +158,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
                     DebitBalance_TwoSided = own.Sum(l => Math.Max(l.OpeningBalance + l.DebitYTD - l.CreditYTD, 0m)),
                     CreditBalance_TwoSided = own.Sum(l => Math.Max(-(l.OpeningBalance + l.DebitYTD - l.CreditYTD), 0m))
                 };
-                row.HasActiveChildAccounts = !row.LastLevel;
+                row.HasActiveChildAccounts = !row.LastLevel && own.Any(l => l.Active);
                 rows.Add(row);
             }
 
@@ -126,18 +166,18 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         }
 
         /// <summary>
-        /// Obroty konta ostatniego poziomu: w okresie, od początku roku do końca okresu i saldo bilansu otwarcia (Wn - Ma)
+        /// Obroty konta ostatniego poziomu: w okresie, od początku roku do końca okresu, saldo bilansu otwarcia (Wn - Ma) i aktywność konta w roku
         /// </summary>
-        private (string Account, decimal OpeningBalance, decimal Debit, decimal Credit, decimal DebitYTD, decimal CreditYTD) ReadLeaf(
-            string account, Sage.PL.FK.Api.Interfaces.Models.FinancialYear year, DateTime periodFrom, DateTime periodTo, bool buffer, string currency)
+        private (string Account, decimal OpeningBalance, decimal Debit, decimal Credit, decimal DebitYTD, decimal CreditYTD, bool Active) ReadLeaf(string account, Window window)
         {
             var records = this.companyData.AccountingRecords
-                .Where(r => r.Account == account && r.PeriodDate >= year.BeginDate && r.PeriodDate <= periodTo && (buffer || !r.Buffer)
-                    && (string.IsNullOrEmpty(currency) || r.Currency == currency))
+                .Where(r => r.Account == account && r.PeriodDate >= window.Year.BeginDate && r.PeriodDate <= window.PeriodTo && (window.Buffer || !r.Buffer)
+                    && CompanyData.IsInCurrency(r.Currency, window.Currency))
                 .ToList();
-            var openingBalance = this.companyData.OpeningBalances.Where(b => b.YearId == year.Id && b.Account == account).Sum(b => b.DebitAmount - b.CreditAmount);
-            var inPeriod = records.Where(r => r.PeriodDate >= periodFrom).ToList();
-            return (account, openingBalance, inPeriod.Sum(r => r.DebitAmount), inPeriod.Sum(r => r.CreditAmount), records.Sum(r => r.DebitAmount), records.Sum(r => r.CreditAmount));
+            var openingBalance = this.companyData.OpeningBalances.Where(b => b.YearId == window.Year.Id && b.Account == account).Sum(b => b.DebitAmount - b.CreditAmount);
+            var inPeriod = records.Where(r => r.PeriodDate >= window.PeriodFrom).ToList();
+            return (account, openingBalance, inPeriod.Sum(r => r.DebitAmount), inPeriod.Sum(r => r.CreditAmount), records.Sum(r => r.DebitAmount), records.Sum(r => r.CreditAmount),
+                this.companyData.IsActive(account, window.Year, window.Buffer));
         }
 
         /// <summary>
@@ -161,6 +201,43 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         private static bool Matches(string account, string filter)
         {
             return account == filter || AccountsMaskValidationService.MaskPattern(filter).IsMatch(account);
+        }
+
+        /// <summary>
+        /// Okno obrotów: rok obrotowy, okres od pierwszego dnia miesiąca "od" do ostatniego dnia miesiąca "do", filtr kont i opcje parametrów
+        /// </summary>
+        private class Window
+        {
+            public Window(FinancialYear year, DateTime periodFrom, DateTime periodTo, string account, string kind, bool buffer, bool includeBO, bool offBalanceAccounts, string currency)
+            {
+                this.Year = year;
+                this.PeriodFrom = FunctionParametersPeriod.MonthBegin(periodFrom);
+                this.PeriodTo = FunctionParametersPeriod.MonthEnd(periodTo);
+                this.Account = account;
+                this.Kind = kind;
+                this.Buffer = buffer;
+                this.IncludeBO = includeBO;
+                this.OffBalanceAccounts = offBalanceAccounts;
+                this.Currency = currency;
+            }
+
+            public FinancialYear Year { get; }
+
+            public DateTime PeriodFrom { get; }
+
+            public DateTime PeriodTo { get; }
+
+            public string Account { get; }
+
+            public string Kind { get; }
+
+            public bool Buffer { get; }
+
+            public bool IncludeBO { get; }
+
+            public bool OffBalanceAccounts { get; }
+
+            public string Currency { get; }
         }
     }
 }

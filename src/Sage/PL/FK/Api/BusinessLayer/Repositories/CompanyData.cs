@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json;
 using Sage.PL.FK.Api.BusinessLayer.DTO;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
@@ -107,6 +108,32 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         public static bool IsAccountOrAnalytic(string account, string synthetic)
         {
             return account == synthetic || account.StartsWith(synthetic + "-");
+        }
+
+        /// <summary>
+        /// Czy zapis w walucie należy do waluty parametrów: brak waluty albo "Wszystkie" - każdy zapis, "obce" - zapis w walucie obcej
+        /// </summary>
+        public static bool IsInCurrency(string recordCurrency, string currency)
+        {
+            return string.IsNullOrEmpty(currency) || currency == "Wszystkie" || (currency == "\"obce\"" ? recordCurrency != "zł" : recordCurrency == currency);
+        }
+
+        /// <summary>
+        /// Konto aktywne w roku: konto (albo jego analityka) ma bilans otwarcia albo zapisy w roku (zapisy bufora tylko z buforem)
+        /// </summary>
+        public bool IsActive(string account, FinancialYear year, bool buffer)
+        {
+            return this.OpeningBalances.Any(b => b.YearId == year.Id && IsAccountOrAnalytic(b.Account, account) && (b.DebitAmount != 0m || b.CreditAmount != 0m))
+                || this.AccountingRecords.Any(r => IsAccountOrAnalytic(r.Account, account) && r.PeriodDate >= year.BeginDate && r.PeriodDate <= year.EndDate && (buffer || !r.Buffer));
+        }
+
+        /// <summary>
+        /// Czy konto należy do rodzaju kont parametrów wg aktywności jego kont ostatniego poziomu: "Aktywne" - gdy któreś jest aktywne,
+        /// "Nieaktywne" - gdy któreś jest nieaktywne (konto nadrzędne prowadzi do niego), inny rodzaj ("Wszystkie") - zawsze
+        /// </summary>
+        public static bool IsOfKind(string kind, IEnumerable<bool> leavesActive)
+        {
+            return kind == "Aktywne" ? leavesActive.Any(active => active) : kind == "Nieaktywne" ? leavesActive.Any(active => !active) : true;
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using Sage.PL.App.Interfaces;
+using Sage.PL.FK.Api.BusinessLayer.Entities;
 
 namespace Sage.PL.FK.Api.Interfaces.Repositories
 {
@@ -13,5 +14,11 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         /// Parametry funkcji obrotów miesięcznych okna (parametry zapytania menadżera filtra)
         /// </summary>
         IEnumerable<SqlParameter> GetSqlFunctionDbParameters(IUniqueElement uniqueElement);
+
+        /// <summary>
+        /// Wiersze kartoteki (funkcja kartoteki): miesiące okresu z obrotami konta (i jego analityk), obrotami narastająco i saldem
+        /// </summary>
+        /// <param name="functionParameters">Parametry funkcji okna z menadżera filtra obrotów miesięcznych; brak - brak wierszy</param>
+        IEnumerable<AccountingTurnoversPerMonthCardIndexDTO> ReadTurnoversPerMonth(object[] functionParameters);
     }
 }

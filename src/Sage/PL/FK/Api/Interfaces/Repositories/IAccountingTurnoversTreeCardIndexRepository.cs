@@ -26,5 +26,11 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         /// Bieżące parametry okna
         /// </summary>
         AccountingTurnoverParameters GetCurrentWindowParams(IUniqueElement uniqueElement);
+
+        /// <summary>
+        /// Wiersze kartoteki obrotów kont (funkcja kartoteki): obroty kont objętych parametrami funkcji okna i ich kont analitycznych
+        /// </summary>
+        /// <param name="functionParameters">Parametry funkcji okna z menadżera filtra obrotów; brak - brak wierszy</param>
+        IEnumerable<AccountingTurnoversCardIndexDTO> ReadTurnovers(object[] functionParameters);
     }
 }
