@@ -11,7 +11,7 @@ using Xunit;
 namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
 {
     /// <summary>
-    /// The window's options narrow the turnovers and last-level rows: kind of accounts, buffer and off-balance accounts.
+    /// The window's options narrow the turnovers and last-level rows: kind of accounts, buffer, currency and off-balance accounts.
     /// </summary>
     public class TurnoversOptionsTests
     {
@@ -31,15 +31,15 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
             return data;
         }
 
-        private static string Parameters(string form, string kind, bool buffer, bool offBalanceAccounts) =>
+        private static string Parameters(string form, string kind, bool buffer, bool offBalanceAccounts, string currency = "") =>
             $"<{form}><Uid>W1</Uid><Account></Account><Kind>{kind}</Kind><PeriodFrom>2025-01</PeriodFrom><PeriodTo>2025-03</PeriodTo><Buffer>{buffer.ToString().ToLower()}</Buffer>" +
-            $"<IncludeBO>true</IncludeBO><OffBalanceAccounts>{offBalanceAccounts.ToString().ToLower()}</OffBalanceAccounts><YearEndTransfer>false</YearEndTransfer></{form}>";
+            $"<IncludeBO>true</IncludeBO><OffBalanceAccounts>{offBalanceAccounts.ToString().ToLower()}</OffBalanceAccounts><YearEndTransfer>false</YearEndTransfer><EXTCurrency>{currency}</EXTCurrency></{form}>";
 
-        private List<AccountingTurnoversTreeRow> Turnovers(string kind = "Wszystkie", bool buffer = false)
+        private List<AccountingTurnoversTreeRow> Turnovers(string kind = "Wszystkie", bool buffer = false, string currency = "")
         {
             var cardIndex = this.host.Attach(this.host.Resolve<AccountingTurnoversCardIndexViewModel>());
             cardIndex.UniqueId = "W1";
-            this.host.Execute("AccountingTurnoverParameters", "Update", Parameters("AccountingTurnoverParameters", kind, buffer, true));
+            this.host.Execute("AccountingTurnoverParameters", "Update", Parameters("AccountingTurnoverParameters", kind, buffer, true, currency));
             return TurnoversCardIndexTests.Rows<AccountingTurnoversTreeRow>(cardIndex);
         }
 
@@ -80,6 +80,13 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
 
             Assert.Equal(8m, rows.Single(r => r.Account == "201-2").CreditAmount);
             Assert.Contains("202", rows.Select(r => r.Account));
+        }
+
+        [Fact]
+        public void AllCurrenciesTakeEveryRecordAndForeignOnesTheRecordsInAForeignCurrency()
+        {
+            Assert.Equal(170m, this.Turnovers(currency: "Wszystkie").Single(r => r.Account == "201").DebitAmount);
+            Assert.Equal(70m, this.Turnovers(currency: "\"obce\"").Single(r => r.Account == "201").DebitAmount);
         }
 
         [Fact]
