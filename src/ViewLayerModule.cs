@@ -211,6 +211,7 @@ namespace Sage.PL.FK.Api.ViewLayer
             containerRegistry.Register<ICardIndexPlugin<DeclarationsCardIndexDTO>, DeclarationsCardIndexTopPluginViewModel>(nameof(DeclarationsCardIndexTopPluginViewModel));
             containerRegistry.Register<ICardIndexPlugin<EDPEntryCardIndexDTO>, EDPEntriesCardIndexBottomPluginViewModel>(nameof(EDPEntriesCardIndexBottomPluginViewModel));
             RegisterView(containerRegistry, nameof(DeclarationsCardIndexView), c => c.Resolve<DeclarationsCardIndexView>());
+            RegisterView(containerRegistry, nameof(DeclarationsCardIndexTopPluginView), c => c.Resolve<DeclarationsCardIndexTopPluginView>());
             RegisterView(containerRegistry, "EdpEntriesCardIndexView", c =>
             {
                 c.Resolve<EDPEntriesUICommandsHandler>().Register();
