@@ -19,7 +19,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
 {
     /// <summary>
     /// Obsługa poleceń kartoteki wpisów EDP (<see cref="EDPEntriesUICommands"/>): dodanie, edycja i kopia wpisu w oknie wpisu,
-    /// usunięcie wpisu i eksport różnic kursowych; polecenie dotyczy wiersza bieżącego kartoteki
+    /// usunięcie wpisu, wydruk listy i eksport różnic kursowych; polecenia wpisu dotyczą wiersza bieżącego kartoteki
     /// </summary>
     public class EDPEntriesUICommandsHandler
     {
@@ -57,6 +57,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
             Bind(EDPEntriesUICommands.CopyRecord, (view, id) => this.OpenEntry(view, this.Copy(id)), exists);
             Bind(EDPEntriesUICommands.DeleteRecord, (view, id) => this.Delete(id, (CardIndexViewModel)view.DataContext), exists);
             Bind(EDPEntriesUICommands.Export, (view, id) => this.exportUIService.ExportExchangeRateDifferencesForJpkKrPdToPDF(), id => true);
+            Bind(EDPEntriesUICommands.PrintRecords, (view, id) => ((EDPEntriesCardIndexView)view).CardIndexControl.Grid.View.Print(), id => true);
         }
 
         /// <summary>

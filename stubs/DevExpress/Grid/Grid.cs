@@ -235,6 +235,13 @@ namespace DevExpress.Xpf.Grid
         }
 
         /// <summary>
+        /// There is no printer: nothing is printed.
+        /// </summary>
+        public void Print()
+        {
+        }
+
+        /// <summary>
         /// Writes the shown columns' headers and the rows' values, a line each with a tab between cells.
         /// </summary>
         public void ExportToXlsx(Stream stream, DevExpress.XtraPrinting.XlsxExportOptionsEx options)

@@ -171,13 +171,6 @@ namespace DevExpress.Xpf.Grid
         }
 
         /// <summary>
-        /// There is no printer: nothing is printed.
-        /// </summary>
-        public void Print()
-        {
-        }
-
-        /// <summary>
         /// The row under the element: the node of the row the element shows.
         /// </summary>
         public TreeListViewHitInfo CalcHitInfo(DependencyObject element)
