@@ -10,6 +10,7 @@ namespace DevExpress.Data.Filtering
     public enum BinaryOperatorType
     {
         Equal,
+        NotEqual,
         Greater,
         Less,
         LessOrEqual,
