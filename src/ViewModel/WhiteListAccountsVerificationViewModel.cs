@@ -35,7 +35,20 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
 
         //==============
 
-        public IList<WhiteListAccountsVerificationData> Source { get; set; }
+        private IList<WhiteListAccountsVerificationData> source;
+
+        /// <summary>
+        /// Set by the host after the view is built, so the grid rebinds on the notice.
+        /// </summary>
+        public IList<WhiteListAccountsVerificationData> Source
+        {
+            get { return this.source; }
+            set
+            {
+                this.source = value;
+                this.OnPropertyChanged(nameof(Source));
+            }
+        }
         public WhiteListAccountsVerificationData CurrentItem { get; set; }
 
         public ObservableCollection<WhiteListAccountsVerificationData> SelectedItems { get; set; }
