@@ -29,6 +29,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         private readonly ILoginService loginService;
         private readonly ICommonLayoutSettingsService settingsService;
         private readonly IShowMessage showMessage;
+        private readonly IEUExportLimitsRepository euExportLimitsRepository;
         private CommonUserSetting layout;
         private CommonUserSetting layoutWindow;
 
@@ -55,6 +56,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             this.contractorChecksUIService = contractorChecksUIService;
             this.settingsService = settingsService;
             this.loginService = loginService;
+            this.euExportLimitsRepository = euExportLimitsRepository;
 
             this.ApplyCmd = new DelegateCommand(ApplyExecute, CanApplyExecute);
             this.CancelEditCmd = new DelegateCommand(CancelExecute, CanCancelExecute);
@@ -184,6 +186,8 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         /// </summary>
         private void ApplyExecute()
         {
+            // The dialog edits a copy of the saved limits; only Apply writes it back.
+            this.euExportLimitsRepository.SaveEUExportLimits(this.Source);
             DialogResult = MessageResult.Ok;
             CloseView?.Execute();
         }

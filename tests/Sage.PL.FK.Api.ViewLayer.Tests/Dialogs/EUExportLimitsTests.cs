@@ -17,7 +17,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Dialogs
     public class EUExportLimitsTests
     {
         [Fact]
-        public void TheLimitsAreShownAndEditedTheButtonsSetTheResultAndTheLayoutIsKeptPerUser()
+        public void TheLimitsAreShownCancelKeepsTheSavedOnesApplySavesTheEditAndTheLayoutIsKeptPerUser()
         {
             var data = TestHost.Data();
             data.EUExportLimits = new List<EUExportLimit> { new EUExportLimit { Symbol = "DE", Nazwa = "Niemcy", Limit = 100000m }, new EUExportLimit { Symbol = "FR", Nazwa = "Francja", Limit = 35000m } };
@@ -26,14 +26,15 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Dialogs
             var dialog = host.Resolve<EUExportLimitsViewModel>();
             Assert.Equal(new[] { "DE", "FR" }, dialog.Source.Select(l => l.Symbol));
             dialog.Source[0].Limit = 150000m;
-            Assert.Equal(150000m, host.Resolve<EUExportLimitsViewModel>().Source[0].Limit);
 
             int closed = 0;
             dialog.CloseView = new DelegateCommand(() => closed++);
-            dialog.ApplyCmd.Execute();
-            Assert.Equal((MessageResult.OK, 1), (dialog.DialogResult, closed));
             dialog.CancelEditCmd.Execute(null);
-            Assert.Equal((MessageResult.Cancel, 2), (dialog.DialogResult, closed));
+            Assert.Equal((MessageResult.Cancel, 1), (dialog.DialogResult, closed));
+            Assert.Equal(100000m, host.Resolve<EUExportLimitsViewModel>().Source[0].Limit);
+            dialog.ApplyCmd.Execute();
+            Assert.Equal((MessageResult.OK, 2), (dialog.DialogResult, closed));
+            Assert.Equal(150000m, host.Resolve<EUExportLimitsViewModel>().Source[0].Limit);
 
             dialog.SaveDefaultLayoutSettings("<Layout />", "EUExportLimitsView", "GridView");
             dialog.SaveDefaultWindowSizeSettings("<WindowSettings />", "EUExportLimitsView");

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 
@@ -16,6 +17,14 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             this.companyData = companyData;
         }
 
-        public IList<EUExportLimit> ReadEUExportLimits() => this.companyData.EUExportLimits;
+        public IList<EUExportLimit> ReadEUExportLimits() => Copy(this.companyData.EUExportLimits);
+
+        public void SaveEUExportLimits(IList<EUExportLimit> limits) => this.companyData.EUExportLimits = Copy(limits);
+
+        /// <summary>
+        /// Kopie limitów, tak by zmiany w oknie nie trafiały do danych firmy przed zapisem
+        /// </summary>
+        private static List<EUExportLimit> Copy(IEnumerable<EUExportLimit> limits) =>
+            limits.Select(l => new EUExportLimit { Symbol = l.Symbol, Nazwa = l.Nazwa, Limit = l.Limit }).ToList();
     }
 }

@@ -9,8 +9,13 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
     public interface IEUExportLimitsRepository
     {
         /// <summary>
-        /// Zapisane limity; zmiany w nich zostają w danych firmy
+        /// Kopia zapisanych limitów; zmiany w niej trafiają do danych firmy dopiero przez SaveEUExportLimits
         /// </summary>
         IList<EUExportLimit> ReadEUExportLimits();
+
+        /// <summary>
+        /// Zapisuje limity w danych firmy
+        /// </summary>
+        void SaveEUExportLimits(IList<EUExportLimit> limits);
     }
 }
