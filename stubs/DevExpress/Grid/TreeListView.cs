@@ -1,5 +1,5 @@
 // Plain stand-in for the DevExpress tree list view: builds its nodes from the tree list's (or grid's)
-// rows and their child lists (ChildNodesPath) or their key and parent fields, expands, collapses and checks them and asks the unbound
+// rows and their child lists (ChildNodesPath, in the ChildNodesSelector mode) or their key and parent fields, expands, collapses and checks them and asks the unbound
 // column event for cell values; drawing
 // (and so the totals row) does nothing.
 using System.Collections;
@@ -19,6 +19,15 @@ namespace DevExpress.Xpf.Grid
     public delegate void TreeListCustomColumnDisplayTextEventHandler(object sender, TreeListCustomColumnDisplayTextEventArgs e);
 
     public delegate void TreeListSelectionChangedEventHandler(object sender, TreeListSelectionChangedEventArgs e);
+
+    /// <summary>
+    /// How the tree finds a row's children: by key and parent fields, or by the child list each row holds.
+    /// </summary>
+    public enum TreeDerivationMode
+    {
+        Selfreference,
+        ChildNodesSelector
+    }
 
     public enum TreeListFilteringMode
     {
@@ -79,6 +88,11 @@ namespace DevExpress.Xpf.Grid
         /// The row property that holds a row's child rows.
         /// </summary>
         public string ChildNodesPath { get; set; }
+
+        /// <summary>
+        /// ChildNodesSelector: a row's children are the list in <see cref="ChildNodesPath"/>.
+        /// </summary>
+        public TreeDerivationMode TreeDerivationMode { get; set; }
 
         public bool ShowCheckboxes { get; set; }
 
@@ -331,7 +345,7 @@ namespace DevExpress.Xpf.Grid
             foreach (object row in rows ?? Enumerable.Empty<object>())
             {
                 var node = new TreeListNode { Content = row, ParentNode = parent, CheckStateChanged = this.RaiseNodeCheckStateChanged, Id = id++ };
-                var children = this.ChildNodesPath != null ? row.GetType().GetProperty(this.ChildNodesPath)?.GetValue(row) as IEnumerable
+                var children = this.TreeDerivationMode == TreeDerivationMode.ChildNodesSelector ? row.GetType().GetProperty(this.ChildNodesPath)?.GetValue(row) as IEnumerable
                     : this.KeyFieldName == null ? null : this.builtFrom.Cast<object>().Where(r => Equals(this.Field(r, this.ParentFieldName), this.Field(row, this.KeyFieldName))).ToList();
                 node.Nodes.AddRange(this.Build(children, node, ref id));
                 built.Add(node);
