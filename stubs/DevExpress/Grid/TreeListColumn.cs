@@ -10,6 +10,11 @@ namespace DevExpress.Xpf.Grid
     {
         public UnboundColumnType UnboundType { get; set; }
 
+        /// <summary>
+        /// The unbound column's value; the stand-in computes a plain field expression, "[Field]".
+        /// </summary>
+        public string UnboundExpression { get; set; }
+
         public bool AllowUnboundExpressionEditor { get; set; }
 
         public double Width { get; set; }

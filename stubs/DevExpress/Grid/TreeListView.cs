@@ -1,11 +1,12 @@
 // Plain stand-in for the DevExpress tree list view: builds its nodes from the tree list's (or grid's)
 // rows and their child lists (ChildNodesPath, in the ChildNodesSelector mode) or their key and parent fields, expands, collapses and checks them and asks the unbound
-// column event for cell values; drawing
+// column event for cell values (a plain field expression, "[Field]", it reads itself); drawing
 // (and so the totals row) does nothing.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows;
 using DevExpress.Data;
 using DevExpress.Xpf.Grid.TreeList;
@@ -257,7 +258,8 @@ namespace DevExpress.Xpf.Grid
         }
 
         /// <summary>
-        /// The value of a node's cell: the row's property, or what the unbound column event gives.
+        /// The value of a node's cell: the row's property, the row field an unbound column's plain
+        /// field expression names, or what the unbound column event gives.
         /// </summary>
         public object GetNodeValue(TreeListNode node, ColumnBase column)
         {
@@ -265,6 +267,12 @@ namespace DevExpress.Xpf.Grid
             if (property != null && !(column is TreeListColumn treeListColumn && treeListColumn.UnboundType != UnboundColumnType.Bound))
             {
                 return property.GetValue(node.Content);
+            }
+
+            var field = Regex.Match((column as TreeListColumn)?.UnboundExpression ?? string.Empty, @"^\[(\w+)\]$");
+            if (field.Success && node.Content != null)
+            {
+                return this.Field(node.Content, field.Groups[1].Value);
             }
 
             var e = new TreeListUnboundColumnDataEventArgs(node, column, true);
