@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Lorvomex.Business.Cloud.Interfaces.Services;
 using Lorvomex.PL.Common.eArchive.API.Interfaces;
 using Prism.Events;
 using Prism.Ioc;
@@ -12,6 +13,7 @@ using Sage.PL.Common.Controls.DynamicDialogs.Common;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Interfaces.DynamicDialogs;
+using Sage.PL.Common.Interfaces.UserSettings;
 using Sage.PL.Common.Metadata.API;
 using Sage.PL.Common.Metadata.API.DTO;
 using Sage.PL.Common.Metadata.API.Repositories;
@@ -60,6 +62,9 @@ namespace HostExample
             container.RegisterInstance<ICurrentUserLorvomexIdService>(new CurrentUserLorvomexIdService());
             container.RegisterInstance<IClientConfig>(new ClientConfig());
             container.RegisterInstance<IKSeFInvoicesImportService>(new KSeFInvoicesImportService());
+            container.RegisterInstance<ICardIndexFeaturesSwitch>(new CardIndexFeaturesSwitch());
+            container.RegisterInstance<IUserSettingsService>(new UserSettingsService());
+            container.RegisterInstance<ICloudDeclarationService>(new CloudDeclarationService());
             container.RegisterInstance<IBasUpdateSubscription>(new BasUpdateSubscription());
             var module = new ViewLayerModule();
             module.RegisterTypes(container);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Lorvomex.Business.Cloud.Interfaces.Services;
 using Lorvomex.PL.Common.eArchive.API.Interfaces;
 using Prism.Events;
 using Prism.Ioc;
@@ -13,6 +14,7 @@ using Sage.PL.Common.Controls.DynamicDialogs.Common;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Interfaces.DynamicDialogs;
+using Sage.PL.Common.Interfaces.UserSettings;
 using Sage.PL.Common.Metadata.API;
 using Sage.PL.Common.Metadata.API.DTO;
 using Sage.PL.Common.Metadata.API.Repositories;
@@ -74,6 +76,9 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests
             container.RegisterInstance<ICurrentUserLorvomexIdService>(new CurrentUserLorvomexIdService());
             container.RegisterInstance<IClientConfig>(new ClientConfig());
             container.RegisterInstance<IKSeFInvoicesImportService>(new KSeFInvoicesImportService());
+            container.RegisterInstance<ICardIndexFeaturesSwitch>(new CardIndexFeaturesSwitch());
+            container.RegisterInstance<IUserSettingsService>(new UserSettingsService());
+            container.RegisterInstance<ICloudDeclarationService>(new CloudDeclarationService());
             var updates = new BasUpdateSubscription();
             container.RegisterInstance<IBasUpdateSubscription>(updates);
             container.RegisterInstance(updates);

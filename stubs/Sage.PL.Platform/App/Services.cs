@@ -100,6 +100,10 @@ namespace Sage.PL.Common.Interfaces.UserSettings
     public interface IUserSettingsService
     {
     }
+
+    public class UserSettingsService : IUserSettingsService
+    {
+    }
 }
 
 namespace Sage.PL.App.Interfaces.BasUpdate

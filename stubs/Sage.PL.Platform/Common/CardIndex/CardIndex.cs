@@ -62,6 +62,10 @@ namespace Sage.PL.Common.Interfaces.CardIndex
     {
     }
 
+    public class CardIndexFeaturesSwitch : ICardIndexFeaturesSwitch
+    {
+    }
+
     public interface ISelectedRowsProvider
     {
         int SelectedRowsCount { get; }
