@@ -616,6 +616,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                     SummaryType = DevExpress.Data.SummaryItemType.Custom,
                     DisplayFormat = pair.Value,
                     FieldName = pair.Key,
+                    ShowInColumn = pair.Key + "Value",
                     Tag = "AllRows"
                 });
 
@@ -624,6 +625,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                     SummaryType = DevExpress.Data.SummaryItemType.Custom,
                     DisplayFormat = pair.Value,
                     FieldName = pair.Key,
+                    ShowInColumn = pair.Key + "Value",
                     Tag = "SelectedRows"
                 });
             }
