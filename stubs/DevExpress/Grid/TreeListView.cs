@@ -1,11 +1,12 @@
 // Plain stand-in for the DevExpress tree list view: builds its nodes from the tree list's (or grid's)
-// rows and their child lists (ChildNodesPath) or their key and parent fields, expands, collapses and checks them and asks the unbound
-// column event for cell values; drawing
+// rows and their child lists (ChildNodesPath, in the ChildNodesSelector mode) or their key and parent fields, expands, collapses and checks them and asks the unbound
+// column event for cell values (a plain field expression, "[Field]", it reads itself); drawing
 // (and so the totals row) does nothing.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows;
 using DevExpress.Data;
 using DevExpress.Xpf.Grid.TreeList;
@@ -19,6 +20,15 @@ namespace DevExpress.Xpf.Grid
     public delegate void TreeListCustomColumnDisplayTextEventHandler(object sender, TreeListCustomColumnDisplayTextEventArgs e);
 
     public delegate void TreeListSelectionChangedEventHandler(object sender, TreeListSelectionChangedEventArgs e);
+
+    /// <summary>
+    /// How the tree finds a row's children: by key and parent fields, or by the child list each row holds.
+    /// </summary>
+    public enum TreeDerivationMode
+    {
+        Selfreference,
+        ChildNodesSelector
+    }
 
     public enum TreeListFilteringMode
     {
@@ -79,6 +89,11 @@ namespace DevExpress.Xpf.Grid
         /// The row property that holds a row's child rows.
         /// </summary>
         public string ChildNodesPath { get; set; }
+
+        /// <summary>
+        /// ChildNodesSelector: a row's children are the list in <see cref="ChildNodesPath"/>.
+        /// </summary>
+        public TreeDerivationMode TreeDerivationMode { get; set; }
 
         public bool ShowCheckboxes { get; set; }
 
@@ -236,7 +251,8 @@ namespace DevExpress.Xpf.Grid
         }
 
         /// <summary>
-        /// The value of a node's cell: the row's property, or what the unbound column event gives.
+        /// The value of a node's cell: the row's property, the row field an unbound column's plain
+        /// field expression names, or what the unbound column event gives.
         /// </summary>
         public object GetNodeValue(TreeListNode node, ColumnBase column)
         {
@@ -244,6 +260,12 @@ namespace DevExpress.Xpf.Grid
             if (property != null && !(column is TreeListColumn treeListColumn && treeListColumn.UnboundType != UnboundColumnType.Bound))
             {
                 return property.GetValue(node.Content);
+            }
+
+            var field = Regex.Match((column as TreeListColumn)?.UnboundExpression ?? string.Empty, @"^\[(\w+)\]$");
+            if (field.Success && node.Content != null)
+            {
+                return this.Field(node.Content, field.Groups[1].Value);
             }
 
             var e = new TreeListUnboundColumnDataEventArgs(node, column, true);
@@ -324,7 +346,7 @@ namespace DevExpress.Xpf.Grid
             foreach (object row in rows ?? Enumerable.Empty<object>())
             {
                 var node = new TreeListNode { Content = row, ParentNode = parent, CheckStateChanged = this.RaiseNodeCheckStateChanged, Id = id++ };
-                var children = this.ChildNodesPath != null ? row.GetType().GetProperty(this.ChildNodesPath)?.GetValue(row) as IEnumerable
+                var children = this.TreeDerivationMode == TreeDerivationMode.ChildNodesSelector ? row.GetType().GetProperty(this.ChildNodesPath)?.GetValue(row) as IEnumerable
                     : this.KeyFieldName == null ? null : this.builtFrom.Cast<object>().Where(r => Equals(this.Field(r, this.ParentFieldName), this.Field(row, this.KeyFieldName))).ToList();
                 node.Nodes.AddRange(this.Build(children, node, ref id));
                 built.Add(node);
