@@ -1,6 +1,6 @@
 // Stand-in for the host platform's card index contracts (Sage.PL.Common.Interfaces.CardIndex):
-// plug-ins, the grid, its data source and the side-bar events. The source keeps the rows, filter
-// and query parameters it is given.
+// plug-ins, the grid, its data source and the side-bar events. The source reads its query's rows
+// for the last parameters it was given on each reload and keeps those its filter admits.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -101,14 +101,20 @@ namespace Sage.PL.Common.Interfaces.CardIndex
     }
 
     /// <summary>
-    /// In-memory source of a card index window: the rows it is loaded with and the filter it is given.
+    /// In-memory source of a card index window: on each reload it reads its query's rows for the last
+    /// parameters it was given and keeps those that its filter admits, as the host's SQL WHERE does.
     /// </summary>
     public class CardIndexQueryableSource : ICardIndexQueryableSource, IUniqueElement
     {
+        private IDictionary<string, object> queryParameters = new Dictionary<string, object>();
+
         public string UniqueId { get; set; } = Guid.NewGuid().ToString();
 
         public string FilterString { get; private set; }
 
+        /// <summary>
+        /// The rows the card index shows: those of the query that the filter admits (without a query, the rows it is given).
+        /// </summary>
         public IList Rows { get; set; } = new ArrayList();
 
         /// <summary>
@@ -117,14 +123,17 @@ namespace Sage.PL.Common.Interfaces.CardIndex
         public IEnumerable<SqlParameter> Parameters { get; private set; }
 
         /// <summary>
-        /// Raised when the card index reloads with a new filter.
+        /// Raised when the card index reloads.
         /// </summary>
         public event EventHandler Reloaded;
 
+        /// <summary>
+        /// Reloads the card index with the filter.
+        /// </summary>
         public void Reload(string filterString)
         {
             this.FilterString = filterString;
-            this.Reloaded?.Invoke(this, EventArgs.Empty);
+            this.Read();
         }
 
         /// <summary>
@@ -133,12 +142,12 @@ namespace Sage.PL.Common.Interfaces.CardIndex
         public Func<IDictionary<string, object>, IList> Query { get; set; }
 
         /// <summary>
-        /// Reads the rows of the query for the parameters and reloads the card index.
+        /// Keeps the parameters of the query and reloads the card index.
         /// </summary>
         public void SetParams(IDictionary<string, object> parameters)
         {
-            this.Rows = this.Query?.Invoke(parameters) ?? new ArrayList();
-            this.Reloaded?.Invoke(this, EventArgs.Empty);
+            this.queryParameters = parameters ?? new Dictionary<string, object>();
+            this.Read();
         }
 
         public DataTable GetDataTable(IEnumerable<string> columns, string where, IEnumerable<string> columnsToSort,
@@ -148,7 +157,7 @@ namespace Sage.PL.Common.Interfaces.CardIndex
             var table = new DataTable();
             var names = columns.ToList();
             names.ForEach(name => table.Columns.Add(name, typeof(object)));
-            IEnumerable<object> rows = this.Rows.Cast<object>();
+            IEnumerable<object> rows = Admitted(this.Rows, where).Cast<object>();
             foreach (string column in columnsToSort ?? Enumerable.Empty<string>())
             {
                 Func<object, object> key = row => row.GetType().GetProperty(column)?.GetValue(row);
@@ -161,6 +170,49 @@ namespace Sage.PL.Common.Interfaces.CardIndex
             }
 
             return table;
+        }
+
+        /// <summary>
+        /// The rows that the filter admits, evaluated over their public properties as System.Data's
+        /// <see cref="DataView.RowFilter"/> reads a WHERE; an empty filter admits all.
+        /// </summary>
+        private static IList Admitted(IList rows, string filter)
+        {
+            if (string.IsNullOrWhiteSpace(filter) || rows.Count == 0)
+            {
+                return rows;
+            }
+
+            var properties = rows[0].GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0).ToList();
+            var table = new DataTable();
+            foreach (var property in properties)
+            {
+                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                table.Columns.Add(property.Name, type.IsEnum ? Enum.GetUnderlyingType(type) : type);
+            }
+
+            var rowsOfTable = new Dictionary<DataRow, object>();
+            foreach (object row in rows)
+            {
+                var values = properties.Select((p, i) => p.GetValue(row) is object value
+                    ? (value is Enum ? Convert.ChangeType(value, table.Columns[i].DataType) : value) : DBNull.Value);
+                rowsOfTable.Add(table.Rows.Add(values.ToArray()), row);
+            }
+
+            return new ArrayList(new DataView(table) { RowFilter = filter }.Cast<DataRowView>().Select(view => rowsOfTable[view.Row]).ToList());
+        }
+
+        /// <summary>
+        /// Reads the query's rows for the last parameters, keeps those the filter admits and tells the card index.
+        /// </summary>
+        private void Read()
+        {
+            if (this.Query != null)
+            {
+                this.Rows = Admitted(this.Query(this.queryParameters) ?? new ArrayList(), this.FilterString);
+            }
+
+            this.Reloaded?.Invoke(this, EventArgs.Empty);
         }
     }
 
