@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using AutoMapper;
@@ -108,6 +109,19 @@ namespace Sage.PL.FK.Api.ViewLayer
             containerRegistry.Register<ICardIndexPlugin<AccountingTurnoversPerMonthCardIndexDTO>, AccountingTurnoversPerMonthCardIndexTopPluginViewModel>(nameof(AccountingTurnoversPerMonthCardIndexTopPluginViewModel));
             containerRegistry.Register<ICardIndexPlugin<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>, AccountingTurnoversLastAnalyticalLevelCardIndexTopPluginViewModel>(nameof(AccountingTurnoversLastAnalyticalLevelCardIndexTopPluginViewModel));
             containerRegistry.Register<ICardIndexPlugin<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>, AccountingTurnoversLastAnalyticalLevelCardIndexBottomPluginViewModel>(nameof(AccountingTurnoversLastAnalyticalLevelCardIndexBottomPluginViewModel));
+
+            // Obszar 3: kartoteki zapisów i obrotów na ostatnim poziomie analityki; źródło czyta wiersze funkcji kartoteki FK
+            // dla parametrów zapytania, które menadżer filtrów podaje dla okna (identyfikatora źródła)
+            containerRegistry.Register(typeof(AccountingRecordsCardIndexViewModel), null, c => new AccountingRecordsCardIndexViewModel
+            {
+                Source = WindowSource(source => c.Resolve<IAccountingRecordsCardIndexRepository>().ReadAccountingRecordsFor(
+                    c.Resolve<IAccountingRecordsCardIndexFilterManager>().GetQueryParametersFor(source))),
+            });
+            containerRegistry.Register(typeof(AccountingTurnoversLastAnalyticalLevelCardIndexViewModel), null, c => new AccountingTurnoversLastAnalyticalLevelCardIndexViewModel
+            {
+                Source = WindowSource(source => c.Resolve<IAccountingTurnoversLastAnalyticalLevelCardIndexRepository>().ReadTurnoversLastAnalyticalLevelFor(
+                    c.Resolve<IAccountingTurnoversLastAnalyticalLevelCardIndexFilterManager>().GetQueryParametersFor(source))),
+            });
 
             // Widoki (WPF): nazwane wg klasy, tworzone dopiero przy otwarciu przez hosta
             RegisterView(containerRegistry, nameof(AccountingRecordsCardIndexView), c => c.Resolve<AccountingRecordsCardIndexView>());
@@ -267,6 +281,16 @@ namespace Sage.PL.FK.Api.ViewLayer
         private static void RegisterView(IContainerRegistry containerRegistry, string name, Func<IContainerProvider, object> factory)
         {
             containerRegistry.Register(typeof(object), name, factory);
+        }
+
+        /// <summary>
+        /// Źródło kartoteki, którego zapytanie czyta wiersze okna wskazanego samym źródłem (jego identyfikatorem)
+        /// </summary>
+        private static CardIndexQueryableSource WindowSource(Func<IUniqueElement, IList> read)
+        {
+            var source = new CardIndexQueryableSource();
+            source.Query = parameters => read(source);
+            return source;
         }
 
         private static void RegisterForms<TService, TImplementation>(IContainerRegistry containerRegistry, IEnumerable<string> dataXPaths) where TImplementation : TService

@@ -125,7 +125,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests
         {
             return new AccountingRecordsCardIndexDTO
             {
-                Id = id, YearId = 2, Account = account, PeriodDate = DateTime.Parse(date), DebitAmount = debit, CreditAmount = credit, Currency = currency,
+                Id = id, YearId = 2, Source = buffer ? "B" : "K", Account = account, PeriodDate = DateTime.Parse(date), DebitAmount = debit, CreditAmount = credit, Currency = currency,
                 CurrencyDebitAmount = debit > 0 ? currencyAmount : 0m, CurrencyCreditAmount = credit > 0 ? currencyAmount : 0m, Buffer = buffer
             };
         }

@@ -113,16 +113,28 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
         }
 
         [Fact]
-        public void TheClipboardCopiesTheRowsOfTheWindowsQuery()
+        public void TheCardIndexShowsTheRecordsOfItsWindowWhichThePluginAndClipboardGet()
         {
-            this.host.Execute("AccountingRecordParameters", "Update", Parameters("W1"));
-            var source = new CardIndexQueryableSource { Rows = this.host.Resolve<BusinessLayer.Repositories.CompanyData>().AccountingRecords.Take(2).ToList() };
-            var copier = new AccountingRecordsClipboardCopier(new UniqueElement("W1"), source, this.host.Resolve<IAccountingRecordsCardIndexRepository>(), 100);
+            var viewModel = this.host.Attach(this.host.Resolve<AccountingRecordsCardIndexViewModel>());
+            viewModel.UniqueId = "W1";
 
-            string text = copier.GetText(new RawDataUseParameters { Columns = new[] { "Account", "Currency" }, ColumnsToSort = new[] { "Id" }, ColumnsSortedDescending = new[] { "Id" } });
+            // Accounts 201-2 and 4*, without the buffer (record 5), to 31 March (record 6 is in April).
+            this.host.Execute("AccountingRecordParameters", "Update", Parameters("W1", "201-2;4*").Replace("<Buffer>true", "<Buffer>false"));
 
-            Assert.Equal("Account\tCurrency\r\n201-1\tzł\r\n201-1\tzł\r\n".Replace("\r\n", System.Environment.NewLine), text);
-            var parameters = source.Parameters.ToDictionary(p => p.ParameterName, p => p.Value);
+            var rows = viewModel.Queryable.Cast<AccountingRecordsCardIndexDTO>().ToList();
+            Assert.Equal(new[] { 3, 4 }, rows.Select(r => r.Id));
+            var plugin = this.Plugin<AccountingRecordsCardIndexBottomPluginViewModel>();
+            var grid = new SelectedRows();
+            grid.Ids.AddRange(rows.Select(r => r.Id));
+            plugin.SelectionViewModel = grid;
+            grid.Raise(SelectionStatus.AllSelected);
+            Assert.Equal(70m.ToString("N"), TestHost.Eventually(() => plugin.BalanceSelectedDebit, v => v != "Wczytywanie..."));
+            Assert.Equal((70m.ToString("N"), 0m.ToString("N"), 17m.ToString("N")), (plugin.SumSelectedDebitAmount, plugin.SumSelectedCreditAmount, plugin.SumSelectedCurrencyDebitAmount));
+
+            var copier = new AccountingRecordsClipboardCopier(viewModel, viewModel.Source, this.host.Resolve<IAccountingRecordsCardIndexRepository>(), 100);
+            string text = copier.GetText(new RawDataUseParameters { Columns = new[] { "Id", "Currency" }, ColumnsToSort = new[] { "Id" }, ColumnsSortedDescending = new[] { "Id" } });
+            Assert.Equal("Id\tCurrency\r\n4\tEUR\r\n3\tEUR\r\n".Replace("\r\n", System.Environment.NewLine), text);
+            var parameters = ((CardIndexQueryableSource)viewModel.Source).Parameters.ToDictionary(p => p.ParameterName, p => p.Value);
             Assert.Equal(("W1", 1, 0), (parameters["@uniqueId"], parameters["@showOffsetAccounts"], parameters["@showRecordFeatures"]));
         }
     }

@@ -115,7 +115,7 @@ namespace Sage.PL.Common.Interfaces.CardIndex
         /// <summary>
         /// The rows the card index shows: those of the query that the filter admits (without a query, the rows it is given).
         /// </summary>
-        public IList Rows { get; set; } = new ArrayList();
+        public IList Rows { get; set; } = new List<object>();
 
         /// <summary>
         /// The parameters of the last read.
@@ -199,7 +199,7 @@ namespace Sage.PL.Common.Interfaces.CardIndex
                 rowsOfTable.Add(table.Rows.Add(values.ToArray()), row);
             }
 
-            return new ArrayList(new DataView(table) { RowFilter = filter }.Cast<DataRowView>().Select(view => rowsOfTable[view.Row]).ToList());
+            return new DataView(table) { RowFilter = filter }.Cast<DataRowView>().Select(view => rowsOfTable[view.Row]).ToList();
         }
 
         /// <summary>
@@ -209,7 +209,7 @@ namespace Sage.PL.Common.Interfaces.CardIndex
         {
             if (this.Query != null)
             {
-                this.Rows = Admitted(this.Query(this.queryParameters) ?? new ArrayList(), this.FilterString);
+                this.Rows = Admitted(this.Query(this.queryParameters) ?? new List<object>(), this.FilterString);
             }
 
             this.Reloaded?.Invoke(this, EventArgs.Empty);
@@ -294,7 +294,7 @@ namespace Sage.PL.Common.Application.ViewModels.CardIndex
         /// <summary>
         /// The rows the card index shows.
         /// </summary>
-        public IQueryable Queryable => ((this.Source as CardIndexQueryableSource)?.Rows ?? new ArrayList()).AsQueryable();
+        public IQueryable Queryable => ((this.Source as CardIndexQueryableSource)?.Rows ?? new List<object>()).AsQueryable();
 
         /// <summary>
         /// Hands the card index's query its parameters and reloads it.

@@ -12,7 +12,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Entities
         public short YearId { get; set; }
 
         /// <summary>
-        /// Źródło zapisu; "B" - bilans otwarcia
+        /// Źródło zapisu; "B" - bufor
         /// </summary>
         public string Source { get; set; }
 

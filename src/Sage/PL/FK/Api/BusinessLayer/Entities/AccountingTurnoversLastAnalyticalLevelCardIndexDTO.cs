@@ -7,6 +7,8 @@ namespace Sage.PL.FK.Api.BusinessLayer.Entities
     {
         public int Id { get; set; }
 
+        public short YearId { get; set; }
+
         public string Account { get; set; }
 
         public decimal BODebitAmount { get; set; }

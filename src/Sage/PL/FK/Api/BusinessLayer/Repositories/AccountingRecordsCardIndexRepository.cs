@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -60,6 +61,27 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         public IEnumerable<SqlParameter> GetSqlFunctionDbParameters(IUniqueElement uniqueElement)
         {
             return this.filterManager.GetQueryParametersFor(uniqueElement).Select(p => new SqlParameter("@" + p.Item1, p.Item2)).ToList();
+        }
+
+        /// <summary>
+        /// Zapisy okna (funkcja kartoteki): zapisy na kontach i maskach kont zapisanych parametrów okna wskazanego parametrem
+        /// zapytania "uniqueId", z buforem albo bez; okres, kwoty, walutę i wynik finansowy zawęża filtr kartoteki
+        /// </summary>
+        public List<AccountingRecordsCardIndexDTO> ReadAccountingRecordsFor(IEnumerable<Tuple<string, object>> queryParameters)
+        {
+            string uid = queryParameters?.FirstOrDefault(p => p.Item1 == "uniqueId")?.Item2 as string;
+            if (uid == null || !this.parameters.TryGetValue(uid, out XDocument windowParameters))
+            {
+                return new List<AccountingRecordsCardIndexDTO>();
+            }
+
+            // Zapisy bufora pomija tylko wartość false (jak filtr kartoteki)
+            bool withoutBuffer = bool.TryParse((string)windowParameters.Root.Element("Buffer"), out bool buffer) && !buffer;
+            var filters = ((string)windowParameters.Root.Element("Account") ?? string.Empty).Split(';').Select(f => f.Trim()).Where(f => f.Length > 0).ToList();
+            return this.companyData.AccountingRecords
+                .Where(r => !(withoutBuffer && r.Buffer))
+                .Where(r => filters.Count == 0 || filters.Any(filter => AccountingTurnoversLastAnalyticalLevelCardIndexRepository.Matches(r.Account, filter)))
+                .ToList();
         }
 
         public List<AccountingRecordsCardIndexDTO> ReadAccountingRecordsSummaryFor(AccountingRecordsCardIndexRepositoryRequest request)

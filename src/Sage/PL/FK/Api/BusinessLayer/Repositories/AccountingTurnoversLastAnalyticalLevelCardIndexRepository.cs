@@ -50,6 +50,17 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         }
 
         /// <summary>
+        /// Wiersze okna (funkcja kartoteki) wskazanego parametrem zapytania "uniqueId", wg jego zapisanych parametrów
+        /// </summary>
+        public List<AccountingTurnoversLastAnalyticalLevelCardIndexDTO> ReadTurnoversLastAnalyticalLevelFor(IEnumerable<Tuple<string, object>> queryParameters)
+        {
+            string uid = queryParameters?.FirstOrDefault(p => p.Item1 == "uniqueId")?.Item2 as string;
+            return uid != null && this.parameters.TryGetValue(uid, out XDocument windowParameters)
+                ? this.ReadRows(windowParameters.Root).ToList()
+                : new List<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>();
+        }
+
+        /// <summary>
         /// Wiersze okna: konta ostatniego poziomu analityki objęte filtrem kont, w kolejności kont, numerowane od 1
         /// </summary>
         private IEnumerable<AccountingTurnoversLastAnalyticalLevelCardIndexDTO> ReadRows(XElement windowParameters)
@@ -84,6 +95,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
                 var row = new AccountingTurnoversLastAnalyticalLevelCardIndexDTO
                 {
                     Id = ++id,
+                    YearId = year.Id,
                     Account = account,
                     BODebitAmount = openingBalance?.DebitAmount ?? 0m,
                     BOCreditAmount = openingBalance?.CreditAmount ?? 0m,
@@ -101,7 +113,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         /// <summary>
         /// Konto objęte filtrem: to samo konto, jego analityka albo konto pasujące do maski ('*', '?')
         /// </summary>
-        private static bool Matches(string account, string filter)
+        internal static bool Matches(string account, string filter)
         {
             return CompanyData.IsAccountOrAnalytic(account, filter) || AccountsMaskValidationService.MaskPattern(filter).IsMatch(account);
         }

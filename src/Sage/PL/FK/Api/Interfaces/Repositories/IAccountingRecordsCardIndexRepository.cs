@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Xml.Linq;
@@ -30,6 +31,11 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         /// Parametry funkcji zapisów okna: @showOffsetAccounts, @showRecordFeatures, @uniqueId, @sessionId
         /// </summary>
         IEnumerable<SqlParameter> GetSqlFunctionDbParameters(IUniqueElement uniqueElement);
+
+        /// <summary>
+        /// Zapisy okna (funkcja kartoteki) dla parametrów zapytania menadżera filtrów (GetQueryParametersFor)
+        /// </summary>
+        List<AccountingRecordsCardIndexDTO> ReadAccountingRecordsFor(IEnumerable<Tuple<string, object>> queryParameters);
 
         /// <summary>
         /// Sumy zapisów wskazanych podzapytaniem, po jednym wierszu na walutę

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
@@ -18,5 +19,10 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         /// Obroty kont wskazanych podzapytaniem, wg parametrów okna zgłaszającego (RequestOwner jako IUniqueElement)
         /// </summary>
         List<AccountingTurnoversLastAnalyticalLevelCardIndexDTO> ReadTurnoversLastAnalyticalLevelSummaryFor(AccountingTurnoversLastAnalyticalLevelCardIndexRequest request);
+
+        /// <summary>
+        /// Wiersze okna (funkcja kartoteki) dla parametrów zapytania menadżera filtrów (GetQueryParametersFor)
+        /// </summary>
+        List<AccountingTurnoversLastAnalyticalLevelCardIndexDTO> ReadTurnoversLastAnalyticalLevelFor(IEnumerable<Tuple<string, object>> queryParameters);
     }
 }
