@@ -32,7 +32,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
         private T Plugin<T>() => (T)this.host.Resolve<ICardIndexPlugin<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>>(typeof(T).Name);
 
         [Fact]
-        public void TheCardIndexReloadsWithTheFilterOfItsOwnWindow()
+        public void TheCardIndexShowsTheRowsOfItsOwnWindow()
         {
             var viewModel = this.host.Attach(this.host.Resolve<AccountingTurnoversLastAnalyticalLevelCardIndexViewModel>());
             viewModel.UniqueId = "L1";
@@ -43,6 +43,10 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
             this.host.Execute(Form, "Update", Parameters("L1"));
             Assert.StartsWith("YearId = 2 AND ", viewModel.CurrentFilter);
             Assert.Equal(viewModel.CurrentFilter, ((CardIndexQueryableSource)viewModel.Source).FilterString);
+
+            // The window's rows: 201's last-level accounts, their February and March turnovers without the buffered record.
+            var rows = viewModel.Queryable.Cast<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>().AsEnumerable().Select(r => (r.Id, r.Account, r.DebitAmount, r.CreditAmount));
+            Assert.Equal(new[] { (1, "201-1", 0m, 30m), (2, "201-2", 70m, 0m) }, rows);
         }
 
         [Fact]
