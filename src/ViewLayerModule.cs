@@ -224,6 +224,15 @@ namespace Sage.PL.FK.Api.ViewLayer
             containerRegistry.RegisterSingleton(typeof(EDPEntriesUICommandsHandler), typeof(EDPEntriesUICommandsHandler));
             containerRegistry.Register<ICardIndexPlugin<DeclarationsCardIndexDTO>, DeclarationsCardIndexTopPluginViewModel>(nameof(DeclarationsCardIndexTopPluginViewModel));
             containerRegistry.Register<ICardIndexPlugin<EDPEntryCardIndexDTO>, EDPEntriesCardIndexBottomPluginViewModel>(nameof(EDPEntriesCardIndexBottomPluginViewModel));
+            // Źródła kartotek deklaracji i wpisów EDP czytają deklaracje i wpisy firmy; zawęża je filtr kartoteki
+            containerRegistry.Register(typeof(DeclarationsCardIndexViewModel), null, c => new DeclarationsCardIndexViewModel(c.Resolve<IDeclarationsService>())
+            {
+                Source = new CardIndexQueryableSource { Query = p => c.Resolve<IDeclarationsService>().ReadDeclarations() },
+            });
+            containerRegistry.Register(typeof(EDPEntriesCardIndexViewModel), null, c => new EDPEntriesCardIndexViewModel
+            {
+                Source = new CardIndexQueryableSource { Query = p => c.Resolve<IEDPEntriesRepository>().ReadEntries() },
+            });
             RegisterView(containerRegistry, nameof(DeclarationsCardIndexView), c => c.Resolve<DeclarationsCardIndexView>());
             RegisterView(containerRegistry, "EdpEntriesCardIndexView", c =>
             {

@@ -10,7 +10,9 @@ using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.ViewModel;
+using Sage.PL.FK.Api.ViewLayer.ViewModel.CardIndexFilters;
 using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
+using Sage.PL.FK.Api.ViewLayer.ViewModels.Dialogs;
 using Xunit;
 
 namespace Sage.PL.FK.Api.ViewLayer.Tests.Declarations
@@ -34,6 +36,20 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Declarations
 
             Assert.Equal(1, reloads);
             Assert.Equal("2026-01", declarations.ReadDeclaration(2).Period);
+        }
+
+        [Fact]
+        public void TheCardIndexShowsTheDeclarationsOfThePeriodChosen()
+        {
+            var viewModel = this.host.Resolve<DeclarationsCardIndexViewModel>();
+            var filters = this.host.Published<FilterAppliedEvent<DeclarationsCardIndexDTO>>();
+            var frame = this.host.Resolve<CardIndexQuickFilterFrameViewModel>();
+            frame.FilterSearchComponentVm = this.host.Resolve<DeclarationsChoosePeriodViewModel>();
+            frame.ApplyCommand.Execute(null);
+
+            // The host's card index reloads with the filter its period dialog publishes: the current year 2025.
+            viewModel.OnFilterStringChanged(filters.Single().FilterString);
+            Assert.Equal(new[] { 2 }, viewModel.Queryable.Cast<DeclarationsCardIndexDTO>().Select(d => d.Id));
         }
 
         [Fact]

@@ -23,8 +23,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Declarations
             var data = TestHost.Data();
             data.Declarations.AddRange(new[]
             {
-                new DeclarationsCardIndexDTO { Id = 1, PatternDeclarationName = "CIT-8", Period = "2024" },
-                new DeclarationsCardIndexDTO { Id = 2, PatternDeclarationName = "VAT-7", Period = "2025-02" }
+                new DeclarationsCardIndexDTO { Id = 1, PatternDeclarationName = "CIT-8", Period = "2024", PeriodDate = new DateTime(2024, 1, 1) },
+                new DeclarationsCardIndexDTO { Id = 2, PatternDeclarationName = "VAT-7", Period = "2025-02", PeriodDate = new DateTime(2025, 2, 1) }
             });
             data.DeclarationPatterns.Add(new DeclarationPattern
             {

@@ -59,6 +59,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Declarations
             Assert.False(viewModel.HasEDPContext);
             Assert.Equal(SelectionStatus.ClearSelection, grid.SelectionStatus);
             Assert.Equal("[Amount] > 0", ((CardIndexQueryableSource)viewModel.Source).FilterString);
+            Assert.Equal(new[] { 1, 3 }, viewModel.Queryable.Cast<EDPEntryCardIndexDTO>().Select(e => e.Id));
         }
 
         [Fact]

@@ -1,3 +1,5 @@
+using System;
+
 namespace Sage.PL.FK.Api.BusinessLayer.Entities
 {
     /// <summary>
@@ -16,5 +18,10 @@ namespace Sage.PL.FK.Api.BusinessLayer.Entities
         /// Okres deklaracji, np. "2025-03"
         /// </summary>
         public string Period { get; set; }
+
+        /// <summary>
+        /// Pierwszy dzień okresu deklaracji; filtr okresu kartoteki zawęża wg niej
+        /// </summary>
+        public DateTime? PeriodDate { get; set; }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.Interfaces.Repositories;
@@ -30,6 +31,14 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         public int ReadRegistriesCountFor(string subquery)
         {
             return this.Read(subquery).Length;
+        }
+
+        public List<EDPEntryCardIndexDTO> ReadEntries()
+        {
+            lock (this.companyData.EDPEntries)
+            {
+                return this.companyData.EDPEntries.ToList();
+            }
         }
 
         public EDPEntryCardIndexDTO ReadEntry(int id)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Sage.PL.Common.Business.Interfaces.Common;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
@@ -20,6 +21,14 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
         }
 
         public event EventHandler<DeclarationChangedEventArgs> EDeclarationChanged;
+
+        public List<DeclarationsCardIndexDTO> ReadDeclarations()
+        {
+            lock (this.companyData.Declarations)
+            {
+                return this.companyData.Declarations.OrderBy(d => d.Id).ToList();
+            }
+        }
 
         public DeclarationsCardIndexDTO ReadDeclaration(int id)
         {

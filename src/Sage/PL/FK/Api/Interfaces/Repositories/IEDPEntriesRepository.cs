@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 
 namespace Sage.PL.FK.Api.Interfaces.Repositories
@@ -16,6 +17,11 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         /// Liczba wpisów wskazanych podzapytaniem kartoteki
         /// </summary>
         int ReadRegistriesCountFor(string subquery);
+
+        /// <summary>
+        /// Wpisy EDP (funkcja kartoteki wpisów EDP)
+        /// </summary>
+        List<EDPEntryCardIndexDTO> ReadEntries();
 
         /// <summary>
         /// Wpis; <c>null</c> gdy brak

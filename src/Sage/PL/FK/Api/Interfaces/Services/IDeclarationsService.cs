@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 
 namespace Sage.PL.FK.Api.Interfaces.Services
@@ -12,6 +13,11 @@ namespace Sage.PL.FK.Api.Interfaces.Services
         /// Zmieniono deklarację
         /// </summary>
         event EventHandler<DeclarationChangedEventArgs> EDeclarationChanged;
+
+        /// <summary>
+        /// Deklaracje firmy (funkcja kartoteki deklaracji)
+        /// </summary>
+        List<DeclarationsCardIndexDTO> ReadDeclarations();
 
         /// <summary>
         /// Deklaracja; <c>null</c> gdy brak
