@@ -64,16 +64,20 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         }
 
         /// <summary>
-        /// Zapisy okna (funkcja kartoteki): zapisy na kontach i maskach kont zapisanych parametrów okna wskazanego parametrem
-        /// zapytania "uniqueId", z buforem albo bez; okres, kwoty, walutę i wynik finansowy zawęża filtr kartoteki
+        /// Zapisy okna (funkcja kartoteki): zapisy na kontach i maskach kont parametrów okna wskazanego parametrem zapytania
+        /// "uniqueId" (z formularza albo z przejścia z obrotów), z buforem albo bez; okres, kwoty, walutę i wynik finansowy
+        /// zawęża filtr kartoteki
         /// </summary>
         public List<AccountingRecordsCardIndexDTO> ReadAccountingRecordsFor(IEnumerable<Tuple<string, object>> queryParameters)
         {
             string uid = queryParameters?.FirstOrDefault(p => p.Item1 == "uniqueId")?.Item2 as string;
-            if (uid == null || !this.parameters.TryGetValue(uid, out XDocument windowParameters))
+            string stored = uid == null ? null : this.filterManager.GetParametersFor(new UniqueElement(uid));
+            if (string.IsNullOrEmpty(stored))
             {
                 return new List<AccountingRecordsCardIndexDTO>();
             }
+
+            var windowParameters = XDocument.Parse(stored);
 
             // Zapisy bufora pomija tylko wartość false (jak filtr kartoteki)
             bool withoutBuffer = bool.TryParse((string)windowParameters.Root.Element("Buffer"), out bool buffer) && !buffer;
