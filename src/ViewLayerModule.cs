@@ -234,6 +234,7 @@ namespace Sage.PL.FK.Api.ViewLayer
                 Source = new CardIndexQueryableSource { Query = p => c.Resolve<IEDPEntriesRepository>().ReadEntries() },
             });
             RegisterView(containerRegistry, nameof(DeclarationsCardIndexView), c => c.Resolve<DeclarationsCardIndexView>());
+            RegisterView(containerRegistry, nameof(DeclarationsCardIndexTopPluginView), c => c.Resolve<DeclarationsCardIndexTopPluginView>());
             RegisterView(containerRegistry, "EdpEntriesCardIndexView", c =>
             {
                 c.Resolve<EDPEntriesUICommandsHandler>().Register();
