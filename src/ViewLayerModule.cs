@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using AutoMapper;
@@ -109,6 +110,19 @@ namespace Sage.PL.FK.Api.ViewLayer
             containerRegistry.Register<ICardIndexPlugin<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>, AccountingTurnoversLastAnalyticalLevelCardIndexTopPluginViewModel>(nameof(AccountingTurnoversLastAnalyticalLevelCardIndexTopPluginViewModel));
             containerRegistry.Register<ICardIndexPlugin<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>, AccountingTurnoversLastAnalyticalLevelCardIndexBottomPluginViewModel>(nameof(AccountingTurnoversLastAnalyticalLevelCardIndexBottomPluginViewModel));
 
+            // Obszar 3: kartoteki zapisów i obrotów na ostatnim poziomie analityki; źródło czyta wiersze funkcji kartoteki FK
+            // dla parametrów zapytania, które menadżer filtrów podaje dla okna (identyfikatora źródła)
+            containerRegistry.Register(typeof(AccountingRecordsCardIndexViewModel), null, c => new AccountingRecordsCardIndexViewModel
+            {
+                Source = WindowSource(source => c.Resolve<IAccountingRecordsCardIndexRepository>().ReadAccountingRecordsFor(
+                    c.Resolve<IAccountingRecordsCardIndexFilterManager>().GetQueryParametersFor(source))),
+            });
+            containerRegistry.Register(typeof(AccountingTurnoversLastAnalyticalLevelCardIndexViewModel), null, c => new AccountingTurnoversLastAnalyticalLevelCardIndexViewModel
+            {
+                Source = WindowSource(source => c.Resolve<IAccountingTurnoversLastAnalyticalLevelCardIndexRepository>().ReadTurnoversLastAnalyticalLevelFor(
+                    c.Resolve<IAccountingTurnoversLastAnalyticalLevelCardIndexFilterManager>().GetQueryParametersFor(source))),
+            });
+
             // Widoki (WPF): nazwane wg klasy, tworzone dopiero przy otwarciu przez hosta
             RegisterView(containerRegistry, nameof(AccountingRecordsCardIndexView), c => c.Resolve<AccountingRecordsCardIndexView>());
             RegisterView(containerRegistry, nameof(AccountingRecordsCardIndexTopPluginView), c => c.Resolve<AccountingRecordsCardIndexTopPluginView>());
@@ -210,6 +224,15 @@ namespace Sage.PL.FK.Api.ViewLayer
             containerRegistry.RegisterSingleton(typeof(EDPEntriesUICommandsHandler), typeof(EDPEntriesUICommandsHandler));
             containerRegistry.Register<ICardIndexPlugin<DeclarationsCardIndexDTO>, DeclarationsCardIndexTopPluginViewModel>(nameof(DeclarationsCardIndexTopPluginViewModel));
             containerRegistry.Register<ICardIndexPlugin<EDPEntryCardIndexDTO>, EDPEntriesCardIndexBottomPluginViewModel>(nameof(EDPEntriesCardIndexBottomPluginViewModel));
+            // Źródła kartotek deklaracji i wpisów EDP czytają deklaracje i wpisy firmy; zawęża je filtr kartoteki
+            containerRegistry.Register(typeof(DeclarationsCardIndexViewModel), null, c => new DeclarationsCardIndexViewModel(c.Resolve<IDeclarationsService>())
+            {
+                Source = new CardIndexQueryableSource { Query = p => c.Resolve<IDeclarationsService>().ReadDeclarations() },
+            });
+            containerRegistry.Register(typeof(EDPEntriesCardIndexViewModel), null, c => new EDPEntriesCardIndexViewModel
+            {
+                Source = new CardIndexQueryableSource { Query = p => c.Resolve<IEDPEntriesRepository>().ReadEntries() },
+            });
             RegisterView(containerRegistry, nameof(DeclarationsCardIndexView), c => c.Resolve<DeclarationsCardIndexView>());
             RegisterView(containerRegistry, nameof(DeclarationsCardIndexTopPluginView), c => c.Resolve<DeclarationsCardIndexTopPluginView>());
             RegisterView(containerRegistry, "EdpEntriesCardIndexView", c =>
@@ -268,6 +291,16 @@ namespace Sage.PL.FK.Api.ViewLayer
         private static void RegisterView(IContainerRegistry containerRegistry, string name, Func<IContainerProvider, object> factory)
         {
             containerRegistry.Register(typeof(object), name, factory);
+        }
+
+        /// <summary>
+        /// Źródło kartoteki, którego zapytanie czyta wiersze okna wskazanego samym źródłem (jego identyfikatorem)
+        /// </summary>
+        private static CardIndexQueryableSource WindowSource(Func<IUniqueElement, IList> read)
+        {
+            var source = new CardIndexQueryableSource();
+            source.Query = parameters => read(source);
+            return source;
         }
 
         private static void RegisterForms<TService, TImplementation>(IContainerRegistry containerRegistry, IEnumerable<string> dataXPaths) where TImplementation : TService
