@@ -174,6 +174,7 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterView(containerRegistry, nameof(AccountsCorrespondenceCardIndexTopPluginView), c => c.Resolve<AccountsCorrespondenceCardIndexTopPluginView>());
             RegisterView(containerRegistry, nameof(AccountsCorrespondenceParametersView), c => c.Resolve<AccountsCorrespondenceParametersView>());
             RegisterView(containerRegistry, nameof(DocumentsWithoutSettlementCardIndexView), c => c.Resolve<DocumentsWithoutSettlementCardIndexView>());
+            RegisterView(containerRegistry, nameof(DocumentsWithoutSettlementCardIndexTopPluginView), c => c.Resolve<DocumentsWithoutSettlementCardIndexTopPluginView>());
             RegisterView(containerRegistry, nameof(DocumentsWithoutSettlementParametersView), c => c.Resolve<DocumentsWithoutSettlementParametersView>());
             RegisterView(containerRegistry, nameof(OpeningTurnoversCardIndexView), c => c.Resolve<OpeningTurnoversCardIndexView>());
 

@@ -82,6 +82,16 @@ namespace DevExpress.Xpf.Grid
 
         public bool ShowCheckboxes { get; set; }
 
+        /// <summary>
+        /// The row property that a node's check box shows and sets.
+        /// </summary>
+        public string CheckBoxFieldName { get; set; }
+
+        /// <summary>
+        /// Checking a node checks its child nodes, and a parent shows whether all, some or none of them are checked.
+        /// </summary>
+        public bool AllowRecursiveNodeChecking { get; set; }
+
         public bool ShowColumnHeaders { get; set; }
 
         public TreeListNode FocusedNode { get; set; }
