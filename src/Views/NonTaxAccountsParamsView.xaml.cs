@@ -3,6 +3,7 @@ using DevExpress.Mvvm.Native;
 using DevExpress.Xpf.Docking;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
+using Prism.Commands;
 using Prism.Ioc;
 using Sage.PL.App.Interfaces;
 using Sage.PL.App.Interfaces.Commands;
@@ -63,7 +64,13 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                     HeaderInfo = "Eksport YYY",
                     ImageSourceName = "ExcelIcon"
                 },
-
+                ToolbarCommand(viewModel.ChooseAccountCommand, "Dodaj konta z planu kont", "Dodaj konta"),
+                ToolbarCommand(viewModel.DeleteAccountsCommand, "Usuń zaznaczone konta", "Usuń konta"),
+                ToolbarCommand(viewModel.PrintCommand, "Wydruk kont niepodatkowych", "Wydruk"),
+                ToolbarCommand(viewModel.PrintRecordsByAccountsCommand, "Wydruk zapisów według kont", "Wydruk zapisów wg kont"),
+                ToolbarCommand(viewModel.PrintRecordsByPeriodsCommand, "Wydruk zapisów według okresów", "Wydruk zapisów wg okresów"),
+                ToolbarCommand(new DelegateCommand(() => viewModel.GoToAccountEntriesCommand.Execute(this.NonTaxAccountsGrid.CurrentItem)), "Zapisy bieżącego konta", "Zapisy konta"),
+                ToolbarCommand(new DelegateCommand(() => viewModel.ExportToExcelCommand.Execute(true)), "Eksport do Excela z zapisami kont", "Eksport z zapisami", "ExcelIcon"),
             };
 
             this.showMessage = showMessage;
@@ -71,6 +78,9 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
             this.InitializeComponent();
             this.NonTaxAccountsGrid.IsKeyboardFocusWithinChanged += GridControl_IsKeyboardFocusWithinChanged;
             Loaded += OnLoaded;
+            // The buffer and financial result flags that the last window closed with (its
+            // CloseCommand stores them) are set before the accounts are read with them.
+            _viewModel.GetNonTaxAccountsParamsViewSettings();
             // Loading starts here without waiting for it to finish; the grid fills through its
             // binding when Accounts changes.
             _viewModel.LoadAccountsAndCalculateSummariesAsync();
@@ -102,6 +112,19 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
 
         private void OnUnloaded(object sender, RoutedEventArgs routedEventArgs)
         {
+        }
+
+        /// <summary>
+        /// A toolbar button that runs the view model's command, as the Excel export's button does.
+        /// </summary>
+        private static ICommandPlugin<NonTaxAccountsParamsViewModel> ToolbarCommand(ICommand command, string toolbarTipContent, string headerInfo, string imageSourceName = null)
+        {
+            return new GesturedCommandWrapperPlugin<NonTaxAccountsParamsViewModel>(command, () => true, () => true)
+            {
+                ToolbarTipContent = toolbarTipContent,
+                HeaderInfo = headerInfo,
+                ImageSourceName = imageSourceName
+            };
         }
 
         private void CloseView(bool result)
