@@ -1549,7 +1549,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Reports
             XRTableRow groupHeaderRow = new XRTableRow();
             XRTableCell groupHeaderCol = new XRTableCell()
             {
-                Text = "Okres: [PeriodRomanNumber]-" + periodRepository.ReadFinancialYear(_viewModel.YearId).Name + ", [Kind]",
+                Text = "Okres: [PeriodRomanNumber]-" + periodRepository.ReadFinancialYear((int)_viewModel.YearId).Name + ", [Kind]",
                 WidthF = pdfReportLayout.WidthFLandscape,
                 TextAlignment = DevExpress.XtraPrinting.TextAlignment.MiddleLeft,
                 Borders = DevExpress.XtraPrinting.BorderSide.Left | DevExpress.XtraPrinting.BorderSide.Right | DevExpress.XtraPrinting.BorderSide.Top,

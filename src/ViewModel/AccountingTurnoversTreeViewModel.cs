@@ -41,7 +41,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         private TreeViewLayoutManagerViewModel _layoutManager;
         private List<AccountingTurnoversTreeRow> treeListData;
         private IAccountingTurnoversTreeCardIndexRepository treeCardIndexRepository;
-        private Sage.PL.Common.Interfaces.IShowMessage showMessage;
+        private Common.Interfaces.IShowMessage showMessage;
         private readonly ILogger _logger;
         private CancellationTokenSource tokenSource;
         public bool IsDataLoading = false;
@@ -58,7 +58,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         #region Constructor
         public AccountingTurnoversTreeViewModel(IFactory<IMapper> mapperFactory,
             IAccountingTurnoversTreeCardIndexRepository treeCardIndexRepository,
-            Sage.PL.Common.Interfaces.IShowMessage showMessage,
+            Common.Interfaces.IShowMessage showMessage,
             ILogger<AccountingTurnoversTreeViewModel> logger)
         {
             this._mapper = mapperFactory.Get();

@@ -20,7 +20,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         /// </summary>
         private void DeclarationsService_EDeclarationChanged(object sender, DeclarationChangedEventArgs e)
         {
-            if (e.ChangeType == Sage.PL.Common.Business.Interfaces.Common.DataChangeType.Editing)
+            if (e.ChangeType == Common.Business.Interfaces.Common.DataChangeType.Editing)
                 this.OnQueryableDataChanged(e.LocalChange);
         }
     }

@@ -393,7 +393,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
 
         private DateTime GetCurrentFinancialPeriodTo()
         {
-            var yearSet = _periodRepository.ReadFinancialYear(_dateProvider.GetCurrentYearId());
+            var yearSet = _periodRepository.ReadFinancialYear((int)_dateProvider.GetCurrentYearId());
             var financialYearFromPostingDate = _periodRepository.ReadFinancialYearByDate(_dateProvider.GetCurrentPostingDate());
             DateTime currentMonth = _dateProvider.GetCurrentPostingDate();
             // Defaults to the last day of the posting date's month, e.g. 2024-02 gives 29

@@ -228,7 +228,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
                 var addingMethod = "Zapisy";
                 // Throws inside the try when CategoryId is null; RecognizeEDPEstonianCIT only
                 // returns true for a value.
-                Dictionary<string, string> telemetryDataDictionary = new Dictionary<string, string>() { { "Source", addingMethod }, { "Category", GetDescriptionFromEnumValue(dto.CategoryId.Value) } };
+                IDictionary<string, string> telemetryDataDictionary = new Dictionary<string, string>() { { "Source", addingMethod }, { "Category", GetDescriptionFromEnumValue(dto.CategoryId.Value) } };
                 _telemetryService.TrackPageView("Dodawanie wpisu EDP", telemetryDataDictionary);
             }
             catch (Exception)

@@ -543,7 +543,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             else
             {
                 period = "";
-                PeriodYear = _periodRepository.ReadFinancialYear(_dateProvider.GetCurrentYearId());
+                PeriodYear = _periodRepository.ReadFinancialYear((int) _dateProvider.GetCurrentYearId());
             }
             // Period was set through its field above, so the view is notified once here after the
             // period and year are settled.

@@ -326,9 +326,9 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         private void ShowValidationError(string message)
         {
             // A single error-level message with an empty field name, wrapped in a generic heading.
-            var errors = new List<Sage.PL.Common.Metadata.API.DTO.DataFieldMessage>
+            var errors = new List<Common.Metadata.API.DTO.DataFieldMessage>
             {
-                new Sage.PL.Common.Metadata.API.DTO.DataFieldMessage(message, "", Sage.PL.Common.Metadata.API.DTO.MessageSeverity.Error)
+                new Common.Metadata.API.DTO.DataFieldMessage(message, "", Common.Metadata.API.DTO.MessageSeverity.Error)
             };
             ErrorOccurred?.Invoke(this, new MessageEventArgs("Wystąpiły błędy", errors));
         }

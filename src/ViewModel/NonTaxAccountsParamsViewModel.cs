@@ -35,7 +35,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         private readonly IFkNavigator fkNavigator;
         private readonly IDateProvider dateProvider;
         private readonly INonTaxAccountsRepository nonTaxAccountsRepository;
-        private readonly Sage.PL.Common.Interfaces.IUserOperationsHistoryService userOperationsHistoryService;
+        private readonly Common.Interfaces.IUserOperationsHistoryService userOperationsHistoryService;
         private readonly Users.Interfaces.Services.ILoginService loginService;
         private readonly IPeriodRepository periodRepository;
         private readonly INonTaxAccountsReport<NonTaxAccountsParamsViewModel> nonTaxAccountsReport;
@@ -383,7 +383,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             IFkNavigator fkNavigator,
             IDateProvider dateProvider,
             INonTaxAccountsRepository nonTaxAccountsRepository,
-            Sage.PL.Common.Interfaces.IUserOperationsHistoryService userOperationsHistoryService,
+            Common.Interfaces.IUserOperationsHistoryService userOperationsHistoryService,
             Users.Interfaces.Services.ILoginService loginService,
             IPeriodRepository periodRepository,
             INonTaxAccountsReport<NonTaxAccountsParamsViewModel> nonTaxAccountsReport,
@@ -601,7 +601,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             // Other parts of the application are told which account numbers were added and removed
             // since the last save or load.
             SignalManager.Publish<NonTaxAccountsChangedEvent>(new NonTaxAccountsChangedEvent(newAccounts, deletedAccounts),
-                EventPubSubScope.GlobalEvent);
+                EventPubSubScope.Application);
 
             // After saving, the current list becomes the new baseline, so the next save and the
             // history log compare against it.

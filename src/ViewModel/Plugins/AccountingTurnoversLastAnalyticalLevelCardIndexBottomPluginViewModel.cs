@@ -5,7 +5,6 @@ using Sage.PL.App.Interfaces.Lists;
 using Sage.PL.App.Interfaces.Services;
 using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Wpf.ViewModel;
-using Sage.PL.FK.Api.ViewLayer.ViewModel.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -11,6 +11,7 @@ namespace Sage.PL.App.Interfaces.Services
     {
         Global,
         GlobalEvent,
+        Application,
         Process,
         Local,
         OnlyThisInstance,

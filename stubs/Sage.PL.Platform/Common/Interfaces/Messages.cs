@@ -121,7 +121,7 @@ namespace Sage.PL.Common.Interfaces
     /// </summary>
     public interface ITelemetryService
     {
-        void TrackPageView(string pageName, Dictionary<string, string> properties);
+        void TrackPageView(string pageName, IDictionary<string, string> properties);
     }
 
     /// <summary>
@@ -137,13 +137,13 @@ namespace Sage.PL.Common.Interfaces
     /// </summary>
     public class TelemetryService : ITelemetryService, ITelemetryLimitedService
     {
-        public List<KeyValuePair<string, Dictionary<string, string>>> PageViews { get; } = new List<KeyValuePair<string, Dictionary<string, string>>>();
+        public List<KeyValuePair<string, IDictionary<string, string>>> PageViews { get; } = new List<KeyValuePair<string, IDictionary<string, string>>>();
 
-        public void TrackPageView(string pageName, Dictionary<string, string> properties)
+        public void TrackPageView(string pageName, IDictionary<string, string> properties)
         {
             lock (this.PageViews)
             {
-                this.PageViews.Add(new KeyValuePair<string, Dictionary<string, string>>(pageName, properties));
+                this.PageViews.Add(new KeyValuePair<string, IDictionary<string, string>>(pageName, properties));
             }
         }
 
@@ -153,7 +153,7 @@ namespace Sage.PL.Common.Interfaces
             {
                 if (this.PageViews.Count(v => v.Key == pageName) < limit)
                 {
-                    this.PageViews.Add(new KeyValuePair<string, Dictionary<string, string>>(pageName, properties));
+                    this.PageViews.Add(new KeyValuePair<string, IDictionary<string, string>>(pageName, properties));
                 }
             }
         }

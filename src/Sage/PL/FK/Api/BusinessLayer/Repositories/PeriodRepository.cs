@@ -23,7 +23,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             return this.companyData.FinancialYears.ToList();
         }
 
-        public FinancialYear ReadFinancialYear(short yearId)
+        public FinancialYear ReadFinancialYear(int yearId)
         {
             return this.companyData.FinancialYears.FirstOrDefault(y => y.Id == yearId);
         }

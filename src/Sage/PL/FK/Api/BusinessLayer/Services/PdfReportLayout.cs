@@ -49,7 +49,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
         private TopMarginBand TopMargin(int yearId, float width)
         {
             var band = new TopMarginBand { HeightF = 30F };
-            band.Controls.Add(new XRLabel { Text = "Rok obrachunkowy: " + this.periodRepository.ReadFinancialYear((short)yearId)?.Name, WidthF = width, HeightF = this.RowHeightF, Font = this.FontRegular, TextAlignment = TextAlignment.MiddleRight });
+            band.Controls.Add(new XRLabel { Text = "Rok obrachunkowy: " + this.periodRepository.ReadFinancialYear(yearId)?.Name, WidthF = width, HeightF = this.RowHeightF, Font = this.FontRegular, TextAlignment = TextAlignment.MiddleRight });
             return band;
         }
 

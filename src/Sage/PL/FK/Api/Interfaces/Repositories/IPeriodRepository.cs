@@ -22,7 +22,7 @@ namespace Sage.PL.FK.Api.Interfaces.Repositories
         /// <summary>
         /// Rok obrachunkowy o identyfikatorze, <c>null</c> gdy nie istnieje
         /// </summary>
-        FinancialYear ReadFinancialYear(short yearId);
+        FinancialYear ReadFinancialYear(int yearId);
 
         /// <summary>
         /// Rok obrachunkowy, w którym leży data, <c>null</c> gdy żaden
