@@ -19,7 +19,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         private IUniqueElement uniqueSource => Source as IUniqueElement;
         public string UniqueId
         {
-            // Reads through uniqueSource, which must be set before UniqueId is read or written.
+            // Reads through the card index's Source, which must be set before UniqueId is read or written.
             get => uniqueSource.UniqueId;
             set => uniqueSource.UniqueId = value;
         }

@@ -121,7 +121,6 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             _telemetryService = telemetryService;
             _jpkMarkersRepository = jpkMarkersRepository;
             _eventsDispatcher = eventsDispatcher;
-            TelemetryTrackPageView();
         }
 
         /// <summary>

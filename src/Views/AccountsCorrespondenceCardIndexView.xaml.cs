@@ -129,11 +129,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
         private void TopPluginViewModel_ShowDocumentsWithDifferenceChanged(object sender,
             bool newValue)
         {
-            if (_viewModel.AccountsCorrespondenceParameters == null)
-            {
-                return;
-            }
-
+            var pageParametersView = _controlsFactory.Create<AccountsCorrespondenceParametersView>();
+            var dateTo = DateTime.Parse(pageParametersView.AccountsCorrespondenceParametersViewModel.PeriodTo);
             // The flag is stored as a short, 1 for on and 0 for off, in the same way as when the
             // parameters dialog is confirmed.
             _viewModel.AccountsCorrespondenceParameters.ShowDocumentsWithDifference = (short)(newValue ? 1 : 0);

@@ -74,8 +74,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
             };
 
             _viewModel.EditChanged += _viewModel_EditChanged;
-            if (_viewModel.RowsList == null)
-                _viewModel.OnLoadedCommand.Execute(null);
+            _viewModel.OnLoadedCommand.Execute(null);
 
             // The same file name is used by SaveLayout; both must change together.
             string layoutFile = _gridLayoutPath + @"\AccountsMarkersRPDView.xml";

@@ -432,7 +432,6 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
         private void AccountsMarkersTreeCardIndexView_Loaded(object sender, RoutedEventArgs e)
         {
             _treeViewModel.LoadSettingsJPK_KR_PD(false);
-            cancelAllManualExpandingProcessTokenSource ??= new CancellationTokenSource();
         }
 
         private void AccountsMarkersTreeCardIndexView_Unloaded(object sender, RoutedEventArgs e)

@@ -331,7 +331,7 @@ namespace DevExpress.Xpf.Grid
             new PropertyMetadata(null, (d, e) => ((DataControlBase)d).ItemsSourceChanged?.Invoke(d, new ItemsSourceChangedEventArgs())));
 
         public static readonly DependencyProperty SelectedItemsProperty = DependencyProperty.Register(
-            nameof(SelectedItems), typeof(IList), typeof(DataControlBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedItemsChanged));
+            nameof(SelectedItems), typeof(IList), typeof(DataControlBase), new PropertyMetadata(null, OnSelectedItemsChanged));
 
         public static readonly DependencyProperty CurrentItemProperty = DependencyProperty.Register(
             nameof(CurrentItem), typeof(object), typeof(DataControlBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
