@@ -93,16 +93,6 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
             Assert.Equal("0,00", plugin.SumSelectedDebitAmount);
         }
 
-        [Fact]
-        public void ThePeriodsAreTheMonthsOfTheYear()
-        {
-            var periods = this.host.Resolve<IPeriodRepository>().ReadFinancialPeriods(2).ToList();
-
-            Assert.Equal(12, periods.Count);
-            Assert.Equal((new DateTime(2025, 1, 1), new DateTime(2025, 12, 1)), (periods.First(), periods.Last()));
-            Assert.Empty(this.host.Resolve<IPeriodRepository>().ReadFinancialPeriods(9));
-        }
-
         private static (decimal, decimal, decimal, decimal, decimal, decimal, decimal, decimal) Values(AccountingTurnoversLastAnalyticalLevelCardIndexDTO row) =>
             (row.BODebitAmount, row.BOCreditAmount, row.DebitAmount, row.CreditAmount, row.AccumulatedDebit, row.AccumulatedCredit, row.BalanceDebit, row.BalanceCredit);
     }

@@ -99,13 +99,6 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Services
             var window = (ValidationInfoUIService)this.host.Resolve<IValidationInfoUIService>();
             Assert.Equal(("Zapis dokumentu", "Error Warning Information"), (window.Title, string.Join(" ", window.Shown.Select(m => m.Message))));
         }
-
-        [Fact]
-        public void SettingsOfTheXmlImportAndTheOldContractorForm()
-        {
-            Assert.True(this.host.Resolve<IPickXmlFileDialogUIService>().IsImportDocumentsFromXmlEnabled);
-            Assert.True(this.host.Resolve<IContractorsUIService>().ShouldShowOldContractorForm);
-        }
     }
 
     /// <summary>

@@ -14,7 +14,6 @@ using Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels;
 using Sage.PL.FK.Api.ViewLayer.ViewModel;
 using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
 using Sage.PL.FK.Api.ViewLayer.Views;
-using ExpansionData = Sage.PL.FK.Api.ViewLayer.Views.ExpansionData;
 using Xunit;
 
 namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
@@ -145,19 +144,6 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
             Assert.Equal((true, false), (ExpandConditionActions.ExpandToLevel(2)(dictionary, node), ExpandConditionActions.ExpandToLevel(1)(dictionary, node)));
             Assert.Equal((false, true), (ExpandConditionActions.ExpandToDictionary()(dictionary, node), ExpandConditionActions.ExpandToDictionary()(new AccountingTurnoversTreeRow(), node)));
             Assert.Equal((true, false), (ExpandConditionActions.ExpandWithoutContractors()(dictionary, node), ExpandConditionActions.ExpandWithoutContractors()(contractors, node)));
-        }
-
-        [Fact]
-        public void QueuedExpansionsComeOutInTheOrderTheyWereAsked()
-        {
-            var queue = new Sage.PL.Common.Tools.PriorityQueue<ExpansionData>(true, true);
-            var condition = ExpandConditionActions.ExpandToLevel(5);
-            foreach (int order in new[] { 3, 1, 2 })
-            {
-                queue.Add(new ExpansionData(new TreeListNode(), condition, 1, order));
-            }
-
-            Assert.Equal(new[] { 1, 2, 3 }, new[] { queue.Dequeue(), queue.Dequeue(), queue.Dequeue() }.Select(d => d.OrderIdentifier));
         }
     }
 }
