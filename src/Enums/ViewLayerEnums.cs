@@ -1,7 +1,4 @@
+// Wyliczenia warstwy widoku; przestrzeń nazw, z której korzysta ekspander drzewa znaczników.
 namespace Sage.PL.FK.Api.ViewLayer.Enums
 {
-    // Wyliczenia warstwy widoku; ekspander drzewa znaczników nie używa żadnego
-    internal static class ViewLayerEnums
-    {
-    }
 }

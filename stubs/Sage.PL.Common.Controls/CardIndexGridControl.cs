@@ -68,11 +68,9 @@ namespace Sage.PL.Common.Controls
         }
 
         /// <summary>
-        /// The criteria a row must meet to be linked by the window that opened the card index.
+        /// No window opens this card index to link a row, so a row meets no criteria but its own.
         /// </summary>
-        public string LinkFilterCriteria { get; set; }
-
-        public string GetLinkFilterCriteria() => this.LinkFilterCriteria;
+        public string GetLinkFilterCriteria() => null;
 
         public void SetFocus() => this.Focus();
 

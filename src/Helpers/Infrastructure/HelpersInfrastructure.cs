@@ -1,7 +1,4 @@
+// Infrastruktura pomocników; przestrzeń nazw, z której korzysta ekspander drzewa znaczników.
 namespace Sage.PL.FK.Api.ViewLayer.Helpers.Infrastructure
 {
-    // Infrastruktura pomocników; ekspander drzewa znaczników nie używa żadnego jej typu
-    internal static class HelpersInfrastructure
-    {
-    }
 }

@@ -70,8 +70,6 @@ namespace DevExpress.Spreadsheet
     {
         public Cell Cell { get; set; }
 
-        public string Author { get; set; }
-
         public string Text { get; set; }
 
         public double Width { get; set; }
@@ -176,7 +174,7 @@ namespace DevExpress.Spreadsheet
     {
         public Comment Add(Cell cell, string author, string text)
         {
-            var comment = new Comment { Cell = cell, Author = author, Text = text };
+            var comment = new Comment { Cell = cell, Text = text };
             this.Add(comment);
             return comment;
         }

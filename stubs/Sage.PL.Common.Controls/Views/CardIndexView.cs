@@ -40,16 +40,10 @@ namespace Sage.PL.Common.Controls.Views
         public int CurrentRowId => this.cardIndexControl?.Grid.CurrentRowId ?? 0;
 
         /// <summary>
-        /// The id of the row the window that opened the card index was handed to link.
-        /// </summary>
-        public int? LinkedRowId { get; private set; }
-
-        /// <summary>
-        /// Hands the focused row to the window that opened the card index to link it.
+        /// Called by the host to link the focused row; no window opens this stand-in to link one.
         /// </summary>
         protected virtual void Server_UseLink()
         {
-            this.LinkedRowId = this.CurrentRowId;
         }
 
         public void Dispose()
@@ -98,8 +92,6 @@ namespace Sage.PL.Common.Controls.Views
 
         public CardIndexGridControl Grid { get; } = new CardIndexGridControl();
 
-        public CardIndexClipboardCopier ClipboardCopier { get; private set; }
-
         public bool UseExportDefaultNumericValueInsteadOfNull { get; set; }
 
         public bool ExportSelectedRowsOnly { get; set; }
@@ -132,7 +124,6 @@ namespace Sage.PL.Common.Controls.Views
                 source.Reloaded += (sender, e) => this.Grid.LoadCollection(source.Rows.Cast<object>());
                 this.Loaded += (sender, e) => this.Grid.LoadCollection(source.Rows.Cast<object>());
             }
-            this.ClipboardCopier = cardIndexClipboardCopier;
         }
     }
 }

@@ -1,7 +1,4 @@
-// Stand-in for the host's notes window (Sage.PL.Common.Interfaces): no window is shown; it keeps the
-// notes it was asked to open.
-using System.Collections.Generic;
-
+// Stand-in for the host's notes window (Sage.PL.Common.Interfaces): no window is shown.
 namespace Sage.PL.Common.Interfaces
 {
     public interface INoteUIService
@@ -14,8 +11,8 @@ namespace Sage.PL.Common.Interfaces
 
     public class NoteUIService : INoteUIService
     {
-        public List<int> OpenedDeclarationNotes { get; } = new List<int>();
-
-        public void ShowDeclarationNoteDialog(string declarationName, string period, int declarationId) => this.OpenedDeclarationNotes.Add(declarationId);
+        public void ShowDeclarationNoteDialog(string declarationName, string period, int declarationId)
+        {
+        }
     }
 }

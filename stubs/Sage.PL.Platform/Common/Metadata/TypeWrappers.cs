@@ -132,10 +132,7 @@ namespace Sage.PL.Common.Metadata.ApplicationLayer.Server.Tools
     {
         public DictionaryTypeWrapper(string dataRelation)
         {
-            this.DataRelation = dataRelation;
         }
-
-        public string DataRelation { get; }
     }
 
     /// <summary>

@@ -25,10 +25,6 @@ namespace Sage.PL.Common.Interfaces.DynamicDialogs
 
         public string Text { get; private set; }
 
-        public bool IsPrimary { get; private set; }
-
-        public bool IsDefault { get; private set; }
-
         public Action<IDynamicDialog> Click { get; private set; }
 
         public DialogButton SetText(string text)
@@ -37,17 +33,9 @@ namespace Sage.PL.Common.Interfaces.DynamicDialogs
             return this;
         }
 
-        public DialogButton SetPrimary()
-        {
-            this.IsPrimary = true;
-            return this;
-        }
+        public DialogButton SetPrimary() => this;
 
-        public DialogButton SetDefault()
-        {
-            this.IsDefault = true;
-            return this;
-        }
+        public DialogButton SetDefault() => this;
 
         public DialogButton OnClick(Action<IDynamicDialog> click)
         {

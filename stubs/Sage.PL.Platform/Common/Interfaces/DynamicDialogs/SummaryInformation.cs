@@ -8,13 +8,10 @@ namespace Sage.PL.Common.Interfaces.DynamicDialogs
         {
             this.MessageType = messageType;
             this.Text = text;
-            this.MaxWidth = maxWidth;
         }
 
         public MessageType MessageType { get; }
 
         public string Text { get; }
-
-        public int MaxWidth { get; }
     }
 }
