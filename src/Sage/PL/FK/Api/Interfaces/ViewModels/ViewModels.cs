@@ -1,7 +1,4 @@
+// Interfejsy modeli widoków FK; ekspander drzewa znaczników nie używa żadnego
 namespace Sage.PL.FK.Api.Interfaces.ViewModels
 {
-    // Interfejsy modeli widoków FK; ekspander drzewa znaczników nie używa żadnego
-    internal static class ViewModels
-    {
-    }
 }
