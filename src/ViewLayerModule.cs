@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -110,19 +111,29 @@ namespace Sage.PL.FK.Api.ViewLayer
             containerRegistry.Register<ICardIndexPlugin<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>, AccountingTurnoversLastAnalyticalLevelCardIndexTopPluginViewModel>(nameof(AccountingTurnoversLastAnalyticalLevelCardIndexTopPluginViewModel));
             containerRegistry.Register<ICardIndexPlugin<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>, AccountingTurnoversLastAnalyticalLevelCardIndexBottomPluginViewModel>(nameof(AccountingTurnoversLastAnalyticalLevelCardIndexBottomPluginViewModel));
 
-            // Kartoteki obrotów i obrotów miesięcznych: źródło okna czyta wiersze funkcji kartoteki FK dla parametrów funkcji tego okna z jego menadżera filtra
-            containerRegistry.Register(typeof(AccountingTurnoversCardIndexViewModel), null, c =>
+            // Obszar 3: kartoteki zapisów i obrotów na ostatnim poziomie analityki; źródło czyta wiersze funkcji kartoteki FK
+            // dla parametrów zapytania, które menadżer filtrów podaje dla okna (identyfikatora źródła)
+            containerRegistry.Register(typeof(AccountingRecordsCardIndexViewModel), null, c => new AccountingRecordsCardIndexViewModel
             {
-                var source = new CardIndexQueryableSource();
-                source.Query = _ => c.Resolve<IAccountingTurnoversTreeCardIndexRepository>().ReadTurnovers(c.Resolve<IAccountingTurnoversCardIndexFilterManager>().GetSqlFunctionParameters(source))
-                    .Select(c.Resolve<IFactory<IMapper>>().Get().Map<AccountingTurnoversTreeRow>).ToList();
-                return new AccountingTurnoversCardIndexViewModel { Source = source };
+                Source = WindowSource(source => c.Resolve<IAccountingRecordsCardIndexRepository>().ReadAccountingRecordsFor(
+                    c.Resolve<IAccountingRecordsCardIndexFilterManager>().GetQueryParametersFor(source))),
             });
-            containerRegistry.Register(typeof(AccountingTurnoversPerMonthCardIndexViewModel), null, c =>
+            containerRegistry.Register(typeof(AccountingTurnoversLastAnalyticalLevelCardIndexViewModel), null, c => new AccountingTurnoversLastAnalyticalLevelCardIndexViewModel
             {
-                var source = new CardIndexQueryableSource();
-                source.Query = _ => c.Resolve<IAccountingTurnoversPerMonthCardIndexRepository>().ReadTurnoversPerMonth(c.Resolve<IAccountingTurnoversPerMonthCardIndexFilterManager>().GetSqlFunctionParameters(source)).ToList();
-                return new AccountingTurnoversPerMonthCardIndexViewModel { Source = source };
+                Source = WindowSource(source => c.Resolve<IAccountingTurnoversLastAnalyticalLevelCardIndexRepository>().ReadTurnoversLastAnalyticalLevelFor(
+                    c.Resolve<IAccountingTurnoversLastAnalyticalLevelCardIndexFilterManager>().GetQueryParametersFor(source))),
+            });
+
+            // Kartoteki obrotów i obrotów miesięcznych: źródło czyta wiersze funkcji kartoteki FK dla parametrów funkcji, które menadżer filtrów podaje dla okna
+            containerRegistry.Register(typeof(AccountingTurnoversCardIndexViewModel), null, c => new AccountingTurnoversCardIndexViewModel
+            {
+                Source = WindowSource(source => c.Resolve<IAccountingTurnoversTreeCardIndexRepository>().ReadTurnovers(
+                    c.Resolve<IAccountingTurnoversCardIndexFilterManager>().GetSqlFunctionParameters(source)).Select(c.Resolve<IFactory<IMapper>>().Get().Map<AccountingTurnoversTreeRow>).ToList()),
+            });
+            containerRegistry.Register(typeof(AccountingTurnoversPerMonthCardIndexViewModel), null, c => new AccountingTurnoversPerMonthCardIndexViewModel
+            {
+                Source = WindowSource(source => c.Resolve<IAccountingTurnoversPerMonthCardIndexRepository>().ReadTurnoversPerMonth(
+                    c.Resolve<IAccountingTurnoversPerMonthCardIndexFilterManager>().GetSqlFunctionParameters(source)).ToList()),
             });
 
             // Widoki (WPF): nazwane wg klasy, tworzone dopiero przy otwarciu przez hosta
@@ -190,6 +201,7 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterView(containerRegistry, nameof(AccountsCorrespondenceCardIndexTopPluginView), c => c.Resolve<AccountsCorrespondenceCardIndexTopPluginView>());
             RegisterView(containerRegistry, nameof(AccountsCorrespondenceParametersView), c => c.Resolve<AccountsCorrespondenceParametersView>());
             RegisterView(containerRegistry, nameof(DocumentsWithoutSettlementCardIndexView), c => c.Resolve<DocumentsWithoutSettlementCardIndexView>());
+            RegisterView(containerRegistry, nameof(DocumentsWithoutSettlementCardIndexTopPluginView), c => c.Resolve<DocumentsWithoutSettlementCardIndexTopPluginView>());
             RegisterView(containerRegistry, nameof(DocumentsWithoutSettlementParametersView), c => c.Resolve<DocumentsWithoutSettlementParametersView>());
             RegisterView(containerRegistry, nameof(OpeningTurnoversCardIndexView), c => c.Resolve<OpeningTurnoversCardIndexView>());
 
@@ -226,6 +238,15 @@ namespace Sage.PL.FK.Api.ViewLayer
             containerRegistry.RegisterSingleton(typeof(EDPEntriesUICommandsHandler), typeof(EDPEntriesUICommandsHandler));
             containerRegistry.Register<ICardIndexPlugin<DeclarationsCardIndexDTO>, DeclarationsCardIndexTopPluginViewModel>(nameof(DeclarationsCardIndexTopPluginViewModel));
             containerRegistry.Register<ICardIndexPlugin<EDPEntryCardIndexDTO>, EDPEntriesCardIndexBottomPluginViewModel>(nameof(EDPEntriesCardIndexBottomPluginViewModel));
+            // Źródła kartotek deklaracji i wpisów EDP czytają deklaracje i wpisy firmy; zawęża je filtr kartoteki
+            containerRegistry.Register(typeof(DeclarationsCardIndexViewModel), null, c => new DeclarationsCardIndexViewModel(c.Resolve<IDeclarationsService>())
+            {
+                Source = new CardIndexQueryableSource { Query = p => c.Resolve<IDeclarationsService>().ReadDeclarations() },
+            });
+            containerRegistry.Register(typeof(EDPEntriesCardIndexViewModel), null, c => new EDPEntriesCardIndexViewModel
+            {
+                Source = new CardIndexQueryableSource { Query = p => c.Resolve<IEDPEntriesRepository>().ReadEntries() },
+            });
             RegisterView(containerRegistry, nameof(DeclarationsCardIndexView), c => c.Resolve<DeclarationsCardIndexView>());
             RegisterView(containerRegistry, nameof(DeclarationsCardIndexTopPluginView), c => c.Resolve<DeclarationsCardIndexTopPluginView>());
             RegisterView(containerRegistry, "EdpEntriesCardIndexView", c =>
@@ -284,6 +305,16 @@ namespace Sage.PL.FK.Api.ViewLayer
         private static void RegisterView(IContainerRegistry containerRegistry, string name, Func<IContainerProvider, object> factory)
         {
             containerRegistry.Register(typeof(object), name, factory);
+        }
+
+        /// <summary>
+        /// Źródło kartoteki, którego zapytanie czyta wiersze okna wskazanego samym źródłem (jego identyfikatorem)
+        /// </summary>
+        private static CardIndexQueryableSource WindowSource(Func<IUniqueElement, IList> read)
+        {
+            var source = new CardIndexQueryableSource();
+            source.Query = parameters => read(source);
+            return source;
         }
 
         private static void RegisterForms<TService, TImplementation>(IContainerRegistry containerRegistry, IEnumerable<string> dataXPaths) where TImplementation : TService

@@ -53,7 +53,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
         /// <summary>
         /// The rows the card index shows for its window.
         /// </summary>
-        internal static List<T> Rows<T>(CardIndexViewModel cardIndex) => ((CardIndexQueryableSource)cardIndex.Source).Query(new Dictionary<string, object>()).Cast<T>().ToList();
+        internal static List<T> Rows<T>(CardIndexViewModel cardIndex) => cardIndex.Queryable.Cast<T>().AsEnumerable().ToList();
 
         [Fact]
         public void TheTurnoversCardIndexShowsTheTurnoversOfItsWindowsAccounts()

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Prism.Ioc;
-using Sage.PL.App.Interfaces;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
-using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels;
 using Sage.PL.FK.Api.ViewLayer.ViewModel;
 using Xunit;
@@ -45,11 +43,10 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
 
         private IEnumerable<string> LastLevelAccounts(string kind, bool offBalanceAccounts)
         {
+            var cardIndex = this.host.Attach(this.host.Resolve<AccountingTurnoversLastAnalyticalLevelCardIndexViewModel>());
+            cardIndex.UniqueId = "W1";
             this.host.Execute("AccountingTurnoversLastAnalyticalLevelParameters", "Update", Parameters("AccountingTurnoversLastAnalyticalLevelParameters", kind, false, offBalanceAccounts));
-            return this.host.Resolve<IAccountingTurnoversLastAnalyticalLevelCardIndexRepository>().ReadTurnoversLastAnalyticalLevelSummaryFor(new AccountingTurnoversLastAnalyticalLevelCardIndexRequest
-            {
-                Subquery = "SELECT Id FROM f(@uniqueId) WHERE Id IN (1,2,3,4,5,6,7)", RequestOwner = new UniqueElement("W1")
-            }).Select(r => r.Account);
+            return TurnoversCardIndexTests.Rows<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>(cardIndex).Select(r => r.Account);
         }
 
         [Fact]
