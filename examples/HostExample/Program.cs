@@ -20,6 +20,7 @@ using Sage.PL.Common.Metadata.API.Repositories;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.Company.Interfaces.Services;
 using Sage.PL.Database.Interfaces;
+using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.Interfaces.CardIndex;
 using Sage.PL.FK.Api.ViewLayer;
 using Sage.PL.FK.Api.ViewLayer.ViewModel;
@@ -89,6 +90,7 @@ namespace HostExample
             Console.WriteLine("Validation of account 201-9: " + string.Join(" ", validation.Errors.SelectMany(e => e.Value)));
             form.ExecuteOperation(new ExecuteOperationArgs { OperationName = "Update", DataXPath = "/AccountingRecordParameters", Data = data.Replace("201-9", "201-1") });
             Console.WriteLine("Filter the card index reloaded with: " + cardIndex.CurrentFilter);
+            Console.WriteLine("Records the card index shows (id, account, debit): " + string.Join("; ", cardIndex.Queryable.Cast<AccountingRecordsCardIndexDTO>().Select(r => $"{r.Id}, {r.Account}, {r.DebitAmount}")));
         }
     }
 }
