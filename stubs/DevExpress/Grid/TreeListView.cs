@@ -98,12 +98,13 @@ namespace DevExpress.Xpf.Grid
         public bool ShowCheckboxes { get; set; }
 
         /// <summary>
-        /// The row property that a node's check box shows and sets.
+        /// The row property that a node's check box shows and sets; the stand-in only keeps the name.
         /// </summary>
         public string CheckBoxFieldName { get; set; }
 
         /// <summary>
-        /// Checking a node checks its child nodes, and a parent shows whether all, some or none of them are checked.
+        /// Checking a node checks its child nodes, and a parent shows whether all, some or none of them are checked;
+        /// the stand-in only keeps the flag.
         /// </summary>
         public bool AllowRecursiveNodeChecking { get; set; }
 
