@@ -5,10 +5,12 @@ using Prism.Events;
 using Prism.Ioc;
 using Sage.PL.App.Interfaces.Events;
 using Sage.PL.Common.Application.ViewModels.CardIndex;
+using Sage.PL.Common.Controls.Helpers;
 using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.Interfaces.CardIndex;
+using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.ViewLayer.Helpers;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Enums;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Events;
@@ -82,6 +84,13 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
             Assert.Equal(new[] { (1, 1, 100m, 0m, 110m, 4m, 106m, 0m), (2, 2, 50m, 30m, 160m, 34m, 126m, 0m), (3, 3, 20m, 0m, 180m, 34m, 146m, 0m) },
                 rows.Select(r => (r.Id, r.Period.Month, r.DebitAmount, r.CreditAmount, r.DebitAmountYTD, r.CreditAmountYTD, r.DebitBalance, r.CreditBalance)));
             Assert.All(rows, r => Assert.Equal((10m, 4m), (r.DebitOpeningBalance, r.CreditOpeningBalance)));
+
+            // The clipboard copies these rows in the grid's order (credit, then id descending), read with the window's parameters.
+            var copier = new AccountingTurnoversPerMonthClipBoardCopier(cardIndex, cardIndex.Source, this.host.Resolve<IAccountingTurnoversPerMonthCardIndexRepository>(), 100);
+            string text = copier.GetText(new RawDataUseParameters { Columns = new[] { "Id", "DebitAmount" }, ColumnsToSort = new[] { "CreditAmount", "Id" }, ColumnsSortedDescending = new[] { "Id" } });
+            Assert.Equal(string.Join(System.Environment.NewLine, "Id\tDebitAmount", "3\t20", "1\t100", "2\t50", string.Empty), text);
+            var expected = this.host.Resolve<IAccountingTurnoversPerMonthCardIndexFilterManager>().GetQueryParametersFor(cardIndex);
+            Assert.Equal(expected.Select(p => "@" + p.Item1 + "=" + p.Item2), ((CardIndexQueryableSource)cardIndex.Source).Parameters.Select(p => p.ParameterName + "=" + p.Value));
         }
 
         [Fact]
@@ -158,21 +167,6 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
                 .Publish(new UniqueFilterAppliedEvent<AccountingTurnoversPerMonthCardIndexDTO>(plugin, manager.CreateFilterStringFor(plugin)));
 
             Assert.Equal("USD", plugin.AccountingTurnoversCurrency.Shortcut);
-        }
-
-        [Fact]
-        public void ThePerMonthClipboardCopiesTheRowsOfTheWindowsQuery()
-        {
-            this.host.Execute("AccountingTurnoverPerMonthParameters", "Update", Parameters("AccountingTurnoverPerMonthParameters", "M1"));
-            var source = new CardIndexQueryableSource { Rows = new[] { new { Account = "201-1", DebitAmount = 5m } } };
-            var copier = new AccountingTurnoversPerMonthClipBoardCopier(new Sage.PL.App.Interfaces.UniqueElement("M1"), source,
-                this.host.Resolve<Sage.PL.FK.Api.Interfaces.Repositories.IAccountingTurnoversPerMonthCardIndexRepository>(), 100);
-
-            string text = copier.GetText(new Sage.PL.Common.Controls.Helpers.RawDataUseParameters { Columns = new[] { "Account", "DebitAmount" } });
-
-            Assert.Equal("Account\tDebitAmount" + System.Environment.NewLine + "201-1\t5" + System.Environment.NewLine, text);
-            var expected = this.host.Resolve<IAccountingTurnoversPerMonthCardIndexFilterManager>().GetQueryParametersFor(new Sage.PL.App.Interfaces.UniqueElement("M1"));
-            Assert.Equal(expected.Select(p => "@" + p.Item1 + "=" + p.Item2), source.Parameters.Select(p => p.ParameterName + "=" + p.Value));
         }
 
         [Fact]

@@ -165,7 +165,9 @@ namespace Sage.PL.Common.Interfaces.CardIndex
             foreach (string column in columnsToSort ?? Enumerable.Empty<string>())
             {
                 Func<object, object> key = row => row.GetType().GetProperty(column)?.GetValue(row);
-                rows = columnsSortedDescending?.Contains(column) == true ? rows.OrderByDescending(key) : rows.OrderBy(key);
+                bool descending = columnsSortedDescending?.Contains(column) == true;
+                rows = rows is IOrderedEnumerable<object> sorted ? (descending ? sorted.ThenByDescending(key) : sorted.ThenBy(key))
+                    : descending ? rows.OrderByDescending(key) : rows.OrderBy(key);
             }
 
             foreach (object row in rows)
