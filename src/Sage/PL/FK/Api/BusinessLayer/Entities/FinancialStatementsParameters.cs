@@ -15,9 +15,9 @@ namespace Sage.PL.FK.Api.BusinessLayer.Entities
         public bool WithBuffer { get; set; }
 
         /// <summary>
-        /// Kolumna na koniec każdego miesiąca
+        /// Kolumna na koniec każdego miesiąca; domyślna, jak w oknie parametrów
         /// </summary>
-        public bool CalculateEndOfMonth { get; set; }
+        public bool CalculateEndOfMonth { get; set; } = true;
 
         /// <summary>
         /// Kolumna na koniec każdego kwartału
