@@ -68,7 +68,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Helpers
                     rep.ContractorNumber = item.ContractorPosition.ToString();
                     rep.ContractorName = item.ContractorName;
                     rep.BankAccount = item.AccountNumber;
-                    rep.DocumentNumber = item.Number;
+                    rep.DocumentNumber = item.DocumentNumber;
                     rep.Amount = (decimal)item.AmountOfTransaction;
                     rep.VATAmount = (decimal)item.AmountOfVatTax;
                     rep.SourceBankAccount = bankAccount;

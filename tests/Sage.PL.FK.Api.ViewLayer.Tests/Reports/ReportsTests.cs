@@ -137,17 +137,17 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Reports
             ReportDesignTool.DesignerShown += shown;
             var rows = new List<WhiteListAccountsVerificationData2>
             {
-                new WhiteListAccountsVerificationData2 { IsSelected = true, ContractorName = "Beta", ContractorPosition = 2, AmountOfTransaction = 100 },
-                new WhiteListAccountsVerificationData2 { IsSelected = true, ContractorName = "Alfa", ContractorPosition = 1, AmountOfTransaction = 50 },
+                new WhiteListAccountsVerificationData2 { IsSelected = true, ContractorName = "Beta", ContractorPosition = 2, AmountOfTransaction = 100, DocumentNumber = "FZ 1" },
+                new WhiteListAccountsVerificationData2 { IsSelected = true, ContractorName = "Alfa", ContractorPosition = 1, AmountOfTransaction = 50, DocumentNumber = "FZ 2" },
                 new WhiteListAccountsVerificationData2 { IsSelected = false, ContractorName = "Gamma", ContractorPosition = 3 },
-                new WhiteListAccountsVerificationData2 { IsSelected = true, ContractorName = "Beta", ContractorPosition = 2, AmountOfTransaction = 20 }
+                new WhiteListAccountsVerificationData2 { IsSelected = true, ContractorName = "Beta", ContractorPosition = 2, AmountOfTransaction = 20, DocumentNumber = "FZ 3" }
             };
 
             this.host.Resolve<IRepSummaryBankTransferHelper>().EditReport(rows, "11 1111", "Bank", new DateTime(2025, 5, 20));
             ReportDesignTool.DesignerShown -= shown;
 
             var data = (List<RepSummaryBankTransferData>)designed.DataSource;
-            Assert.Equal(new[] { ("Beta", 1, 100m), ("Beta", 1, 20m), ("Alfa", 2, 50m) }, data.Select(d => (d.ContractorName, d.NoBankTransfer, d.Amount)));
+            Assert.Equal(new[] { ("Beta", 1, 100m, "FZ 1"), ("Beta", 1, 20m, "FZ 3"), ("Alfa", 2, 50m, "FZ 2") }, data.Select(d => (d.ContractorName, d.NoBankTransfer, d.Amount, d.DocumentNumber)));
             Assert.All(data, d => Assert.Equal(("11 1111", "Bank"), (d.SourceBankAccount, d.BankName)));
             Assert.NotNull(designed.Bands[BandKind.ReportHeader].Controls["lblCompanyName"]);
             Assert.Contains(Printed(designed), l => l == "2");

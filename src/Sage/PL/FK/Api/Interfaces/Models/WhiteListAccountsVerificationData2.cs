@@ -10,6 +10,11 @@ namespace Sage.PL.FK.Api.Interfaces.Models
         public string ContractorName { get; set; }
 
         /// <summary>
+        /// Numer dokumentu pokazywany w zestawieniu przelewów
+        /// </summary>
+        public string DocumentNumber { get; set; }
+
+        /// <summary>
         /// Numer (pozycja) kontrahenta na liście kontrahentów
         /// </summary>
         public int ContractorPosition { get; set; }
