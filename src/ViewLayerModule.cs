@@ -290,6 +290,7 @@ namespace Sage.PL.FK.Api.ViewLayer
                 c.Resolve<IAccountsMarkersTreeCardIndexRepository>(), c.Resolve<IEventAggregator>(), c.Resolve<IFactory<IMapper>>(), c.Resolve<TreeViewLayoutManagerViewModel>(),
                 c.Resolve<IAccountsMarkersViewUIService>(), c.Resolve<ILogger<AccountsMarkersTreeCardIndexView>>(), c.Resolve<IShowMessage>(), c.Resolve<IApplicationInfo>(),
                 c.Resolve<JpkMarkersTreeListCardIndexExport>()));
+            RegisterView(containerRegistry, nameof(AccountsMarkersCardIndexTopPluginView), c => c.Resolve<AccountsMarkersCardIndexTopPluginView>());
             RegisterView(containerRegistry, nameof(AccountsMarkersRPDView), c => c.Resolve<AccountsMarkersRPDView>());
         }
 
