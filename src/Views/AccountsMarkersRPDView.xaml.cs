@@ -247,6 +247,14 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
             Keyboard.Focus(MainGridControl);
         }
 
+        /// <summary>
+        /// Przelicza kwoty pozycji z obrotów kont o znacznikach PD, dla parametrów (bufor) wybranych w oknie parametrów
+        /// </summary>
+        private void CalculateButton_Click(object sender, RoutedEventArgs e)
+        {
+            _viewModel.ShowParametersAndCalculateAmounts();
+        }
+
         private void NoteMenuItem_Click(object sender, RoutedEventArgs e)
         {
             if (MainGridControl.GetFocusedRow() is AccountsMarkersRPDRow row)

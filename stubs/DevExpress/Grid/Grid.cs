@@ -182,6 +182,8 @@ namespace DevExpress.Xpf.Grid
     {
         public static readonly DependencyProperty AllowEditingProperty = DependencyProperty.Register(nameof(AllowEditing), typeof(bool), typeof(TableView));
 
+        public static readonly DependencyProperty NavigationStyleProperty = DependencyProperty.Register(nameof(NavigationStyle), typeof(GridViewNavigationStyle), typeof(TableView));
+
         internal GridControl Owner { get; set; }
 
         public string SearchString { get; set; }
@@ -291,7 +293,11 @@ namespace DevExpress.Xpf.Grid
 
         public bool ImmediateUpdateRowPosition { get; set; }
 
-        public GridViewNavigationStyle NavigationStyle { get; set; }
+        public GridViewNavigationStyle NavigationStyle
+        {
+            get => (GridViewNavigationStyle)this.GetValue(NavigationStyleProperty);
+            set => this.SetValue(NavigationStyleProperty, value);
+        }
 
         public bool IsTotalSummaryMenuEnabled { get; set; }
 
