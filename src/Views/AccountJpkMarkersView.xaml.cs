@@ -1,7 +1,6 @@
 using Sage.PL.App.Interfaces;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Styles.Generic.Behaviors;
-using Sage.PL.FK.Api.Interfaces.Enums;
 using Sage.PL.FK.Api.ViewLayer.ViewModel;
 using System;
 using System.Windows;
@@ -72,8 +71,6 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
         void OnLoaded(object sender, RoutedEventArgs e)
         {
             Keyboard.Focus(tabControl);
-            // The dialog opens on the tab of the markers it assigns (only that list is read)
-            tabControl.SelectedItem = ViewModel.MarkerType == JpkMarkerType.PD ? ZnacznikPD : ZnacznikKR1;
             // Rows are preselected on Loaded, not in the constructor. The handler detaches itself
             // at the end, so a later Loaded does not reset the user's choice to the initial
             // markers.
