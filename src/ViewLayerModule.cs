@@ -146,6 +146,7 @@ namespace Sage.PL.FK.Api.ViewLayer
             RegisterView(containerRegistry, nameof(AccountingTurnoversPerMonthCardIndexTopPluginView), c => c.Resolve<AccountingTurnoversPerMonthCardIndexTopPluginView>());
             RegisterView(containerRegistry, nameof(AccountingTurnoversLastAnalyticalLevelCardIndexView), c => c.Resolve<AccountingTurnoversLastAnalyticalLevelCardIndexView>());
             RegisterView(containerRegistry, nameof(AccountingTurnoversLastAnalyticalLevelBottomPluginView), c => c.Resolve<AccountingTurnoversLastAnalyticalLevelBottomPluginView>());
+            RegisterView(containerRegistry, nameof(AccountingTurnoversLastAnalyticalLevelCardIndexTopPluginView), c => c.Resolve<AccountingTurnoversLastAnalyticalLevelCardIndexTopPluginView>());
 
             // Formularze parametrów: host wyszukuje usługę operacji po ścieżce danych formularza
             RegisterForms<IDataOperationsService, AccountingRecordParametersDataOperationsUIService>(containerRegistry, AccountingRecordParametersDataOperationsUIService.DataXPaths);
