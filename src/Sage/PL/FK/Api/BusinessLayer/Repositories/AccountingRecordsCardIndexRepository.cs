@@ -81,7 +81,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
 
             // Zapisy bufora pomija tylko wartość false (jak filtr kartoteki)
             bool withoutBuffer = bool.TryParse((string)windowParameters.Root.Element("Buffer"), out bool buffer) && !buffer;
-            var filters = ((string)windowParameters.Root.Element("Account") ?? string.Empty).Split(';').Select(f => f.Trim()).Where(f => f.Length > 0).ToList();
+            var filters = CompanyData.ReadAccountFilters((string)windowParameters.Root.Element("Account"));
             return this.companyData.AccountingRecords
                 .Where(r => !(withoutBuffer && r.Buffer))
                 .Where(r => filters.Count == 0 || filters.Any(filter => AccountingTurnoversLastAnalyticalLevelCardIndexRepository.Matches(r.Account, filter)))

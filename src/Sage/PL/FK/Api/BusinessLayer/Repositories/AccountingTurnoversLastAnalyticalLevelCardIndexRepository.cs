@@ -80,12 +80,12 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
                 yield break;
             }
 
-            var filters = ((string)windowParameters.Element("Account") ?? string.Empty).Split(';').Select(f => f.Trim()).Where(f => f.Length > 0).ToList();
+            var filters = CompanyData.ReadAccountFilters((string)windowParameters.Element("Account"));
             var plan = this.companyData.ReadAccounts(year.Id);
             var accounts = plan
                 .Where(account => !plan.Any(other => other.StartsWith(account + "-")))
                 .Where(account => filters.Count == 0 || filters.Any(filter => Matches(account, filter)))
-                .Where(account => offBalanceAccounts || !this.companyData.OffBalanceAccounts.Contains(account.Split('-')[0]))
+                .Where(account => offBalanceAccounts || !this.companyData.IsOffBalance(account))
                 .Where(account => CompanyData.IsOfKind((string)windowParameters.Element("Kind"), new[] { this.companyData.IsActive(account, year, buffer) }))
                 .OrderBy(account => account, StringComparer.Ordinal);
 

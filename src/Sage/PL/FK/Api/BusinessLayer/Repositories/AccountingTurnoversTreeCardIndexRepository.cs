@@ -98,7 +98,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         private List<string> ReadPlan(Window window)
         {
             return window.Year == null ? new List<string>() : this.companyData.ReadAccounts(window.Year.Id)
-                .Where(account => window.OffBalanceAccounts || !this.companyData.OffBalanceAccounts.Contains(account.Split('-')[0])).ToList();
+                .Where(account => window.OffBalanceAccounts || !this.companyData.IsOffBalance(account)).ToList();
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         /// </summary>
         private static List<string> MatchingAccounts(List<string> plan, Window window)
         {
-            var filters = (window.Account ?? string.Empty).Split(';').Select(f => f.Trim()).Where(f => f.Length > 0).ToList();
+            var filters = CompanyData.ReadAccountFilters(window.Account);
             return plan.Where(account => filters.Count == 0 || filters.Any(filter => Matches(account, filter))).ToList();
         }
 

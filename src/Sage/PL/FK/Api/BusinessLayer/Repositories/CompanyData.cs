@@ -111,6 +111,22 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         }
 
         /// <summary>
+        /// Filtry kont parametrów okna: konta i maski oddzielone ';', bez pustych
+        /// </summary>
+        public static List<string> ReadAccountFilters(string accounts)
+        {
+            return (accounts ?? string.Empty).Split(';').Select(f => f.Trim()).Where(f => f.Length > 0).ToList();
+        }
+
+        /// <summary>
+        /// Czy konto (albo jego konto syntetyczne) jest kontem pozabilansowym
+        /// </summary>
+        public bool IsOffBalance(string account)
+        {
+            return this.OffBalanceAccounts.Contains(account.Split('-')[0]);
+        }
+
+        /// <summary>
         /// Czy zapis w walucie należy do waluty parametrów: brak waluty albo "Wszystkie" - każdy zapis, "obce" - zapis w walucie obcej
         /// </summary>
         public static bool IsInCurrency(string recordCurrency, string currency)
