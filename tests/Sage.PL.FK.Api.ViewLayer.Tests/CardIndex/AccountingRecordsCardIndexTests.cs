@@ -93,23 +93,20 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
                     { "DebitAmount", 170m }, { "CreditAmount", 38m }, { "CurrencyDebitAmount", 0m }, { "CurrencyCreditAmount", 0m }, { "TotalRowsCount", 5m }
                 }));
             Assert.Equal((170m.ToString("N"), 38m.ToString("N"), 5), (plugin.SumAllDebitAmount, plugin.SumAllCreditAmount, plugin.AllCount));
-            Assert.Equal(132m.ToString("N"), TestHost.Eventually(() => plugin.BalanceAllDebitAmount, v => v != "Wczytywanie..."));
-            Assert.Equal("0,00", plugin.BalanceAllCreditAmount);
+            Assert.Equal((132m.ToString("N"), "0,00"), TestHost.Eventually(() => (plugin.BalanceAllDebitAmount, plugin.BalanceAllCreditAmount), v => !v.ToString().Contains("Wczytywanie...")));
 
             // Two złoty records: their sums and the debit balance; one currency, so the currency amounts add up.
             grid.Raise(SelectionStatus.RowsSelected);
-            Assert.Equal(70m.ToString("N"), TestHost.Eventually(() => plugin.BalanceSelectedDebit, v => v != "Wczytywanie..."));
-            Assert.Equal((100m.ToString("N"), 30m.ToString("N")), (plugin.SumSelectedDebitAmount, plugin.SumSelectedCreditAmount));
+            Assert.Equal((70m.ToString("N"), 100m.ToString("N"), 30m.ToString("N")), TestHost.Eventually(() => (plugin.BalanceSelectedDebit, plugin.SumSelectedDebitAmount, plugin.SumSelectedCreditAmount), v => !v.ToString().Contains("Wczytywanie...")));
 
             // Records in two currencies: the currency amounts cannot be added and show zero.
             grid.Ids.Clear();
             grid.Ids.AddRange(new[] { 3, 4, 5 });
             this.host.Resolve<BasUpdateSubscription>().Notify("zapisy");
-            Assert.Equal(62m.ToString("N"), TestHost.Eventually(() => plugin.BalanceSelectedDebit, v => v != 70m.ToString("N") && v != "Wczytywanie..."));
-            Assert.Equal("0,00", plugin.SumSelectedCurrencyDebitAmount);
+            Assert.Equal((62m.ToString("N"), "0,00"), TestHost.Eventually(() => (plugin.BalanceSelectedDebit, plugin.SumSelectedCurrencyDebitAmount), v => v.BalanceSelectedDebit != 70m.ToString("N") && !v.ToString().Contains("Wczytywanie...")));
 
             grid.Raise(SelectionStatus.RowSelected);
-            Assert.Equal(("0,00", "0,00"), (plugin.SumSelectedDebitAmount, plugin.BalanceSelectedDebit));
+            Assert.Equal(("0,00", "0,00"), TestHost.Eventually(() => (plugin.SumSelectedDebitAmount, plugin.BalanceSelectedDebit), v => v == ("0,00", "0,00")));
         }
 
         [Fact]
@@ -128,8 +125,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
             grid.Ids.AddRange(rows.Select(r => r.Id));
             plugin.SelectionViewModel = grid;
             grid.Raise(SelectionStatus.AllSelected);
-            Assert.Equal(70m.ToString("N"), TestHost.Eventually(() => plugin.BalanceSelectedDebit, v => v != "Wczytywanie..."));
-            Assert.Equal((70m.ToString("N"), 0m.ToString("N"), 17m.ToString("N")), (plugin.SumSelectedDebitAmount, plugin.SumSelectedCreditAmount, plugin.SumSelectedCurrencyDebitAmount));
+            Assert.Equal((70m.ToString("N"), 70m.ToString("N"), 0m.ToString("N"), 17m.ToString("N")), TestHost.Eventually(() => (plugin.BalanceSelectedDebit, plugin.SumSelectedDebitAmount, plugin.SumSelectedCreditAmount, plugin.SumSelectedCurrencyDebitAmount), v => !v.ToString().Contains("Wczytywanie...")));
 
             var copier = new AccountingRecordsClipboardCopier(viewModel, viewModel.Source, this.host.Resolve<IAccountingRecordsCardIndexRepository>(), 100);
             string text = copier.GetText(new RawDataUseParameters { Columns = new[] { "Id", "Currency" }, ColumnsToSort = new[] { "Id" }, ColumnsSortedDescending = new[] { "Id" } });

@@ -90,8 +90,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
             var grid = new SelectedRows { Ids = { 1, 2 } };
             plugin.SelectionViewModel = grid;
             grid.Raise(SelectionStatus.RowsSelected);
-            Assert.Equal(146m.ToString("N"), TestHost.Eventually(() => plugin.BalanceSelectedDebitAmount, v => v != "Wczytywanie..."));
-            Assert.Equal((70m.ToString("N"), 30m.ToString("N")), (plugin.SumSelectedDebitAmount, plugin.SumSelectedCreditAmount));
+            Assert.Equal((146m.ToString("N"), 70m.ToString("N"), 30m.ToString("N")), TestHost.Eventually(() => (plugin.BalanceSelectedDebitAmount, plugin.SumSelectedDebitAmount, plugin.SumSelectedCreditAmount), v => !v.ToString().Contains("Wczytywanie...")));
 
             grid.Raise(SelectionStatus.ExceptSelected);
             Assert.Equal("0,00", plugin.SumSelectedDebitAmount);

@@ -71,20 +71,17 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Declarations
             plugin.IgnoreRefreshing = false;
 
             plugin.CardIndexFilterChanged();
-            Assert.Equal(532m.ToString("N"), TestHost.Eventually(() => plugin.AllNetValue, v => v != "Wczytywanie..."));
-            Assert.Equal((480m.ToString("N"), 32m.ToString("N"), 3), (plugin.AllAutomaticValue, plugin.AllDocumentValue, TestHost.Eventually(() => plugin.AllCount, v => v == 3)));
+            Assert.Equal((532m.ToString("N"), 480m.ToString("N"), 32m.ToString("N"), 3), TestHost.Eventually(() => (plugin.AllNetValue, plugin.AllAutomaticValue, plugin.AllDocumentValue, plugin.AllCount), v => v.AllCount == 3 && !v.ToString().Contains("Wczytywanie...")));
 
             grid.Ids.Remove(3);
             grid.Raise(SelectionStatus.RowsSelected);
-            Assert.Equal(32m.ToString("N"), TestHost.Eventually(() => plugin.SelectedNetValue, v => v != "Wczytywanie..."));
-            Assert.Equal((0m.ToString("N"), 2), (plugin.SelectedAutomaticValue, plugin.SelectedCount));
+            Assert.Equal((32m.ToString("N"), 0m.ToString("N"), 2), TestHost.Eventually(() => (plugin.SelectedNetValue, plugin.SelectedAutomaticValue, plugin.SelectedCount), v => !v.ToString().Contains("Wczytywanie...")));
 
             // A change of the entries' table refreshes both; no selection shows zeros.
             this.Entries.RemoveAll(e => e.Id == 1);
             grid.Raise(SelectionStatus.NoSelection);
             this.host.Resolve<BasUpdateSubscription>().Notify("TABEXC");
-            Assert.Equal(1, TestHost.Eventually(() => plugin.AllCount, v => v == 1));
-            Assert.Equal("0,00", plugin.SelectedNetValue);
+            Assert.Equal((1, "0,00"), TestHost.Eventually(() => (plugin.AllCount, plugin.SelectedNetValue), v => v == (1, "0,00")));
         }
 
         [Fact]
