@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
@@ -12,19 +11,12 @@ using Sage.PL.FK.Api.Interfaces.Repositories;
 namespace Sage.PL.FK.Api.BusinessLayer.Repositories
 {
     /// <summary>
-    /// Kartoteka zapisów na kontach: parametry okien i rodzaj przygotowanych zapisów BO trzymane w pamięci wg Uid okna
+    /// Kartoteka zapisów na kontach: zapisy danych firmy wg parametrów okna z menadżera filtra zapisów
     /// </summary>
     public class AccountingRecordsCardIndexRepository : IAccountingRecordsCardIndexRepository
     {
         private readonly CompanyData companyData;
         private readonly IAccountingRecordsCardIndexFilterManager filterManager;
-
-        private readonly ConcurrentDictionary<string, XDocument> parameters = new ConcurrentDictionary<string, XDocument>();
-
-        /// <summary>
-        /// Czy dla okna przygotowano składniki BO (<c>true</c>) czy zapisy BO (<c>false</c>)
-        /// </summary>
-        private readonly ConcurrentDictionary<string, bool> componentsBO = new ConcurrentDictionary<string, bool>();
 
         public AccountingRecordsCardIndexRepository(CompanyData companyData, IAccountingRecordsCardIndexFilterManager filterManager)
         {
@@ -32,30 +24,23 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             this.filterManager = filterManager;
         }
 
+        /// <summary>
+        /// Parametry okna trzyma menadżer filtra zapisów; tu tylko sprawdzenie, czy wskazują okno
+        /// </summary>
         public bool UpdateAccountingRecordParametersSettings(XDocument parameters)
         {
-            string uid = parameters.Root?.Element("Uid")?.Value;
-            if (string.IsNullOrEmpty(uid))
-                return false;
-
-            this.parameters[uid] = new XDocument(parameters);
-            return true;
+            return !string.IsNullOrEmpty(parameters.Root?.Element("Uid")?.Value);
         }
 
+        /// <summary>
+        /// Zapisów BO ani składników BO dane firmy nie mają (tylko bilanse otwarcia kont), więc nie ma czego przygotować
+        /// </summary>
         public void FillAccountingRecordsBOORComponentsBO(XDocument parameters)
         {
-            string uid = parameters.Root?.Element("Uid")?.Value;
-            if (string.IsNullOrEmpty(uid))
-                return;
-
-            bool.TryParse(parameters.Root.Element("ShowComponentsBO")?.Value, out bool showComponentsBO);
-            this.componentsBO[uid] = showComponentsBO;
         }
 
         public void DeleteFromAccountingRecordsBOORComponentsBO(string uniqueId)
         {
-            this.componentsBO.TryRemove(uniqueId, out _);
-            this.parameters.TryRemove(uniqueId, out _);
         }
 
         public IEnumerable<SqlParameter> GetSqlFunctionDbParameters(IUniqueElement uniqueElement)
@@ -81,10 +66,10 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
 
             // Zapisy bufora pomija tylko wartość false (jak filtr kartoteki)
             bool withoutBuffer = bool.TryParse((string)windowParameters.Root.Element("Buffer"), out bool buffer) && !buffer;
-            var filters = CompanyData.ReadAccountFilters((string)windowParameters.Root.Element("Account"));
+            var inFilter = CompanyData.ReadAccountFilter((string)windowParameters.Root.Element("Account"));
             return this.companyData.AccountingRecords
                 .Where(r => !(withoutBuffer && r.Buffer))
-                .Where(r => filters.Count == 0 || filters.Any(filter => AccountingTurnoversLastAnalyticalLevelCardIndexRepository.Matches(r.Account, filter)))
+                .Where(r => inFilter(r.Account))
                 .ToList();
         }
 

@@ -5,8 +5,8 @@ using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using Sage.PL.App.Interfaces;
+using Sage.PL.FK.Api.BusinessLayer.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
-using Sage.PL.FK.Api.BusinessLayer.Services;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 
 namespace Sage.PL.FK.Api.BusinessLayer.Repositories
@@ -69,8 +69,8 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             // Okresy to miesiące ("yyyy-MM"): od pierwszego dnia miesiąca Od do ostatniego dnia miesiąca Do
             DateTime periodFrom = DateTime.Parse((string)windowParameters.Element("PeriodFrom"), CultureInfo.InvariantCulture);
             DateTime periodTo = DateTime.Parse((string)windowParameters.Element("PeriodTo"), CultureInfo.InvariantCulture);
-            periodFrom = new DateTime(periodFrom.Year, periodFrom.Month, 1);
-            periodTo = new DateTime(periodTo.Year, periodTo.Month, 1).AddMonths(1).AddDays(-1);
+            periodFrom = FunctionParametersPeriod.MonthBegin(periodFrom);
+            periodTo = FunctionParametersPeriod.MonthEnd(periodTo);
             bool buffer = bool.TryParse((string)windowParameters.Element("Buffer"), out bool withBuffer) && withBuffer;
             bool includeBO = bool.TryParse((string)windowParameters.Element("IncludeBO"), out bool withBO) && withBO;
             bool offBalanceAccounts = bool.TryParse((string)windowParameters.Element("OffBalanceAccounts"), out bool withOffBalance) && withOffBalance;
@@ -80,11 +80,11 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
                 yield break;
             }
 
-            var filters = CompanyData.ReadAccountFilters((string)windowParameters.Element("Account"));
+            var inFilter = CompanyData.ReadAccountFilter((string)windowParameters.Element("Account"));
             var plan = this.companyData.ReadAccounts(year.Id);
             var accounts = plan
-                .Where(account => !plan.Any(other => other.StartsWith(account + "-")))
-                .Where(account => filters.Count == 0 || filters.Any(filter => Matches(account, filter)))
+                .Where(account => CompanyData.IsLastLevel(plan, account))
+                .Where(inFilter)
                 .Where(account => offBalanceAccounts || !this.companyData.IsOffBalance(account))
                 .Where(account => CompanyData.IsOfKind((string)windowParameters.Element("Kind"), new[] { this.companyData.IsActive(account, year, buffer) }))
                 .OrderBy(account => account, StringComparer.Ordinal);
@@ -112,14 +112,6 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
                 row.BalanceCredit = Math.Max(row.AccumulatedCredit - row.AccumulatedDebit, 0m);
                 yield return row;
             }
-        }
-
-        /// <summary>
-        /// Konto objęte filtrem: to samo konto, jego analityka albo konto pasujące do maski ('*', '?')
-        /// </summary>
-        internal static bool Matches(string account, string filter)
-        {
-            return CompanyData.IsAccountOrAnalytic(account, filter) || AccountsMaskValidationService.MaskPattern(filter).IsMatch(account);
         }
     }
 }

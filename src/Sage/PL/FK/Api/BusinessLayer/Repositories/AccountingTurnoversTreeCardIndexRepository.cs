@@ -47,10 +47,8 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             {
                 var window = this.ReadWindow(this.GetCurrentWindowParams(uniqueElement));
                 var plan = this.ReadPlan(window);
-                var matching = MatchingAccounts(plan, window);
                 // Tylko konta najwyższego poziomu: konto, którego konto nadrzędne też pasuje, jest jego dzieckiem
-                var accounts = matching.Where(account => !matching.Any(other => account.StartsWith(other + "-")));
-                return this.ReadRows(accounts, plan, window, token);
+                return this.ReadRows(CompanyData.Roots(MatchingAccounts(plan, window)), plan, window, token);
             }, token);
         }
 
@@ -60,7 +58,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             {
                 var window = this.ReadWindow(this.GetCurrentWindowParams(uniqueElement));
                 var plan = this.ReadPlan(window);
-                string parentAccount = plan.FirstOrDefault(account => Sorts(account).SequenceEqual(new[] { parent.Sort0, parent.Sort1, parent.Sort2, parent.Sort3, parent.Sort4, parent.Sort5 }));
+                string parentAccount = plan.FirstOrDefault(account => CompanyData.Sorts(account).SequenceEqual(new[] { parent.Sort0, parent.Sort1, parent.Sort2, parent.Sort3, parent.Sort4, parent.Sort5 }));
                 var children = parentAccount == null ? Enumerable.Empty<string>()
                     : plan.Where(account => account.StartsWith(parentAccount + "-") && account.IndexOf('-', parentAccount.Length + 1) < 0);
                 return this.ReadRows(children, plan, window, token);
@@ -115,11 +113,12 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         /// </summary>
         private IEnumerable<AccountingTurnoversCardIndexDTO> ReadRows(IEnumerable<string> accounts, List<string> plan, Window window, CancellationToken token)
         {
-            var leaves = plan.Where(account => !plan.Any(other => other.StartsWith(account + "-")))
+            var ordered = accounts.OrderBy(a => a, StringComparer.Ordinal).ToList();
+            var leaves = plan.Where(account => CompanyData.IsLastLevel(plan, account) && ordered.Any(a => CompanyData.IsAccountOrAnalytic(account, a)))
                 .Select(account => this.ReadLeaf(account, window)).ToList();
 
             var rows = new List<AccountingTurnoversCardIndexDTO>();
-            foreach (string account in accounts.OrderBy(a => a, StringComparer.Ordinal))
+            foreach (string account in ordered)
             {
                 token.ThrowIfCancellationRequested();
                 var own = leaves.Where(leaf => CompanyData.IsAccountOrAnalytic(leaf.Account, account)).ToList();
@@ -128,7 +127,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
                     continue;
                 }
 
-                int[] sorts = Sorts(account);
+                int[] sorts = CompanyData.Sorts(account);
                 decimal openingBalance = own.Sum(l => l.OpeningBalance);
                 decimal balance = own.Sum(l => l.OpeningBalance + l.DebitYTD - l.CreditYTD);
                 decimal debitOpeningBalanceTwoSided = own.Sum(l => Math.Max(l.OpeningBalance, 0m));
@@ -141,7 +140,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
                     Account = account,
                     AccountName = this.companyData.AccountNames.TryGetValue(account, out string name) ? name : null,
                     Sort0 = sorts[0], Sort1 = sorts[1], Sort2 = sorts[2], Sort3 = sorts[3], Sort4 = sorts[4], Sort5 = sorts[5],
-                    LastLevel = !plan.Any(other => other.StartsWith(account + "-")),
+                    LastLevel = CompanyData.IsLastLevel(plan, account),
                     IsDictionary = this.companyData.AccountsMarkers.FirstOrDefault(m => m.YearId == window.Year.Id && m.Account == account)?.IsDictionary ?? 0,
                     DebitAmount = own.Sum(l => l.Debit),
                     CreditAmount = own.Sum(l => l.Credit),
@@ -178,21 +177,6 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             var inPeriod = records.Where(r => r.PeriodDate >= window.PeriodFrom).ToList();
             return (account, openingBalance, inPeriod.Sum(r => r.DebitAmount), inPeriod.Sum(r => r.CreditAmount), records.Sum(r => r.DebitAmount), records.Sum(r => r.CreditAmount),
                 this.companyData.IsActive(account, window.Year, window.Buffer));
-        }
-
-        /// <summary>
-        /// Numery segmentów konta (np. "201-1-15": 201, 1, 15, 0, 0, 0)
-        /// </summary>
-        private static int[] Sorts(string account)
-        {
-            var sorts = new int[6];
-            var segments = account.Split('-');
-            for (int i = 0; i < segments.Length && i < sorts.Length; i++)
-            {
-                int.TryParse(segments[i], out sorts[i]);
-            }
-
-            return sorts;
         }
 
         /// <summary>

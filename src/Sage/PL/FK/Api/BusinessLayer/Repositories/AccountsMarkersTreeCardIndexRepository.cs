@@ -28,7 +28,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         {
             short yearId = this.dateProvider.GetCurrentYearId();
             int id = 1;
-            return Roots(this.MaskAccounts(yearId, parameters)).Select(a => this.Row(yearId, a, id++, null)).ToList();
+            return CompanyData.Roots(this.MaskAccounts(yearId, parameters)).Select(a => this.Row(yearId, a, id++, null)).ToList();
         }
 
         public IEnumerable<AccountsMarkersCardIndexDTO> ReadChildRows(AccountsMarkersParameters parameters, AccountsMarkersCardIndexDTO parentRow, bool isOverrideKRMarkersEnabled)
@@ -42,12 +42,12 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         public List<AccountsMarkersCardIndexDTO> ReadMainAndChildRowsWithAssignedPositionAsList(AccountsMarkersParameters parameters, bool isOverrideKRMarkersEnabled)
         {
             short yearId = this.dateProvider.GetCurrentYearId();
-            List<string> roots = Roots(this.MaskAccounts(yearId, parameters));
-            var accounts = this.companyData.ReadAccounts(yearId).Where(a => roots.Any(r => r == a || IsUnder(r, a))).ToList();
+            List<string> roots = CompanyData.Roots(this.MaskAccounts(yearId, parameters));
+            var accounts = this.companyData.ReadAccounts(yearId).Where(a => roots.Any(r => CompanyData.IsAccountOrAnalytic(a, r))).ToList();
             var marked = accounts.Where(a => HasMarker(this.Markers(yearId, a))).ToList();
 
             // Konta ze znacznikiem z ich kontami nadrzędnymi, by drzewo miało gałęzie
-            var shown = accounts.Where(a => marked.Any(m => m == a || IsUnder(a, m)));
+            var shown = accounts.Where(a => marked.Any(m => CompanyData.IsAccountOrAnalytic(m, a)));
             var rows = new List<AccountsMarkersCardIndexDTO>();
             foreach (string account in shown)
             {
@@ -95,8 +95,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         /// </summary>
         private List<string> MaskAccounts(short yearId, AccountsMarkersParameters parameters)
         {
-            var patterns = (parameters.Account.Value ?? string.Empty).Split(';').Where(m => !string.IsNullOrWhiteSpace(m))
-                .Select(m => AccountsMaskValidationService.MaskPattern(m.Trim())).ToList();
+            var patterns = CompanyData.ReadAccountFilters(parameters.Account.Value).Select(AccountsMaskValidationService.MaskPattern).ToList();
             return this.companyData.ReadAccounts(yearId).Where(a => patterns.Any(p => p.IsMatch(a))).ToList();
         }
 
@@ -117,7 +116,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
                 AccountType = markers.AccountType,
                 AccountSubtype = markers.AccountSubtype,
                 IsDictionary = markers.IsDictionary,
-                LastLevel = !plan.Any(a => IsUnder(account, a)),
+                LastLevel = CompanyData.IsLastLevel(plan, account),
                 NonTaxAccount = this.companyData.NonTaxAccounts.TryGetValue(yearId, out var nonTaxAccounts) && nonTaxAccounts.Any(n => n.Account == account),
                 JpkMarkerKR1 = markers.JpkMarkerKR1,
                 JpkMarkerKR2 = markers.JpkMarkerKR2,
@@ -135,14 +134,6 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         private static bool HasMarker(AccountMarkers markers)
         {
             return markers != null && new[] { markers.JpkMarkerKR1, markers.JpkMarkerKR2, markers.JpkMarkerPD }.Any(m => !string.IsNullOrEmpty(m));
-        }
-
-        /// <summary>
-        /// Konta, które nie są podrzędne innym kontom listy
-        /// </summary>
-        private static List<string> Roots(List<string> accounts)
-        {
-            return accounts.Where(a => !accounts.Any(other => IsUnder(other, a))).ToList();
         }
 
         private static bool IsUnder(string ancestor, string account)

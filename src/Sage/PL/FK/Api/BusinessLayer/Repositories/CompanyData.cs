@@ -5,6 +5,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using Sage.PL.FK.Api.BusinessLayer.DTO;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
+using Sage.PL.FK.Api.BusinessLayer.Services;
 using Sage.PL.FK.Api.Interfaces;
 using Sage.PL.FK.Api.Interfaces.Models;
 using Sage.PL.FK.Api.Interfaces.Repositories.Contractors;
@@ -116,6 +117,46 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         public static List<string> ReadAccountFilters(string accounts)
         {
             return (accounts ?? string.Empty).Split(';').Select(f => f.Trim()).Where(f => f.Length > 0).ToList();
+        }
+
+        /// <summary>
+        /// Filtr kont parametrów okna: konto z filtra, jego analityka albo konto pasujące do maski ('*', '?'); brak filtra - każde konto
+        /// </summary>
+        public static Func<string, bool> ReadAccountFilter(string accounts)
+        {
+            var filters = ReadAccountFilters(accounts).Select(filter => (Filter: filter, Pattern: AccountsMaskValidationService.MaskPattern(filter))).ToList();
+            return account => filters.Count == 0 || filters.Any(filter => IsAccountOrAnalytic(account, filter.Filter) || filter.Pattern.IsMatch(account));
+        }
+
+        /// <summary>
+        /// Czy konto jest kontem ostatniego poziomu planu kont (nie ma kont analitycznych)
+        /// </summary>
+        public static bool IsLastLevel(List<string> plan, string account)
+        {
+            return !plan.Any(other => other.StartsWith(account + "-"));
+        }
+
+        /// <summary>
+        /// Konta, które nie są podrzędne innym kontom listy
+        /// </summary>
+        public static List<string> Roots(List<string> accounts)
+        {
+            return accounts.Where(account => !accounts.Any(other => account.StartsWith(other + "-"))).ToList();
+        }
+
+        /// <summary>
+        /// Numery segmentów konta (np. "201-1-15": 201, 1, 15, 0, 0, 0); segment, który nie jest liczbą, to 0
+        /// </summary>
+        public static int[] Sorts(string account)
+        {
+            var sorts = new int[6];
+            var segments = account.Split('-');
+            for (int i = 0; i < segments.Length && i < sorts.Length; i++)
+            {
+                int.TryParse(segments[i], out sorts[i]);
+            }
+
+            return sorts;
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             {
                 foreach (DocumentPosting posting in document.Postings.Where(p => p.Settled == false))
                 {
-                    int[] sort = posting.Account.Split('-').Select(part => int.TryParse(part, out int number) ? number : 0).Concat(new int[6]).Take(6).ToArray();
+                    int[] sort = CompanyData.Sorts(posting.Account);
                     rows.Add(new DocumentsWithoutSettlementCardIndexDTO
                     {
                         Id = rows.Count + 1, DocumentType = document.DocumentType, DocumentNumber = document.DocumentNumber, DocumentDate = document.DocumentDate,

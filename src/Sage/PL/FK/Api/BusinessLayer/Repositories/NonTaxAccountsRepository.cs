@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
+using Sage.PL.FK.Api.BusinessLayer.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.Interfaces.Repositories;
 
@@ -71,7 +72,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             DateTime yearBegin = this.periodRepository.ReadFinancialYear(yearId)?.BeginDate ?? periodDate;
             return settings.Accounts.SelectMany(account =>
             {
-                int[] levels = account.Account.Split('-').Select(l => int.TryParse(l, out int level) ? level : 0).Concat(new int[6]).ToArray();
+                int[] levels = CompanyData.Sorts(account.Account);
                 return this.ReadRecords(account.Account, yearId, includeBuffer, includeFinancialResults, accumulated, periodDate).Select(r =>
                 {
                     int periodNumber = (r.PeriodDate.Year - yearBegin.Year) * 12 + r.PeriodDate.Month - yearBegin.Month + 1;
@@ -101,8 +102,8 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         /// </summary>
         private IEnumerable<AccountingRecordsCardIndexDTO> ReadRecords(string account, short yearId, bool includeBuffer, bool includeFinancialResults, bool accumulated, DateTime periodDate)
         {
-            var periodTo = new DateTime(periodDate.Year, periodDate.Month, 1).AddMonths(1);
-            var periodFrom = accumulated ? DateTime.MinValue : new DateTime(periodDate.Year, periodDate.Month, 1);
+            var periodTo = FunctionParametersPeriod.MonthBegin(periodDate).AddMonths(1);
+            var periodFrom = accumulated ? DateTime.MinValue : FunctionParametersPeriod.MonthBegin(periodDate);
             return this.companyData.AccountingRecords.Where(r => r.YearId == yearId
                 && CompanyData.IsAccountOrAnalytic(r.Account, account)
                 && r.PeriodDate >= periodFrom && r.PeriodDate < periodTo

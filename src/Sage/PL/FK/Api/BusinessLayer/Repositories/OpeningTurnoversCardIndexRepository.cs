@@ -21,7 +21,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             var rows = new List<OpeningTurnoversCardIndexDTO>();
             foreach (var synthetic in this.companyData.OpeningBalances.Where(b => b.YearId == yearId).GroupBy(b => b.Account.Split('-')[0]))
             {
-                bool offBalance = this.companyData.OffBalanceAccounts.Contains(synthetic.Key);
+                bool offBalance = this.companyData.IsOffBalance(synthetic.Key);
                 rows.Add(this.Row(rows.Count + 1, synthetic.Key, synthetic.Sum(b => b.DebitAmount), synthetic.Sum(b => b.CreditAmount), true, offBalance));
                 foreach (OpeningBalance balance in synthetic.Where(b => b.Account != synthetic.Key))
                 {
