@@ -99,7 +99,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
                 FinancialStatementLine line = this.lines[i];
                 if (line.Accounts.Any())
                 {
-                    this.values[i] = months.Select(m => (double)this.Balance(line, m.AddMonths(1))).ToArray();
+                    this.values[i] = this.Balances(line, months);
                 }
 
                 int parent = parents[i];
@@ -172,17 +172,18 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
         }
 
         /// <summary>
-        /// Saldo kont pozycji z bilansu otwarcia roku i zapisów przed datą (z bufora tylko gdy ustawiono flagę)
+        /// Salda kont pozycji na koniec każdego miesiąca: z bilansu otwarcia roku i zapisów do końca miesiąca (z bufora tylko gdy ustawiono flagę)
         /// </summary>
-        private decimal Balance(FinancialStatementLine line, DateTime before)
+        private double[] Balances(FinancialStatementLine line, List<DateTime> months)
         {
             bool withBuffer = (this.Flagi & WithBufferFlag) != 0;
-            decimal debitMinusCredit =
-                this.companyData.OpeningBalances.Where(b => b.YearId == this.year.Id && IsOnAccounts(b.Account, line)).Sum(b => b.DebitAmount - b.CreditAmount)
-                + this.companyData.AccountingRecords.Where(r => r.YearId == this.year.Id && r.PeriodDate < before && (withBuffer || !r.Buffer) && IsOnAccounts(r.Account, line))
-                    .Sum(r => r.DebitAmount - r.CreditAmount);
-
-            return line.CreditBalance ? -debitMinusCredit : debitMinusCredit;
+            decimal openingBalance = this.companyData.OpeningBalances.Where(b => b.YearId == this.year.Id && IsOnAccounts(b.Account, line)).Sum(b => b.DebitAmount - b.CreditAmount);
+            var records = this.companyData.AccountingRecords.Where(r => r.YearId == this.year.Id && (withBuffer || !r.Buffer) && IsOnAccounts(r.Account, line)).ToList();
+            return months.Select(month =>
+            {
+                decimal debitMinusCredit = openingBalance + records.Where(r => r.PeriodDate < month.AddMonths(1)).Sum(r => r.DebitAmount - r.CreditAmount);
+                return (double)(line.CreditBalance ? -debitMinusCredit : debitMinusCredit);
+            }).ToArray();
         }
 
         private static bool IsOnAccounts(string account, FinancialStatementLine line)

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using Sage.PL.FK.Api.BusinessLayer.Repositories;
 using Sage.PL.FK.Api.Interfaces.Enums;
+using Sage.PL.FK.Api.Interfaces.Repositories;
 using Sage.PL.FK.Api.Interfaces.Services;
 using UglyToad.PdfPig.Content;
 using UglyToad.PdfPig.Core;
@@ -21,10 +22,12 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
         private const int RowsPerPage = 40;
         private static readonly CultureInfo Polish = CultureInfo.GetCultureInfo("pl-PL");
         private readonly CompanyData companyData;
+        private readonly IEDPEntriesRepository edpEntriesRepository;
 
-        public EDPEntriesExportService(CompanyData companyData)
+        public EDPEntriesExportService(CompanyData companyData, IEDPEntriesRepository edpEntriesRepository)
         {
             this.companyData = companyData;
+            this.edpEntriesRepository = edpEntriesRepository;
         }
 
         /// <summary>
@@ -35,7 +38,7 @@ namespace Sage.PL.FK.Api.BusinessLayer.Services
             var from = DateTime.Parse(periodFrom, CultureInfo.InvariantCulture);
             var to = DateTime.Parse(periodTo, CultureInfo.InvariantCulture);
             var buffered = this.companyData.AccountingRecords.Where(r => r.Buffer).Select(r => r.Id).ToList();
-            var entries = this.companyData.EDPEntries.ToList()
+            var entries = this.edpEntriesRepository.ReadEntries()
                 .Where(e => e.CategoryId == (int)EDPCategory.TaxExchangeRateDifferences && e.PeriodDate >= from && e.PeriodDate <= to)
                 .Where(e => includeBuffer || !buffered.Contains(e.IdForSettlement ?? 0))
                 .OrderBy(e => e.PeriodDate).ThenBy(e => e.Id).ToList();
