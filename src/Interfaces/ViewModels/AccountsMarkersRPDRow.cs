@@ -28,7 +28,10 @@ namespace Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels
 
         public string Note { get; set; }
 
-        public string NoteLabel { get; set; }
+        /// <summary>
+        /// Etykieta notatki pokazywana w kolumnie
+        /// </summary>
+        public string NoteLabel => string.IsNullOrEmpty(this.Note) ? null : this.IsImportantNote ? "Notatka WAŻNA" : "Notatka";
 
         public bool IsImportantNote { get; set; }
     }

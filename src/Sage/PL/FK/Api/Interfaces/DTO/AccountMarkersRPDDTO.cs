@@ -27,8 +27,6 @@ namespace Sage.PL.FK.Api.Interfaces.DTO
 
         public string Note { get; set; }
 
-        public string NoteLabel { get; set; }
-
         public bool IsImportantNote { get; set; }
     }
 }
