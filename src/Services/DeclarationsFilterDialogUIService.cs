@@ -1,5 +1,6 @@
-using System.Windows;
 using Prism.Ioc;
+using Sage.PL.App.Interfaces;
+using Sage.PL.App.Interfaces.Enums;
 using Sage.PL.FK.Api.ViewLayer.CardIndexFilters;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.ViewModels.Dialogs;
@@ -13,24 +14,19 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
     public class DeclarationsFilterDialogUIService : IDeclarationsFilterDialogUIService
     {
         private readonly IContainerProvider container;
+        private readonly IShellNavigator shellNavigator;
 
-        public DeclarationsFilterDialogUIService(IContainerProvider container)
+        public DeclarationsFilterDialogUIService(IContainerProvider container, IShellNavigator shellNavigator)
         {
             this.container = container;
+            this.shellNavigator = shellNavigator;
         }
 
         public void ShowCardIndexQuickPeriodFilterDialog()
         {
             var frame = this.container.Resolve<CardIndexQuickFilterFrameView>();
             frame.SetChild(this.container.Resolve<DeclarationsChoosePeriodView>(), this.container.Resolve<DeclarationsChoosePeriodViewModel>());
-            new Window
-            {
-                Title = "Okres",
-                Content = frame,
-                SizeToContent = SizeToContent.WidthAndHeight,
-                WindowStartupLocation = WindowStartupLocation.CenterOwner,
-                Owner = Application.Current?.MainWindow
-            }.ShowDialog();
+            this.shellNavigator.ShowDialog(frame, "Okres", WindowLayoutType.Optimal);
         }
     }
 }

@@ -4,6 +4,8 @@ using System.Windows;
 using System.Windows.Input;
 using Newtonsoft.Json;
 using Prism.Ioc;
+using Sage.PL.App.Interfaces;
+using Sage.PL.App.Interfaces.Enums;
 using Sage.PL.App.Interfaces.DTO;
 using Sage.PL.Common.Application.ViewModels.CardIndex;
 using Sage.PL.Common.Interfaces;
@@ -29,15 +31,17 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
         private readonly IEDPEntriesService entriesService;
         private readonly IEDPEntriesExportUIService exportUIService;
         private readonly IShowMessage showMessage;
+        private readonly IShellNavigator shellNavigator;
 
         public EDPEntriesUICommandsHandler(IContainerProvider container, IEDPEntriesRepository entriesRepository, IEDPEntriesService entriesService,
-            IEDPEntriesExportUIService exportUIService, IShowMessage showMessage)
+            IEDPEntriesExportUIService exportUIService, IShowMessage showMessage, IShellNavigator shellNavigator)
         {
             this.container = container;
             this.entriesRepository = entriesRepository;
             this.entriesService = entriesService;
             this.exportUIService = exportUIService;
             this.showMessage = showMessage;
+            this.shellNavigator = shellNavigator;
         }
 
         /// <summary>
@@ -101,15 +105,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
             cardIndex.OpenNewEDPEntry = entry.Id == 0;
             var view = this.container.Resolve<EditEDPEntryView>();
             view.ViewModel.SetEDPContext(entry);
-            new Window
-            {
-                Title = "Wpis EDP",
-                Content = view,
-                SizeToContent = SizeToContent.WidthAndHeight,
-                WindowStartupLocation = WindowStartupLocation.CenterOwner,
-                Owner = Window.GetWindow(cardIndexView),
-                InputBindings = { new KeyBinding(view.ViewModel.SaveCommand, Key.S, ModifierKeys.Control) }
-            }.ShowDialog();
+            view.InputBindings.Add(new KeyBinding(view.ViewModel.SaveCommand, Key.S, ModifierKeys.Control));
+            this.shellNavigator.ShowDialog(view, "Wpis EDP", WindowLayoutType.Optimal);
             cardIndex.OnQueryableDataChanged(true);
         }
     }

@@ -35,9 +35,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
 
         //==============
 
-        public IList<EUExportLimit> Source { get => this.source; set { this.source = value; this.OnPropertyChanged(); } }
-
-        private IList<EUExportLimit> source;
+        public IList<EUExportLimit> Source { get; set; }
 
         public EUExportLimit CurrentItem { get; set; }
 
