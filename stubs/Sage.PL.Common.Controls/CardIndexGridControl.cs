@@ -52,20 +52,13 @@ namespace Sage.PL.Common.Controls
         /// <summary>
         /// The focused row, as the grid's asynchronous source hands it.
         /// </summary>
-        public object CurrentRow => this.ItemsSource?.Cast<object>().ElementAtOrDefault(this.View.FocusedRowHandle) is object row
+        public object CurrentRow => this.GetFocusedRow() is object row
             ? new ReadonlyThreadSafeProxyForObjectFromAnotherThread(row) : null;
 
         /// <summary>
         /// The id of the focused row; 0 without one.
         /// </summary>
-        public int CurrentRowId
-        {
-            get
-            {
-                object row = (this.CurrentRow as ReadonlyThreadSafeProxyForObjectFromAnotherThread)?.OriginalRow;
-                return Convert.ToInt32(row?.GetType().GetProperty("Id")?.GetValue(row) ?? 0);
-            }
-        }
+        public int CurrentRowId => Convert.ToInt32(this.GetCellValue(this.View.FocusedRowHandle, "Id") ?? 0);
 
         /// <summary>
         /// No window opens this card index to link a row, so a row meets no criteria but its own.
@@ -120,11 +113,8 @@ namespace Sage.PL.Common.Controls
         /// <summary>
         /// The row of the handle, as the asynchronous source hands it from its thread.
         /// </summary>
-        public object GetRow(int rowHandle)
-        {
-            object row = this.ItemsSource?.Cast<object>().ElementAtOrDefault(rowHandle);
-            return row == null ? null : new ReadonlyThreadSafeProxyForObjectFromAnotherThread(row);
-        }
+        public new object GetRow(int rowHandle)
+            => base.GetRow(rowHandle) is object row ? new ReadonlyThreadSafeProxyForObjectFromAnotherThread(row) : null;
 
         public Task<object> GetRowAsync(int rowHandle) => Task.FromResult(this.GetRow(rowHandle));
 

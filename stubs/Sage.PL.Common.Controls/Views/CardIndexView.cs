@@ -83,7 +83,7 @@ namespace Sage.PL.Common.Controls.Views
             this.Content = this.Grid;
             this.Grid.FilterChanged += (sender, e) => this.GridSubstituteFilter?.Invoke(this.Grid, new SubstituteFilterEventArgs(CriteriaOperator.Parse(this.Grid.FilterString)));
             this.CommandBindings.Add(new CommandBinding(CardIndexGridControlCommands.Refresh,
-                (s, e) => (this.viewModel?.Source as CardIndexQueryableSource)?.Reload(this.viewModel.FilterString)));
+                (s, e) => this.viewModel?.OnQueryableDataChanged(false)));
         }
 
         private CardIndexViewModel viewModel;

@@ -1,7 +1,8 @@
 // Stand-in for the host's visual tree helpers (Sage.PL.Common.Styles.Generic.Commons).
 using System;
+using System.Linq;
 using System.Windows;
-using System.Windows.Media;
+using DevExpress.Mvvm.UI;
 
 namespace Sage.PL.Common.Styles.Generic.Commons
 {
@@ -18,16 +19,7 @@ namespace Sage.PL.Common.Styles.Generic.Commons
                 return element;
             }
 
-            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
-            {
-                DependencyObject found = WalkDown(VisualTreeHelper.GetChild(element, i), true, condition);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-
-            return null;
+            return LayoutTreeHelper.GetVisualChildren(element).FirstOrDefault(condition);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host's notes window (Sage.PL.Common.Interfaces): no window is shown.
+// Stand-in for the host's notes window (Sage.PL.Common.Interfaces): its contract; the host supplies the window.
 namespace Sage.PL.Common.Interfaces
 {
     public interface INoteUIService
@@ -7,12 +7,5 @@ namespace Sage.PL.Common.Interfaces
         /// Opens the note of the declaration.
         /// </summary>
         void ShowDeclarationNoteDialog(string declarationName, string period, int declarationId);
-    }
-
-    public class NoteUIService : INoteUIService
-    {
-        public void ShowDeclarationNoteDialog(string declarationName, string period, int declarationId)
-        {
-        }
     }
 }

@@ -6,20 +6,16 @@ using System.Collections.Generic;
 namespace Sage.PL.Common.Tools
 {
     /// <summary>
-    /// Hands out the smallest item first (the largest when not <c>ascending</c>); with <c>stable</c>,
-    /// equal items come out in the order they were added.
+    /// Hands out the smallest item first; equal items come out in the order they were added
+    /// (the only order its callers ask for: ascending and stable).
     /// </summary>
     public class PriorityQueue<T> where T : IComparable
     {
         private readonly List<(T Item, long Order)> heap = new List<(T, long)>();
-        private readonly bool ascending;
-        private readonly bool stable;
         private long added;
 
         public PriorityQueue(bool ascending, bool stable)
         {
-            this.ascending = ascending;
-            this.stable = stable;
         }
 
         public int Count => this.heap.Count;
@@ -71,12 +67,7 @@ namespace Sage.PL.Common.Tools
         private bool Before(int a, int b)
         {
             int order = this.heap[a].Item.CompareTo(this.heap[b].Item);
-            if (!this.ascending)
-            {
-                order = -order;
-            }
-
-            return order < 0 || (order == 0 && this.stable && this.heap[a].Order < this.heap[b].Order);
+            return order < 0 || (order == 0 && this.heap[a].Order < this.heap[b].Order);
         }
 
         private void Swap(int a, int b) => (this.heap[a], this.heap[b]) = (this.heap[b], this.heap[a]);

@@ -1,5 +1,5 @@
 // Stand-in for the host's company data (Sage.PL.Company.Interfaces): the company's name, tax number
-// and address (Sage.PL.Company.Interfaces.DTO), as the host (a test, the example) sets them.
+// and address (Sage.PL.Company.Interfaces.DTO), as the host supplies them.
 using System;
 using Sage.PL.Company.Interfaces.DTO;
 
@@ -11,13 +11,6 @@ namespace Sage.PL.Company.Interfaces.Repositories
         /// The company's data valid on the date.
         /// </summary>
         CompanyData GetCompanyData(DateTime date);
-    }
-
-    public class CompanyDataNavigator : ICompanyDataNavigator
-    {
-        public CompanyData CompanyData { get; set; } = new CompanyData();
-
-        public CompanyData GetCompanyData(DateTime date) => this.CompanyData;
     }
 }
 

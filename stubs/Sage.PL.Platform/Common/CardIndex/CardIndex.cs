@@ -264,13 +264,11 @@ namespace Sage.PL.Common.Application.ViewModels.CardIndex
     using Sage.PL.Common.Wpf.ViewModel;
 
     /// <summary>
-    /// View model of a card index: its source and the filter it reloads with.
+    /// View model of a card index: its source, which keeps the filter it reloads with.
     /// </summary>
     public class CardIndexViewModel : ViewModelBase
     {
         public ICardIndexQueryableSource Source { get; set; } = new CardIndexQueryableSource();
-
-        public string FilterString { get; private set; }
 
         /// <summary>
         /// The card index's grid, handed by the card index control.
@@ -278,11 +276,12 @@ namespace Sage.PL.Common.Application.ViewModels.CardIndex
         public ICardIndexGrid SelectionViewModel { get; set; }
 
         /// <summary>
-        /// The data of the card index changed: it reloads with its filter.
+        /// The data of the card index changed: it reloads with its source's filter.
         /// </summary>
         public void OnQueryableDataChanged(bool localChange)
         {
-            (this.Source as CardIndexQueryableSource)?.Reload(this.FilterString);
+            var source = this.Source as CardIndexQueryableSource;
+            source?.Reload(source.FilterString);
         }
 
         /// <summary>
@@ -315,7 +314,6 @@ namespace Sage.PL.Common.Application.ViewModels.CardIndex
         /// </summary>
         public virtual void OnFilterStringChanged(string filterString)
         {
-            this.FilterString = filterString;
             (this.Source as CardIndexQueryableSource)?.Reload(filterString);
         }
     }
@@ -350,11 +348,6 @@ namespace Sage.PL.Common.Application.ViewModels
         public GridLayoutCollection GridLayouts { get; } = new GridLayoutCollection();
 
         /// <summary>
-        /// The layout type the grid's layouts are kept under.
-        /// </summary>
-        public string LayoutTypeName { get; private set; }
-
-        /// <summary>
         /// The grid's layout as last restored, to compare with the current one.
         /// </summary>
         public string RestoredLayout { get; set; }
@@ -384,7 +377,6 @@ namespace Sage.PL.Common.Application.ViewModels
 
         public void InitializeGridControlLayouts(string layoutTypeName)
         {
-            this.LayoutTypeName = layoutTypeName;
             if (this.GridLayouts.Count > 0)
             {
                 this.SelectedGridLayout = this.GridLayouts[0].SettingName;

@@ -12,13 +12,4 @@ namespace Sage.PL.Common.Interfaces
 
         DateTime Maximium { get; }
     }
-
-    public class DateTimeProvider : IDateTimeProvider
-    {
-        public DateTime Now => DateTime.Now;
-
-        public DateTime Minimum { get; set; } = new DateTime(1900, 1, 1);
-
-        public DateTime Maximium { get; set; } = new DateTime(2079, 6, 6);
-    }
 }

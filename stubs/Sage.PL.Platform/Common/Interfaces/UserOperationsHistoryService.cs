@@ -11,15 +11,7 @@ namespace Sage.PL.Common.Interfaces
     {
         public string Login { get; set; }
 
-        public string Category { get; set; }
-
         public string Operation { get; set; }
-
-        public string Description { get; set; }
-
-        public string App { get; set; }
-
-        public string Year { get; set; }
     }
 
     public interface IUserOperationsHistoryService
@@ -37,7 +29,7 @@ namespace Sage.PL.Common.Interfaces
         {
             lock (this.Records)
             {
-                this.Records.Add(new UserOperationsHistoryRecord { Login = login, Category = category, Operation = operation, Description = description, App = app, Year = year });
+                this.Records.Add(new UserOperationsHistoryRecord { Login = login, Operation = operation });
             }
         }
     }

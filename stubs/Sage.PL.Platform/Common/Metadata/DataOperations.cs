@@ -57,7 +57,6 @@ namespace Sage.PL.Common.Metadata.API.DTO
     {
         public OperationResult(ExecuteOperationArgs operationArgs)
         {
-            this.OperationArgs = operationArgs;
         }
 
         public OperationResult(ExecuteOperationArgs operationArgs, bool canExecute) : this(operationArgs)
@@ -86,8 +85,6 @@ namespace Sage.PL.Common.Metadata.API.DTO
                 this.ResultParams[param.Key] = param.Value;
             }
         }
-
-        public ExecuteOperationArgs OperationArgs { get; }
 
         public bool CanExecute { get; set; } = true;
 

@@ -12,14 +12,8 @@ namespace Sage.PL.Common.Interfaces.DynamicDialogs
 
     public class ProgressBarConfiguration
     {
-        public ProgressBarMode Mode { get; private set; }
-
         public ProgressBarConfiguration CloseDialogAfterFinished(TimeSpan delay) => this;
 
-        public ProgressBarConfiguration SetProgressBarMode(ProgressBarMode mode)
-        {
-            this.Mode = mode;
-            return this;
-        }
+        public ProgressBarConfiguration SetProgressBarMode(ProgressBarMode mode) => this;
     }
 }

@@ -6,11 +6,8 @@ namespace Sage.PL.Common.Interfaces.DynamicDialogs
     {
         public SummaryInformation(MessageType messageType, string text, int maxWidth = 0)
         {
-            this.MessageType = messageType;
             this.Text = text;
         }
-
-        public MessageType MessageType { get; }
 
         public string Text { get; }
     }
