@@ -48,9 +48,7 @@ namespace DevExpress.Data.Filtering
         /// <summary>
         /// A copy of the criterion and of all its operands; <c>null</c> for <c>null</c>.
         /// </summary>
-        public static CriteriaOperator Clone(CriteriaOperator criteria) => criteria?.CloneCore();
-
-        protected virtual CriteriaOperator CloneCore() => new CriteriaOperator(this.text);
+        public static CriteriaOperator Clone(CriteriaOperator criteria) => criteria == null ? null : new CriteriaOperator(criteria.text);
 
         /// <summary>
         /// The criterion of the text; <c>null</c> for an empty text.

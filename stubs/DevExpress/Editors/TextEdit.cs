@@ -35,14 +35,12 @@ namespace DevExpress.Xpf.Printing
     public enum TargetType
     {
         Text,
-        Image,
         PageNumber
     }
 
     public enum PageNumberKind
     {
         Number,
-        TotalPageCount,
         NumberOfTotal
     }
 

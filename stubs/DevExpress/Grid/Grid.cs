@@ -1,5 +1,5 @@
 // Plain stand-in for the DevExpress WPF grid (DevExpress.Xpf.Grid): the rows it is given, its
-// columns, sorting, column filters and total summaries behave as such; drawing does nothing.
+// columns, sorting, its filter string and total summaries behave as such; drawing does nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -329,7 +329,7 @@ namespace DevExpress.Xpf.Grid
     }
 
     /// <summary>
-    /// A data control with rows and column filters.
+    /// A data control with rows, selected rows and a filter string.
     /// </summary>
     public class DataControlBase : Control
     {
@@ -337,7 +337,7 @@ namespace DevExpress.Xpf.Grid
 
         public const int AutoFilterRowHandle = int.MinValue + 1;
 
-        private readonly Dictionary<string, string> columnFilters = new Dictionary<string, string>();
+        private string filterString = string.Empty;
 
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
             nameof(ItemsSource), typeof(IEnumerable), typeof(DataControlBase),
@@ -413,48 +413,49 @@ namespace DevExpress.Xpf.Grid
             var control = (DataControlBase)d;
             if (e.OldValue is INotifyCollectionChanged oldItems)
             {
-                oldItems.CollectionChanged -= control.OnSelectionChanged;
+                oldItems.CollectionChanged -= control.OnSelectedItemsCollectionChanged;
             }
 
             if (e.NewValue is INotifyCollectionChanged newItems)
             {
-                newItems.CollectionChanged += control.OnSelectionChanged;
+                newItems.CollectionChanged += control.OnSelectedItemsCollectionChanged;
             }
 
-            control.OnSelectionChanged(control, null);
+            control.OnSelectionChanged();
         }
 
-        private void OnSelectionChanged(object sender, NotifyCollectionChangedEventArgs e) => this.SelectionChanged?.Invoke(this, new GridSelectionChangedEventArgs());
+        private void OnSelectedItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => this.OnSelectionChanged();
 
         /// <summary>
-        /// The column filters joined into one criterion; setting it replaces them all.
+        /// Tells of a change of the selected rows: raises <see cref="SelectionChanged"/>.
+        /// </summary>
+        protected virtual void OnSelectionChanged() => this.SelectionChanged?.Invoke(this, new GridSelectionChangedEventArgs());
+
+        /// <summary>
+        /// The filter criterion, trimmed; empty when blank. Setting it raises <see cref="FilterChanged"/>.
         /// </summary>
         public string FilterString
         {
-            get => this.columnFilters.Values.Select(CriteriaOperator.Parse).Aggregate((CriteriaOperator)null, (all, next) => all & next)?.ToString() ?? string.Empty;
+            get => this.filterString;
             set
             {
-                this.columnFilters.Clear();
-                if (!string.IsNullOrWhiteSpace(value))
-                {
-                    this.columnFilters[string.Empty] = value;
-                }
-
+                this.filterString = string.IsNullOrWhiteSpace(value) ? string.Empty : value.Trim();
                 this.FilterChanged?.Invoke(this, new RoutedEventArgs());
             }
         }
 
         public event RoutedEventHandler FilterChanged;
 
-        public CriteriaOperator GetColumnFilterCriteria(string fieldName)
-            => this.columnFilters.TryGetValue(fieldName, out string criteria) ? CriteriaOperator.Parse(criteria) : null;
+        /// <summary>
+        /// The filter is kept whole, never by column: no column has a filter of its own.
+        /// </summary>
+        public CriteriaOperator GetColumnFilterCriteria(string fieldName) => null;
 
+        /// <summary>
+        /// No column has a filter of its own (see <see cref="GetColumnFilterCriteria"/>), so there is nothing to clear.
+        /// </summary>
         public void ClearColumnFilter(string fieldName)
         {
-            if (this.columnFilters.Remove(fieldName))
-            {
-                this.FilterChanged?.Invoke(this, new RoutedEventArgs());
-            }
         }
     }
 
@@ -519,7 +520,7 @@ namespace DevExpress.Xpf.Grid
             }
 
             return (this.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>())
-                .Sum(row => Convert.ToDecimal(row.GetType().GetProperty(item.FieldName)?.GetValue(row) ?? 0m));
+                .Sum(row => Convert.ToDecimal(RowFields.Value(row, item.FieldName) ?? 0m));
         }
 
         public event BeforeLoadLayoutEventHandler BeforeLoadLayout;
@@ -535,7 +536,7 @@ namespace DevExpress.Xpf.Grid
         public object GetCellValue(int rowHandle, string fieldName)
         {
             object row = this.GetRow(rowHandle);
-            return row?.GetType().GetProperty(fieldName ?? string.Empty)?.GetValue(row);
+            return row == null ? null : RowFields.Value(row, fieldName);
         }
 
         /// <summary>
@@ -549,7 +550,7 @@ namespace DevExpress.Xpf.Grid
         public int FindRowByValue(string fieldName, object value)
         {
             int handle = (this.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>()).ToList()
-                .FindIndex(row => Equals(row.GetType().GetProperty(fieldName)?.GetValue(row), value));
+                .FindIndex(row => Equals(RowFields.Value(row, fieldName), value));
             return handle < 0 ? InvalidRowHandle : handle;
         }
 

@@ -17,9 +17,7 @@ namespace DevExpress.Xpf.Grid
 
         public TreeListControl()
         {
-            var selectedItems = new ObservableCollection<object>();
-            selectedItems.CollectionChanged += (s, e) => this.OnSelectionChanged();
-            this.SelectedItems = selectedItems;
+            this.SelectedItems = new ObservableCollection<object>();
             this.Columns.CollectionChanged += (s, e) => this.Columns.ToList().ForEach(c => c.TreeOwner = this);
         }
 
@@ -28,7 +26,7 @@ namespace DevExpress.Xpf.Grid
         /// <summary>
         /// Raised when the selection changes, once at the end of a selection batch.
         /// </summary>
-        public event TreeListSelectionChangedEventHandler SelectionChanged;
+        public new event TreeListSelectionChangedEventHandler SelectionChanged;
 
         public TreeListView View
         {
@@ -54,7 +52,10 @@ namespace DevExpress.Xpf.Grid
             this.OnSelectionChanged();
         }
 
-        private void OnSelectionChanged()
+        /// <summary>
+        /// Raises the tree's own <see cref="SelectionChanged"/>, unless a selection batch is open.
+        /// </summary>
+        protected override void OnSelectionChanged()
         {
             if (this.selectionLocks == 0)
             {
@@ -70,7 +71,7 @@ namespace DevExpress.Xpf.Grid
         /// The handle of the first row whose field holds the value; <see cref="DataControlBase.InvalidRowHandle"/> when none does.
         /// </summary>
         public int FindRowByValue(string fieldName, object value)
-            => this.View.AllNodes().FirstOrDefault(n => Equals(n.Content?.GetType().GetProperty(fieldName)?.GetValue(n.Content), value))?.RowHandle ?? InvalidRowHandle;
+            => this.View.AllNodes().FirstOrDefault(n => Equals(n.Content == null ? null : RowFields.Value(n.Content, fieldName), value))?.RowHandle ?? InvalidRowHandle;
 
         public int VisibleRowCount => this.View.AllNodes().Count(n => n.IsVisible);
 

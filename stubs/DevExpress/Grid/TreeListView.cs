@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Windows;
 using DevExpress.Data;
 using DevExpress.Xpf.Grid.TreeList;
@@ -267,16 +266,16 @@ namespace DevExpress.Xpf.Grid
         /// </summary>
         public object GetNodeValue(TreeListNode node, ColumnBase column)
         {
-            var property = node.Content?.GetType().GetProperty(column.FieldName);
+            var property = node.Content == null ? null : RowFields.Property(node.Content, column.FieldName);
             if (property != null && !(column is TreeListColumn treeListColumn && treeListColumn.UnboundType != UnboundColumnType.Bound))
             {
                 return property.GetValue(node.Content);
             }
 
-            var field = Regex.Match((column as TreeListColumn)?.UnboundExpression ?? string.Empty, @"^\[(\w+)\]$");
-            if (field.Success && node.Content != null)
+            string field = RowFields.FieldOf((column as TreeListColumn)?.UnboundExpression);
+            if (field != null && node.Content != null)
             {
-                return this.Field(node.Content, field.Groups[1].Value);
+                return RowFields.Value(node.Content, field);
             }
 
             var e = new TreeListUnboundColumnDataEventArgs(node, column, true);
@@ -314,9 +313,9 @@ namespace DevExpress.Xpf.Grid
             this.builtFrom = this.Source;
             int id = 0;
             var rows = this.builtFrom?.Cast<object>().ToList() ?? new List<object>();
-            var keys = rows.Select(r => this.Field(r, this.KeyFieldName)).ToList();
+            var keys = rows.Select(r => RowFields.Value(r, this.KeyFieldName)).ToList();
             this.nodes = new TreeListNodeCollection();
-            this.nodes.AddRange(this.Build(this.KeyFieldName == null ? rows : rows.Where(r => !keys.Contains(this.Field(r, this.ParentFieldName))), null, ref id));
+            this.nodes.AddRange(this.Build(this.KeyFieldName == null ? rows : rows.Where(r => !keys.Contains(RowFields.Value(r, this.ParentFieldName))), null, ref id));
             if (this.KeyFieldName != null)
             {
                 this.KeepStates(old);
@@ -357,8 +356,8 @@ namespace DevExpress.Xpf.Grid
             foreach (object row in rows ?? Enumerable.Empty<object>())
             {
                 var node = new TreeListNode { Content = row, ParentNode = parent, CheckStateChanged = this.RaiseNodeCheckStateChanged, Id = id++ };
-                var children = this.TreeDerivationMode == TreeDerivationMode.ChildNodesSelector ? row.GetType().GetProperty(this.ChildNodesPath)?.GetValue(row) as IEnumerable
-                    : this.KeyFieldName == null ? null : this.builtFrom.Cast<object>().Where(r => Equals(this.Field(r, this.ParentFieldName), this.Field(row, this.KeyFieldName))).ToList();
+                var children = this.TreeDerivationMode == TreeDerivationMode.ChildNodesSelector ? RowFields.Value(row, this.ChildNodesPath) as IEnumerable
+                    : this.KeyFieldName == null ? null : this.builtFrom.Cast<object>().Where(r => Equals(RowFields.Value(r, this.ParentFieldName), RowFields.Value(row, this.KeyFieldName))).ToList();
                 node.Nodes.AddRange(this.Build(children, node, ref id));
                 built.Add(node);
             }
@@ -370,8 +369,6 @@ namespace DevExpress.Xpf.Grid
         /// The rows of the tree list, or of the grid that shows the view.
         /// </summary>
         private IEnumerable Source => this.Control?.ItemsSource ?? this.Owner?.ItemsSource;
-
-        private object Field(object row, string name) => name == null ? null : row.GetType().GetProperty(name)?.GetValue(row);
 
         /// <summary>
         /// Expanding asks the NodeExpanding handlers first; a handler may refuse it.

@@ -1,5 +1,5 @@
 // Plain stand-in for the DevExpress WPF spreadsheet control (DevExpress.Xpf.Spreadsheet): it holds
-// one worksheet and counts its open updates; drawing does nothing.
+// one worksheet; drawing, and so batching updates, does nothing.
 using System.Windows.Controls;
 using DevExpress.Spreadsheet;
 
@@ -10,12 +10,14 @@ namespace DevExpress.Xpf.Spreadsheet
         public Worksheet ActiveWorksheet { get; } = new Worksheet();
 
         /// <summary>
-        /// Updates begun and not yet ended.
+        /// Nothing is drawn, so there is no redrawing to hold back.
         /// </summary>
-        public int UpdateLevel { get; private set; }
+        public void BeginUpdate()
+        {
+        }
 
-        public void BeginUpdate() => this.UpdateLevel++;
-
-        public void EndUpdate() => this.UpdateLevel--;
+        public void EndUpdate()
+        {
+        }
     }
 }

@@ -1,6 +1,6 @@
 // Plain stand-in for the DevExpress spreadsheet document model (DevExpress.Spreadsheet): cells kept
-// by row, rows that shift down when one is inserted, row groups, merged ranges, comments and column
-// widths; nothing is drawn or calculated.
+// by row, rows that shift down when one is inserted, comments and column widths; grouping rows and
+// merging ranges change nothing kept; nothing is drawn or calculated.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,11 +107,6 @@ namespace DevExpress.Spreadsheet
         public Row this[int index] => this.rows.TryGetValue(index, out Row row) ? row : this.rows[index] = new Row();
 
         /// <summary>
-        /// Groups of rows as (first, last, collapsed).
-        /// </summary>
-        public List<Tuple<int, int, bool>> Groups { get; } = new List<Tuple<int, int, bool>>();
-
-        /// <summary>
         /// Inserts an empty row; the row at the index and those below it move down.
         /// </summary>
         public void Insert(int rowIndex)
@@ -124,7 +119,12 @@ namespace DevExpress.Spreadsheet
             this.Cells.Insert(rowIndex, new Dictionary<int, Cell>());
         }
 
-        public void Group(int first, int last, bool collapse) => this.Groups.Add(Tuple.Create(first, last, collapse));
+        /// <summary>
+        /// Nothing is drawn, so a group of rows (an outline level) is not kept.
+        /// </summary>
+        public void Group(int first, int last, bool collapse)
+        {
+        }
     }
 
     public class CellCollection
@@ -205,13 +205,16 @@ namespace DevExpress.Spreadsheet
 
         public RangeProvider Range { get; } = new RangeProvider();
 
-        public List<CellRange> MergedCells { get; } = new List<CellRange>();
-
         public WorksheetOutlineOptions OutlineOptions { get; } = new WorksheetOutlineOptions();
 
         public SheetView ActiveView { get; } = new SheetView();
 
-        public void MergeCells(CellRange range) => this.MergedCells.Add(range);
+        /// <summary>
+        /// Nothing is drawn, so a merged range is not kept; its cells keep their values.
+        /// </summary>
+        public void MergeCells(CellRange range)
+        {
+        }
 
         /// <summary>
         /// From the first column to the last one that holds a cell.

@@ -112,13 +112,14 @@ namespace DevExpress.XtraReports.UI
                 return this.Text;
             }
 
-            if (expression != null && Regex.IsMatch(expression, @"^\[\w+\]$"))
+            string field = RowFields.FieldOf(expression);
+            if (field != null)
             {
-                object value = row.GetType().GetProperty(expression.Trim('[', ']'))?.GetValue(row);
+                object value = RowFields.Value(row, field);
                 return this.TextFormatString == null ? System.Convert.ToString(value) : string.Format(this.TextFormatString, value);
             }
 
-            return this.Text == null ? null : Regex.Replace(this.Text, @"\[(\w+)\]", m => row.GetType().GetProperty(m.Groups[1].Value) is PropertyInfo property ? System.Convert.ToString(property.GetValue(row)) : m.Value);
+            return this.Text == null ? null : Regex.Replace(this.Text, @"\[(\w+)\]", m => RowFields.Property(row, m.Groups[1].Value) is PropertyInfo property ? System.Convert.ToString(property.GetValue(row)) : m.Value);
         }
     }
 
