@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Lorvomex.Business.Cloud.Interfaces.Services;
 using Lorvomex.PL.Common.eArchive.API.Interfaces;
 using Prism.Events;
@@ -9,6 +10,7 @@ using Sage.PL.App.Interfaces;
 using Sage.PL.App.Interfaces.BasUpdate;
 using Sage.PL.App.Interfaces.Services;
 using Sage.PL.Common.Application;
+using Sage.PL.Common.Application.ViewModels.CardIndex;
 using Sage.PL.Common.Business.Interfaces.Dictionaries.Services;
 using Sage.PL.Common.Controls.DynamicDialogs.Common;
 using Sage.PL.Common.Interfaces;
@@ -163,10 +165,58 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests
         /// <summary>
         /// Runs an operation of the form service the host finds by the form's data path.
         /// </summary>
-        public static OperationResult Execute(this IContainerProvider container, string form, string operation, string data, Dictionary<string, object> parameters = null, string dataXPath = null)
+        public static OperationResult Execute(this IContainerProvider container, string form, string operation, string data, Dictionary<string, object> parameters = null)
         {
             var service = container.Resolve<IDataOperationsService>("/" + form);
-            return service.ExecuteOperation(new ExecuteOperationArgs { OperationName = operation, DataXPath = dataXPath ?? "/" + form, Data = data, OperationParams = parameters });
+            return service.ExecuteOperation(new ExecuteOperationArgs { OperationName = operation, DataXPath = "/" + form, Data = data, OperationParams = parameters });
+        }
+
+        /// <summary>
+        /// The XML a turnovers parameters form sends (<paramref name="form"/> names its root); EXTCurrency closes it only when a currency is given.
+        /// </summary>
+        public static string TurnoverParameters(string form, string uid, string account, string periodFrom = "2025-01", string periodTo = "2025-03", string kind = "Aktywne",
+            bool buffer = false, bool includeBO = true, bool offBalanceAccounts = false, string currency = null)
+        {
+            return $"<{form}><Uid>{uid}</Uid><Account>{account}</Account><Kind>{kind}</Kind><PeriodFrom>{periodFrom}</PeriodFrom><PeriodTo>{periodTo}</PeriodTo>" +
+                $"<Buffer>{Lower(buffer)}</Buffer><IncludeBO>{Lower(includeBO)}</IncludeBO><OffBalanceAccounts>{Lower(offBalanceAccounts)}</OffBalanceAccounts><YearEndTransfer>false</YearEndTransfer>" +
+                (currency == null ? string.Empty : $"<EXTCurrency>{currency}</EXTCurrency>") + $"</{form}>";
+        }
+
+        /// <summary>
+        /// The XML the accounting records parameters form sends, dated by the period.
+        /// </summary>
+        public static string RecordParameters(string uid, string account, bool buffer, bool financialResult, bool componentsBO, bool offsetAccounts,
+            string periodFrom = "2025-01-01", string periodTo = "2025-03-31", string amountFrom = "0", string amountTo = "0")
+        {
+            return $"<AccountingRecordParameters><Uid>{uid}</Uid><Account>{account}</Account><Date>Datą okresu</Date><PeriodFrom>{periodFrom}</PeriodFrom><PeriodTo>{periodTo}</PeriodTo>" +
+                $"<AmountFrom>{amountFrom}</AmountFrom><AmountTo>{amountTo}</AmountTo><Buffer>{Lower(buffer)}</Buffer><AddAmountsAccountedForFinancialResultAccount>{Lower(financialResult)}</AddAmountsAccountedForFinancialResultAccount>" +
+                $"<ShowComponentsBO>{Lower(componentsBO)}</ShowComponentsBO><ShowOffsetAccounts>{Lower(offsetAccounts)}</ShowOffsetAccounts><ShowRecordFeatures>false</ShowRecordFeatures></AccountingRecordParameters>";
+        }
+
+        private static string Lower(bool value) => value.ToString().ToLower();
+
+        /// <summary>
+        /// The card index plug-in the host registers for <typeparamref name="TRow"/> under the name of <typeparamref name="T"/>.
+        /// </summary>
+        public static T Plugin<TRow, T>(this IContainerProvider container) where T : ICardIndexPlugin<TRow>
+        {
+            return (T)container.Resolve<ICardIndexPlugin<TRow>>(typeof(T).Name);
+        }
+
+        /// <summary>
+        /// The rows the card index shows for its window.
+        /// </summary>
+        public static List<T> Rows<T>(CardIndexViewModel cardIndex)
+        {
+            return cardIndex.Queryable.Cast<T>().AsEnumerable().ToList();
+        }
+
+        /// <summary>
+        /// Publishes an event's payload as the module's senders do.
+        /// </summary>
+        public static void Publish<T>(this IContainerProvider container, T payload)
+        {
+            container.Resolve<IEventAggregator>().GetEvent<PubSubEvent<T>>().Publish(payload);
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using Prism.Events;
 using Prism.Ioc;
 using Sage.PL.App.Interfaces;
 using Sage.PL.App.Interfaces.BasUpdate;
@@ -26,12 +25,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
     {
         private readonly IContainerProvider host = TestHost.Start();
 
-        private static string Parameters(string uid, string account = "201") =>
-            $"<AccountingRecordParameters><Uid>{uid}</Uid><Account>{account}</Account><Date>Datą okresu</Date><PeriodFrom>2025-01-01</PeriodFrom><PeriodTo>2025-03-31</PeriodTo>" +
-            "<AmountFrom>0</AmountFrom><AmountTo>0</AmountTo><Buffer>true</Buffer><AddAmountsAccountedForFinancialResultAccount>false</AddAmountsAccountedForFinancialResultAccount>" +
-            "<ShowComponentsBO>false</ShowComponentsBO><ShowOffsetAccounts>true</ShowOffsetAccounts><ShowRecordFeatures>false</ShowRecordFeatures></AccountingRecordParameters>";
-
-        private T Plugin<T>() => (T)this.host.Resolve<ICardIndexPlugin<AccountingRecordsCardIndexDTO>>(typeof(T).Name);
+        private static string Parameters(string uid, string account = "201", bool buffer = true) =>
+            TestHost.RecordParameters(uid, account, buffer, financialResult: false, componentsBO: false, offsetAccounts: true);
 
         [Fact]
         public void TheCardIndexReloadsWithTheFilterOfItsOwnWindowOnly()
@@ -61,7 +56,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
         [Fact]
         public void TheTopPluginShowsTheWindowsParametersAndOpensTheirForm()
         {
-            var plugin = this.host.Attach(this.Plugin<AccountingRecordsCardIndexTopPluginViewModel>());
+            var plugin = this.host.Attach(this.host.Plugin<AccountingRecordsCardIndexDTO, AccountingRecordsCardIndexTopPluginViewModel>());
             plugin.UniqueId = "W1";
             Assert.Equal(string.Empty, plugin.ActualAccountText);
 
@@ -82,12 +77,12 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
         [Fact]
         public void TheBottomPluginSumsAllRowsAndTheSelectedRowsPerCurrency()
         {
-            var plugin = this.host.Attach(this.Plugin<AccountingRecordsCardIndexBottomPluginViewModel>());
+            var plugin = this.host.Attach(this.host.Plugin<AccountingRecordsCardIndexDTO, AccountingRecordsCardIndexBottomPluginViewModel>());
             plugin.IgnoreRefreshing = false;
             var grid = new SelectedRows { Ids = { 1, 2 } };
             plugin.SelectionViewModel = grid;
 
-            this.host.Resolve<IEventAggregator>().GetEvent<PubSubEvent<UniqueColumnTotalSummaryChangedEvent<AccountingRecordsCardIndexDTO>>>().Publish(
+            this.host.Publish(
                 new UniqueColumnTotalSummaryChangedEvent<AccountingRecordsCardIndexDTO>("W1", new Dictionary<string, decimal>
                 {
                     { "DebitAmount", 170m }, { "CreditAmount", 38m }, { "CurrencyDebitAmount", 0m }, { "CurrencyCreditAmount", 0m }, { "TotalRowsCount", 5m }
@@ -116,11 +111,11 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
             viewModel.UniqueId = "W1";
 
             // Accounts 201-2 and 4*, without the buffer (record 5), to 31 March (record 6 is in April).
-            this.host.Execute("AccountingRecordParameters", "Update", Parameters("W1", "201-2;4*").Replace("<Buffer>true", "<Buffer>false"));
+            this.host.Execute("AccountingRecordParameters", "Update", Parameters("W1", "201-2;4*", buffer: false));
 
-            var rows = viewModel.Queryable.Cast<AccountingRecordsCardIndexDTO>().ToList();
+            var rows = TestHost.Rows<AccountingRecordsCardIndexDTO>(viewModel);
             Assert.Equal(new[] { 3, 4 }, rows.Select(r => r.Id));
-            var plugin = this.Plugin<AccountingRecordsCardIndexBottomPluginViewModel>();
+            var plugin = this.host.Plugin<AccountingRecordsCardIndexDTO, AccountingRecordsCardIndexBottomPluginViewModel>();
             var grid = new SelectedRows();
             grid.Ids.AddRange(rows.Select(r => r.Id));
             plugin.SelectionViewModel = grid;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using Prism.Events;
 using Prism.Ioc;
 using Sage.PL.App.Interfaces;
 using Sage.PL.App.Interfaces.Enums;
@@ -25,11 +24,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
 
         private readonly IContainerProvider host = TestHost.Start();
 
-        private static string Parameters(string uid, string account = "201", string buffer = "false", string includeBO = "true") =>
-            $"<{Form}><Uid>{uid}</Uid><Account>{account}</Account><Kind>Aktywne</Kind><PeriodFrom>2025-02</PeriodFrom><PeriodTo>2025-03</PeriodTo>" +
-            $"<Buffer>{buffer}</Buffer><IncludeBO>{includeBO}</IncludeBO><OffBalanceAccounts>false</OffBalanceAccounts><YearEndTransfer>false</YearEndTransfer></{Form}>";
-
-        private T Plugin<T>() => (T)this.host.Resolve<ICardIndexPlugin<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>>(typeof(T).Name);
+        private static string Parameters(string uid, string account = "201", bool buffer = false, bool includeBO = true) =>
+            TestHost.TurnoverParameters(Form, uid, account, "2025-02", "2025-03", buffer: buffer, includeBO: includeBO);
 
         [Fact]
         public void TheCardIndexShowsTheRowsOfItsOwnWindow()
@@ -45,14 +41,14 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
             Assert.Equal(viewModel.CurrentFilter, ((CardIndexQueryableSource)viewModel.Source).FilterString);
 
             // The window's rows: 201's last-level accounts, their February and March turnovers without the buffered record.
-            var rows = viewModel.Queryable.Cast<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>().AsEnumerable().Select(r => (r.Id, r.Account, r.DebitAmount, r.CreditAmount));
+            var rows = TestHost.Rows<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>(viewModel).Select(r => (r.Id, r.Account, r.DebitAmount, r.CreditAmount));
             Assert.Equal(new[] { (1, "201-1", 0m, 30m), (2, "201-2", 70m, 0m) }, rows);
         }
 
         [Fact]
         public void TheTopPluginShowsTheWindowsParametersAndOpensTheirForm()
         {
-            var plugin = this.host.Attach(this.Plugin<AccountingTurnoversLastAnalyticalLevelCardIndexTopPluginViewModel>());
+            var plugin = this.host.Attach(this.host.Plugin<AccountingTurnoversLastAnalyticalLevelCardIndexDTO, AccountingTurnoversLastAnalyticalLevelCardIndexTopPluginViewModel>());
             plugin.UniqueId = "L1";
 
             plugin.OpenParametersDialogCommand.Execute(null);
@@ -68,11 +64,11 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
         [Fact]
         public void TheBottomPluginSumsAllRowsAndReadsTheSelectedAccountsTurnovers()
         {
-            var plugin = this.host.Attach(this.Plugin<AccountingTurnoversLastAnalyticalLevelCardIndexBottomPluginViewModel>());
+            var plugin = this.host.Attach(this.host.Plugin<AccountingTurnoversLastAnalyticalLevelCardIndexDTO, AccountingTurnoversLastAnalyticalLevelCardIndexBottomPluginViewModel>());
             plugin.UniqueId = "L1";
             this.host.Execute(Form, "Update", Parameters("L1"));
 
-            this.host.Resolve<IEventAggregator>().GetEvent<PubSubEvent<UniqueColumnTotalSummaryChangedEvent<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>>>().Publish(
+            this.host.Publish(
                 new UniqueColumnTotalSummaryChangedEvent<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>("L1", new Dictionary<string, decimal>
                 {
                     { "DebitAmount", 70m }, { "CreditAmount", 30m }, { "TotalRowsCount", 2m }

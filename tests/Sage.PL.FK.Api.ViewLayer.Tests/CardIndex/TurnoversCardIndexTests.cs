@@ -1,10 +1,7 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using Prism.Events;
 using Prism.Ioc;
 using Sage.PL.App.Interfaces.Events;
-using Sage.PL.Common.Application.ViewModels.CardIndex;
 using Sage.PL.Common.Controls.Helpers;
 using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Metadata.API.Services;
@@ -28,9 +25,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
     {
         private readonly IContainerProvider host = TestHost.Start();
 
-        private static string Parameters(string form, string uid, string account = "201") =>
-            $"<{form}><Uid>{uid}</Uid><Account>{account}</Account><Kind>Aktywne</Kind><PeriodFrom>2025-01</PeriodFrom><PeriodTo>2025-03</PeriodTo>" +
-            $"<Buffer>false</Buffer><IncludeBO>true</IncludeBO><OffBalanceAccounts>false</OffBalanceAccounts><YearEndTransfer>false</YearEndTransfer></{form}>";
+        private static string Parameters(string form, string uid, string account = "201") => TestHost.TurnoverParameters(form, uid, account);
 
         [Fact]
         public void TheTurnoversAndPerMonthCardIndexesReloadWithTheirWindowsFilter()
@@ -52,11 +47,6 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
             Assert.Equal(perMonth.CurrentFilter, ((CardIndexQueryableSource)perMonth.Source).FilterString);
         }
 
-        /// <summary>
-        /// The rows the card index shows for its window.
-        /// </summary>
-        internal static List<T> Rows<T>(CardIndexViewModel cardIndex) => cardIndex.Queryable.Cast<T>().AsEnumerable().ToList();
-
         [Fact]
         public void TheTurnoversCardIndexShowsTheTurnoversOfItsWindowsAccounts()
         {
@@ -67,7 +57,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
 
             // 201-1: BO 10 Wn, styczeń 100 Wn, luty 30 Ma; 201-2: BO 4 Ma, luty 50 Wn, marzec 20 Wn (zapis z bufora pominięty); obroty narastająco z BO
             Assert.Equal(new[] { ("201", 170m, 30m, 10m, 4m, 180m, 34m, 146m, 0m), ("201-1", 100m, 30m, 10m, 0m, 110m, 30m, 80m, 0m), ("201-2", 70m, 0m, 0m, 4m, 70m, 4m, 66m, 0m) },
-                Rows<AccountingTurnoversTreeRow>(cardIndex).Select(r => (r.Account, r.DebitAmount, r.CreditAmount, r.DebitOpeningBalance, r.CreditOpeningBalance,
+                TestHost.Rows<AccountingTurnoversTreeRow>(cardIndex).Select(r => (r.Account, r.DebitAmount, r.CreditAmount, r.DebitOpeningBalance, r.CreditOpeningBalance,
                     r.DebitAmountYTD, r.CreditAmountYTD, r.DebitBalance, r.CreditBalance)));
         }
 
@@ -80,7 +70,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
             this.host.Execute("AccountingTurnoverPerMonthParameters", "Update", Parameters("AccountingTurnoverPerMonthParameters", "M1"));
 
             // 201 z analitykami: BO 10 Wn i 4 Ma; styczeń 100 Wn, luty 50 Wn i 30 Ma, marzec 20 Wn (zapis z bufora pominięty)
-            var rows = Rows<AccountingTurnoversPerMonthCardIndexDTO>(cardIndex);
+            var rows = TestHost.Rows<AccountingTurnoversPerMonthCardIndexDTO>(cardIndex);
             Assert.Equal(new[] { (1, 1, 100m, 0m, 110m, 4m, 106m, 0m), (2, 2, 50m, 30m, 160m, 34m, 126m, 0m), (3, 3, 20m, 0m, 180m, 34m, 146m, 0m) },
                 rows.Select(r => (r.Id, r.Period.Month, r.DebitAmount, r.CreditAmount, r.DebitAmountYTD, r.CreditAmountYTD, r.DebitBalance, r.CreditBalance)));
             Assert.All(rows, r => Assert.Equal((10m, 4m), (r.DebitOpeningBalance, r.CreditOpeningBalance)));
@@ -96,7 +86,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
         [Fact]
         public void TheTopPluginShowsTheParametersAndRepublishesTheFilterForACurrency()
         {
-            var plugin = this.host.Attach((AccountingTurnoversCardIndexTopPluginViewModel)this.host.Resolve<ICardIndexPlugin<AccountingTurnoversTreeRow>>(nameof(AccountingTurnoversCardIndexTopPluginViewModel)));
+            var plugin = this.host.Attach(this.host.Plugin<AccountingTurnoversTreeRow, AccountingTurnoversCardIndexTopPluginViewModel>());
             plugin.UniqueId = "T1";
             Assert.False(plugin.AreParametersSet);
 
@@ -123,14 +113,13 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
         [Fact]
         public void TheTopPluginOpenedFromRecordsPreselectsTheirCurrency()
         {
-            var plugin = this.host.Attach((AccountingTurnoversCardIndexTopPluginViewModel)this.host.Resolve<ICardIndexPlugin<AccountingTurnoversTreeRow>>(nameof(AccountingTurnoversCardIndexTopPluginViewModel)));
+            var plugin = this.host.Attach(this.host.Plugin<AccountingTurnoversTreeRow, AccountingTurnoversCardIndexTopPluginViewModel>());
             plugin.UniqueId = "T3";
             var manager = this.host.Resolve<IAccountingTurnoversCardIndexFilterManager>();
             manager.CreateParametersFromRecordsFor(plugin, XDocument.Parse("<AccountingRecordParameters><Account>201-2</Account><PeriodFrom>2025-02-01</PeriodFrom>" +
                 "<PeriodTo>2025-03-31</PeriodTo><Buffer>false</Buffer><EXTCurrency>EUR</EXTCurrency></AccountingRecordParameters>"));
 
-            this.host.Resolve<IEventAggregator>().GetEvent<PubSubEvent<UniqueFilterAppliedEvent<AccountingTurnoversTreeRow>>>()
-                .Publish(new UniqueFilterAppliedEvent<AccountingTurnoversTreeRow>(plugin, manager.CreateFilterStringFor(plugin)));
+            this.host.Publish(new UniqueFilterAppliedEvent<AccountingTurnoversTreeRow>(plugin, manager.CreateFilterStringFor(plugin)));
 
             Assert.Equal("EUR", plugin.AccountingTurnoversCurrency.Shortcut);
         }
@@ -138,7 +127,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
         [Fact]
         public void ThePerMonthTopPluginKeepsTheWindowsFilterForACurrency()
         {
-            var plugin = this.host.Attach((AccountingTurnoversPerMonthCardIndexTopPluginViewModel)this.host.Resolve<ICardIndexPlugin<AccountingTurnoversPerMonthCardIndexDTO>>(nameof(AccountingTurnoversPerMonthCardIndexTopPluginViewModel)));
+            var plugin = this.host.Attach(this.host.Plugin<AccountingTurnoversPerMonthCardIndexDTO, AccountingTurnoversPerMonthCardIndexTopPluginViewModel>());
             plugin.UniqueId = "M1";
             plugin.OpenParametersDialogCommand.Execute(null);
             Assert.Equal("M1", XDocument.Parse(((PopupUIService)this.host.Resolve<IPopupUIService>()).LastArgs.InitialData).Root.Element("Uid").Value);
@@ -156,15 +145,14 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
         [Fact]
         public void ThePerMonthTopPluginOpenedFromTurnoversPreselectsTheirCurrency()
         {
-            var plugin = this.host.Attach((AccountingTurnoversPerMonthCardIndexTopPluginViewModel)this.host.Resolve<ICardIndexPlugin<AccountingTurnoversPerMonthCardIndexDTO>>(nameof(AccountingTurnoversPerMonthCardIndexTopPluginViewModel)));
+            var plugin = this.host.Attach(this.host.Plugin<AccountingTurnoversPerMonthCardIndexDTO, AccountingTurnoversPerMonthCardIndexTopPluginViewModel>());
             plugin.UniqueId = "M3";
             string turnovers = Parameters("AccountingTurnoverParameters", "T3").Replace("</Buffer>", "</Buffer><EXTCurrency>USD</EXTCurrency>");
             this.host.Execute("AccountingTurnoverParameters", "Update", turnovers);
             var manager = this.host.Resolve<IAccountingTurnoversPerMonthCardIndexFilterManager>();
             manager.CreateParametersFromTurnoversFor(plugin, XDocument.Parse(turnovers), "201");
 
-            this.host.Resolve<IEventAggregator>().GetEvent<PubSubEvent<UniqueFilterAppliedEvent<AccountingTurnoversPerMonthCardIndexDTO>>>()
-                .Publish(new UniqueFilterAppliedEvent<AccountingTurnoversPerMonthCardIndexDTO>(plugin, manager.CreateFilterStringFor(plugin)));
+            this.host.Publish(new UniqueFilterAppliedEvent<AccountingTurnoversPerMonthCardIndexDTO>(plugin, manager.CreateFilterStringFor(plugin)));
 
             Assert.Equal("USD", plugin.AccountingTurnoversCurrency.Shortcut);
         }

@@ -30,15 +30,14 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
         }
 
         private static string Parameters(string form, string kind, bool buffer, bool offBalanceAccounts, string currency = "") =>
-            $"<{form}><Uid>W1</Uid><Account></Account><Kind>{kind}</Kind><PeriodFrom>2025-01</PeriodFrom><PeriodTo>2025-03</PeriodTo><Buffer>{buffer.ToString().ToLower()}</Buffer>" +
-            $"<IncludeBO>true</IncludeBO><OffBalanceAccounts>{offBalanceAccounts.ToString().ToLower()}</OffBalanceAccounts><YearEndTransfer>false</YearEndTransfer><EXTCurrency>{currency}</EXTCurrency></{form}>";
+            TestHost.TurnoverParameters(form, "W1", string.Empty, kind: kind, buffer: buffer, offBalanceAccounts: offBalanceAccounts, currency: currency);
 
         private List<AccountingTurnoversTreeRow> Turnovers(string kind = "Wszystkie", bool buffer = false, string currency = "")
         {
             var cardIndex = this.host.Attach(this.host.Resolve<AccountingTurnoversCardIndexViewModel>());
             cardIndex.UniqueId = "W1";
             this.host.Execute("AccountingTurnoverParameters", "Update", Parameters("AccountingTurnoverParameters", kind, buffer, true, currency));
-            return TurnoversCardIndexTests.Rows<AccountingTurnoversTreeRow>(cardIndex);
+            return TestHost.Rows<AccountingTurnoversTreeRow>(cardIndex);
         }
 
         private IEnumerable<string> LastLevelAccounts(string kind, bool offBalanceAccounts)
@@ -46,7 +45,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
             var cardIndex = this.host.Attach(this.host.Resolve<AccountingTurnoversLastAnalyticalLevelCardIndexViewModel>());
             cardIndex.UniqueId = "W1";
             this.host.Execute("AccountingTurnoversLastAnalyticalLevelParameters", "Update", Parameters("AccountingTurnoversLastAnalyticalLevelParameters", kind, false, offBalanceAccounts));
-            return TurnoversCardIndexTests.Rows<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>(cardIndex).Select(r => r.Account);
+            return TestHost.Rows<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>(cardIndex).Select(r => r.Account);
         }
 
         [Fact]

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Prism.Ioc;
 using Sage.PL.App.Interfaces.Events;
-using Sage.PL.App.Interfaces.Services;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
@@ -49,7 +48,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Declarations
 
             // The host's card index reloads with the filter its period dialog publishes: the current year 2025.
             viewModel.OnFilterStringChanged(filters.Single().FilterString);
-            Assert.Equal(new[] { 2 }, viewModel.Queryable.Cast<DeclarationsCardIndexDTO>().Select(d => d.Id));
+            Assert.Equal(new[] { 2 }, TestHost.Rows<DeclarationsCardIndexDTO>(viewModel).Select(d => d.Id));
         }
 
         [Fact]
@@ -69,9 +68,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Declarations
         [Fact]
         public void TheTopPluginNamesThePeriodAndMergesItIntoTheSideBarFilter()
         {
-            var plugin = (DeclarationsCardIndexTopPluginViewModel)this.host.Resolve<ICardIndexPlugin<DeclarationsCardIndexDTO>>(nameof(DeclarationsCardIndexTopPluginViewModel));
-            var signals = new EventPubSubManager(this.host.Resolve<Prism.Events.IEventAggregator>());
-            ((ICardIndexPlugin)plugin).SignalManager = signals;
+            var plugin = this.host.Attach(this.host.Plugin<DeclarationsCardIndexDTO, DeclarationsCardIndexTopPluginViewModel>());
+            var signals = plugin.SignalManager;
             var filters = this.host.Published<FilterAppliedEvent<DeclarationsCardIndexDTO>>();
             Assert.Equal("---", plugin.ActualPeriodText);
 

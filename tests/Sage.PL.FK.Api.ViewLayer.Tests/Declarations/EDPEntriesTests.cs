@@ -59,13 +59,13 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Declarations
             Assert.False(viewModel.HasEDPContext);
             Assert.Equal(SelectionStatus.ClearSelection, grid.SelectionStatus);
             Assert.Equal("[Amount] > 0", ((CardIndexQueryableSource)viewModel.Source).FilterString);
-            Assert.Equal(new[] { 1, 3 }, viewModel.Queryable.Cast<EDPEntryCardIndexDTO>().Select(e => e.Id));
+            Assert.Equal(new[] { 1, 3 }, TestHost.Rows<EDPEntryCardIndexDTO>(viewModel).Select(e => e.Id));
         }
 
         [Fact]
         public void TheBottomPluginSumsAllAndTheSelectedEntries()
         {
-            var plugin = (EDPEntriesCardIndexBottomPluginViewModel)this.host.Resolve<ICardIndexPlugin<EDPEntryCardIndexDTO>>(nameof(EDPEntriesCardIndexBottomPluginViewModel));
+            var plugin = this.host.Plugin<EDPEntryCardIndexDTO, EDPEntriesCardIndexBottomPluginViewModel>();
             var grid = new SelectedRows { Ids = { 1, 2, 3 } };
             plugin.SelectionViewModel = grid;
             plugin.IgnoreRefreshing = false;

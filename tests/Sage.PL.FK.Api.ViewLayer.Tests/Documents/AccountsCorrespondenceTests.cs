@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Prism.Ioc;
-using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.ViewLayer.ViewModel;
 using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
@@ -63,11 +62,11 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Documents
                 SourceAccounts = dialog.FromAccountsCheckedText, TargetAccounts = dialog.ToAccountsCheckedText
             };
             cardIndex.SetParams(new Dictionary<string, object> { { "Parameters", parameters } });
-            Assert.Equal(new[] { (1, 100m, 100m, 0m), (2, 50m, 30m, 20m), (3, 20m, 0m, 20m) }, Rows(cardIndex).Select(r => (r.Id, r.DebitAmount4, r.DebitAmount5, r.DebitDifference)));
+            Assert.Equal(new[] { (1, 100m, 100m, 0m), (2, 50m, 30m, 20m), (3, 20m, 0m, 20m) }, TestHost.Rows<AccountsCorrespondenceCardIndexDTO>(cardIndex).Select(r => (r.Id, r.DebitAmount4, r.DebitAmount5, r.DebitDifference)));
 
             parameters.ShowDocumentsWithDifference = 1;
             cardIndex.SetParams(new Dictionary<string, object> { { "Parameters", parameters } });
-            Assert.Equal(new[] { 2, 3 }, Rows(cardIndex).Select(r => r.Id));
+            Assert.Equal(new[] { 2, 3 }, TestHost.Rows<AccountsCorrespondenceCardIndexDTO>(cardIndex).Select(r => r.Id));
 
             // Opened again, the dialog shows the parameters in force.
             var reopened = this.host.Resolve<AccountsCorrespondenceParametersViewModel>();
@@ -80,7 +79,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Documents
         [Fact]
         public void TheTopPluginShowsTheParametersAndRaisesItsEvents()
         {
-            var plugin = (AccountsCorrespondenceCardIndexTopPluginViewModel)this.host.Resolve<ICardIndexPlugin<AccountsCorrespondenceCardIndexDTO>>(nameof(AccountsCorrespondenceCardIndexTopPluginViewModel));
+            var plugin = this.host.Plugin<AccountsCorrespondenceCardIndexDTO, AccountsCorrespondenceCardIndexTopPluginViewModel>();
             int opened = 0;
             bool? difference = null;
             plugin.OpenParametersRequested += (s, e) => opened++;
@@ -93,7 +92,5 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Documents
             Assert.Equal(("od 2025-01 do 2025-05", "PK; FZ; FS; [...]", "401,402", "501"), (plugin.ActualPeriodText, plugin.ActualDocumentsTypeText, plugin.FromAccountsText, plugin.ToAccountsText));
             Assert.Equal((1, true), (opened, difference));
         }
-
-        private static List<AccountsCorrespondenceCardIndexDTO> Rows(AccountsCorrespondenceCardIndexViewModel cardIndex) => cardIndex.Queryable.Cast<AccountsCorrespondenceCardIndexDTO>().ToList();
     }
 }

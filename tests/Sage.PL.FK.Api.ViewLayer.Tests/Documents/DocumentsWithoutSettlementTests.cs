@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Prism.Ioc;
-using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.ViewLayer.ViewModel;
 using Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins;
@@ -51,13 +50,13 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Documents
             Assert.IsType<DocumentsWithoutSettlementCardIndexTopPluginViewModel>(cardIndex.TopPlugin);
             var parameters = new DocumentsWithoutSettlementParameters { PeriodFrom = new DateTime(2025, 1, 1), PeriodTo = new DateTime(2025, 5, 31), DocumentTypes = dialog.DocumentTypesSelection };
             cardIndex.SetParams(new Dictionary<string, object> { { "Parameters", parameters } });
-            var rows = cardIndex.Queryable.Cast<DocumentsWithoutSettlementCardIndexDTO>().ToList();
+            var rows = TestHost.Rows<DocumentsWithoutSettlementCardIndexDTO>(cardIndex);
             Assert.Equal(new[] { "FZ 2/2025 202-1-15", "FZ 5/2025 201-1" }, rows.Select(r => r.DocumentNumber + " " + r.Account));
             Assert.Equal(new[] { 202, 1, 15, 0, 0, 0 }, new[] { rows[0].Sort0, rows[0].Sort1, rows[0].Sort2, rows[0].Sort3, rows[0].Sort4, rows[0].Sort5 });
 
             parameters.WithBuffer = true;
             cardIndex.SetParams(new Dictionary<string, object> { { "Parameters", parameters } });
-            Assert.Equal(new[] { 2, 3, 5 }, cardIndex.Queryable.Cast<DocumentsWithoutSettlementCardIndexDTO>().Select(r => int.Parse(r.DocumentNumber.Substring(3, 1))));
+            Assert.Equal(new[] { 2, 3, 5 }, TestHost.Rows<DocumentsWithoutSettlementCardIndexDTO>(cardIndex).Select(r => int.Parse(r.DocumentNumber.Substring(3, 1))));
         }
 
         [Fact]
@@ -71,7 +70,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Documents
         [Fact]
         public void TheTopPluginShowsTheParametersAndAsksForTheDialog()
         {
-            var plugin = (DocumentsWithoutSettlementCardIndexTopPluginViewModel)this.host.Resolve<ICardIndexPlugin<DocumentsWithoutSettlementCardIndexDTO>>(nameof(DocumentsWithoutSettlementCardIndexTopPluginViewModel));
+            var plugin = this.host.Plugin<DocumentsWithoutSettlementCardIndexDTO, DocumentsWithoutSettlementCardIndexTopPluginViewModel>();
             int opened = 0;
             plugin.OpenParametersRequested += (s, e) => opened++;
 

@@ -20,7 +20,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Documents
     {
         private readonly IContainerProvider host = TestHost.Start(DocumentsData.Data());
 
-        private List<OpeningTurnoversCardIndexDTO> Rows() => this.host.Resolve<OpeningTurnoversCardIndexViewModel>().Queryable.Cast<OpeningTurnoversCardIndexDTO>().ToList();
+        private List<OpeningTurnoversCardIndexDTO> Rows() => TestHost.Rows<OpeningTurnoversCardIndexDTO>(this.host.Resolve<OpeningTurnoversCardIndexViewModel>());
 
         [Fact]
         public void TheCardIndexShowsTheYearsOpeningBalancesAndTotalsEachAmountOnce()

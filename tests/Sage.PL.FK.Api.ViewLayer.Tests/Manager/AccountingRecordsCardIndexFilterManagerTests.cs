@@ -12,8 +12,14 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Manager
 {
     public class AccountingRecordsCardIndexFilterManagerTests
     {
-        private readonly IAccountingRecordsCardIndexFilterManager manager = TestHost.Start().Resolve<IAccountingRecordsCardIndexFilterManager>();
+        private readonly IContainerProvider host = TestHost.Start();
+        private readonly IAccountingRecordsCardIndexFilterManager manager;
         private readonly IUniqueElement uid = new UniqueElement("W1");
+
+        public AccountingRecordsCardIndexFilterManagerTests()
+        {
+            this.manager = this.host.Resolve<IAccountingRecordsCardIndexFilterManager>();
+        }
 
         private XElement Parameters() => XDocument.Parse(this.manager.GetParametersFor(this.uid)).Root;
 
@@ -57,18 +63,16 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Manager
         [Fact]
         public void StoredViewSettingsReplaceTheDefaults()
         {
-            var container = TestHost.Start();
-            container.Resolve<Sage.PL.FK.Api.Interfaces.Repositories.IAccountingRecordsCardIndexSettingsRepository>()
+            this.host.Resolve<Sage.PL.FK.Api.Interfaces.Repositories.IAccountingRecordsCardIndexSettingsRepository>()
                 .UpdateAccountingRecordParametersViewSettings(new AccountingRecordParametersViewSettings { IncludeBufferRecords = false, ShowOffsetAccounts = true });
-            var records = container.Resolve<IAccountingRecordsCardIndexFilterManager>();
 
-            records.CreateParametersFor(this.uid);
+            this.manager.CreateParametersFor(this.uid);
 
-            var p = XDocument.Parse(records.GetParametersFor(this.uid)).Root;
+            var p = this.Parameters();
             Assert.Equal("false", p.Element("Buffer").Value);
             Assert.Equal("false", p.Element("AddAmountsAccountedForFinancialResultAccount").Value);
             Assert.Equal("true", p.Element("ShowOffsetAccounts").Value);
-            Assert.Equal(1, records.GetQueryParametersFor(this.uid).First(t => t.Item1 == "showOffsetAccounts").Item2);
+            Assert.Equal(1, this.manager.GetQueryParametersFor(this.uid).First(t => t.Item1 == "showOffsetAccounts").Item2);
         }
 
         [Fact]

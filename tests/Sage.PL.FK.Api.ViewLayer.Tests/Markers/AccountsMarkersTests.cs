@@ -2,10 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using AutoMapper;
 using DevExpress.Xpf.Grid;
-using Prism.Events;
 using Prism.Ioc;
 using Sage.PL.Common.Interfaces;
-using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.Common.Metadata.API.Services;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.BusinessLayer.Enums;
@@ -82,7 +80,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Markers
             parameters.Account.Value = mask;
             parameters.ShowOnlyAssignedPositions.Value = onlyAssigned;
             var before = tree.TreeListData;
-            this.host.Resolve<IEventAggregator>().GetEvent<PubSubEvent<ParametersChangedEvent<AccountsMarkersParameters>>>().Publish(new ParametersChangedEvent<AccountsMarkersParameters>(parameters));
+            this.host.Publish(new ParametersChangedEvent<AccountsMarkersParameters>(parameters));
             return TestHost.Eventually(() => tree.TreeListData, rows => rows != before);
         }
 
@@ -114,7 +112,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Markers
             var settings = new JPK_KR_PD_Settings();
             settings.OverrideKRMarkers.Value = true;
             ((MetadataDTOGenericService)this.host.Resolve<IMetadataDTOGenericService>()).Write(settings, 2);
-            this.host.Resolve<IEventAggregator>().GetEvent<PubSubEvent<JpkKrPdSettingsChangedEvent>>().Publish(new JpkKrPdSettingsChangedEvent());
+            this.host.Publish(new JpkKrPdSettingsChangedEvent());
 
             Assert.Equal((true, "KR_FULL", "Bilans"), (tree.IsOverrideKRMarkersEnabled, tree.UnitType, tree.BalanceArrangementName));
         }
@@ -195,7 +193,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Markers
         [Fact]
         public void TheTopPluginShowsTheFormsMaskAndFlagCountsTheFlagChangeAndOpensTheForm()
         {
-            var plugin = this.host.Attach((AccountsMarkersCardIndexTopPluginViewModel)this.host.Resolve<ICardIndexPlugin<AccountsMarkersTreeRow>>(nameof(AccountsMarkersCardIndexTopPluginViewModel)));
+            var plugin = this.host.Attach(this.host.Plugin<AccountsMarkersTreeRow, AccountsMarkersCardIndexTopPluginViewModel>());
             var telemetry = (TelemetryService)this.host.Resolve<ITelemetryService>();
             string mask = string.Join(";", Enumerable.Repeat("201-1", 8));
 

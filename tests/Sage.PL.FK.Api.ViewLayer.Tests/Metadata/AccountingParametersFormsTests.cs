@@ -23,13 +23,10 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Metadata
         private readonly IContainerProvider host = TestHost.Start();
 
         private static string Records(string account = "201", string from = "2025-01-01", string to = "2025-03-31", string amountFrom = "0", string amountTo = "0") =>
-            $"<AccountingRecordParameters><Uid>W1</Uid><Account>{account}</Account><Date>Datą okresu</Date><PeriodFrom>{from}</PeriodFrom><PeriodTo>{to}</PeriodTo>" +
-            $"<AmountFrom>{amountFrom}</AmountFrom><AmountTo>{amountTo}</AmountTo><Buffer>false</Buffer><AddAmountsAccountedForFinancialResultAccount>true</AddAmountsAccountedForFinancialResultAccount>" +
-            "<ShowComponentsBO>true</ShowComponentsBO><ShowOffsetAccounts>false</ShowOffsetAccounts><ShowRecordFeatures>false</ShowRecordFeatures></AccountingRecordParameters>";
+            TestHost.RecordParameters("W1", account, buffer: false, financialResult: true, componentsBO: true, offsetAccounts: false, from, to, amountFrom, amountTo);
 
         private static string Turnovers(string form, string account = "201", string from = "2025-01", string to = "2025-03") =>
-            $"<{form}><Uid>T1</Uid><Account>{account}</Account><Kind>Aktywne</Kind><PeriodFrom>{from}</PeriodFrom><PeriodTo>{to}</PeriodTo>" +
-            $"<Buffer>false</Buffer><IncludeBO>true</IncludeBO><OffBalanceAccounts>false</OffBalanceAccounts><YearEndTransfer>false</YearEndTransfer><EXTCurrency>EUR</EXTCurrency></{form}>";
+            TestHost.TurnoverParameters(form, "T1", account, from, to, currency: "EUR");
 
         private static Dictionary<string, IList<string>> Errors(OperationResult result, string form) =>
             result.Errors.ToDictionary(e => e.Key.Replace("/" + form + "/", string.Empty), e => e.Value);

@@ -4,7 +4,6 @@ using System.Threading;
 using AutoMapper;
 using DevExpress.Xpf.Grid;
 using Prism.Ioc;
-using Sage.PL.Common.Interfaces.CardIndex;
 using Sage.PL.FK.Api.BusinessLayer.Entities;
 using Sage.PL.FK.Api.Interfaces.Factories;
 using Sage.PL.FK.Api.Interfaces.Repositories;
@@ -45,7 +44,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
         /// </summary>
         private List<AccountingTurnoversTreeRow> Load(string account = "201;401", bool offBalanceAccounts = true)
         {
-            this.plugin = (AccountingTurnoversCardIndexTopPluginViewModel)this.host.Resolve<ICardIndexPlugin<AccountingTurnoversTreeRow>>(nameof(AccountingTurnoversCardIndexTopPluginViewModel));
+            this.plugin = this.host.Plugin<AccountingTurnoversTreeRow, AccountingTurnoversCardIndexTopPluginViewModel>();
             this.tree = (AccountingTurnoversTreeViewModel)this.host.Resolve<IAccountingTurnoversTreeViewModel>();
             this.tree.UniqueId = "TREE";
             this.tree.TopPlugin = this.plugin;
@@ -58,8 +57,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
 
             this.plugin.OpenParametersDialogCommand.Execute(null);
             this.host.Execute("AccountingTurnoverParameters", "Update",
-                $"<AccountingTurnoverParameters><Uid>{this.plugin.UniqueId}</Uid><Account>{account}</Account><Kind>Aktywne</Kind><PeriodFrom>2025-02</PeriodFrom><PeriodTo>2025-03</PeriodTo>" +
-                $"<Buffer>false</Buffer><IncludeBO>true</IncludeBO><OffBalanceAccounts>{offBalanceAccounts.ToString().ToLower()}</OffBalanceAccounts><YearEndTransfer>false</YearEndTransfer></AccountingTurnoverParameters>");
+                TestHost.TurnoverParameters("AccountingTurnoverParameters", this.plugin.UniqueId, account, "2025-02", "2025-03", offBalanceAccounts: offBalanceAccounts));
             return TestHost.Eventually(() => this.tree.TreeListData, rows => rows != null);
         }
 
