@@ -27,7 +27,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Helpers
 		{
 			// A missing layout must come back as an empty string, which gives a zero-length stream
 			// and leaves the grid's current layout unchanged.
-			var stream = new MemoryStream(Encoding.ASCII.GetBytes(loader(viewName, grid.Name)));
+			var stream = new MemoryStream(Encoding.UTF8.GetBytes(loader(viewName, grid.Name)));
 			if (stream != null && stream.Length > 0)
 				grid.RestoreLayoutFromStream(stream);
 		}
