@@ -23,8 +23,10 @@ namespace Sage.PL.FK.Api.ViewLayer.Helpers
         {
             // Enter on a row with children toggles its expansion and marks the key handled, so the
             // row is not picked; on a leaf row or a non-tree view the key is left alone.
-            var tree = (DevExpress.Xpf.Grid.TreeListView)GetGridControl()?.View;
-            var node = tree?.GetNodeByRowHandle(tree.GetSelectedRows().First().RowHandle);
+            var tree = GetGridControl()?.View as DevExpress.Xpf.Grid.TreeListView;
+            var rows = tree?.GetSelectedRows();
+            if (rows == null || !rows.Any()) return;
+            var node = tree.GetNodeByRowHandle(rows.First().RowHandle);
             if (node?.HasChildren != true) return;
             node.IsExpanded = !node.IsExpanded;
             e.Handled = true;
