@@ -172,7 +172,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Metadata.Services
             var accounts = operationArgs.Data.GetXDocument()
                 .Descendants("Account")
                 .FirstOrDefault()?
-                .Value.Split(';').ToList();
+                .Value.Split(';').Select(x => x.Trim()).ToList();
 
             // When any entry goes beyond the declared level of 6, only those entries are reported
             // and the existence check is skipped.
@@ -188,7 +188,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Metadata.Services
 
             // Empty entries, from trailing separators or from a pattern reduced to nothing, are
             // skipped instead of being reported as missing accounts.
-            var result = accounts.Where(account => !string.IsNullOrEmpty(account))
+            var result = accounts.Where(account => !string.IsNullOrEmpty(account) && !IsItAMask(account))
                 .Where(account => !_accountsPlanRepository.CheckIfAccountExistInSpecificYear(_dateProvider.GetCurrentYearId(), account)).
                 ToList();
 
@@ -199,7 +199,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Metadata.Services
             var accounts = operationArgs.Data.GetXDocument()
                 .Descendants("Account")
                 .FirstOrDefault()?
-                .Value.Split(';').ToList();
+                .Value.Split(';').Select(x => x.Trim()).ToList();
 
             // Only entries with a wildcard are checked here; plain accounts are handled by
             // GetListOfNonExistsAccount.
@@ -281,8 +281,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Metadata.Services
                     }).ContinueWith(x =>
                     {
                         Dictionary<string, object> changed = new Dictionary<string, object>();
-                        // Entries are joined with "; "; the validators split on ';' alone, so each
-                        // entry after the first keeps a leading space when validated.
+                        // Entries are joined with "; "; the validators trim each entry after
+                        // splitting on ';'.
                         var text = string.Join("; ", list);
                         if (text != null)
                         {
