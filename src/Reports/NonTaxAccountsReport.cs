@@ -479,9 +479,9 @@ namespace Sage.PL.FK.Api.ViewLayer.Reports
             };
             totalRow.Cells.Add(footerTotalColumn);
 
-            // With Running set to Report the summary keeps accumulating across groups instead of
-            // restarting at each Kind. The sumSum values below follow that range.
-            XRSummary debitBalanceTotal = new XRSummary() { Running = SummaryRunning.Report };
+            // With Running set to Group the summary restarts at each Kind instead of accumulating
+            // across groups. The sumSum values below follow that range.
+            XRSummary debitBalanceTotal = new XRSummary() { Running = SummaryRunning.Group };
 
             XRTableCell totalDebitBalanceColumn = new XRTableCell()
             {
@@ -498,7 +498,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Reports
                 Summary = debitBalanceTotal
             };
             totalRow.Cells.Add(totalDebitBalanceColumn);
-            XRSummary creditBalanceTotal = new XRSummary() { Running = SummaryRunning.Report };
+            XRSummary creditBalanceTotal = new XRSummary() { Running = SummaryRunning.Group };
 
             XRTableCell totalCreditBalanceColumn = new XRTableCell()
             {

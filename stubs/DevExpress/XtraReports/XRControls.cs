@@ -14,6 +14,7 @@ namespace DevExpress.XtraReports.UI
     public enum SummaryRunning
     {
         None,
+        Group,
         Report
     }
 
