@@ -221,8 +221,9 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Export
 				catch (Exception ex)
 				{
 					Trace.WriteLine(ex.Message);
-					// A failed PDF export is only traced. The user gets no error message, and
+					// A failed PDF export is traced and reported to the user, and
 					// returning skips the open prompt.
+					showMessageService.ShowError($"Eksport danych do PDF nie powiódł się.\n{ex.Message}");
 					return;
 				}
 				finally
