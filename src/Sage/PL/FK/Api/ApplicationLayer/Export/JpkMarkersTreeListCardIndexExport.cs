@@ -221,6 +221,8 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Export
                 catch (Exception exc)
                 {
                     Trace.WriteLine(exc.Message);
+
+                    showMessageService.ShowError("Eksport danych do PDF nie powiódł się.\n" + exc.Message, null);
                 }
                 finally
                 {
