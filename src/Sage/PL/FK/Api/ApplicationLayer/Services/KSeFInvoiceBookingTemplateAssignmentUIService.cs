@@ -199,7 +199,7 @@ namespace Sage.PL.FK.Api.ApplicationLayer.Services
                     item.AccountNo = string.IsNullOrEmpty(template.Name) ? template.DocumentType + " " + template.Description : template.Name;
                     item.ExtendedAttributes = new ExAttribute[]{
                         new ExAttribute { Name = "MarkerId", Value = template.Marker },
-                        new ExAttribute { Name = "MarkerName", Value = markers.FirstOrDefault(m => m.Id == int.Parse(template.Marker))?.Name}
+                        new ExAttribute { Name = "MarkerName", Value = int.TryParse(template.Marker, out var markerId) ? markers.FirstOrDefault(m => m.Id == markerId)?.Name : null}
                     };
                     return item;
                 }).ToList();
