@@ -463,20 +463,21 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
                     dict.AccountNo = string.IsNullOrEmpty(template.Name)
                         ? template.DocumentType + " " + template.Description
                         : template.Name;
+                    int markerId;
+                    bool hasMarkerId = int.TryParse(template.Marker, out markerId);
                     dict.ExtendedAttributes = new[]
                     {
                         new ExAttribute
                         {
-                            // int.Parse below throws when Marker is not a whole number, which
-                            // stops the whole template list from loading. A null Marker throws as
-                            // well.
+                            // MarkerName below stays empty when Marker is not a whole number or
+                            // is null.
                             Name = "MarkerId",
                             Value = template.Marker
                         },
                         new ExAttribute
                         {
                             Name = "MarkerName",
-                            Value = markers.FirstOrDefault(m => m.Id == int.Parse(template.Marker))?.Name
+                            Value = hasMarkerId ? markers.FirstOrDefault(m => m.Id == markerId)?.Name : null
                         }
                     };
 
