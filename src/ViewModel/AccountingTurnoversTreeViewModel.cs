@@ -335,7 +335,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         {
             // Rows are updated in place. BalancesChanged is raised because the list reference
             // stays the same and TreeListDataChanged would not fire.
-            foreach (var item in TreeListData) 
+            foreach (var item in TreeListData ?? Enumerable.Empty<AccountingTurnoversTreeRow>()) 
             {
                 item.DisplayMode = @event.DisplayMode;
             }
