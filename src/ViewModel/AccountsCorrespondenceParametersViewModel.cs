@@ -197,7 +197,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             // The baseline is retaken after loading saved parameters, so cancelling a drop-down
             // returns to the loaded selection and not to the defaults.
             _originalDocumentsTypeSelections = DocumentsTypesSource.Select(x => x.IsSelected).ToArray();
-            DocumentTypesSelectionText = CropText(documentTypesSelectionText);
+            DocumentTypesSelectionText = documentTypesSelectionText == null ? BuildDocumentTypesSelectionText() : CropText(documentTypesSelectionText);
 
             SetSelections(fromAccountsCheckedText, FromAccountsSource, true);
             _originalFromAccountsSelections = FromAccountsSource.Select(x => x.IsSelected).ToArray();
