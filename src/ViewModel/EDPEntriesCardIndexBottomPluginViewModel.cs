@@ -256,12 +256,14 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
                 AllCount = edpEntryRepository.ReadRegistriesCountFor(subquery);
             }, cancellationToken);
 
-            // Unlike the selection refresh, nothing checks for cancellation after the read, so an
-            // older total can still overwrite a newer one.
+            // As in the selection refresh, a result read after a newer refresh has started is
+            // dropped.
             Task.Run(() =>
             {
                 var data = edpEntryRepository.ReadSummaryFor(subquery);
 
+                if (cancellationToken.IsCancellationRequested)
+                    return;
                 AllNetValue = data.NetValue.ToString("N");
                 AllDocumentValue = data.DocumentValue.ToString("N");
                 AllAutomaticValue = data.AutomaticValue.ToString("N");
