@@ -109,7 +109,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         private void InitializeComponent()
         {
             LastUsedCategory = RestoreLastUsedCategorySettings();
-            categoryId = LastUsedCategory;
+            CategoryId = LastUsedCategory;
         }
 
         private void GetCategoryData()
