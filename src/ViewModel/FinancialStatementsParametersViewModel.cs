@@ -49,8 +49,8 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
 
             InitializeCommands();
             // Arrangements load here, before any caller can use SetParameters, so the name lookup
-            // there has a populated list. Any handler attached to ErrorOccurred after construction
-            // misses a failure raised during this load.
+            // there has a populated list. A failure raised during this load is held and reported
+            // to the first handler attached to ErrorOccurred after construction.
             LoadAccountingArrangements();
         }
 
@@ -165,7 +165,23 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         public Action<bool> CloseDialogAction { get; set; }
 
         // Events
-        public event EventHandler<MessageEventArgs> ErrorOccurred;
+        private EventHandler<MessageEventArgs> _errorOccurred;
+        private MessageEventArgs _pendingLoadError;
+
+        public event EventHandler<MessageEventArgs> ErrorOccurred
+        {
+            add
+            {
+                _errorOccurred += value;
+                if (_pendingLoadError != null && value != null)
+                {
+                    var pending = _pendingLoadError;
+                    _pendingLoadError = null;
+                    value(this, pending);
+                }
+            }
+            remove { _errorOccurred -= value; }
+        }
 
         // Methods
         public void SetParameters(FinancialStatementsParameters parameters)
@@ -254,9 +270,14 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             }
             catch (Exception ex)
             {
-                // The error list is null here, unlike in ShowValidationError, so only the text
-                // carries the cause.
-                ErrorOccurred?.Invoke(this, new MessageEventArgs("Błąd podczas ładowania sprawozdań finansowych: " + ex.Message, null));
+                // No handler is attached yet during construction, so the error is held for the
+                // first one. As in ShowValidationError, the text is also an error-level message,
+                // since the view shows only the message list.
+                string message = "Błąd podczas ładowania sprawozdań finansowych: " + ex.Message;
+                _pendingLoadError = new MessageEventArgs(message, new List<Common.Metadata.API.DTO.DataFieldMessage>
+                {
+                    new Common.Metadata.API.DTO.DataFieldMessage(message, "", Common.Metadata.API.DTO.MessageSeverity.Error)
+                });
             }
         }
 
@@ -301,7 +322,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             }
             catch (Exception ex)
             {
-                ErrorOccurred?.Invoke(this, new MessageEventArgs("Błąd podczas zapisywania: " + ex.Message, null));
+                _errorOccurred?.Invoke(this, new MessageEventArgs("Błąd podczas zapisywania: " + ex.Message, null));
             }
         }
 
@@ -330,7 +351,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             {
                 new Common.Metadata.API.DTO.DataFieldMessage(message, "", Common.Metadata.API.DTO.MessageSeverity.Error)
             };
-            ErrorOccurred?.Invoke(this, new MessageEventArgs("Wystąpiły błędy", errors));
+            _errorOccurred?.Invoke(this, new MessageEventArgs("Wystąpiły błędy", errors));
         }
     }
 }
