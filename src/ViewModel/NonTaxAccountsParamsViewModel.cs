@@ -789,6 +789,9 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         }
 
 
+        private Task refreshTask = Task.FromResult(0);
+        private volatile int refreshVersion;
+
         /// <summary>
         /// Every flag or period change leads here. The virtual settings are rewritten, then
         /// balances are read again for all rows that share an account number.
@@ -798,11 +801,19 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             WaitIndicatorText = calculatingBalancesText;
             ShowWaitIndicator = true;
 
-            Task.Run(() =>
+            int version = ++refreshVersion;
+            List<NonTaxAccountDTO> snapshot = Accounts.ToList();
+
+            refreshTask = refreshTask.ContinueWith(t =>
             {
+                if (version != refreshVersion)
+                {
+                    return;
+                }
+
                 NonTaxAccountsSettings settings = new NonTaxAccountsSettings();
                 settings.Accounts = new List<NonTaxAccountDTO>();
-                Accounts.ToList().ForEach(x =>
+                snapshot.ForEach(x =>
                 {
                     settings.Accounts.Add(x);
                 });
@@ -815,7 +826,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
 
                     nonTaxAccountsRepository.ReadVirtualAccounts(yearId, IncludeBuffer, IncludeFinancialResults, Accumulated, PeriodDate, loginService.CurrentUser.Id).ToList().ForEach(x =>
                     {
-                        Accounts.Where(y => y.Account == x.Account).ToList().ForEach(z =>
+                        snapshot.Where(y => y.Account == x.Account).ToList().ForEach(z =>
                         {
                             z.DebitBalance = x.DebitBalance;
                             z.CreditBalance = x.CreditBalance;
@@ -825,7 +836,15 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
                     CalculateSummaries();
                     SetValidationFlags();
                 }
-            }).ContinueWith(p => ShowWaitIndicator = false);
+            }, TaskScheduler.Default);
+
+            refreshTask.ContinueWith(p =>
+            {
+                if (version == refreshVersion)
+                {
+                    ShowWaitIndicator = false;
+                }
+            });
         }
 
         /// <summary>
