@@ -580,9 +580,8 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
                 return;
             }
 
-            // Cancelling only stops a task that has not started yet. The running delegate never
-            // checks the token, so an older calculation can still finish after a newer one and
-            // overwrite its balances.
+            // Cancelling stops a task that has not started yet. The running delegate checks the
+            // token after calculating, so an older calculation does not overwrite newer balances.
             refreshTotalSummaryAndBalancesCancellationToken?.Cancel();
             refreshTotalSummaryAndBalancesCancellationToken = new CancellationTokenSource();
             var token = refreshTotalSummaryAndBalancesCancellationToken.Token;
@@ -597,10 +596,15 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
             // the UI thread.
             Task.Run(() =>
             {
-                BalanceAllDebitAmount = accountingRecordsCardIndexBottomPluginService.CalculateBalanceAllDebitAmount(sumAllCreditAmount, sumAllDebitAmount);
-                BalanceAllCreditAmount = accountingRecordsCardIndexBottomPluginService.CalculateBalanceAllCreditAmount(sumAllCreditAmount, sumAllDebitAmount);
-                BalanceAllCurrencyDebitAmount = accountingRecordsCardIndexBottomPluginService.CalculateBalanceAllCurrencyDebitAmount(sumAllCurrencyDebitAmount, sumAllCurrencyCreditAmount);
-                BalanceAllCurrencyCreditAmount = accountingRecordsCardIndexBottomPluginService.CalculateBalanceAllCurrencyCreditAmount(sumAllCurrencyDebitAmount, sumAllCurrencyCreditAmount);
+                var balanceDebit = accountingRecordsCardIndexBottomPluginService.CalculateBalanceAllDebitAmount(sumAllCreditAmount, sumAllDebitAmount);
+                var balanceCredit = accountingRecordsCardIndexBottomPluginService.CalculateBalanceAllCreditAmount(sumAllCreditAmount, sumAllDebitAmount);
+                var balanceCurrencyDebit = accountingRecordsCardIndexBottomPluginService.CalculateBalanceAllCurrencyDebitAmount(sumAllCurrencyDebitAmount, sumAllCurrencyCreditAmount);
+                var balanceCurrencyCredit = accountingRecordsCardIndexBottomPluginService.CalculateBalanceAllCurrencyCreditAmount(sumAllCurrencyDebitAmount, sumAllCurrencyCreditAmount);
+                if (token.IsCancellationRequested) { return; }
+                BalanceAllDebitAmount = balanceDebit;
+                BalanceAllCreditAmount = balanceCredit;
+                BalanceAllCurrencyDebitAmount = balanceCurrencyDebit;
+                BalanceAllCurrencyCreditAmount = balanceCurrencyCredit;
             }, token);
         }
 
