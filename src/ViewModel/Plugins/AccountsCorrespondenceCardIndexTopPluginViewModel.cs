@@ -100,9 +100,11 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
             }
         }
 
+        private readonly Guid _guid = Guid.NewGuid();
+
         public Guid Guid
         {
-            get { return Guid.NewGuid(); }
+            get { return _guid; }
         }
 
         public decimal SortIndex
