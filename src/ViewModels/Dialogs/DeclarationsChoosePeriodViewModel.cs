@@ -31,8 +31,9 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModels.Dialogs
         {
             this.years = this.periodRepository.ReadAllFinancialYears().Reverse();
             this.FinancialYears = this.years;
-            // Throws when the current year id matches no financial year.
-            this.SelectedYear = this.FinancialYears.FirstOrDefault(t => t.Id == this.dateProvider.GetCurrentYearId()).Id;
+            // Falls back to the newest listed year when the current year id matches no financial year.
+            var currentYear = this.FinancialYears.FirstOrDefault(t => t.Id == this.dateProvider.GetCurrentYearId()) ?? this.FinancialYears.FirstOrDefault();
+            this.SelectedYear = currentYear != null ? (int?)currentYear.Id : null;
             this.SelectedChoice = true;
             this.AllYears = false;
         }
