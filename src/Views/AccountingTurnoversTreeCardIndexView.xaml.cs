@@ -853,13 +853,16 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
         {
             updateTimer.Stop();
 
-            // The summary is refreshed only when Arrange reports a change.
-            if (selectedNodesAggregate.Arrange(GetActiveVisibleCheckedNodes().ToArray()))
+            // The nodes, the aggregate and UpdateTotalSummary belong to the UI thread, so the
+            // recount is queued there at Background priority. The summary is refreshed only when
+            // Arrange reports a change.
+            Application.Current.Dispatcher.Invoke(() =>
             {
-                // UpdateTotalSummary has to run on the UI thread, so it is queued at Background
-                // priority.
-                Application.Current.Dispatcher.Invoke(() => treeListControl.UpdateTotalSummary(), System.Windows.Threading.DispatcherPriority.Background);
-            }
+                if (selectedNodesAggregate.Arrange(GetActiveVisibleCheckedNodes().ToArray()))
+                {
+                    treeListControl.UpdateTotalSummary();
+                }
+            }, System.Windows.Threading.DispatcherPriority.Background);
         }
 
         //Ustawienie slidera w UI pod obecny okres finansowy                
@@ -1168,6 +1171,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                 // the load fails the check above and is ignored.
                 row.IsLoading = true;
                 IsExpanding = true;
+                int expandingRowHandle = e.Node.RowHandle;
                 await Task.Run(() =>
                 {
                     // Group expansions take the same lock, so a group expansion and a manual load
@@ -1179,12 +1183,9 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                         cancelAllManualExpandingProcessTokenSource.Token.ThrowIfCancellationRequested();
 
                         int nodeRowHandle = 0;
-                        // The node belongs to the UI thread, so its row handle is read through the
-                        // dispatcher.
-                        this.GetTreeListControl().Dispatcher.Invoke(() =>
-                        {
-                            nodeRowHandle = e.Node.RowHandle;
-                        });
+                        // The node belongs to the UI thread, so its row handle is read there
+                        // before the task starts.
+                        nodeRowHandle = expandingRowHandle;
                         // Only nodes with a non-negative row handle are queried. With any other
                         // handle this block does nothing.
                         if (nodeRowHandle >= 0)
@@ -1204,7 +1205,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                             if (cancelAllManualExpandingProcessTokenSource.IsCancellationRequested)
                             {
 
-                                this.Dispatcher.Invoke(() =>
+                                this.Dispatcher.InvokeAsync(() =>
                                 {
                                     IsExpanding = false;
                                     row.IsLoading = false;
@@ -1233,7 +1234,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
 
                             // TreeListData is the bound ItemsSource, so it is changed only on the
                             // UI thread. RefreshData then turns the added rows into nodes.
-                            this.Dispatcher.Invoke(() =>
+                            this.Dispatcher.InvokeAsync(() =>
                             {
                                 _treeViewModel.TreeListData.AddRange(treeRows);
                                 treeListControl.RefreshData();
