@@ -48,6 +48,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
         private decimal _creditAmount6SelectedValue;
         private decimal _debitDifferenceSelectedValue;
         private decimal _creditDifferenceSelectedValue;
+        private int _selectionVersion;
 
         /// <summary>
         /// These strings must match both the grid column FieldName values and the element names in
@@ -197,6 +198,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
             CommonHostControl.HideInfoMessageCommand.Execute(0, sender as Control);
 
             var grid = CardIndexGrid as CardIndexGridControl;
+            _selectionVersion++;
             // All selected sums go back to zero first because CalculateSummaryAsync adds onto
             // these fields rather than assigning them.
             _creditAmount4SelectedValue = decimal.Zero;
@@ -265,6 +267,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
 
         private async System.Threading.Tasks.Task CalculateSummaryAsync(CardIndexGridControl grid, IEnumerable<int> rowHandles)
         {
+            var version = _selectionVersion;
             foreach (var rowHandle in rowHandles)
             {
                 // The synchronous GetRow is tried first, and GetRowAsync is used only when it does
@@ -272,7 +275,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                 // summing, and the sums stay as they are at that point.
                 var row = grid.GetRow(rowHandle) as ReadonlyThreadSafeProxyForObjectFromAnotherThread
                           ?? await grid.GetRowAsync(rowHandle) as ReadonlyThreadSafeProxyForObjectFromAnotherThread;
-                if (row == null)
+                // A newer selection change also ends this summing.
+                if (row == null || version != _selectionVersion)
                 {
                     return;
                 }
