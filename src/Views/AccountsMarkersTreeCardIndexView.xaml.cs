@@ -440,8 +440,6 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
             {
                 CancelAllNodeExpansions();
             }
-
-            cancelAllManualExpandingProcessTokenSource = null;
         }
 
         private void OnLayoutChanged(object sender, EventArgs args)
@@ -661,8 +659,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
             // Ctrl+N are tested on different properties.
             if ((e.SystemKey == Key.N && e.KeyboardDevice.Modifiers == ModifierKeys.Alt) || (e.KeyboardDevice.Modifiers == ModifierKeys.Control && e.Key == Key.N))
             {
-                AccountsMarkersTreeRow accountMarkerRow = GetFocusedRow() as AccountsMarkersTreeRow;
-                ShowNoteDialog(accountMarkerRow);
+                if (GetFocusedRow() is AccountsMarkersTreeRow accountMarkerRow)
+                    ShowNoteDialog(accountMarkerRow);
             }
             else if ((e.SystemKey == Key.C || e.Key == Key.C) && e.KeyboardDevice.Modifiers == ModifierKeys.Control)
             {
