@@ -338,11 +338,18 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
 
                 // The node object stored at queue time may be stale after the grid rebuilds its
                 // nodes, so it is looked up again by content on the UI thread before use.
+                TreeListNode currentNode = null;
                 await _treeListControl.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    var node = _treeListControl.View.GetNodeByContent(data.Node.Content);
-                    data.Node = node;
+                    currentNode = _treeListControl.View.GetNodeByContent(data.Node.Content);
                 }), DispatcherPriority.Background);
+
+                if (currentNode == null)
+                {
+                    handled = true;
+                    return true;
+                }
+                data.Node = currentNode;
 
                 // ExpandNode is only requested once; while the row reports IsLoading the attempt
                 // returns false and is retried instead of expanding again.
@@ -421,7 +428,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
             }
             if (expanderTask != null)
             {
-                expanderTask.Dispose();
+                if (expanderTask.IsCompleted) expanderTask.Dispose();
                 expanderTask = null;
             }
             MainCancellationToken?.Dispose();
