@@ -172,7 +172,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         /// <summary>
         /// Inicjalizuje dane asynchronicznie
         /// </summary>
-        public async void InitializeAsync()
+        public async Task InitializeAsync()
         {
             try
             {

@@ -62,13 +62,13 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
             SubscribeToEvents();
         }
 
-        private void OnViewLoaded(object sender, RoutedEventArgs e)
+        private async void OnViewLoaded(object sender, RoutedEventArgs e)
         {
             try
             {
                 treeListControl.ShowLoadingPanel = true;
                 _viewModel.ShowParametersWindow();
-                _viewModel.InitializeAsync();
+                await _viewModel.InitializeAsync();
             }
             catch (Exception ex)
             {
@@ -693,7 +693,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                         }
                         if (fromChecked)
                         {
-                            if (totalSelected > 1 && !treeListControl.GetSelectedRowHandles().Contains(node.Id))
+                            if (totalSelected > 1 && !treeListControl.GetSelectedRowHandles().Contains(node.RowHandle))
                             {
                                 treeListControl.SelectItem(node);
                                 node.IsChecked = true;
