@@ -315,10 +315,16 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                 treeListControlToApplyLayout.Loaded -= TreeListControlToApplyLayout_AfterTreeListControlBinding;
             }
 
+            if (viewModel is null)
+            {
+                TreeListControlToApplyLayout = null;
+                return;
+            }
+
             // The layout is saved only when the grid differs from the restored baseline and the
             // control was not hidden for lacking a grid. This must run before the delegates are
             // cleared below.
-            if(DoesLayoutAreEqual() == false && this.Visibility != Visibility.Hidden)
+            if(this.Visibility != Visibility.Hidden && DoesLayoutAreEqual() == false)
                 viewModel.UpdateLayoutOnClosing();
 
             // Clearing these delegates releases the view model's references back to this control
