@@ -337,11 +337,18 @@ namespace Sage.PL.FK.Api.ViewLayer.Helpers
 				// by content and the entry is retried.
 				if (data.Node.IsExpanded && data.Node.Nodes.Count == 0)
 				{
+					TreeListNode currentNode = null;
 					await _treeListControl.Dispatcher.BeginInvoke(new Action(() =>
 					{
-						data.Node = _treeListControl.View.GetNodeByContent(data.Node.Content);
+						currentNode = _treeListControl.View.GetNodeByContent(data.Node.Content);
 					}), DispatcherPriority.Background);
 
+					if (currentNode == null)
+					{
+						handled = true;
+						return handled;
+					}
+					data.Node = currentNode;
 					return false;
 				}
 
