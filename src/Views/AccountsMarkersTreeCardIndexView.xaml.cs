@@ -835,7 +835,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
 
                         if (ischecked)
                         {
-                            if (!hitInfo.InNodeCheckbox && selectedItemsCount > 1 && !GetTreeListControl().GetSelectedRowHandles().Contains(node.Id))
+                            if (!hitInfo.InNodeCheckbox && selectedItemsCount > 1 && !GetTreeListControl().GetSelectedRowHandles().Contains(node.RowHandle))
                             {
                                 GetTreeListControl().SelectItem(node);
                                 node.IsChecked = true;
