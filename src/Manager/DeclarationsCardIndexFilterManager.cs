@@ -138,7 +138,7 @@ public class DeclarationsCardIndexFilterManager : IDeclarationsCardIndexFilterMa
         if (!this.ActualFilterModel.PeriodSelected && !this.ActualFilterModel.PeriodAllYears)
         {
             this.ActualFilterModel.ClearFilterModel();
-            var finalYear = periodRepository.ReadAllFinancialYears().FirstOrDefault(t => t.Id == dateProvider.GetCurrentYearId());
+            var finalYear = periodRepository.ReadAllFinancialYears().FirstOrDefault(t => t.Id == dateProvider.GetCurrentYearId()) ?? periodRepository.ReadAllFinancialYears().LastOrDefault();
             ActualFilterModel.PeriodSelected = true;
             ActualFilterModel.PeriodBeginDate = finalYear.BeginDate;
             ActualFilterModel.PeriodEndDate = finalYear.EndDate;
