@@ -470,8 +470,8 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
                 return;
             }
 
-            // Cancelling only stops a task that has not started yet; one already running still
-            // writes its values.
+            // Cancelling stops a task that has not started yet; one already running checks the
+            // token before writing its values.
             refreshTotalSummaryAndBalancesCancellationToken?.Cancel();
             refreshTotalSummaryAndBalancesCancellationToken = new CancellationTokenSource();
             var token = refreshTotalSummaryAndBalancesCancellationToken.Token;
@@ -480,6 +480,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
             this.BalanceAllDebitAmount = this.BalanceAllCreditAmount = "Wczytywanie...";
             Task.Run(() =>
             {
+                if (token.IsCancellationRequested) { return; }
                 this.BalanceAllDebitAmount = balanceAllDebitAmount.ToString("N");
                 this.BalanceAllCreditAmount = balanceAllCreditAmount.ToString("N");
             }, token);
