@@ -253,7 +253,10 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             // The count and the sums run as two independent tasks, so either may be shown first.
             Task.Run(() =>
             {
-                AllCount = edpEntryRepository.ReadRegistriesCountFor(subquery);
+                var count = edpEntryRepository.ReadRegistriesCountFor(subquery);
+                if (cancellationToken.IsCancellationRequested)
+                    return;
+                AllCount = count;
             }, cancellationToken);
 
             // As in the selection refresh, a result read after a newer refresh has started is
