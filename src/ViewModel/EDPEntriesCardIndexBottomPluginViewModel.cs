@@ -126,10 +126,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
 
 
 
-        /// <summary>
-        /// A new value is made on every read, so two reads never compare equal.
-        /// </summary>
-        public Guid Guid => Guid.NewGuid();
+        public Guid Guid { get; } = Guid.NewGuid();
 
         public decimal SortIndex => throw new NotImplementedException();
 

@@ -414,10 +414,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
         /// cast throws, and it also throws before any grid is bound.
         /// </summary>
         public int SelectedCount => ((ISelectedRowsProvider)SelectionViewModel).SelectedRowsCount;
-        /// <summary>
-        /// A new value on every read, so it can never be used to recognise this plugin twice.
-        /// </summary>
-        public Guid Guid => Guid.NewGuid();
+        public Guid Guid { get; } = Guid.NewGuid();
         public decimal SortIndex => throw new NotImplementedException();
 
         public string ActiveFilter

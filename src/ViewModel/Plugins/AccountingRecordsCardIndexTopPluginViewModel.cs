@@ -331,11 +331,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
             set { this.selectionViewModel = value; }
         }
 
-        public Guid Guid
-        {
-            // A new Guid is returned on every read, so two reads never compare equal.
-            get { return Guid.NewGuid(); }
-        }
+        public Guid Guid { get; } = Guid.NewGuid();
 
         public decimal SortIndex
         {

@@ -355,11 +355,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
 
         #region IUniqueElement implementation
 
-        public Guid Guid
-        {
-            // A new value is produced on every read, so two reads never compare equal.
-            get { return Guid.NewGuid(); }
-        }
+        public Guid Guid { get; } = Guid.NewGuid();
 
         #endregion IUniqueElement implementation
 

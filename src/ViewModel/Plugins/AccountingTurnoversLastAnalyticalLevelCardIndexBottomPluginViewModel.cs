@@ -77,10 +77,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
             this.accountingTurnoversLastAnalyticalLevelCardIndexRepository = accountingTurnoversLastAnalyticalLevelCardIndexRepository;
         }
 
-        /// <summary>
-        /// A new value on every read, so two reads never compare equal.
-        /// </summary>
-        public Guid Guid => Guid.NewGuid();
+        public Guid Guid { get; } = Guid.NewGuid();
 
         public decimal SortIndex => throw new NotSupportedException();
 

@@ -235,11 +235,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
             }
         }
 
-        public Guid Guid
-        {
-            // A new Guid is returned on every read, so two reads never compare equal.
-            get { return Guid.NewGuid(); }
-        }
+        public Guid Guid { get; } = Guid.NewGuid();
 
         public decimal SortIndex
         {

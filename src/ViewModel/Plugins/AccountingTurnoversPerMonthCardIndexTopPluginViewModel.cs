@@ -217,7 +217,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
 
         #region ICardIndexPlugin
 
-        public Guid Guid => Guid.NewGuid();
+        public Guid Guid { get; } = Guid.NewGuid();
         public decimal SortIndex => decimal.Zero;
         public string ActiveFilter { get => activeFilter; set => activeFilter = value; }
         public PluginPlacement Placement => PluginPlacement.Left;

@@ -137,10 +137,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
 
         #region ICardIndexPlugin
 
-        /// <summary>
-        /// A new Guid is produced on every read, so two reads of this property never compare equal.
-        /// </summary>
-        public Guid Guid => Guid.NewGuid();
+        public Guid Guid { get; } = Guid.NewGuid();
         public decimal SortIndex => decimal.Zero;
         public string ActiveFilter { get; set; }
         public string DragDropTag { get; set; }

@@ -199,10 +199,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
 
         public ICardIndexGrid SelectionViewModel { get; set; }
 
-        /// <summary>
-        /// A new Guid is returned on every read, so two reads never compare equal.
-        /// </summary>
-        public Guid Guid => Guid.NewGuid();
+        public Guid Guid { get; } = Guid.NewGuid();
 
         public decimal SortIndex => 0m;
 

@@ -68,10 +68,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
             }
         }
 
-        public Guid Guid
-        {
-            get { return Guid.NewGuid(); }
-        }
+        public Guid Guid { get; } = Guid.NewGuid();
 
         public decimal SortIndex
         {
