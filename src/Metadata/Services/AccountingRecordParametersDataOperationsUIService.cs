@@ -201,12 +201,12 @@ namespace Sage.PL.FK.Api.ViewLayer.Metadata.Services
             // Over-long wildcard runs are reported here without any lookup against the chart of
             // accounts.
             nonMatchings.AddRange(accountsList.Where(x => HasMoreThanSixConsecutiveWildcards(x)).ToList());
-            // Only entries that are non-empty after the range suffix is removed are looked up, and
-            // always in the current year.
+            // Only entries that are non-empty and no mask after the range suffix is removed are
+            // looked up, and always in the current year.
             nonMatchings
                 .AddRange(accountsList.Select(x => Regex.Replace(x, regexPattern, string.Empty))
                     .ToList()
-                    .Where(account => !string.IsNullOrEmpty(account))
+                    .Where(account => !string.IsNullOrEmpty(account) && !isItAMask(account))
                     .Where(account => !accountsPlanRepository.CheckIfAccountExistInSpecificYear((int)dateProvider.GetCurrentYearId(), account)).ToList());
             return nonMatchings;
         }

@@ -176,10 +176,10 @@ namespace Sage.PL.FK.Api.ViewLayer.Metadata.Services
             }
             // This pattern removes everything from a '-' (optionally followed by one character)
             // and then '*' or '?' onward. For example, "201-*" becomes "201", so only the fixed
-            // prefix is checked for existence. Entries that reduce to empty are ignored.
+            // prefix is checked for existence. Entries that reduce to empty, and masks, are ignored.
             string pattern = "[-].?[*?].*";
             return (from account in source.Select((string x) => Regex.Replace(x, pattern, "")).ToList()
-                    where !string.IsNullOrEmpty(account)
+                    where !string.IsNullOrEmpty(account) && !isItAMask(account)
                     where !_accountsPlanRepository.CheckIfAccountExistInSpecificYear((int)_dateProvider.GetCurrentYearId(), account)
                     select account).ToList();
         }

@@ -41,7 +41,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Metadata
             Assert.Equal(new[] { "3. Kwota wskazana w polu 'Od' nie może być większa od kwoty w polu 'Do'." }, errors["AmountFrom"]);
 
             errors = Errors(this.host.Execute("AccountingRecordParameters", "Validation", Records("999;201-*;5*", "2025-04-01", "2025-03-01")), "AccountingRecordParameters");
-            Assert.Equal(new[] { "1. Podane konta: 999, 5* nie istnieją.", "2. Brak kont dla podanego wzorca: 5*." }, errors["Account"]);
+            Assert.Equal(new[] { "1. Podane konto: 999 nie istnieje.", "2. Brak kont dla podanego wzorca: 5*." }, errors["Account"]);
             Assert.Equal(new[] { "3. Data początkowa parametru 'Okres od do' nie może być późniejsza niż data końcowa." }, errors["PeriodFrom"]);
 
             Assert.Empty(this.host.Execute("AccountingRecordParameters", "Validation", Records("201;201-1;201-******")).Errors);
@@ -186,8 +186,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Metadata
         public void LastAnalyticalLevelValidationAndUpdate()
         {
             var errors = Errors(this.host.Execute("AccountingTurnoversLastAnalyticalLevelParameters", "Validation", Turnovers("AccountingTurnoversLastAnalyticalLevelParameters", "7*", "2025-02", "2025-01")), "AccountingTurnoversLastAnalyticalLevelParameters");
-            Assert.Equal(new[] { "1. Podane konto: 7* nie istnieje.", "2. Brak kont dla podanego wzorca: 7*." }, errors["Account"]);
-            Assert.Equal(new[] { "3. Początek okresu nie może być późniejszy niż koniec okresu." }, errors["PeriodFrom"]);
+            Assert.Equal(new[] { "1. Brak kont dla podanego wzorca: 7*." }, errors["Account"]);
+            Assert.Equal(new[] { "2. Początek okresu nie może być późniejszy niż koniec okresu." }, errors["PeriodFrom"]);
 
             var filters = this.host.Published<UniqueFilterAppliedEvent<AccountingTurnoversLastAnalyticalLevelCardIndexDTO>>();
             var result = this.host.Execute("AccountingTurnoversLastAnalyticalLevelParameters", "Update", Turnovers("AccountingTurnoversLastAnalyticalLevelParameters"));
