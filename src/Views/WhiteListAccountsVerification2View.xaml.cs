@@ -70,9 +70,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                 return;
             }
 
-            // ASCII matches how the layout was read back with a default StreamReader only while
-            // the layout XML stays plain ASCII; other characters would be lost.
-            using (Stream stream = new MemoryStream(Encoding.ASCII.GetBytes(defaultGridViewLayout)))
+            // UTF-8 matches how the layout was read back with a default StreamReader.
+            using (Stream stream = new MemoryStream(Encoding.UTF8.GetBytes(defaultGridViewLayout)))
             {
                 if (stream != null && stream.Length > 0L)
                 {
