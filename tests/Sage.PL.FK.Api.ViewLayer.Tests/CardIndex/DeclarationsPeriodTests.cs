@@ -43,5 +43,14 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.CardIndex
             Assert.DoesNotContain("PeriodDate", filters.Last().FilterString ?? string.Empty);
             Assert.True(this.host.Resolve<IDeclarationsCardIndexFilterManager>().ActualFilterModel.PeriodAllYears);
         }
+
+        [Fact]
+        public void WhenTheCurrentYearIsNoFinancialYearTheNewestYearIsChosen()
+        {
+            var host = TestHost.Start(TestHost.Data(currentYearId: 9));
+
+            Assert.Equal(2, host.Resolve<DeclarationsChoosePeriodViewModel>().SelectedYear);
+            Assert.Equal("([PeriodDate] >= #2025-01-01# And [PeriodDate] <= #2025-12-31# Or [PeriodDate] Is Null)", host.Resolve<IDeclarationsCardIndexFilterManager>().CreateSideBarEntryString());
+        }
     }
 }
