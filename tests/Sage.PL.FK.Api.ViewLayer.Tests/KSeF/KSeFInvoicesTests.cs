@@ -124,6 +124,18 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.KSeF
         }
 
         [Fact]
+        public async Task ATemplateWithoutAMarkerIsOfferedForTheImportAndTheAssignment()
+        {
+            this.data.BookingTemplates[0].Marker = null;
+
+            await this.Import(Invoice(1));
+            Assert.Equal(new[] { "1", "2" }, this.Offered.Select(t => t.Shortcut));
+
+            this.host.Resolve<IKSeFInvoiceBookingTemplateAssignmentUIService>().SaveSelectedTemplateForInvoices(new List<KSeFCardIndexDTO> { Row("111") });
+            Assert.Equal(new[] { "Brak wzorca", "1", "2" }, this.Offered.Select(t => t.Shortcut));
+        }
+
+        [Fact]
         public void FollowUpCallsReportTheCloudsFaults()
         {
             SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
