@@ -29,6 +29,8 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Metadata
         {
             var result = this.host.Execute("AccountsMarkersParameters", "Validation", Markers);
             Assert.Equal(new[] { "1. Podane konto: 999 nie istnieje." }, result.Errors["/AccountsMarkersParameters/Account"]);
+            // Entries joined by "; " as the chart picker joins them, and a mask without a dash, are no missing accounts.
+            Assert.Empty(this.host.Execute("AccountsMarkersParameters", "Validation", Markers.Replace("201;999", "201; 201-1; 20?")).Errors);
 
             var changed = this.host.Published<ParametersChangedEvent<AccountsMarkersParameters>>();
             result = this.host.Execute("AccountsMarkersParameters", "Update", Markers);
