@@ -104,6 +104,11 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Declarations
             var pageView = ((TelemetryService)this.host.Resolve<ITelemetryService>()).PageViews.Single();
             Assert.Equal(("Dodawanie wpisu EDP", "Dochód estońskiego CIT"), (pageView.Key, pageView.Value["Category"]));
             Assert.Equal(31, this.host.Resolve<EDPEntriesSetCategoryViewModel>().LastUsedCategory);
+
+            // A remembered tax advance payment category opens with its declaration field.
+            dialog.SaveLastUsedCategorySettings((int)EDPCategory.TaxAdvancePayment);
+            var next = this.host.Resolve<EDPEntriesSetCategoryViewModel>();
+            Assert.Equal(((int)EDPCategory.TaxAdvancePayment, true), (next.CategoryId, next.IsDeclarationCategory));
         }
 
         [Fact]
