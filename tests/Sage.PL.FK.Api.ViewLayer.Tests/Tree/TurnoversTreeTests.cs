@@ -97,6 +97,19 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
         }
 
         [Fact]
+        public void TheBalanceModeMayChangeBeforeTheTreesFirstLoad()
+        {
+            var plugin = this.host.Plugin<AccountingTurnoversTreeRow, AccountingTurnoversCardIndexTopPluginViewModel>();
+            var tree = (AccountingTurnoversTreeViewModel)this.host.Resolve<IAccountingTurnoversTreeViewModel>();
+            tree.TopPlugin = plugin;
+            this.host.Attach(tree);
+
+            plugin.SelectedBalanceDisplayMode = BalanceDisplayMode.OneSided;
+
+            Assert.Null(tree.TreeListData);
+        }
+
+        [Fact]
         public void ANodeExpandsToTheChildrenOfItsAccountWithNewIds()
         {
             var rows = this.Load();
