@@ -59,7 +59,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
         private string uidSensivity = string.Empty;
 
         bool OpenFromTurnovers;
-        XDocument xDocumentExtensions;
+        XDocument parametersDocument;
         private string filterStringBase;
 
         public AccountingRecordsCardIndexTopPluginViewModel(
@@ -106,25 +106,25 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
                 // The parameter document is cached on first use. It is re-read only when no
                 // external currency is set, or when the EXTCurrency in the new parameters differs
                 // from the current external currency.
-                if ((object)xDocumentExtensions == null)
+                if ((object)parametersDocument == null)
                 {
-                    xDocumentExtensions = this.filterModelManager.GetParametersFor(obj).GetXDocument();
+                    parametersDocument = this.filterModelManager.GetParametersFor(obj).GetXDocument();
                 }
                 else
                 {
                     if ((object)ExtAccountingRecordsCurrency != null && filterModelManager.GetParametersFor(obj).GetXDocument().Root.Element("EXTCurrency") != null
                         && !ExtAccountingRecordsCurrency.Shortcut.Equals(filterModelManager.GetParametersFor(obj).GetXDocument().Root.Element("EXTCurrency").Value))
                     {
-                        xDocumentExtensions = filterModelManager.GetParametersFor(obj).GetXDocument();
+                        parametersDocument = filterModelManager.GetParametersFor(obj).GetXDocument();
                     }
                     if ((object)ExtAccountingRecordsCurrency == null)
                     {
-                        xDocumentExtensions = this.filterModelManager.GetParametersFor(obj).GetXDocument();
+                        parametersDocument = this.filterModelManager.GetParametersFor(obj).GetXDocument();
                     }
                 }
             }
 
-            OpenFromTurnovers = SetOpenFromTurnovers(xDocumentExtensions);
+            OpenFromTurnovers = SetOpenFromTurnovers(parametersDocument);
             this.filterStringBase = obj.FilterString;
             // This has to run after filterStringBase is set and before a currency is chosen,
             // because it can set ExtAccountingRecordsCurrency and reset OpenFromTurnovers.
@@ -279,8 +279,8 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
                     return string.Empty;
                 }
 
-                bool buf = bool.Parse(filterValues.GetXDocument().Root.Element("ShowComponentsBO").Value.ToString());
-                return String.Format("{0}", buf ? "tak" : "nie");
+                bool showComponentsBO = bool.Parse(filterValues.GetXDocument().Root.Element("ShowComponentsBO").Value.ToString());
+                return String.Format("{0}", showComponentsBO ? "tak" : "nie");
             }
         }
 
@@ -295,8 +295,8 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
                     return string.Empty;
                 }
 
-                bool buf = bool.Parse(filterValues.GetXDocument().Root.Element("ShowOffsetAccounts").Value.ToString());
-                return String.Format("{0}", buf ? "tak" : "nie");
+                bool showOffsetAccounts = bool.Parse(filterValues.GetXDocument().Root.Element("ShowOffsetAccounts").Value.ToString());
+                return String.Format("{0}", showOffsetAccounts ? "tak" : "nie");
             }
         }
 
@@ -311,8 +311,8 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
                     return string.Empty;
                 }
 
-                bool buf = bool.Parse(filterValues.GetXDocument().Root.Element("ShowRecordFeatures").Value.ToString());
-                return String.Format("{0}", buf ? "tak" : "nie");
+                bool showRecordFeatures = bool.Parse(filterValues.GetXDocument().Root.Element("ShowRecordFeatures").Value.ToString());
+                return String.Format("{0}", showRecordFeatures ? "tak" : "nie");
             }
         }
 

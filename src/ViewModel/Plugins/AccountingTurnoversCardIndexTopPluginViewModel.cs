@@ -144,7 +144,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
 
         #region Signal handlers
 
-        XDocument xDocumentExtensions;
+        XDocument parametersDocument;
         private bool OpenFromRecords;
         private void OnFilterApplied(UniqueFilterAppliedEvent<AccountingTurnoversTreeRow> obj)
         {
@@ -159,21 +159,21 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
                 // The parameters document is cached. It is replaced only when nothing is cached
                 // yet, when no records currency is known, or when the stored EXTCurrency differs
                 // from that currency's shortcut. A missing EXTCurrency keeps the cached copy.
-                if (xDocumentExtensions==null)
+                if (parametersDocument==null)
                 {
-                    xDocumentExtensions = accountingTurnoversCardIndexFilterManager.GetParametersFor(obj).GetXDocument();
+                    parametersDocument = accountingTurnoversCardIndexFilterManager.GetParametersFor(obj).GetXDocument();
                 }
                 else
                 {
                     if (ExtAccountingTurnoversCurrency != null)
                         if (accountingTurnoversCardIndexFilterManager.GetParametersFor(obj).GetXDocument().Root.Element("EXTCurrency") != null && !ExtAccountingTurnoversCurrency.Shortcut.Equals(accountingTurnoversCardIndexFilterManager.GetParametersFor(obj).GetXDocument().Root.Element("EXTCurrency").Value))
-                            xDocumentExtensions = accountingTurnoversCardIndexFilterManager.GetParametersFor(obj).GetXDocument();
+                            parametersDocument = accountingTurnoversCardIndexFilterManager.GetParametersFor(obj).GetXDocument();
 
                     if (ExtAccountingTurnoversCurrency == null)
-                        xDocumentExtensions = accountingTurnoversCardIndexFilterManager.GetParametersFor(obj).GetXDocument();
+                        parametersDocument = accountingTurnoversCardIndexFilterManager.GetParametersFor(obj).GetXDocument();
                 }
             }
-            OpenFromRecords = SetOpenFromRecords(xDocumentExtensions);
+            OpenFromRecords = SetOpenFromRecords(parametersDocument);
             // Every summary property is re-raised after each accepted filter. The getters read the
             // current parameters from the filter manager, not from the cached document.
             OnPropertyChanged("AccountKind");

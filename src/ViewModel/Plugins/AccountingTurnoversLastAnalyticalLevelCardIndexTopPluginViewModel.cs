@@ -32,7 +32,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
         private IAccountingTurnoversLastAnalyticalLevelCardIndexRepository accountingTurnoversPerMonthCardIndexRepository;
         private ICurrencyRepository currencyRepository;
         private readonly IEventAggregator eventAggregator;
-        private XDocument xDocumentExtensions;
+        private XDocument parametersDocument;
 
         private string activeFilter;
         private ICardIndexGrid selectionViewModel;
@@ -87,11 +87,11 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
         private void OnFilterApplied(UniqueFilterAppliedEvent<AccountingTurnoversLastAnalyticalLevelCardIndexDTO> obj)
         {
 
-            // xDocumentExtensions is filled only once, from the first applied filter that has
+            // parametersDocument is filled only once, from the first applied filter that has
             // stored parameters. Later filters leave it unchanged.
-            if (accountingTurnoversLastAnalyticalLevelCardIndexFilterManager.ContainsParametersFor(obj) && (xDocumentExtensions == null))
+            if (accountingTurnoversLastAnalyticalLevelCardIndexFilterManager.ContainsParametersFor(obj) && (parametersDocument == null))
             {
-                xDocumentExtensions = accountingTurnoversLastAnalyticalLevelCardIndexFilterManager.GetParametersFor(obj).GetXDocument();
+                parametersDocument = accountingTurnoversLastAnalyticalLevelCardIndexFilterManager.GetParametersFor(obj).GetXDocument();
             }
             // The Actual* getters compute their text on demand, so raising these notifications
             // makes bindings re-read the newly stored parameters.
@@ -163,10 +163,10 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
                 {
                     return string.Empty;
                 }
-                var xDocumentExtensions = data.GetXDocument();
+                var parametersDocument = data.GetXDocument();
                 // The XML is expected to contain an Account element. If it is missing, Element
                 // returns null and .Value throws.
-                var text = xDocumentExtensions.Root.Element("Account").Value.ToString();
+                var text = parametersDocument.Root.Element("Account").Value.ToString();
                 // Text is cut to 40 characters with "[...]" appended. For example, a 55-character
                 // list becomes 40 characters followed by "[...]", 45 in all.
                 text = text.Length > 40 ? text.Substring(0, 40) + "[...]" : text;
@@ -189,13 +189,13 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
                 {
                     return string.Empty;
                 }
-                var xDocumentExtensions = data.GetXDocument();
+                var parametersDocument = data.GetXDocument();
                 // Buffer, PeriodFrom, PeriodTo and YearEndTransfer must all be present and
                 // parseable. bool.Parse and DateTime.Parse throw on bad text.
-                var isBuffer = bool.Parse(xDocumentExtensions.Root.Element("Buffer").Value.ToString());
-                var periodFrom = DateTime.Parse(xDocumentExtensions.Root.Element("PeriodFrom").Value.ToString());
-                var periodTo = DateTime.Parse(xDocumentExtensions.Root.Element("PeriodTo").Value.ToString());
-                var yearEndTransfer = bool.Parse(xDocumentExtensions.Root.Element("YearEndTransfer").Value.ToString()); 
+                var isBuffer = bool.Parse(parametersDocument.Root.Element("Buffer").Value.ToString());
+                var periodFrom = DateTime.Parse(parametersDocument.Root.Element("PeriodFrom").Value.ToString());
+                var periodTo = DateTime.Parse(parametersDocument.Root.Element("PeriodTo").Value.ToString());
+                var yearEndTransfer = bool.Parse(parametersDocument.Root.Element("YearEndTransfer").Value.ToString()); 
                 // The "Y" format gives month and year in the current culture. When a flag is
                 // false, its placeholder stays empty, leaving extra spaces in the text.
                 return string.Format("od {0} do {1} {2} {3}", periodFrom.ToString("Y"), periodTo.ToString("Y"), isBuffer ? "z buforem" : "", yearEndTransfer? "z kwotami wyksięgowanymi na konto \"Wynik Finansowy\""  : "");
@@ -212,10 +212,10 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
                 {
                     return string.Empty;
                 }
-                var xDocumentExtensions = data.GetXDocument();
+                var parametersDocument = data.GetXDocument();
                 // IncludeBO must hold "true" or "false", otherwise bool.Parse throws.
-                var getTurnoversINBO = bool.Parse(xDocumentExtensions.Root.Element("IncludeBO").Value.ToString());
-                return string.Format("{0}", (getTurnoversINBO ? "tak" : "nie"));
+                var includeBO = bool.Parse(parametersDocument.Root.Element("IncludeBO").Value.ToString());
+                return string.Format("{0}", (includeBO ? "tak" : "nie"));
             }
         }
         public string ActualIncludeOffBalanceAccounts
@@ -228,9 +228,9 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
                 {
                     return string.Empty;
                 }
-                var xDocumentExtensions = data.GetXDocument();
+                var parametersDocument = data.GetXDocument();
                 // OffBalanceAccounts must hold "true" or "false", otherwise bool.Parse throws.
-                var offBalanceAccounts = bool.Parse(xDocumentExtensions.Root.Element("OffBalanceAccounts").Value.ToString());
+                var offBalanceAccounts = bool.Parse(parametersDocument.Root.Element("OffBalanceAccounts").Value.ToString());
                 return string.Format("{0}", (offBalanceAccounts ? "tak" : "nie"));
             }
         }

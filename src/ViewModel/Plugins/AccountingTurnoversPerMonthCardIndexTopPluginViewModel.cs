@@ -32,7 +32,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
         private ICurrencyRepository currencyRepository;
         IEventAggregator eventAggregator;
         private bool OpenFromTurnovers = false;
-        private XDocument xDocumentExtensions;
+        private XDocument parametersDocument;
         private string uidSensivity = string.Empty;
         private string activeFilter;
         private ICardIndexGrid selectionViewModel;
@@ -88,9 +88,9 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
                 // The first parameter document is cached; later ones replace it only when the
                 // cached external currency is unset or its shortcut differs from the new
                 // EXTCurrency element.
-                if (xDocumentExtensions == null)
+                if (parametersDocument == null)
                 {
-                    xDocumentExtensions = accountingTurnoversPerMonthCardIndexFilterManager.GetParametersFor(obj).GetXDocument();
+                    parametersDocument = accountingTurnoversPerMonthCardIndexFilterManager.GetParametersFor(obj).GetXDocument();
                 }
 
                 else
@@ -99,19 +99,19 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
                         && accountingTurnoversPerMonthCardIndexFilterManager.GetParametersFor(obj).GetXDocument().Root.Element("EXTCurrency") != null
                         && !ExtAccountingTurnoversCurrency.Shortcut.Equals(accountingTurnoversPerMonthCardIndexFilterManager.GetParametersFor(obj).GetXDocument().Root.Element("EXTCurrency").Value))
                     {
-                        xDocumentExtensions = accountingTurnoversPerMonthCardIndexFilterManager.GetParametersFor(obj).GetXDocument();
+                        parametersDocument = accountingTurnoversPerMonthCardIndexFilterManager.GetParametersFor(obj).GetXDocument();
                     }
 
                     if (ExtAccountingTurnoversCurrency == null)
                     {
-                        xDocumentExtensions = accountingTurnoversPerMonthCardIndexFilterManager.GetParametersFor(obj).GetXDocument();
+                        parametersDocument = accountingTurnoversPerMonthCardIndexFilterManager.GetParametersFor(obj).GetXDocument();
                     }
                 }
             }
 
             // Reading the flag also resets it to "false" in the cached document, so a
             // turnovers-origin request is acted on once per cached document.
-            OpenFromTurnovers = SetOpenFromTurnovers(xDocumentExtensions);
+            OpenFromTurnovers = SetOpenFromTurnovers(parametersDocument);
 
             // The text properties have no backing fields, so they are raised here to make the view
             // re-read them from the current parameters.
