@@ -106,18 +106,18 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
                 // The parameter document is cached on first use. It is re-read only when no
                 // external currency is set, or when the EXTCurrency in the new parameters differs
                 // from the current external currency.
-                if ((object)parametersDocument == null)
+                if (parametersDocument == null)
                 {
                     parametersDocument = this.filterModelManager.GetParametersFor(obj).GetXDocument();
                 }
                 else
                 {
-                    if ((object)ExtAccountingRecordsCurrency != null && filterModelManager.GetParametersFor(obj).GetXDocument().Root.Element("EXTCurrency") != null
+                    if (ExtAccountingRecordsCurrency != null && filterModelManager.GetParametersFor(obj).GetXDocument().Root.Element("EXTCurrency") != null
                         && !ExtAccountingRecordsCurrency.Shortcut.Equals(filterModelManager.GetParametersFor(obj).GetXDocument().Root.Element("EXTCurrency").Value))
                     {
                         parametersDocument = filterModelManager.GetParametersFor(obj).GetXDocument();
                     }
-                    if ((object)ExtAccountingRecordsCurrency == null)
+                    if (ExtAccountingRecordsCurrency == null)
                     {
                         parametersDocument = this.filterModelManager.GetParametersFor(obj).GetXDocument();
                     }
@@ -135,7 +135,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
             }
             else
             {
-                if((object)this.ExtAccountingRecordsCurrency != null)
+                if(this.ExtAccountingRecordsCurrency != null)
                 {
                     this.AccountingRecordsCurrency = this.ExtAccountingRecordsCurrency;
                 }
@@ -438,16 +438,16 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
                 datagrid.ClearColumnFilter("Currency");
                 this.filterStringBase = datagrid.FilterString;
             }
-            // The Id values -2 and -1 are the same values as allCurrencies and
-            // allForeignCurrencies and come from the list returned by ReadAllWithAllAndPln.
+            // The Id values allCurrencies and allForeignCurrencies come from the list returned by
+            // ReadAllWithAllAndPln.
             switch (this.AccountingRecordsCurrency.Id)
             {
-                case -2:
+                case allCurrencies:
                     {
                         this.ActiveFilter = this.filterStringBase;
                         break;
                     }
-                case -1:
+                case allForeignCurrencies:
                     {
                         // Quotes inside shortcuts are doubled so a shortcut cannot end the string
                         // literal in the criteria; shortcuts are joined as 'A', 'B' for the IN
