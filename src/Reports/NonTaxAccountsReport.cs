@@ -67,11 +67,11 @@ namespace Sage.PL.FK.Api.ViewLayer.Reports
             {
                 if (_viewModel.CostAccountsVisible)
                 {
-                    Accounts = _viewModel.SelectedAccounts.Where(x => x.Kind == 1).ToList();
+                    Accounts = _viewModel.SelectedAccounts.Where(x => x.Kind == (int)AccountKind.AccountKindCost).ToList();
                 }
                 else if (_viewModel.ProfitAccountsVisible)
                 {
-                    Accounts = _viewModel.SelectedAccounts.Where(x => x.Kind == 2).ToList();
+                    Accounts = _viewModel.SelectedAccounts.Where(x => x.Kind == (int)AccountKind.AccountKindProfit).ToList();
                 }
                 else
                 {
@@ -84,11 +84,11 @@ namespace Sage.PL.FK.Api.ViewLayer.Reports
             {
                 if (_viewModel.CostAccountsVisible)
                 {
-                    Accounts = _viewModel.Accounts.Where(x => x.Kind == 1).ToList();
+                    Accounts = _viewModel.Accounts.Where(x => x.Kind == (int)AccountKind.AccountKindCost).ToList();
                 }
                 else if (_viewModel.ProfitAccountsVisible)
                 {
-                    Accounts = _viewModel.Accounts.Where(x => x.Kind == 2).ToList();
+                    Accounts = _viewModel.Accounts.Where(x => x.Kind == (int)AccountKind.AccountKindProfit).ToList();
                 }
                 else
                 {
@@ -624,14 +624,14 @@ namespace Sage.PL.FK.Api.ViewLayer.Reports
             {
                 if (_viewModel.CostAccountsVisible)
                 {
-                    _viewModel.SelectedAccounts.Where(x => x.Kind == 1).ToList()
+                    _viewModel.SelectedAccounts.Where(x => x.Kind == (int)AccountKind.AccountKindCost).ToList()
                         .ForEach(x => nonTaxAccountsSettings.Accounts.Add(new NonTaxAccountDTO
                         { Account = x.Account, Kind = x.Kind }));
 
                 }
                 else if (_viewModel.ProfitAccountsVisible)
                 {
-                    _viewModel.SelectedAccounts.Where(x => x.Kind == 2).ToList()
+                    _viewModel.SelectedAccounts.Where(x => x.Kind == (int)AccountKind.AccountKindProfit).ToList()
                          .ForEach(x => nonTaxAccountsSettings.Accounts.Add(new NonTaxAccountDTO
                          { Account = x.Account, Kind = x.Kind }));
                 }
@@ -647,13 +647,13 @@ namespace Sage.PL.FK.Api.ViewLayer.Reports
             {
                 if (_viewModel.CostAccountsVisible)
                 {
-                    _viewModel.Accounts.Where(x => x.Kind == 1).ToList()
+                    _viewModel.Accounts.Where(x => x.Kind == (int)AccountKind.AccountKindCost).ToList()
                        .ForEach(x => nonTaxAccountsSettings.Accounts.Add(new NonTaxAccountDTO
                        { Account = x.Account, Kind = x.Kind }));
                 }
                 else if (_viewModel.ProfitAccountsVisible)
                 {
-                    _viewModel.Accounts.Where(x => x.Kind == 2).ToList()
+                    _viewModel.Accounts.Where(x => x.Kind == (int)AccountKind.AccountKindProfit).ToList()
                        .ForEach(x => nonTaxAccountsSettings.Accounts.Add(new NonTaxAccountDTO
                        { Account = x.Account, Kind = x.Kind }));
                 }
