@@ -119,21 +119,21 @@ namespace Sage.PL.FK.Api.ViewLayer.Metadata.Services
             List<string> list = GetMasksWithNoAccounts(operationArgs);
             // This counter numbers the messages in the order they are added, across all fields.
             // Moving a check changes the numbers the user sees.
-            int iState = 0;
+            int errorCount = 0;
             if (string.IsNullOrEmpty(parameters.Account.Value))
             {
-                iState++;
-                parameters.Account.AddError($"{iState}. Pole 'Konto/maska' nie może być puste.");
+                errorCount++;
+                parameters.Account.AddError($"{errorCount}. Pole 'Konto/maska' nie może być puste.");
             }
             if (listOfNonExistsAccount.Count > 0)
             {
-                iState++;
-                parameters.Account.AddError((listOfNonExistsAccount.Count > 1) ? $"{iState}. Podane konta: {string.Join(", ", listOfNonExistsAccount)} nie istnieją." : $"{iState}. Podane konto: {listOfNonExistsAccount.First()} nie istnieje.");
+                errorCount++;
+                parameters.Account.AddError((listOfNonExistsAccount.Count > 1) ? $"{errorCount}. Podane konta: {string.Join(", ", listOfNonExistsAccount)} nie istnieją." : $"{errorCount}. Podane konto: {listOfNonExistsAccount.First()} nie istnieje.");
             }
             if (list.Count > 0)
             {
-                iState++;
-                parameters.Account.AddError((list.Count > 1) ? $"{iState}. Brak kont dla podanych wzorców: {string.Join(", ", list)}." : $"{iState}. Brak kont dla podanego wzorca: {list.First()}.");
+                errorCount++;
+                parameters.Account.AddError((list.Count > 1) ? $"{errorCount}. Brak kont dla podanych wzorców: {string.Join(", ", list)}." : $"{errorCount}. Brak kont dla podanego wzorca: {list.First()}.");
             }
             // The year is matched by the current year id. If no year matches, FirstOrDefault
             // yields null and the range checks below throw.
@@ -143,20 +143,20 @@ namespace Sage.PL.FK.Api.ViewLayer.Metadata.Services
             // 2024-03-31 is accepted and 2023-03-15 is rejected.
             if (parameters.PeriodFrom.Value.Year < financialYear.BeginDate.Year || (parameters.PeriodFrom.Value.Year == financialYear.BeginDate.Year && parameters.PeriodFrom.Value.Month < financialYear.BeginDate.Month) || parameters.PeriodFrom.Value.Year > financialYear.EndDate.Year || (parameters.PeriodFrom.Value.Year == financialYear.EndDate.Year && parameters.PeriodFrom.Value.Month > financialYear.EndDate.Month))
             {
-                iState++;
-                parameters.PeriodFrom.AddError($"{iState}. Miesiąc wskazany w polu 'Od' musi zawierać się w bieżącym roku obrachunkowym.");
+                errorCount++;
+                parameters.PeriodFrom.AddError($"{errorCount}. Miesiąc wskazany w polu 'Od' musi zawierać się w bieżącym roku obrachunkowym.");
             }
             if (parameters.PeriodTo.Value.Year < financialYear.BeginDate.Year || (parameters.PeriodTo.Value.Year == financialYear.BeginDate.Year && parameters.PeriodTo.Value.Month < financialYear.BeginDate.Month) || parameters.PeriodTo.Value.Year > financialYear.EndDate.Year || (parameters.PeriodTo.Value.Year == financialYear.EndDate.Year && parameters.PeriodTo.Value.Month > financialYear.EndDate.Month))
             {
-                iState++;
-                parameters.PeriodTo.AddError($"{iState}. Miesiąc wskazany w polu 'Do' musi zawierać się w bieżącym roku obrachunkowym.");
+                errorCount++;
+                parameters.PeriodTo.AddError($"{errorCount}. Miesiąc wskazany w polu 'Do' musi zawierać się w bieżącym roku obrachunkowym.");
             }
             // This check runs even when either bound already failed the year check, so one field
             // can carry two numbered errors.
             if (parameters.PeriodFrom.Value > parameters.PeriodTo.Value)
             {
-                iState++;
-                parameters.PeriodFrom.AddError($"{iState}. Początek okresu nie może być późniejszy niż koniec okresu.");
+                errorCount++;
+                parameters.PeriodFrom.AddError($"{errorCount}. Początek okresu nie może być późniejszy niż koniec okresu.");
             }
             return _metadataDTOFactory.GetResult(parameters, operationArgs);
         }
