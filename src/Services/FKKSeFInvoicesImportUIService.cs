@@ -463,8 +463,6 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
                     dict.AccountNo = string.IsNullOrEmpty(template.Name)
                         ? template.DocumentType + " " + template.Description
                         : template.Name;
-                    int markerId;
-                    bool hasMarkerId = int.TryParse(template.Marker, out markerId);
                     dict.ExtendedAttributes = new[]
                     {
                         new ExAttribute
@@ -477,7 +475,7 @@ namespace Sage.PL.FK.Api.ViewLayer.Services
                         new ExAttribute
                         {
                             Name = "MarkerName",
-                            Value = hasMarkerId ? markers.FirstOrDefault(m => m.Id == markerId)?.Name : null
+                            Value = int.TryParse(template.Marker, out var markerId) ? markers.FirstOrDefault(m => m.Id == markerId)?.Name : null
                         }
                     };
 

@@ -33,7 +33,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModels.Dialogs
             this.FinancialYears = this.years;
             // Falls back to the newest listed year when the current year id matches no financial year.
             var currentYear = this.FinancialYears.FirstOrDefault(t => t.Id == this.dateProvider.GetCurrentYearId()) ?? this.FinancialYears.FirstOrDefault();
-            this.SelectedYear = currentYear != null ? (int?)currentYear.Id : null;
+            this.SelectedYear = currentYear?.Id;
             this.SelectedChoice = true;
             this.AllYears = false;
         }
