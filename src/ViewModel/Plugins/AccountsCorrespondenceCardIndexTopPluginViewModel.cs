@@ -100,12 +100,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel.Plugins
             }
         }
 
-        private readonly Guid _guid = Guid.NewGuid();
-
-        public Guid Guid
-        {
-            get { return _guid; }
-        }
+        public Guid Guid { get; } = Guid.NewGuid();
 
         public decimal SortIndex
         {
