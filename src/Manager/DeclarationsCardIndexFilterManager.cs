@@ -138,7 +138,8 @@ public class DeclarationsCardIndexFilterManager : IDeclarationsCardIndexFilterMa
         if (!this.ActualFilterModel.PeriodSelected && !this.ActualFilterModel.PeriodAllYears)
         {
             this.ActualFilterModel.ClearFilterModel();
-            var finalYear = periodRepository.ReadAllFinancialYears().FirstOrDefault(t => t.Id == dateProvider.GetCurrentYearId()) ?? periodRepository.ReadAllFinancialYears().LastOrDefault();
+            var years = periodRepository.ReadAllFinancialYears().ToList();
+            var finalYear = years.FirstOrDefault(t => t.Id == dateProvider.GetCurrentYearId()) ?? years.LastOrDefault();
             ActualFilterModel.PeriodSelected = true;
             ActualFilterModel.PeriodBeginDate = finalYear.BeginDate;
             ActualFilterModel.PeriodEndDate = finalYear.EndDate;
