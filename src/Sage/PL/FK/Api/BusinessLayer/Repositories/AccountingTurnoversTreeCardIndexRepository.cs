@@ -100,12 +100,13 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
         }
 
         /// <summary>
-        /// Konta planu objęte filtrem kont okna (konta i maski oddzielone ';'; brak filtra - wszystkie konta)
+        /// Konta planu objęte filtrem kont okna (konta i maski oddzielone ';'; brak filtra - wszystkie konta):
+        /// to samo konto albo konto pasujące do maski ('*', '?')
         /// </summary>
         private static List<string> MatchingAccounts(List<string> plan, Window window)
         {
-            var filters = CompanyData.ReadAccountFilters(window.Account);
-            return plan.Where(account => filters.Count == 0 || filters.Any(filter => Matches(account, filter))).ToList();
+            var patterns = CompanyData.ReadAccountFilters(window.Account).Select(AccountsMaskValidationService.MaskPattern).ToList();
+            return plan.Where(account => patterns.Count == 0 || patterns.Any(pattern => pattern.IsMatch(account))).ToList();
         }
 
         /// <summary>
@@ -177,14 +178,6 @@ namespace Sage.PL.FK.Api.BusinessLayer.Repositories
             var inPeriod = records.Where(r => r.PeriodDate >= window.PeriodFrom).ToList();
             return (account, openingBalance, inPeriod.Sum(r => r.DebitAmount), inPeriod.Sum(r => r.CreditAmount), records.Sum(r => r.DebitAmount), records.Sum(r => r.CreditAmount),
                 this.companyData.IsActive(account, window.Year, window.Buffer));
-        }
-
-        /// <summary>
-        /// Konto objęte filtrem: to samo konto albo konto pasujące do maski ('*', '?')
-        /// </summary>
-        private static bool Matches(string account, string filter)
-        {
-            return account == filter || AccountsMaskValidationService.MaskPattern(filter).IsMatch(account);
         }
 
         /// <summary>
