@@ -30,6 +30,10 @@ using Sage.PL.Subjects.Interfaces.Contractors.Repositories;
 using Sage.PL.Subjects.Interfaces.Contractors.Services;
 using Sage.PL.Users.Interfaces;
 using Sage.PL.Users.Interfaces.Services;
+using Xunit;
+
+// Mono 6.8's runtime now and then crashed in native code (SIGSEGV) when several test classes started at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Sage.PL.FK.Api.ViewLayer.Tests
 {
