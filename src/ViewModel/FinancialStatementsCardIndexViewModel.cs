@@ -244,7 +244,6 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             catch (Exception ex)
             {
                 _showMessage.ShowError("Błąd podczas odświeżania danych: " + ex.Message, null);
-                throw;
             }
             finally
             {
