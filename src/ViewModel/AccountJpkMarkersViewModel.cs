@@ -355,8 +355,8 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         {
             // The repository is read off the UI thread, and each collection property is replaced
             // whole once its read finishes. Until then the properties keep their previous value,
-            // which is null before the first load. SelectMarkerExecuted expects the collection for
-            // the current MarkerType to be loaded.
+            // which is null before the first load. Until its list is loaded, SelectMarkerExecuted
+            // keeps the chosen KR1 or PD marker as it is.
             Task.Run(() =>
             {
                 if (MarkerType == JpkMarkerType.Position1)
@@ -487,10 +487,10 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
                     SelectedKRMarker1 = initialAccountMarkerKR1;
                 }
 
-                // A marker that the current filter no longer offers is cleared to the empty
+                // A marker that the loaded list no longer offers is cleared to the empty
                 // shortcut. For example, an initial marker of a result type is cleared on a
                 // KR_COMPACT unit without the override, where only the blank row is listed.
-                if (SelectedKRMarker1 is not null && !AccountJpkMarkers1Collection.Any(item => item.Shortcut == SelectedKRMarker1))
+                if (SelectedKRMarker1 is not null && !AccountJpkMarkers1Collection?.Any(item => item.Shortcut == SelectedKRMarker1) == true)
                 {
                     SelectedKRMarker1 = string.Empty;
                 }
@@ -515,7 +515,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
                     SelectedPDMarker = initialAccountMarkerPD;
                 }
 
-                if (SelectedPDMarker is not null && !AccountJpkMarkersPDCollection.Any(item => item.Shortcut == SelectedPDMarker))
+                if (SelectedPDMarker is not null && !AccountJpkMarkersPDCollection?.Any(item => item.Shortcut == SelectedPDMarker) == true)
                 {
                     SelectedPDMarker = string.Empty;
                 }

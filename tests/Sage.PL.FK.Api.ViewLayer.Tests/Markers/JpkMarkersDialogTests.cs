@@ -3,6 +3,7 @@ using System.Linq;
 using Prism.Ioc;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.FK.Api.Interfaces.Args;
+using Sage.PL.FK.Api.Interfaces.Enums;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.Services;
 using Sage.PL.FK.Api.ViewLayer.Interfaces.ViewModels;
 using Sage.PL.FK.Api.ViewLayer.Services;
@@ -55,6 +56,12 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Markers
             pd.MarkerSelected += (s, e) => selected++;
             pd.SelectMarkerExecuted();
             Assert.Equal(("PD_K", 1), (pd.SelectedPDMarker, selected));
+
+            // Confirmed before the background load has filled the list: the initial marker stays
+            var early = this.host.Resolve<AccountJpkMarkersViewModel>();
+            (early.MarkerType, early.InitialAccountMarkerKR1) = (JpkMarkerType.Position1, "A1");
+            early.SelectMarkerExecuted();
+            Assert.Equal("A1", early.SelectedKRMarker1);
 
             var one = this.Dialog(false, "KR_FULL", "BILANSOWE", kr1: "R1", kr2: "P1");
             one.MarkerSelected += (s, e) => selected++;
