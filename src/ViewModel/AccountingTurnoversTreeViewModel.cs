@@ -46,6 +46,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         private CancellationTokenSource tokenSource;
         public bool IsDataLoading = false;
         private readonly object _loadingLock = new object();
+        private App.Interfaces.IUniqueElement pendingUniqueElement;
         #endregion
 
         #region Events
@@ -175,12 +176,13 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         public async Task PopulateTreeViewWithParameters(App.Interfaces.IUniqueElement uniqueElement)
         {
 
-            // A call made while a load is running returns at once. Its filter is dropped, not
-            // queued.
+            // A call made while a load is running returns at once. The newest such filter is
+            // loaded when the running load ends.
             lock (_loadingLock)
             {
                 if (IsDataLoading)  // Check if loading is in progress
                 {
+                    pendingUniqueElement = uniqueElement;
                     return;  // Exit if a load is already in progress
                 }
                 else
@@ -201,10 +203,16 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             {
                 // Runs in finally so the flag is cleared even when a handler throws. Otherwise
                 // every later load would be skipped.
+                App.Interfaces.IUniqueElement next;
                 lock (_loadingLock)
                 {
                     IsDataLoading = false;  // Mark as not loading when done
+                    next = pendingUniqueElement;
+                    pendingUniqueElement = null;
                 }
+
+                if (next != null)
+                    await PopulateTreeViewWithParameters(next);
             }
         }
         private CancellationTokenSource GetNewToken()

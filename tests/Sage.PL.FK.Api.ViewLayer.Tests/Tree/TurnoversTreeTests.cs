@@ -86,6 +86,27 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Tree
         }
 
         [Fact]
+        public void AFilterAppliedWhileTheTreeLoadsIsLoadedWhenTheLoadEnds()
+        {
+            this.Load();
+            string Filter(string account) => TestHost.TurnoverParameters("AccountingTurnoverParameters", "TREE", account, "2025-02", "2025-03", offBalanceAccounts: true);
+            int loads = 0;
+            // The next filter arrives while the load still runs: the tree's own Task.Run gets a moment to hand it over
+            this.tree.DataLoadingCompleted += (s, e) =>
+            {
+                if (++loads == 1)
+                {
+                    this.host.Execute("AccountingTurnoverParameters", "Update", Filter("401"));
+                    Thread.Sleep(300);
+                }
+            };
+
+            this.host.Execute("AccountingTurnoverParameters", "Update", Filter("201"));
+
+            Assert.Equal(new[] { "401" }, TestHost.Eventually(() => this.tree.TreeListData.Select(r => r.Account).ToArray(), a => a.SequenceEqual(new[] { "401" })));
+        }
+
+        [Fact]
         public void TheBalanceModeSwitchesTheRowsBetweenOneAndTwoSidedBalances()
         {
             var account = this.Load()[0];
