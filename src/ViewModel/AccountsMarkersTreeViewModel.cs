@@ -72,6 +72,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         public bool IsOverrideKRMarkersEnabled { get; set; }
 
         private bool _isDataLoading = false;
+        private AccountsMarkersParameters _pendingParameters;
 
         public List<CardIndexMenuOperation> ContextMenuItemsSource
         {
@@ -150,8 +151,10 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
         {
             lock (_loadingLock)
             {
+                // Parameters given while a load runs are loaded when it ends, the newest only.
                 if (_isDataLoading)
                 {
+                    _pendingParameters = accountsMarkersParameters;
                     return;
                 }
                 _isDataLoading = true;
@@ -176,10 +179,16 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
             }
             finally
             {
+                AccountsMarkersParameters next;
                 lock (_loadingLock)
                 {
                     _isDataLoading = false;
+                    next = _pendingParameters;
+                    _pendingParameters = null;
                 }
+
+                if (next != null)
+                    await PopulateTreeViewWithParametersAsync(next);
             }
         }
 

@@ -99,6 +99,21 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Markers
             var assigned = this.Load(tree, "2*", onlyAssigned: true);
             Assert.Equal(new[] { "201", "201-2" }, assigned.Select(r => r.Account));
             Assert.Equal(assigned[0].Id, assigned[1].ParentId);
+
+            // Parameters given while a load runs are loaded when it ends
+            var latest = new AccountsMarkersParameters();
+            latest.Account.Value = "401";
+            tree.DataLoadingCompleted += (s, e) =>
+            {
+                if (latest != null)
+                {
+                    this.host.Publish(new ParametersChangedEvent<AccountsMarkersParameters>(latest));
+                    latest = null;
+                    System.Threading.Thread.Sleep(300);
+                }
+            };
+            this.Load(tree, "2*");
+            Assert.Equal(new[] { "401" }, TestHost.Eventually(() => tree.TreeListData.Select(r => r.Account).ToArray(), a => a.SequenceEqual(new[] { "401" })));
         }
 
         [Fact]
