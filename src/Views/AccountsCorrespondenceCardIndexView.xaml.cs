@@ -356,8 +356,10 @@ namespace Sage.PL.FK.Api.ViewLayer.Views
                 grid.TotalSummary.EndUpdate();
                 _needToUpdateSummaries = false;
 
-                // Fills the selected sums from the rebuilt totals.
-                CalculateSummary(grid);
+                // As on a selection change, the selected sums are the rebuilt totals only when every
+                // row is selected; after the clearing above, that is only so for an empty list.
+                if (grid.TotalRowsCount == grid.GetSelectedRowHandles().Count())
+                    CalculateSummary(grid);
             }
 
             // Account lists are comma-separated, and a group's summary cells show only when some
