@@ -295,7 +295,7 @@ namespace Sage.PL.FK.Api.ViewLayer.ViewModel
 
         public void RemoveLayoutSetting()
         {
-            if (layout == null || layout.Value == "")
+            if (layout != null && layout.Value != "")
             {
                 settingsService.RemoveLayoutSetting(layout);
             }

@@ -123,5 +123,14 @@ namespace Sage.PL.FK.Api.ViewLayer.Tests.Dialogs
             Assert.Equal(20, lines.Count(l => l.Contains("RACHUNEK")));
             Assert.Equal("więcej...", lines.Last());
         }
+
+        [Fact]
+        public void TheSavedGridLayoutCanBeRemoved()
+        {
+            var check = this.host.Resolve<WhiteListAccountsVerification2ViewModel>();
+            check.SaveDefaultLayoutSettings("<layout/>", "View", "Grid");
+            check.RemoveLayoutSetting();
+            Assert.Null(this.host.Resolve<ICommonLayoutSettingsService>().ReadLayoutSetting("FKF", "FKapi_View_Grid", true));
+        }
     }
 }
